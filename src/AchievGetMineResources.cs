@@ -1,0 +1,62 @@
+using System;
+using UnityEngine;
+
+public class AchievGetMineResources : AchievBase {
+    int harvestQ;
+
+    public override int Check() {
+        int ret = 0;
+        for (int i = 0; i < isRewardToken.Length; i++) {
+            if (isRewardToken[i]) {
+                ret++;
+            }
+            else {
+                break;
+            }
+        }
+
+        if (ret == isRewardToken.Length) {
+            NeedTakeCup = -1;
+        } else {
+            for (int i = 0; i < requirement.aimArray.Length; i++) {
+                int temp = requirement.aimArray[i];
+                for (int j = (i - 1); j >= 0; j--) {
+                    temp += requirement.aimArray[j];
+                }
+                if (harvestQ >= temp && !isRewardToken[i]) {
+                    NeedTakeCup = i + 1;
+                    break;
+                }
+            }
+        }
+        return NeedTakeCup;
+    }
+    
+    public override int initFromJsonObj(object param) {
+        int harvestOrig = Convert.ToInt32(param);
+        return SetNewData(harvestOrig);
+    }
+
+    public override int SetNewData(object param) {
+        if (param != null) {
+            int finalAim = 0;
+            for (int i = requirement.aimArray.Length - 1; i >= 0; i--) {
+                finalAim += requirement.aimArray[i];
+            }
+            if ((harvestQ + Convert.ToInt32(param)) >= finalAim) {
+                harvestQ = finalAim;
+            } else {
+                harvestQ += Convert.ToInt32(param);
+            }
+            currState = harvestQ;
+            return Check();
+        }
+        
+        Debug.Log("Achiev param == null");
+        return 0;
+    }
+
+    protected override int GetUsageQ() {
+        return harvestQ;
+    }
+}

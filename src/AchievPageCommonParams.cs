@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class AchievPageCommonParams : MonoBehaviour
+{
+    public int currentPage {
+        get;
+        set;
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+using Berry.Utils;
+using UnityEngine.Networking;
+using MEC;
+
+public class Block : BlockBase
+{
+	void Awake()
+	{
+		ObjectBuffer.main.AddObject(this);
+	}
+	
+	void OnDestroy()
+	{
+		ObjectBuffer.main.RemoveObject(this);
+		DestroySelf();
+	}
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+using Berry.Utils;
+using UnityEngine.Networking;
+using MEC;
+
+public class Branch : BlockBase
+{
+	void Awake()
+	{
+		ObjectBuffer.main.AddObject(this);
+		
+		Timing.RunCoroutine(CheckChipStates().CancelWith(gameObject));
+	}
+
+	void OnDestroy()
+	{
+		ObjectBuffer.main.RemoveObject(this);
+		DestroySelf();
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class CollectionsCommonParams : MonoBehaviour {
+
+	public int currentPage
+    {
+        get;
+        set;
+    }
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class FieldColorBlocker : MonoBehaviour
+{
+    public ContentColorItem ColorItem;
+
+
+    // Use this for initialization
+    void Awake ()
+    {
+	  
+	}
+	
+}

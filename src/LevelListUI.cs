@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class LevelListUI : MonoBehaviour
+{
+        void Start()
+        {
+        }
+
+        void OnEnable()
+        {
+            MailController.main.GetAllRequests();
+        }
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+
+public class MapTutMirrTransform : MonoBehaviour
+{
+	public Transform sourceObj;
+	public Camera    sourceCamera;
+	public Camera    objCamera;
+
+	void Awake()
+	{
+	}
+
+	void Update()
+	{
+        if (sourceObj && sourceObj.gameObject.activeInHierarchy)
+		{
+		    transform.position = new Vector3(sourceObj.transform.position.x, sourceObj.transform.position.y, transform.position.z);
+
+		    if (sourceCamera != objCamera && sourceCamera == LevelMap.main.mapCamera)
+            {
+                var viewportPos = sourceCamera.WorldToScreenPoint(sourceObj.TransformPoint(Vector3.zero));
+                transform.position = viewportPos;
+			}
+            else if (sourceCamera == objCamera && sourceCamera == LevelMap.main.mapCamera)
+			{
+                var viewportPos = sourceCamera.WorldToScreenPoint(sourceObj.transform.position);
+			    transform.position = new Vector3(objCamera.ScreenToWorldPoint(viewportPos).x, objCamera.ScreenToWorldPoint(viewportPos).y, transform.position.z);
+			}
+		}
+	}
+}

@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MEC;
+using UnityEngine;
+
+public class TargetLayout : MonoBehaviour
+{
+    public GameObject[] targetPrefabs;
+    public Transform[] targetsOnScena;
+    void Awake()
+    {
+        
+    }
+
+    void GenerateObjects()
+    {
+        List<FieldTarget> targets = LevelProfile.main.targets;
+
+        foreach (GameObject targetPrefab in targetPrefabs)
+        {
+            FieldTarget fieldTarget = targetPrefab.GetComponent<ModeMask>().visibleMask[0];
+            if (targets.Contains(fieldTarget))
+            {
+                GameObject okthis = Instantiate(targetPrefab, Vector3.zero, Quaternion.identity, this.transform) as GameObject;
+                RectTransform newOne = okthis.GetComponent<RectTransform>();
+                okthis.transform.localRotation = Quaternion.identity;
+                newOne.localScale = new Vector3(1f, 1f, 1f);
+            }
+        }
+    }
+
+    void OnEnable()
+    {
+        GenerateObjects();
+        Refresh();
+    }
+
+    void OnDisable()
+    {
+        foreach (Transform child in transform)
+        {
+
+        }
+    }
+
+    void Refresh()
+    {
+        var TagetMaskList = targetsOnScena.Select(x => x.GetComponentInChildren<TargetMaskBase>()).OfType<TargetMaskBase>().ToList();
+
+        foreach (var targetMaskBase in TagetMaskList)
+        {
+            targetMaskBase.Init();
+            bool complete = targetMaskBase.RefreshTarget();
+            targetMaskBase.gameObject.SetActive(complete);
+        }
+
+        var targetIndicatorList = targetsOnScena.Select(x => x.GetComponentInChildren<TargetIndicator>()).Where(y => y != null).ToList();
+
+        foreach (TargetIndicator targetIndicator in targetIndicatorList)
+            targetIndicator.Init();
+
+
+        var TargetColorMaskList = targetsOnScena.Select(x => x.GetComponentInChildren<TargetColorMask>()).Where(y => y != null).ToList();
+
+        var isTargers = LevelProfile.main.targets.Contains(FieldTarget.Color);
+
+        foreach (TargetColorMask targetColorMask in TargetColorMaskList)
+        {
+            targetColorMask.UpdateCounter(true);
+            targetColorMask.gameObject.SetActive(isTargers);
+        }
+
+    }
+
+
+
+}

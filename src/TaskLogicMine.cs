@@ -1,0 +1,21 @@
+/*
+ * Task logic with no behaviour beyond TaskLogicBase; both overrides only call the base.
+ */
+using TMPro;
+using UnityEngine;
+
+public class TaskLogicMine :
+    TaskLogicBase
+{
+    public TaskLogicMine() : base() { }
+
+    protected override void UpdateTaskCell()
+    {
+        base.UpdateTaskCell();
+    }
+
+    protected override void OnClick()
+    {
+        base.OnClick();
+    }
+}

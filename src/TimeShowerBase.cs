@@ -1,0 +1,83 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using MEC;
+using UnityEngine;
+using TMPro;
+
+public abstract class TimeShowerBase : MonoBehaviour
+{
+    public TextMeshProUGUI TimeLabel;
+    protected DinaLabel mDinaLabel;
+    protected DateTime NextTime ;
+
+    void OnEnable()
+    {
+        StartTimer();
+    }
+
+    protected virtual void Initialize()
+    {
+        if (!TimeLabel)
+            TimeLabel = GetComponent<TextMeshProUGUI>();
+
+        if (TimeLabel)
+        {
+            mDinaLabel = TimeLabel.GetComponent<DinaLabel>();
+            
+        }
+            
+    }
+
+    protected virtual void StartTimer()
+    {
+        Initialize();
+
+        var counterScripts = this.GetComponents<NotificationCounterChanger>();
+        foreach (var counterScript in counterScripts)
+        {
+            counterScript.DeactivateCounter();
+        }
+
+        NotificationCounter.RefreshAll();
+        if (TimeLabel)
+        {
+            Timing.RunCoroutine(ProcessRoutine());
+        }      
+    }
+
+    IEnumerator<float> ProcessRoutine()
+    {
+        while (true)
+        {
+            TimeSpan elapsed = NextTime.Subtract(DateTime.Now);
+            if (elapsed.TotalSeconds <= 0)
+            {
+                yield return Timing.WaitForOneFrame;
+                TimeLabel.text = "00:00";
+
+                if (mDinaLabel)
+                {
+                    mDinaLabel.UpdateLabel();
+                }
+
+                var counterScripts = this.GetComponents<NotificationCounterChanger>();
+                foreach (var counterScript in counterScripts)
+                {
+                    counterScript.ActivateCounter();
+                }
+
+                NotificationCounter.RefreshAll();
+
+                yield break;
+            }
+
+            TimeLabel.text = elapsed.ToShortString();
+            yield return Timing.WaitForOneFrame;
+        }
+    }
+
+
+
+   
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class TrailerResourceMask : ResourceMaskBase
+{
+    public string ResourceName;
+
+    public override bool Refresh()
+    {
+        TrailerGroupItemInfo group = TrailerGroupsAssistant.main.GetGroupForLevelProfile(LevelProfile.main);
+        bool isContains = group.Exists(ResourceName);
+        gameObject.SetActive(isContains);
+        return isContains;
+    }
+}

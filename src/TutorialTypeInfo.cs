@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class TutorialTypeInfo : InventoryItemInfo
+{
+    public string TutorialTypeId;
+
+}

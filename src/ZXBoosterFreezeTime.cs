@@ -1,0 +1,21 @@
+using System.Collections;
+using System.Collections.Generic;
+using Berry.Utils;
+using UnityEngine;
+using I2.Loc;
+
+public class ZXBoosterFreezeTime: IBoosterLogicPrimitive
+{
+    public GameObject freezeActionPrefab;
+    public static bool busy = false;
+    BoosterButton booster;
+
+    public void BoosterActivate()
+    {
+    }
+
+    IEnumerator FreezeTime()
+    {
+        yield return 0;
+    }
+}
