@@ -551,11 +551,3 @@ public class BanditPopup : MonoBehaviour
         Ready,
     }
 }
-
-/// <summary>
-/// Stored in the profile so the next allowed spin time survives a restart.
-/// </summary>
-public class BanditInfo
-{
-    public DateTime NextPlayTime { get; set; }
-}

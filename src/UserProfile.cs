@@ -13,7 +13,6 @@ using System.Linq;
 using Newtonsoft.Json;
 using UnityEngine;
 using Yurowm.GameCore;
-using Yurowm.UI;
 
 public class UserProfile : User {
     //life

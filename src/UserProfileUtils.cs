@@ -1,21 +1,10 @@
-using CoreSdkIntegration.DataModel;
-using Berry.Communications.Database;
-using Facebook.Unity;
 using Newtonsoft.Json;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Berry.Communications.ServerTime;
-using Berry.Communications.Database.JSON;
 using UnityEngine;
 
-using Berry.Communications.Appearance.Fonts;
-using Berry.Communications.Appearance.ChangeColors;
-using Berry.Communications.Appearance;
-using Berry.Communications.Appearance.Canvases;
 using Berry.Utils;
-using Berry.Communications.AccumulateSystem;
-using Berry.Communications.DailyReward;
 
 public class UserProfileUtils
 {

@@ -1,0 +1,25 @@
+// The player's entry: boots the game, then runs each line of standard input as a command until its end or `quit`.
+using System;
+using System.Globalization;
+using UnityEngine;
+
+public static class Program
+{
+    public static int Main()
+    {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        PlayerConsole.Boot();
+        var console = new PlayerConsole(Console.Out);
+        string line;
+        while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            Console.WriteLine("> " + line);
+            if (!console.Execute(line))
+                break;
+        }
+        if (!EngineHost.QuitRequested)
+            EngineHost.Quit();
+        return 0;
+    }
+}

@@ -1,0 +1,9 @@
+/*
+ * State of the chest of one collection set.
+ */
+public enum CollectionGroupState
+{
+    Locked,
+    Unlocked,
+    Done,
+}

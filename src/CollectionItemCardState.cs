@@ -1,0 +1,9 @@
+/*
+ * State of one collection card.
+ */
+public enum CollectionItemCardState
+{
+    Locked,
+    Unlocked,
+    Done,
+}

@@ -1,0 +1,16 @@
+/*
+ * Settings of this variant of the game.
+ */
+using UnityEngine;
+
+public class GameVariant : MonoBehaviour
+{
+    public static GameVariant main;
+
+    public GameplayMode DominantGameplayMode;
+
+    void Awake()
+    {
+        main = this;
+    }
+}

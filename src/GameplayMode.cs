@@ -1,0 +1,8 @@
+/*
+ * The limit a level is played with: moves or time.
+ */
+public enum GameplayMode
+{
+    Moves,
+    Time,
+}

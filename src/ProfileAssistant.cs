@@ -1,0 +1,49 @@
+/*
+ * Keeps the player's profile: loads it from the device at start (a new one is written when none
+ * is saved) and saves it. While TempProfileUsed is set, local_profile is the copy taken before the
+ * last change, so the map can show that change happening, and nothing is written.
+ */
+using UnityEngine;
+
+public class ProfileAssistant : MonoBehaviour
+{
+    public static ProfileAssistant main;
+
+    public bool TempProfileUsed;
+
+    UserProfile tempProfile;
+
+    public UserProfile RealLocalProfile { get; private set; }
+
+    public UserProfile local_profile
+    {
+        get
+        {
+            return TempProfileUsed && tempProfile != null ? tempProfile : RealLocalProfile;
+        }
+    }
+
+    void Awake()
+    {
+        main = this;
+        bool saved = PlayerPrefs.HasKey(ProfileKeys.UserID);
+        RealLocalProfile = UserProfileUtils.ReadProfileFromDevice();
+        if (!saved)
+            UserProfileUtils.WriteProfileOnDevice(RealLocalProfile);
+    }
+
+    public void CopyProfileToTemp()
+    {
+        tempProfile = RealLocalProfile.GetClone();
+    }
+
+    public void ClearTempProfile()
+    {
+        tempProfile = null;
+    }
+
+    public void SaveUserInventory()
+    {
+        UserProfileUtils.WriteProfileOnDevice(RealLocalProfile);
+    }
+}

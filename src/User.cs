@@ -1,0 +1,12 @@
+/*
+ * A player as the profile and the friends list know it: name, Facebook id and the best score of
+ * each level.
+ */
+using System.Collections.Generic;
+
+public class User
+{
+    public string name = string.Empty;
+    public string facebookID = string.Empty;
+    public Dictionary<int, int> score = new Dictionary<int, int>();
+}

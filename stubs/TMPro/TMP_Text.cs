@@ -1,0 +1,17 @@
+// Stand-in for TMPro.TMP_Text (TextMeshPro): the label's text and size, no rendering.
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public abstract class TMP_Text : MaskableGraphic
+    {
+        [SerializeField] string textValue = "";
+        [SerializeField] float fontSizeValue = 36f;
+
+        public virtual string text { get => textValue; set => textValue = value ?? ""; }
+        public float fontSize { get => fontSizeValue; set => fontSizeValue = value; }
+
+        public void SetText(string sourceText) => text = sourceText;
+    }
+}

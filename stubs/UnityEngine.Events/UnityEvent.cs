@@ -1,0 +1,57 @@
+// Stand-in for UnityEngine.Events.UnityEvent and its generic kinds (Unity engine): listeners called in order.
+using System;
+
+namespace UnityEngine.Events
+{
+    [Serializable]
+    public class UnityEvent : UnityEventBase
+    {
+        public void AddListener(UnityAction call) => AddDelegate(call);
+        public void RemoveListener(UnityAction call) => RemoveDelegate(call);
+
+        public void Invoke()
+        {
+            foreach (Delegate listener in Snapshot())
+                ((UnityAction)listener)();
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0> call) => AddDelegate(call);
+        public void RemoveListener(UnityAction<T0> call) => RemoveDelegate(call);
+
+        public void Invoke(T0 arg0)
+        {
+            foreach (Delegate listener in Snapshot())
+                ((UnityAction<T0>)listener)(arg0);
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1> call) => AddDelegate(call);
+        public void RemoveListener(UnityAction<T0, T1> call) => RemoveDelegate(call);
+
+        public void Invoke(T0 arg0, T1 arg1)
+        {
+            foreach (Delegate listener in Snapshot())
+                ((UnityAction<T0, T1>)listener)(arg0, arg1);
+        }
+    }
+
+    [Serializable]
+    public class UnityEvent<T0, T1, T2> : UnityEventBase
+    {
+        public void AddListener(UnityAction<T0, T1, T2> call) => AddDelegate(call);
+        public void RemoveListener(UnityAction<T0, T1, T2> call) => RemoveDelegate(call);
+
+        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
+        {
+            foreach (Delegate listener in Snapshot())
+                ((UnityAction<T0, T1, T2>)listener)(arg0, arg1, arg2);
+        }
+    }
+}

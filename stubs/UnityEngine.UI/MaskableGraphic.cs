@@ -1,0 +1,10 @@
+// Stand-in for UnityEngine.UI.MaskableGraphic (Unity UI): no rendering.
+namespace UnityEngine.UI
+{
+    public abstract class MaskableGraphic : Graphic
+    {
+        [SerializeField] bool maskableValue = true;
+
+        public bool maskable { get => maskableValue; set => maskableValue = value; }
+    }
+}

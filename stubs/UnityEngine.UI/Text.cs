@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine.UI.Text (Unity UI): the label's text, no rendering.
+namespace UnityEngine.UI
+{
+    public class Text : MaskableGraphic
+    {
+        [SerializeField] string textValue = "";
+        [SerializeField] int fontSizeValue = 14;
+
+        public virtual string text { get => textValue; set => textValue = value ?? ""; }
+        public int fontSize { get => fontSizeValue; set => fontSizeValue = value; }
+    }
+}

@@ -1,0 +1,23 @@
+// Stand-in for UnityEngine.Camera (Unity engine): screen and world points map 1:1, no rendering.
+namespace UnityEngine
+{
+    public class Camera : Behaviour
+    {
+        public float orthographicSize { get; set; } = 5f;
+
+        // The first enabled camera in the scene tagged "MainCamera".
+        public static Camera main
+        {
+            get
+            {
+                foreach (Object found in EngineHost.FindObjects(typeof(Camera)))
+                    if (((Camera)found).isActiveAndEnabled && ((Camera)found).CompareTag("MainCamera"))
+                        return (Camera)found;
+                return null;
+            }
+        }
+
+        public Vector3 ScreenToWorldPoint(Vector3 position) => position;
+        public Vector3 WorldToScreenPoint(Vector3 position) => position;
+    }
+}

@@ -1,0 +1,25 @@
+// Stand-in for the Unity engine's Random: plain value type.
+namespace UnityEngine
+{
+    public static class Random
+    {
+        private static readonly System.Random shared = new System.Random();
+
+        // 0..1, both ends included.
+        public static float value => shared.Next(0, 16777217) / 16777216f;
+
+        // min included, max excluded; when max is below min, the range runs (max, min].
+        public static int Range(int minInclusive, int maxExclusive)
+        {
+            if (minInclusive < maxExclusive)
+                return shared.Next(minInclusive, maxExclusive);
+            if (minInclusive > maxExclusive)
+                return shared.Next(maxExclusive + 1, minInclusive + 1);
+            return minInclusive;
+        }
+
+        // Both ends included.
+        public static float Range(float minInclusive, float maxInclusive) =>
+            minInclusive + (maxInclusive - minInclusive) * value;
+    }
+}

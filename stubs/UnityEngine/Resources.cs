@@ -1,0 +1,34 @@
+// Stand-in for UnityEngine.Resources (Unity engine): Load gives a blank placeholder of the asked type, named after the path.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static readonly Dictionary<(string, Type), Object> loaded = new Dictionary<(string, Type), Object>();
+        internal static void Reset() => loaded.Clear();
+        public static Object Load(string path) => Load(path, typeof(GameObject));
+        public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
+
+        public static Object Load(string path, Type type)
+        {
+            if (type == typeof(Object))
+                type = typeof(GameObject);
+            if (loaded.TryGetValue((path, type), out Object asset) && asset != null)
+                return asset;
+            string name = path.Substring(path.LastIndexOf('/') + 1);
+            if (type == typeof(GameObject))
+                asset = EngineHost.CreatePrefab(name);
+            else if (typeof(Component).IsAssignableFrom(type))
+                asset = EngineHost.CreatePrefab(name).AddComponent(type);
+            else
+            {
+                asset = (Object)Activator.CreateInstance(type, true);
+                asset.name = name;
+            }
+            loaded[(path, type)] = asset;
+            return asset;
+        }
+    }
+}

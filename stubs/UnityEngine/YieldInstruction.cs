@@ -1,0 +1,17 @@
+// Stand-in for the Unity engine's coroutine yield instructions: plain, no rendering.
+namespace UnityEngine
+{
+    public class YieldInstruction
+    {
+    }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float seconds;
+        public WaitForSeconds(float seconds) => this.seconds = seconds;
+    }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction
+    {
+    }
+}

@@ -1,0 +1,41 @@
+// Starts the game as the player does and drives it with the player's commands.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public class GameRun
+{
+    public readonly string PrefsFile;
+    readonly StringWriter output = new StringWriter();
+
+    public GameRun(string prefsFile = null)
+    {
+        PrefsFile = prefsFile ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N") + ".json");
+        PlayerPrefs.FilePath = PrefsFile;
+        EngineHost.Output = output;
+        PlayerConsole.Boot();
+    }
+
+    /// <summary>
+    /// Runs the commands; gives what they and the game printed.
+    /// </summary>
+    public string Do(params string[] commands)
+    {
+        output.GetStringBuilder().Clear();
+        PlayerConsole console = new PlayerConsole(output);
+        foreach (string command in commands)
+            console.Execute(command);
+        return output.ToString();
+    }
+
+    /// <summary>
+    /// Saves as the game does on quit; a new GameRun on the same file is the next start.
+    /// </summary>
+    public void Quit()
+    {
+        EngineHost.Quit();
+    }
+}

@@ -1,0 +1,48 @@
+using System.IO;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+public class ProfileTests
+{
+    [Fact]
+    public void StartShowsAssistantsPagesAndHudCounters()
+    {
+        string tree = new GameRun().Do("tree");
+
+        Assert.Contains("Game [ProjectParameters, GameVariant, BerryStoreAssistant, ProfileAssistant, UIAssistant]", tree);
+        Assert.Contains("    LevelList [CPanel]", tree);
+        Assert.Contains("      Coins [TextMeshProUGUI, ItemCounter] \"0\"", tree);
+        Assert.Contains("      Lives [TextMeshProUGUI, ItemCounter] \"0\"", tree);
+    }
+
+    [Fact]
+    public void ProgressIsSavedAndReadBackOnTheNextStart()
+    {
+        GameRun first = new GameRun();
+        Assert.Contains("Profile_Inventory = ", first.Do("prefs"));
+        first.Quit();
+
+        JObject prefs = JObject.Parse(File.ReadAllText(first.PrefsFile));
+        prefs["Profile_Inventory"] = "[{},{\"seed\":250,\"life\":4}]";
+        File.WriteAllText(first.PrefsFile, prefs.ToString());
+
+        string tree = new GameRun(first.PrefsFile).Do("tree Game/UI/LevelListUI");
+        Assert.Contains("Coins [TextMeshProUGUI, ItemCounter] \"250\"", tree);
+        Assert.Contains("Lives [TextMeshProUGUI, ItemCounter] \"4\"", tree);
+    }
+
+    [Fact]
+    public void MissingOrEmptyKeysStartFromDefaults()
+    {
+        string file = Path.GetTempFileName();
+        File.WriteAllText(file, "{\"Profile_CurrentLevel\": \"\", \"Profile_LastSave\": \"\", \"Profile_Inventory\": \"\", \"Profile_Worlds\": \"\"}");
+
+        GameRun run = new GameRun(file);
+        string output = run.Do("tree Game/UI/LevelListUI", "prefs Profile_CurrentLevel", "prefs Profile_CurrentMap");
+
+        Assert.DoesNotContain("Error", output);
+        Assert.Contains("Coins [TextMeshProUGUI, ItemCounter] \"0\"", output);
+        Assert.Contains("Profile_CurrentLevel = {\"0\":1}", output);
+        Assert.Contains("Profile_CurrentMap = 1", output);
+    }
+}
