@@ -1,32 +1,135 @@
 /*
  * The start: builds what the game's scene would hold, in its plainest working form, and sets it
  * going. The root "Game" carries the assistants; its child "UI" holds the pages (CPanel), one
- * shown at a time, and the map's HUD "LevelListUI" with the coin and life counters.
+ * shown at a time, and the map's HUD "LevelListUI". A button's onClick wired here stands for the
+ * event wired in the missing prefab.
  */
+using TMPro;
 using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.UI;
 
 public static class GameStart
 {
+    /// <summary>
+    /// The gold packs of the buy-coins page: the store's product id and the coins it gives.
+    /// </summary>
+    static readonly (string productId, int coins)[] goldPacks = { ("gold_100", 100), ("gold_300", 300), ("gold_800", 800), ("gold_2000", 2000) };
+
     public static void Load()
     {
         GameObject game = new GameObject("Game");
         game.SetActive(false);
         game.AddComponent<ProjectParameters>();
-        game.AddComponent<GameVariant>();
+        game.AddComponent<GameVariant>().CanUserChangeMode = true;
         BerryStoreAssistant store = game.AddComponent<BerryStoreAssistant>();
         store.items.Add(new BerryStoreAssistant.ItemInfo { id = "seed", isGlobal = true });
         store.items.Add(new BerryStoreAssistant.ItemInfo { id = "life", isGlobal = true });
         game.AddComponent<ProfileAssistant>();
-        game.AddComponent<UIAssistant>();
+        game.AddComponent<UIAssistant>().cursor = Resources.Load<Texture2D>("Cursor");
+        game.AddComponent<AudioAssistant>();
+        game.AddComponent<LocalizationAssistant>();
+        game.AddComponent<ContentAssistant>();
+        game.AddComponent<GamePauseController>();
 
         Transform ui = AddChild(game.transform, "UI").transform;
-        AddPage(ui, "LevelList").SetActive(false);
+        HelpShow help = ui.gameObject.AddComponent<HelpShow>();
+        help.autoRun = false;
+        help.helpArr = new[] { AddHelpPage(ui, "HelpMatch", ShowLaw.once), AddHelpPage(ui, "HelpBoosters", ShowLaw.untilDeactivated) };
+
+        AddPage(ui, "LevelList");
         Transform hud = AddPage(ui, "LevelListUI").transform;
-        AddChild(hud, "Coins").AddComponent<ItemCounter>().itemID = "seed";
+        hud.gameObject.SetActive(true);
+        GameObject coins = AddChild(hud, "Coins");
+        coins.AddComponent<ItemCounter>().itemID = "seed";
+        coins.AddComponent<CounterIncrementer>().Label = coins.GetComponent<TextMeshProUGUI>();
         AddChild(hud, "Lives").AddComponent<ItemCounter>().itemID = "life";
+        AddButton(hud, "BuyCoins").onClick.AddListener(() => UIAssistant.main.ShowPage("win_BuyCoins", false, true));
+        AddButton(hud, "Settings").onClick.AddListener(() => UIAssistant.main.ShowPage("Settings"));
+
+        AddSettingsPage(ui, help);
+        AddChangeGameModePage(ui);
+        AddBuyCoinsPage(ui);
+        Transform question = AddPage(ui, "CutSceneTurnOffConfirmation").transform;
+        AddLabel(question, "Question", "tutorial_off_question");
+        AddBackButton(question);
 
         game.SetActive(true);
         UIAssistant.main.ShowPage("LevelList");
+    }
+
+    static void AddSettingsPage(Transform ui, HelpShow help)
+    {
+        Transform page = AddPage(ui, "Settings").transform;
+        SettingsPopup settings = page.gameObject.AddComponent<SettingsPopup>();
+        AddLabel(page, "Title", "settings_title");
+        settings.SystemCursorToggle = AddToggle(page, "SystemCursorToggle");
+        settings.NotificationsToggle = AddToggle(page, "NotificationsToggle");
+        settings.NotificationsToggle.onValueChanged.AddListener(settings.SwitchNotificationToggle);
+        settings.RelaxModeToggle = AddToggle(page, "RelaxModeToggle");
+        settings.LevelTutorShowToggle = AddToggle(page, "LevelTutorShowToggle");
+        settings.ChangeGameplayModeButton = AddButton(page, "ChangeGameplayModeButton");
+        settings.ChangeGameplayModeButton.onClick.AddListener(() => UIAssistant.main.ShowPage("ChangeGameMode"));
+
+        Button sound = AddButton(page, "Sound");
+        sound.onClick.AddListener(() => AudioAssistant.main.mute = !AudioAssistant.main.mute);
+        MuteIcon muteIcon = AddChild(sound.transform, "Icon").AddComponent<MuteIcon>();
+        muteIcon.on = Resources.Load<Sprite>("SoundOn");
+        muteIcon.off = Resources.Load<Sprite>("SoundOff");
+
+        GameObject languages = AddChild(page, "LanguageDropdown");
+        languages.AddComponent<LanguagesDropdownMenu>();
+        languages.AddComponent<TMPDropdownSound>();
+
+        LevelTutorialShowButton tutorials = AddChild(page, "TurnOffLevelTutorials").AddComponent<LevelTutorialShowButton>();
+        tutorials.LevTutorButton = tutorials.gameObject.AddComponent<Button>();
+        AddButton(page, "Help").onClick.AddListener(help.StartHelpSequenceShow);
+        AddBackButton(page);
+    }
+
+    static void AddChangeGameModePage(Transform ui)
+    {
+        ToggleGroup group = AddPage(ui, "ChangeGameMode").AddComponent<ToggleGroup>();
+        Transform page = group.transform;
+        ChangeGamemodePopup popup = page.gameObject.AddComponent<ChangeGamemodePopup>();
+        AddLabel(page, "Title", "change_mode_title");
+        foreach (GameLimitationForUI mode in new[] { GameLimitationForUI.Relax, GameLimitationForUI.Moves, GameLimitationForUI.Time })
+        {
+            Toggle toggle = AddToggle(page, mode.ToString());
+            toggle.group = group;
+            GameModeToggle modeToggle = toggle.gameObject.AddComponent<GameModeToggle>();
+            modeToggle.GameplayType = mode;
+            modeToggle.SetPopup(popup);
+        }
+        AddBackButton(page);
+    }
+
+    static void AddBuyCoinsPage(Transform ui)
+    {
+        Transform page = AddPage(ui, "win_BuyCoins").transform;
+        winBuyCoins buyCoins = page.gameObject.AddComponent<winBuyCoins>();
+        AddLabel(page, "Title", "buy_coins_title");
+        AddChild(page, "YouNeed").AddComponent<GoldEnoughCounter>();
+        buyCoins.goldCards = new winBuyCoins.GoldCardItem[goldPacks.Length];
+        for (int i = 0; i < goldPacks.Length; i++)
+        {
+            Button card = AddButton(page, goldPacks[i].productId);
+            card.gameObject.AddComponent<IAPButton>().productId = goldPacks[i].productId;
+            GameObject coins = AddChild(card.transform, "Coins");
+            coins.AddComponent<TextMeshProUGUI>().text = goldPacks[i].coins.ToString();
+            buyCoins.goldCards[i] = new winBuyCoins.GoldCardItem { card = card.gameObject, coinsInCard = coins };
+        }
+        AddBackButton(page);
+    }
+
+    static HelpItem AddHelpPage(Transform ui, string name, ShowLaw showLaw)
+    {
+        Transform page = AddPage(ui, name).transform;
+        AddLabel(page, "Title", "help_title");
+        if (showLaw == ShowLaw.untilDeactivated)
+            AddToggle(page, "DontShowAgain").isOn = false;
+        AddBackButton(page).name = "Close";
+        return new HelpItem { helpObj = page.gameObject, showLaw = showLaw };
     }
 
     static GameObject AddChild(Transform parent, string name)
@@ -40,6 +143,37 @@ public static class GameStart
     {
         GameObject page = AddChild(ui, name);
         page.AddComponent<CPanel>();
+        page.SetActive(false);
         return page;
+    }
+
+    static void AddLabel(Transform parent, string name, string key)
+    {
+        AddChild(parent, name).AddComponent<LocalizedText>().key = key;
+    }
+
+    static Button AddButton(Transform parent, string name)
+    {
+        GameObject button = AddChild(parent, name);
+        button.AddComponent<ButtonSound>();
+        return button.GetComponent<Button>();
+    }
+
+    static Toggle AddToggle(Transform parent, string name)
+    {
+        GameObject toggle = AddChild(parent, name);
+        toggle.AddComponent<ToggleSound>();
+        return toggle.GetComponent<Toggle>();
+    }
+
+    /// <summary>
+    /// The page's back button: the back key presses it too.
+    /// </summary>
+    static GameObject AddBackButton(Transform page)
+    {
+        Button back = AddButton(page, "Back");
+        back.gameObject.AddComponent<AndroidBackButton>();
+        back.onClick.AddListener(() => UIAssistant.main.ShowPreviousPage());
+        return back.gameObject;
     }
 }

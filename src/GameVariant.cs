@@ -8,6 +8,7 @@ public class GameVariant : MonoBehaviour
     public static GameVariant main;
 
     public GameplayMode DominantGameplayMode;
+    public bool CanUserChangeMode;
 
     void Awake()
     {

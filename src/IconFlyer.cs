@@ -4,22 +4,8 @@ using Core.Tutorial;
 using MEC;
 using UnityEngine;
 
-public class IconFlyer : MonoBehaviour
+public partial class IconFlyer : MonoBehaviour
 {
-    public enum FlyerType
-    {
-        Character,
-        Gold,
-        Wood,
-        Mana,
-        Gem,
-        Life,
-        Moves,
-        Voucher,
-        Time,
-        Unknown = 100
-    }
-
     public FlyerType flyerType;
 
     [HideInInspector]

@@ -3,6 +3,7 @@
  * pointer entry play UIButton, a click plays UIButtonEnter and a press plays UIButtonDown; exit,
  * release and select handlers do nothing.
  */
+using UnityEngine;
 using UnityEngine.EventSystems;
 
 [RequireComponent(typeof(TMPro.TMP_Dropdown))]

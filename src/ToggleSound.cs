@@ -2,6 +2,7 @@
  * Plays interface sounds on a Toggle: UIButtonEnter on pointer entry, UIButton on click and
  * UIButtonDown on press. Exit, release and select do nothing.
  */
+using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 

@@ -1,6 +1,9 @@
 /*
- * Shows the UI's pages by name, one at a time, and goes back to the page shown before.
+ * Shows the UI's pages (CPanel) by name, one at a time, and remembers the pages shown so that
+ * ShowPreviousPage can go back. Also applies the settings that the UI itself keeps: relax mode,
+ * level tutorials and the cursor.
  */
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -10,8 +13,10 @@ public class UIAssistant : MonoBehaviour
     public static UIAssistant main;
 
     public List<CPanel> panels = new List<CPanel>();
+    public Texture2D cursor;
 
     List<string> pageHistory = new List<string>();
+    string currentPage;
 
     void Awake()
     {
@@ -19,33 +24,120 @@ public class UIAssistant : MonoBehaviour
         panels = GetComponentsInChildren<CPanel>(true).ToList();
     }
 
-    public void ShowPage(string pageName)
+    void Start()
     {
-        CPanel page = panels.Find(x => x.name == pageName);
+        SetCursor();
+    }
+
+    /// <summary>
+    /// Hides the current page and shows the named one; addToHistory false shows it without
+    /// remembering it, so going back skips it.
+    /// </summary>
+    public void ShowPage(string pageName, bool immediately = false, bool addToHistory = true)
+    {
+        CPanel page = GetCPanelByName(pageName);
         if (page == null)
         {
             Debug.LogError("No page " + pageName);
             return;
         }
-        if (pageHistory.Count > 0)
-            SetPageVisible(pageHistory[pageHistory.Count - 1], false);
-        pageHistory.Add(pageName);
-        page.gameObject.SetActive(true);
+        if (currentPage != null && currentPage != pageName)
+            SetPanelVisible(currentPage, false);
+        if (addToHistory)
+            pageHistory.Add(pageName);
+        currentPage = pageName;
+        page.SetVisible(true);
     }
 
     public void ShowPreviousPage()
     {
-        if (pageHistory.Count < 2)
+        if (pageHistory.Count > 0 && pageHistory[pageHistory.Count - 1] == currentPage)
+            pageHistory.RemoveAt(pageHistory.Count - 1);
+        if (pageHistory.Count == 0)
             return;
-        SetPageVisible(pageHistory[pageHistory.Count - 1], false);
-        pageHistory.RemoveAt(pageHistory.Count - 1);
-        SetPageVisible(pageHistory[pageHistory.Count - 1], true);
+        ShowPage(pageHistory[pageHistory.Count - 1], false, false);
     }
 
-    void SetPageVisible(string pageName, bool visible)
+    public void ShowPageWithAnimControlDelay(string pageName, bool immediately = false, bool addToHistory = true)
     {
-        CPanel page = panels.Find(x => x.name == pageName);
-        if (page != null)
-            page.gameObject.SetActive(visible);
+        StartCoroutine(AfterPageAnimations(() => ShowPage(pageName, immediately, addToHistory)));
+    }
+
+    public void ShowPrevPageWithAnimControlDelay()
+    {
+        StartCoroutine(AfterPageAnimations(ShowPreviousPage));
+    }
+
+    IEnumerator AfterPageAnimations(System.Action action)
+    {
+        while (CPanel.uiAnimation > 0)
+            yield return null;
+        action();
+    }
+
+    /// <summary>
+    /// Shows or hides one panel without changing the current page.
+    /// </summary>
+    public void SetPanelVisible(string panelName, bool visible, bool immediately = true)
+    {
+        CPanel panel = GetCPanelByName(panelName);
+        if (panel != null)
+            panel.SetVisible(visible);
+    }
+
+    public void RemoveTopPageFromStack()
+    {
+        if (pageHistory.Count > 0)
+            pageHistory.RemoveAt(pageHistory.Count - 1);
+    }
+
+    public string GetCurrentPage()
+    {
+        return currentPage;
+    }
+
+    public CPanel GetCPanelByName(string panelName)
+    {
+        return panels.Find(x => x.name == panelName);
+    }
+
+    /// <summary>
+    /// The back key is locked while pages animate.
+    /// </summary>
+    public static bool isEscapeLocked()
+    {
+        return CPanel.uiAnimation > 0;
+    }
+
+    public void SwitchRelaxMode(bool relax)
+    {
+        ProfileAssistant.main.local_profile.RelaxMode = relax;
+        ProfileAssistant.main.SaveUserInventory();
+    }
+
+    public void RealSwitchLevelTutorialShowing(bool showing)
+    {
+        ProfileAssistant.main.local_profile.LevelTutorialShowing = showing;
+        ProfileAssistant.main.SaveUserInventory();
+    }
+
+    /// <summary>
+    /// Turning level tutorials off asks first (the CutSceneTurnOffConfirmation page); turning them
+    /// on does not.
+    /// </summary>
+    public void SwitchLevelTutorialShowingWithQuestion(bool showing)
+    {
+        if (showing)
+            RealSwitchLevelTutorialShowing(true);
+        else
+            ShowPage("CutSceneTurnOffConfirmation");
+    }
+
+    /// <summary>
+    /// The system cursor, or the game's own when the profile does not ask for the system one.
+    /// </summary>
+    public void SetCursor()
+    {
+        Cursor.SetCursor(ProfileAssistant.main.local_profile.SystemCursor ? null : cursor, Vector2.zero, CursorMode.Auto);
     }
 }

@@ -3,12 +3,17 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public class Selectable : UIBehaviour
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         [SerializeField] bool interactableValue = true;
 
         public bool interactable { get => interactableValue; set => interactableValue = value; }
 
-        public virtual bool IsInteractable() => interactableValue;
+        public virtual bool IsInteractable() => interactableValue && enabled;
+
+        // A press stops here, as on Unity's Selectable; no transitions are drawn.
+        public virtual void OnPointerDown(PointerEventData eventData) { }
+
+        public virtual void OnPointerUp(PointerEventData eventData) { }
     }
 }

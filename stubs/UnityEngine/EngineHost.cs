@@ -38,6 +38,8 @@ namespace UnityEngine
             Time.Reset();
             PlayerPrefs.Unload();
             Resources.Reset();
+            Screen.Reset();
+            Cursor.Reset();
             QuitRequested = false;
         }
 
@@ -68,10 +70,11 @@ namespace UnityEngine
 
         static bool IsRunning(MonoBehaviour behaviour) => !behaviour.isDestroyed && behaviour.isActiveAndEnabled;
 
+        // A behaviour enabled during this frame's updates waits for the next frame, as in Unity.
         static void SendToRunning(MonoBehaviour[] current, string message)
         {
             foreach (MonoBehaviour behaviour in current)
-                if (behaviour.started && IsRunning(behaviour))
+                if (behaviour.started && IsRunning(behaviour) && behaviour.enabledFrame != Time.frameCount)
                     Messages.Send(behaviour, message);
         }
 
@@ -155,11 +158,11 @@ namespace UnityEngine
         }
 
         // Active scene objects and components of the type, as FindObjectsOfType gives them.
-        internal static IEnumerable<Object> FindObjects(Type type)
+        internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive = false)
         {
             foreach (GameObject gameObject in new List<GameObject>(LiveObjects()))
             {
-                if (!gameObject.activeInHierarchy)
+                if (!includeInactive && !gameObject.activeInHierarchy)
                     continue;
                 if (type.IsInstanceOfType(gameObject))
                     yield return gameObject;

@@ -52,6 +52,7 @@ namespace UnityEngine
             if (behaviour.enabled && !behaviour.enableSent && !behaviour.isDestroyed && behaviour.gameObject.activeInHierarchy)
             {
                 behaviour.enableSent = true;
+                behaviour.enabledFrame = Time.frameCount;
                 Messages.Send(behaviour, "OnEnable");
             }
         }

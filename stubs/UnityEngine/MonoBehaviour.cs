@@ -9,6 +9,7 @@ namespace UnityEngine
         internal bool awoken;
         internal bool enableSent;
         internal bool started;
+        internal int enabledFrame = -1;
         public Coroutine StartCoroutine(IEnumerator routine) => CoroutineScheduler.Start(this, routine, null);
 
         public Coroutine StartCoroutine(string methodName)

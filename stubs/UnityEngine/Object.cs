@@ -91,10 +91,10 @@ namespace UnityEngine
             return null;
         }
 
-        public static T[] FindObjectsOfType<T>() where T : Object
+        public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object
         {
             var result = new List<T>();
-            foreach (Object found in EngineHost.FindObjects(typeof(T)))
+            foreach (Object found in EngineHost.FindObjects(typeof(T), includeInactive))
                 result.Add((T)found);
             return result.ToArray();
         }

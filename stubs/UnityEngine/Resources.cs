@@ -1,6 +1,8 @@
-// Stand-in for UnityEngine.Resources (Unity engine): Load gives a blank placeholder of the asked type, named after the path.
+// Stand-in for UnityEngine.Resources (Unity engine): Load gives the text asset of a file under Resources/, else a blank placeholder of the asked type, named after the path.
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -22,6 +24,8 @@ namespace UnityEngine
                 asset = EngineHost.CreatePrefab(name);
             else if (typeof(Component).IsAssignableFrom(type))
                 asset = EngineHost.CreatePrefab(name).AddComponent(type);
+            else if (type == typeof(TextAsset) && TextFile(path) != null)
+                asset = new TextAsset(File.ReadAllText(TextFile(path))) { name = name };
             else
             {
                 asset = (Object)Activator.CreateInstance(type, true);
@@ -29,6 +33,14 @@ namespace UnityEngine
             }
             loaded[(path, type)] = asset;
             return asset;
+        }
+
+        // A text asset is a file under Resources/ beside the program, found by its path without the extension.
+        static string TextFile(string path)
+        {
+            string folder = Path.GetDirectoryName(Path.Combine(AppContext.BaseDirectory, "Resources", path));
+            string file = Path.GetFileName(path) + ".";
+            return Directory.Exists(folder) ? Directory.GetFiles(folder).FirstOrDefault(x => Path.GetFileName(x).StartsWith(file)) : null;
         }
     }
 }

@@ -1,0 +1,88 @@
+// Stand-in for TMPro.TMP_Dropdown (TextMeshPro): options and the chosen value; a click opens the list of items as a child "Dropdown List", a click on an item picks it. No rendering.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace TMPro
+{
+    public class TMP_Dropdown : Selectable, IPointerClickHandler
+    {
+        [Serializable]
+        public class OptionData
+        {
+            [SerializeField] string textValue;
+
+            public OptionData(string text) => textValue = text;
+
+            public string text { get => textValue; set => textValue = value; }
+        }
+
+        [Serializable]
+        public class DropdownEvent : UnityEvent<int>
+        {
+        }
+
+        const string ListName = "Dropdown List";
+
+        [SerializeField] List<OptionData> optionsValue = new List<OptionData>();
+        [SerializeField] int valueValue;
+        [SerializeField] DropdownEvent onValueChangedValue = new DropdownEvent();
+
+        public List<OptionData> options { get => optionsValue; set => optionsValue = value ?? new List<OptionData>(); }
+        public DropdownEvent onValueChanged { get => onValueChangedValue; set => onValueChangedValue = value; }
+
+        // Clamped to the options; a change calls onValueChanged.
+        public int value
+        {
+            get => valueValue;
+            set
+            {
+                int clamped = optionsValue.Count == 0 ? 0 : Mathf.Clamp(value, 0, optionsValue.Count - 1);
+                if (clamped == valueValue)
+                    return;
+                valueValue = clamped;
+                onValueChangedValue.Invoke(valueValue);
+            }
+        }
+
+        public virtual void OnPointerClick(PointerEventData eventData)
+        {
+            if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable())
+                return;
+            Transform list = transform.Find(ListName);
+            if (list != null)
+                Destroy(list.gameObject);
+            else
+                Show();
+        }
+
+        // One item an option, "Item N: TEXT", each a toggle (on for the current value) with a label.
+        void Show()
+        {
+            var list = new GameObject(ListName);
+            list.AddComponent<RectTransform>();
+            list.transform.SetParent(transform, false);
+            for (int index = 0; index < optionsValue.Count; index++)
+            {
+                var item = new GameObject("Item " + index + ": " + optionsValue[index].text);
+                item.transform.SetParent(list.transform, false);
+                var toggle = item.AddComponent<Toggle>();
+                toggle.isOn = index == valueValue;
+                var label = new GameObject("Item Label");
+                label.transform.SetParent(item.transform, false);
+                label.AddComponent<TextMeshProUGUI>().text = optionsValue[index].text;
+                int picked = index;
+                toggle.onValueChanged.AddListener(isOn => Pick(picked, list));
+            }
+        }
+
+        void Pick(int index, GameObject list)
+        {
+            value = index;
+            Destroy(list);
+        }
+    }
+}
