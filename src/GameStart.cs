@@ -31,6 +31,8 @@ public static class GameStart
         game.AddComponent<LocalizationAssistant>();
         game.AddComponent<ContentAssistant>();
         game.AddComponent<GamePauseController>();
+        game.AddComponent<MapEventAssistant>();
+        NotificationAssistant notifications = game.AddComponent<NotificationAssistant>();
 
         Transform ui = AddChild(game.transform, "UI").transform;
         HelpShow help = ui.gameObject.AddComponent<HelpShow>();
@@ -46,6 +48,8 @@ public static class GameStart
         AddChild(hud, "Lives").AddComponent<ItemCounter>().itemID = "life";
         AddButton(hud, "BuyCoins").onClick.AddListener(() => UIAssistant.main.ShowPage("win_BuyCoins", false, true));
         AddButton(hud, "Settings").onClick.AddListener(() => UIAssistant.main.ShowPage("Settings"));
+        notifications.StoreCounter = AddBadge(hud, "Achievements", NotificationCounterNames.AchievementsCommon, NotificationCounterNames.AchievementsMap);
+        AddWorldBadge(hud, "Collections", NotificationCounterNames.CollectionsBuildingsPanel, NotificationCounterNames.CollectionsCharactersPanel);
 
         AddSettingsPage(ui, help);
         AddChangeGameModePage(ui);
@@ -130,6 +134,30 @@ public static class GameStart
             AddToggle(page, "DontShowAgain").isOn = false;
         AddBackButton(page).name = "Close";
         return new HelpItem { helpObj = page.gameObject, showLaw = showLaw };
+    }
+
+    /// <summary>
+    /// A button with a badge that counts the named profile counters; pressing it clears them.
+    /// </summary>
+    static NotificationCounter AddBadge(Transform hud, string name, params NotificationCounterNames[] counters)
+    {
+        Button button = AddButton(hud, name);
+        NotificationCounter badge = button.gameObject.AddComponent<NotificationCounter>();
+        badge.CounterNames = counters;
+        badge.Label = AddChild(button.transform, "Badge").AddComponent<TextMeshProUGUI>();
+        button.gameObject.AddComponent<NotificationCounterChanger>().CounterName = counters[0];
+        button.onClick.AddListener(badge.ClearCounter);
+        return badge;
+    }
+
+    static void AddWorldBadge(Transform hud, string name, params NotificationCounterNames[] counters)
+    {
+        Button button = AddButton(hud, name);
+        WorldNotificationCounter badge = button.gameObject.AddComponent<WorldNotificationCounter>();
+        badge.CounterNames = counters;
+        badge.Label = AddChild(button.transform, "Badge").AddComponent<TextMeshProUGUI>();
+        button.gameObject.AddComponent<WorldNotificationCounterChanger>().CounterName = counters[0];
+        button.onClick.AddListener(badge.ClearCounter);
     }
 
     static GameObject AddChild(Transform parent, string name)

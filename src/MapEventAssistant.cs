@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Berry.Utils;
-using Berry.Common;
 using System.Collections;
 using MEC;
 

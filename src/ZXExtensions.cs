@@ -27,4 +27,10 @@ public static class ZXExtensions
         }
         return null;
     }
+
+    public static void ActivateAllChilds(this Transform parent, bool active)
+    {
+        foreach (Transform child in parent)
+            child.gameObject.SetActive(active);
+    }
 }
