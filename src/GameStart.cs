@@ -32,6 +32,9 @@ public static class GameStart
         game.AddComponent<ContentAssistant>();
         game.AddComponent<GamePauseController>();
         game.AddComponent<MapEventAssistant>();
+        game.AddComponent<Online>();
+        game.AddComponent<ControlAssistant>();
+        game.AddComponent<SessionAssistant>();
         NotificationAssistant notifications = game.AddComponent<NotificationAssistant>();
 
         Transform ui = AddChild(game.transform, "UI").transform;

@@ -9,6 +9,10 @@ public class GameVariant : MonoBehaviour
 
     public GameplayMode DominantGameplayMode;
     public bool CanUserChangeMode;
+    /// <summary>
+    /// Levels are started from one Play button instead of from their buttons on the map.
+    /// </summary>
+    public bool UnitedPlayButtonOnMap;
 
     void Awake()
     {

@@ -9,4 +9,8 @@ public class User
     public string name = string.Empty;
     public string facebookID = string.Empty;
     public Dictionary<int, int> score = new Dictionary<int, int>();
+    /// <summary>
+    /// The id of the level the player has reached.
+    /// </summary>
+    public int lastLevelId;
 }

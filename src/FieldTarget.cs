@@ -1,0 +1,9 @@
+/*
+ * The kinds of goal a level can have.
+ */
+public enum FieldTarget
+{
+    Color,
+    SugarDrop,
+    Duel,
+}

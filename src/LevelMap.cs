@@ -1,0 +1,130 @@
+/*
+ * The world map that is loaded: its level buttons and buildings, and the map camera that pans and
+ * zooms to them. A tap on the map (while interaction is on) clicks the level button or building
+ * under it.
+ */
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public class LevelMap : MonoBehaviour
+{
+    public static LevelMap main;
+
+    public Camera mapCamera;
+    public float ZoomMiddle = 5f;
+    /// <summary>
+    /// How far the camera moves in a second when no time is given.
+    /// </summary>
+    public float cameraSpeed = 20f;
+
+    [NonSerialized]
+    public List<LevelButton> levelButtons = new List<LevelButton>();
+    [NonSerialized]
+    public List<Building> mapBuildings = new List<Building>();
+
+    Coroutine moving;
+
+    public GameObject CurrentLocation
+    {
+        get
+        {
+            return gameObject;
+        }
+    }
+
+    void Awake()
+    {
+        main = this;
+        levelButtons = GetComponentsInChildren<LevelButton>(true).ToList();
+        mapBuildings = GetComponentsInChildren<Building>(true).ToList();
+    }
+
+    void Start()
+    {
+        foreach (LevelButton button in levelButtons)
+            button.Initialize();
+        foreach (Building building in mapBuildings)
+            building.Initialize();
+    }
+
+    void Update()
+    {
+        if (Input.GetMouseButtonUp(0) && ZXInteraction.IsEnabled)
+            ProcessClick(mapCamera.ScreenToWorldPoint(Input.mousePosition));
+    }
+
+    /// <summary>
+    /// Clicks the level button or building whose collider holds the point.
+    /// </summary>
+    public void ProcessClick(Vector2 point)
+    {
+        Collider2D hit = GetComponentsInChildren<Collider2D>().FirstOrDefault(x => x.enabled && x.OverlapPoint(point));
+        if (hit)
+            hit.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+    }
+
+    /// <summary>
+    /// Pans the camera to the target over time seconds (-1: at cameraSpeed), then calls callback
+    /// with the target. customTarget goes to the target itself; offsets shift the end point.
+    /// </summary>
+    public void GoToTarget(Transform target, float time = -1f, Action<Transform> callback = null, bool customTarget = false, float offsetX = 0f, float offsetY = 0f)
+    {
+        DisableMovingToTarget();
+        Vector3 end = target.position + new Vector3(offsetX, offsetY, 0f);
+        end.z = mapCamera.transform.position.z;
+        if (time < 0)
+            time = Vector3.Distance(mapCamera.transform.position, end) / cameraSpeed;
+        moving = StartCoroutine(Move(mapCamera.transform, end, time, () => { if (callback != null) callback(target); }));
+    }
+
+    public void DisableMovingToTarget()
+    {
+        if (moving != null)
+            StopCoroutine(moving);
+        moving = null;
+    }
+
+    /// <summary>
+    /// Zooms the camera to the size over time seconds (-1: at once), then calls callback.
+    /// </summary>
+    public void ZoomToValue(float size, Action callback = null, float time = -1f)
+    {
+        StartCoroutine(Zoom(size, Mathf.Max(0f, time), callback));
+    }
+
+    /// <summary>
+    /// The map tutorials that show before a level join with the map tutorials.
+    /// </summary>
+    public void TryShowBeforeLevelTutorial(Transform levelButton)
+    {
+    }
+
+    IEnumerator Move(Transform mover, Vector3 end, float time, Action done)
+    {
+        Vector3 start = mover.position;
+        for (float t = 0f; t < time; t += Time.deltaTime)
+        {
+            mover.position = Vector3.Lerp(start, end, t / time);
+            yield return null;
+        }
+        mover.position = end;
+        moving = null;
+        done();
+    }
+
+    IEnumerator Zoom(float size, float time, Action callback)
+    {
+        float start = mapCamera.orthographicSize;
+        for (float t = 0f; t < time; t += Time.deltaTime)
+        {
+            mapCamera.orthographicSize = Mathf.Lerp(start, size, t / time);
+            yield return null;
+        }
+        mapCamera.orthographicSize = size;
+        if (callback != null)
+            callback();
+    }
+}

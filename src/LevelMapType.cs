@@ -1,0 +1,8 @@
+/*
+ * Where on the map a level was started from.
+ */
+public enum LevelMapType
+{
+    LevelButton,
+    Altar,
+}

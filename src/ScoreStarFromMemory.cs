@@ -1,0 +1,16 @@
+/*
+ * The stars of a level button: one a stage of the level passed, as the profile remembers it.
+ */
+using UnityEngine;
+
+public class ScoreStarFromMemory : MonoBehaviour
+{
+    public int level;
+
+    void OnEnable()
+    {
+        int stage = ProfileAssistant.main.local_profile.levels[level].Stage;
+        for (int i = 0; i < transform.childCount; i++)
+            transform.GetChild(i).gameObject.SetActive(i < stage);
+    }
+}

@@ -1,0 +1,46 @@
+/*
+ * The session of the level being played (LevelProfile.main).
+ */
+using UnityEngine;
+
+public class SessionAssistant : MonoBehaviour
+{
+    public static SessionAssistant main;
+
+    void Awake()
+    {
+        main = this;
+    }
+
+    /// <summary>
+    /// Forgets the level being played.
+    /// </summary>
+    public static void Reset()
+    {
+        LevelProfile.main = null;
+    }
+
+    /// <summary>
+    /// The cheat: the level being played is won at once.
+    /// </summary>
+    public void YouWinHack()
+    {
+        Win();
+    }
+
+    /// <summary>
+    /// Saves the stage won and, when the level was the current one of its path and the next one
+    /// is open, makes the next one current.
+    /// </summary>
+    void Win()
+    {
+        LevelProfile level = LevelProfile.main;
+        UserProfile profile = ProfileAssistant.main.local_profile;
+        LevelInfo info = profile.levels[level.level];
+        info.Stage = Mathf.Max(info.Stage, level.stageNumber);
+        if (profile.CurrentLevelIndexer[level.path] == level.levelNumber && level.levelNumber < profile.LastOpenLevelIndexer[level.path])
+            profile.CurrentLevelIndexer[level.path] = level.levelNumber + 1;
+        ProfileAssistant.main.SaveUserInventory();
+        DebugHelper.LogFormat(DebugName.SessionAssistant, "Level {0} won, stage {1}", level.level, info.Stage);
+    }
+}
