@@ -34,10 +34,12 @@ public static class GameStart
         game.AddComponent<MapEventAssistant>();
         game.AddComponent<Online>();
         game.AddComponent<ControlAssistant>();
-        game.AddComponent<SessionAssistant>();
+        SessionAssistant session = game.AddComponent<SessionAssistant>();
         NotificationAssistant notifications = game.AddComponent<NotificationAssistant>();
 
         Transform ui = AddChild(game.transform, "UI").transform;
+        ui.tag = "BaseUI";
+        session.BaseUI = ui.gameObject;
         HelpShow help = ui.gameObject.AddComponent<HelpShow>();
         help.autoRun = false;
         help.helpArr = new[] { AddHelpPage(ui, "HelpMatch", ShowLaw.once), AddHelpPage(ui, "HelpBoosters", ShowLaw.untilDeactivated) };

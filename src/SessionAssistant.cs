@@ -7,6 +7,11 @@ public class SessionAssistant : MonoBehaviour
 {
     public static SessionAssistant main;
 
+    /// <summary>
+    /// The root of the game's UI.
+    /// </summary>
+    public GameObject BaseUI;
+
     void Awake()
     {
         main = this;

@@ -12,11 +12,17 @@ public class UIAssistant : MonoBehaviour
 {
     public static UIAssistant main;
 
+    /// <summary>
+    /// Raised when the screen's size changes.
+    /// </summary>
+    public static event System.Action onScreenResize;
+
     public List<CPanel> panels = new List<CPanel>();
     public Texture2D cursor;
 
     List<string> pageHistory = new List<string>();
     string currentPage;
+    Vector2 screenSize;
 
     void Awake()
     {
@@ -27,6 +33,18 @@ public class UIAssistant : MonoBehaviour
     void Start()
     {
         SetCursor();
+        screenSize = new Vector2(Screen.width, Screen.height);
+    }
+
+    void Update()
+    {
+        Vector2 size = new Vector2(Screen.width, Screen.height);
+        if (size != screenSize)
+        {
+            screenSize = size;
+            if (onScreenResize != null)
+                onScreenResize();
+        }
     }
 
     /// <summary>

@@ -1,24 +1,30 @@
-// Stand-in for MEC's CancelWith extensions (More Effective Coroutines): end a coroutine with its object or condition.
+// Stand-in for MEC's coroutine extensions (More Effective Coroutines, global namespace as in MEC): end a coroutine with its object or condition, or start it later.
 using System;
 using System.Collections.Generic;
+using MEC;
 using UnityEngine;
 
-namespace MEC
+public static class MECExtensionMethods
 {
-    public static class MECExtensionMethods
+    // Runs while the object exists and is active in the hierarchy.
+    public static IEnumerator<float> CancelWith(this IEnumerator<float> coroutine, GameObject gameObject)
     {
-        // Runs while the object exists and is active in the hierarchy.
-        public static IEnumerator<float> CancelWith(this IEnumerator<float> coroutine, GameObject gameObject)
-        {
-            while (gameObject != null && gameObject.activeInHierarchy && coroutine.MoveNext())
-                yield return coroutine.Current;
-        }
+        while (gameObject != null && gameObject.activeInHierarchy && coroutine.MoveNext())
+            yield return coroutine.Current;
+    }
 
-        // Runs while the condition holds.
-        public static IEnumerator<float> CancelWith(this IEnumerator<float> coroutine, Func<bool> condition)
-        {
-            while (condition() && coroutine.MoveNext())
-                yield return coroutine.Current;
-        }
+    // Runs while the condition holds.
+    public static IEnumerator<float> CancelWith(this IEnumerator<float> coroutine, Func<bool> condition)
+    {
+        while (condition() && coroutine.MoveNext())
+            yield return coroutine.Current;
+    }
+
+    // Waits that many seconds, then runs the coroutine.
+    public static IEnumerator<float> Delay(this IEnumerator<float> coroutine, float timeToDelay)
+    {
+        yield return Timing.WaitForSeconds(timeToDelay);
+        while (coroutine.MoveNext())
+            yield return coroutine.Current;
     }
 }

@@ -56,6 +56,9 @@ namespace MEC
         public static float WaitUntilDone(IEnumerator<float> newCoroutine, int layer, string tag) =>
             WaitUntilDone(RunCoroutine(newCoroutine, layer, tag));
 
+        // Pauses the running coroutine until the request has its answer.
+        public static float WaitUntilDone(WWW wwwObject) => WaitUntilFalse(() => wwwObject.keepWaiting);
+
         public static float WaitUntilFalse(Func<bool> evaluatorFunc) => WaitUntilDone(WaitWhileTrue(evaluatorFunc));
 
         static IEnumerator<float> WaitWhileTrue(Func<bool> condition)

@@ -1,4 +1,4 @@
-// Stand-in for TMPro.TMP_Dropdown (TextMeshPro): options and the chosen value; a click opens the list of items as a child "Dropdown List", a click on an item picks it. No rendering.
+// Stand-in for TMPro.TMP_Dropdown (TextMeshPro): options and the chosen value, shown on the caption label; a click opens the list of items as a child "Dropdown List", a click on an item picks it. No rendering.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -30,9 +30,13 @@ namespace TMPro
         [SerializeField] List<OptionData> optionsValue = new List<OptionData>();
         [SerializeField] int valueValue;
         [SerializeField] DropdownEvent onValueChangedValue = new DropdownEvent();
+        [SerializeField] TMP_Text captionTextValue;
 
         public List<OptionData> options { get => optionsValue; set => optionsValue = value ?? new List<OptionData>(); }
         public DropdownEvent onValueChanged { get => onValueChangedValue; set => onValueChangedValue = value; }
+
+        // The label that shows the chosen option.
+        public TMP_Text captionText { get => captionTextValue; set => captionTextValue = value; }
 
         // Clamped to the options; a change calls onValueChanged.
         public int value
@@ -44,6 +48,8 @@ namespace TMPro
                 if (clamped == valueValue)
                     return;
                 valueValue = clamped;
+                if (captionTextValue != null && optionsValue.Count > 0)
+                    captionTextValue.text = optionsValue[valueValue].text;
                 onValueChangedValue.Invoke(valueValue);
             }
         }
@@ -52,11 +58,18 @@ namespace TMPro
         {
             if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable())
                 return;
+            if (transform.Find(ListName) != null)
+                Hide();
+            else
+                Show();
+        }
+
+        // Closes the list if it is open.
+        public void Hide()
+        {
             Transform list = transform.Find(ListName);
             if (list != null)
                 Destroy(list.gameObject);
-            else
-                Show();
         }
 
         // One item an option, "Item N: TEXT", each a toggle (on for the current value) with a label.

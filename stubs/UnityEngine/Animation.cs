@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Animation (legacy animation, Unity engine): named states with speed and time; a played clip runs for its length in game time, nothing is drawn.
+// Stand-in for UnityEngine.Animation (legacy animation, Unity engine): named states with speed and time; a played clip runs for its length in game time, a queued one after it, nothing is drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,6 +7,7 @@ namespace UnityEngine
     {
         [SerializeField] AnimationClip clipValue;
         readonly Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
+        readonly Queue<string> queued = new Queue<string>();
         AnimationState playing;
         float playStart;
 
@@ -26,29 +27,74 @@ namespace UnityEngine
         }
 
         // Playing while the played state's time, counted from its start at its speed, is short of its length.
-        public bool isPlaying =>
-            playing != null && playing.time + (Time.time - playStart) * Mathf.Abs(playing.speed) < playing.length;
+        public bool isPlaying
+        {
+            get
+            {
+                StartQueued();
+                return IsRunning();
+            }
+        }
 
+        bool IsRunning() => playing != null && playing.time + (Time.time - playStart) * Mathf.Abs(playing.speed) < playing.length;
         public bool IsPlaying(string name) => isPlaying && playing.name == name;
+        public AnimationClip GetClip(string name) => clipValue != null && clipValue.name == name ? clipValue : null;
         public bool Play() => clipValue != null && Play(clipValue.name);
 
         public bool Play(string animation)
         {
+            queued.Clear();
             playing = this[animation];
             playStart = Time.time;
             return true;
         }
 
+        // Plays the state once the playing ones have ended (at once if none plays, or if asked to play now).
+        public AnimationState PlayQueued(string animation, QueueMode queue = QueueMode.CompleteOthers)
+        {
+            if (queue == QueueMode.CompleteOthers && isPlaying)
+                queued.Enqueue(animation);
+            else
+                Play(animation);
+            return this[animation];
+        }
+
+        // The queued states whose turn has come, each from the moment the one before it ended.
+        void StartQueued()
+        {
+            while (queued.Count > 0 && playing != null && !IsRunning())
+            {
+                float end = playStart + (playing.length - playing.time) / Mathf.Abs(playing.speed);
+                playing = this[queued.Dequeue()];
+                playing.time = 0f;
+                playStart = end;
+            }
+        }
+
         public void Stop()
         {
             playing = null;
+            queued.Clear();
             foreach (AnimationState state in states.Values)
                 state.time = 0f;
+        }
+
+        public void Stop(string name)
+        {
+            if (playing != null && playing.name == name)
+                playing = null;
+            this[name].time = 0f;
         }
 
         public void Sample()
         {
         }
+    }
+
+    public enum QueueMode
+    {
+        CompleteOthers = 0,
+        PlayNow = 2
     }
 
     public class AnimationState
@@ -63,5 +109,6 @@ namespace UnityEngine
         public float length { get; }
         public float speed { get; set; } = 1f;
         public float time { get; set; }
+        public bool enabled { get; set; }
     }
 }

@@ -5,6 +5,9 @@ namespace UnityEngine
     {
         public float orthographicSize { get; set; } = 5f;
 
+        // The view has the screen's shape.
+        public float aspect => (float)Screen.width / Screen.height;
+
         // The first enabled camera in the scene tagged "MainCamera".
         public static Camera main
         {
@@ -19,5 +22,8 @@ namespace UnityEngine
 
         public Vector3 ScreenToWorldPoint(Vector3 position) => position;
         public Vector3 WorldToScreenPoint(Vector3 position) => position;
+
+        // From the screen point straight into the view.
+        public Ray ScreenPointToRay(Vector3 position) => new Ray(ScreenToWorldPoint(position), Vector3.forward);
     }
 }

@@ -52,6 +52,16 @@ namespace UnityEngine
             }
         }
 
+        // Bottom left, top left, top right, bottom right, in world space.
+        public void GetWorldCorners(Vector3[] fourCornersArray)
+        {
+            Rect box = rect;
+            fourCornersArray[0] = TransformPoint(new Vector3(box.xMin, box.yMin));
+            fourCornersArray[1] = TransformPoint(new Vector3(box.xMin, box.yMax));
+            fourCornersArray[2] = TransformPoint(new Vector3(box.xMax, box.yMax));
+            fourCornersArray[3] = TransformPoint(new Vector3(box.xMax, box.yMin));
+        }
+
         static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
 
         internal override void CopyLocalFrom(Transform other)

@@ -13,6 +13,9 @@ namespace UnityEngine
         public static Object Load(string path) => Load(path, typeof(GameObject));
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
+        // The loaded assets are blank and hold no memory, so there is nothing to unload.
+        public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation();
+
         public static Object Load(string path, Type type)
         {
             if (type == typeof(Object))

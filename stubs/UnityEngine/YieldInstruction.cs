@@ -14,4 +14,9 @@ namespace UnityEngine
     public sealed class WaitForEndOfFrame : YieldInstruction
     {
     }
+
+    // An operation that is already done when it is handed out: a yield on it waits one frame.
+    public class AsyncOperation : YieldInstruction
+    {
+    }
 }

@@ -22,6 +22,7 @@ namespace UnityEngine
         {
         }
 
+        public Vector2 size => new Vector2(width, height);
         public float xMin => x;
         public float yMin => y;
         public float xMax => x + width;
