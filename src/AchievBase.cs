@@ -1,7 +1,6 @@
 using System;
 using TMPro;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
 [Serializable]
@@ -60,7 +59,7 @@ public class AchievBase
 		if( this.NeedTakeCup > 0 )
 		{
 			this.isRewardToken[ NeedTakeCup - 1 ] = true;
-			int a = (this.requirement.globalType == achievGlobalTypes.WorldPrimary) ? 
+			int a = (this.requirement.globalType != achievGlobalTypes.Local) ? 
 						globalRewardValue : AchievAssistant.main.localRewards[ NeedTakeCup - 1 ];
 			this.WinGold( rewardicon, a );
 

@@ -62,7 +62,7 @@ public class AirStation : OpenLevelBuilding {
         MapEventAssistant.main.AddEvent(MapEventNames.OpenTrevelPopup, () =>
         {
             OpenTrevelPopup();
-        }, guiLocked: true, lockInteraction: false, lockControl: true);
+        }, blockInteraction: false);
     }
 
 	void OpenTrevelPopup()

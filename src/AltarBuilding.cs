@@ -5,7 +5,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Events;
 using MEC;
-using ZX;
 
 public class AltarBuilding : Building
 {

@@ -57,7 +57,7 @@ public class AltarQuestPopup : AltarPresentPopup
 
         if (mBuilding.TryGiveReward())
         {
-            mBuilding.State = AltarBuilding.States.Buyed;
+            mBuilding.State = (int)AltarState.WindowUnlock;
             ProfileAssistant.main.local_profile.buildings[mBuilding.name].State = mBuilding.State;
             ProfileAssistant.main.SaveUserInventory();
 

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Berry.Utils;
-using UnityEngine.Networking;
 using MEC;
 
 [RequireComponent(typeof(BlockStateController))]

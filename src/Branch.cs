@@ -1,6 +1,5 @@
 using UnityEngine;
 using Berry.Utils;
-using UnityEngine.Networking;
 using MEC;
 
 public class Branch : BlockBase

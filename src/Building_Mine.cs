@@ -7,7 +7,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using DefaultNamespace;
 using TMPro;
 
 public class UpgradeMinePopup : MonoBehaviour

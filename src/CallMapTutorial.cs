@@ -38,17 +38,15 @@ public class CallMapTutorial : MonoBehaviour
                 string param1 = ProfileAssistant.main.local_profile.CurrentMap.ToString();
                 string param2 = gameObject.name;
                 string param3 = count.ToString();
-                string param = String.Join(string.Empty, new string[] { param1, param2, param3 });
-                string paramString = xTutorials.GetParamsInOneString();
+                // The place params added on an earlier enable give way to the current ones.
+                if (xTutorials.placeParamsAdded)
+                    listOfparams.RemoveRange(listOfparams.Count - 3, 3);
                 
-                if(string.Equals(param,paramString) == false)
-                {                    
-                    listOfparams.Add(ProfileAssistant.main.local_profile.CurrentMap.ToString());
-                    listOfparams.Add(gameObject.name);
-                    listOfparams.Add(count.ToString());
-                    xTutorials.tutTypeInfoParams = listOfparams.ToArray();
-
-                }
+                listOfparams.Add(param1);
+                listOfparams.Add(param2);
+                listOfparams.Add(param3);
+                xTutorials.tutTypeInfoParams = listOfparams.ToArray();
+                xTutorials.placeParamsAdded = true;
                 
                 ConcatenateDataFromBerryPanelAndCMT(xTutorials);
 
@@ -315,6 +313,9 @@ public class CallMapTutorial : MonoBehaviour
             [HideInInspector]
             public List<MapCutScene.SortingUILayerForObject> sortingLayersAfterTutorSet;
 
+
+            [NonSerialized]
+            public bool placeParamsAdded;
 
             public string GetParamsInOneString()
             {

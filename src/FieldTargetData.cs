@@ -2,7 +2,6 @@ using Berry.Common;
 using Berry.Utils;
 using UnityEngine;
 #if UNITY_IPHONE || UNITY_EDITOR
-using UnityEngine.iOS;
 #endif
 
 public class FieldTargetData

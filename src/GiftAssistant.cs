@@ -10,7 +10,6 @@ using Berry.Utils;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.Networking;
 
 public class GiftAssistant : MonoBehaviour
 {

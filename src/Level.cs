@@ -30,6 +30,14 @@ public class Level : MonoBehaviour
     }
 
     /// <summary>
+    /// Puts a building's reward on this level: passing the level gives it.
+    /// </summary>
+    public void SetRewardPrefab(string buildingName, GameObject prefab)
+    {
+        RewardPrefab = new RewardPrefabInfo { Name = buildingName, Prefab = prefab };
+    }
+
+    /// <summary>
     /// The id of a level: its number on the main road (path 0), or path * 1000 + number on a branch.
     /// </summary>
     public static int GetLevelId(int path, int levelNumber)
@@ -49,6 +57,18 @@ public class Level : MonoBehaviour
     }
 
     /// <summary>
+    /// The level being played is limited by the mode the player chose: nothing in relax mode,
+    /// else moves or time.
+    /// </summary>
+    public static void DefineRealLimitation()
+    {
+        if (ProfileAssistant.main.local_profile.RelaxMode)
+            LevelProfile.main.realLimitation = Limitation.None;
+        else
+            LevelProfile.main.realLimitation = GameVariant.main.DominantGameplayMode == GameplayMode.Time ? Limitation.Time : Limitation.Moves;
+    }
+
+    /// <summary>
     /// Makes the next unplayed stage of the level LevelProfile.main; false when the level is not
     /// loaded.
     /// </summary>
@@ -62,6 +82,7 @@ public class Level : MonoBehaviour
         }
         int stage = Mathf.Min(ProfileAssistant.main.local_profile.levels[level].Stage, loaded.stages.Count - 1);
         LevelProfile.main = loaded.stages[stage].GetClone();
+        DefineRealLimitation();
         DebugHelper.LogFormat(DebugName.LevelMap, "Load level {0}, stage {1}", level, LevelProfile.main.stageNumber);
         return true;
     }

@@ -27,6 +27,11 @@ public class LevelMap : MonoBehaviour
 
     Coroutine moving;
 
+    /// <summary>
+    /// Raised with the target when the camera has arrived at it.
+    /// </summary>
+    public event Action<Transform> OnMoveFinishEvent;
+
     public GameObject CurrentLocation
     {
         get
@@ -63,7 +68,46 @@ public class LevelMap : MonoBehaviour
     {
         Collider2D hit = GetComponentsInChildren<Collider2D>().FirstOrDefault(x => x.enabled && x.OverlapPoint(point));
         if (hit)
-            hit.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+            TryClickOnElement(hit.transform, target => target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver));
+    }
+
+    /// <summary>
+    /// Clicks an element of the map; while a map tutorial plays, only the element it allows, and
+    /// through the tutorial.
+    /// </summary>
+    public void TryClickOnElement(Transform element, Action<Transform> click)
+    {
+        if (!MapCutScene.isPlaying)
+            click(element);
+        else if (MapCutScene.main.CanClickMapObj(element.gameObject))
+            MapCutScene.main.ElementClicked(element, click);
+    }
+
+    /// <summary>
+    /// True when the time of a temporarily opened world is up; the world picker then opens.
+    /// </summary>
+    public bool TimeTravelFinished()
+    {
+        if (!SelectMap.CheckTravelFinish())
+            return false;
+        UIAssistant.main.ShowPage("SelectMap");
+        return true;
+    }
+
+    public void CheckStateForAllBuildings()
+    {
+        UserProfile profile = ProfileAssistant.main.local_profile;
+        Building.CheckAllBuildingStates(profile.current_level, profile.last_open_level);
+    }
+
+    /// <summary>
+    /// Lets go of the map before it is destroyed.
+    /// </summary>
+    public void DestroyContent()
+    {
+        DisableMovingToTarget();
+        if (main == this)
+            main = null;
     }
 
     /// <summary>
@@ -77,7 +121,13 @@ public class LevelMap : MonoBehaviour
         end.z = mapCamera.transform.position.z;
         if (time < 0)
             time = Vector3.Distance(mapCamera.transform.position, end) / cameraSpeed;
-        moving = StartCoroutine(Move(mapCamera.transform, end, time, () => { if (callback != null) callback(target); }));
+        moving = StartCoroutine(Move(mapCamera.transform, end, time, () =>
+        {
+            if (callback != null)
+                callback(target);
+            if (OnMoveFinishEvent != null)
+                OnMoveFinishEvent(target);
+        }));
     }
 
     public void DisableMovingToTarget()
@@ -96,10 +146,23 @@ public class LevelMap : MonoBehaviour
     }
 
     /// <summary>
-    /// The map tutorials that show before a level join with the map tutorials.
+    /// Shows the map tutorial that the first level's button holds, if it is still to be shown.
+    /// </summary>
+    public void TryShowFirstLevelTutorial()
+    {
+        LevelButton first = levelButtons.Find(x => x.path == 0 && x.levelNumber == 1);
+        if (first)
+            TryShowBeforeLevelTutorial(first.transform);
+    }
+
+    /// <summary>
+    /// Shows the map tutorial that a level button holds, if it is still to be shown.
     /// </summary>
     public void TryShowBeforeLevelTutorial(Transform levelButton)
     {
+        CallMapTutorial tutorial = levelButton.GetComponent<CallMapTutorial>();
+        if (tutorial && tutorial.CanShowTutorial())
+            tutorial.OpenMapObjTutorial();
     }
 
     IEnumerator Move(Transform mover, Vector3 end, float time, Action done)

@@ -17,6 +17,18 @@ public class LevelProfile
     public int path;
     public int levelNumber;
     public int stageNumber;
+    /// <summary>
+    /// The tutorial the loading page names while this level loads.
+    /// </summary>
+    public string loadingTutorialName;
+
+    [NonSerialized]
+    public Limitation realLimitation;
+    /// <summary>
+    /// The altar the level was started from, when LevelType is Altar.
+    /// </summary>
+    [NonSerialized]
+    public string AltarBuildingName;
 
     [NonSerialized]
     public Vector3 LevelButtonPosition;

@@ -96,8 +96,7 @@ public class MapCutScene : MonoBehaviour
 			
 			s.tutorName                 = tutorName;
 			s.stringTutorName           = stringTutorName;
-			s.stringTutorNameParams     = new string[stringTutorNameParams.Length];
-			stringTutorNameParams.CopyTo(s.stringTutorNameParams, 0);
+			s.stringTutorNameParams     = stringTutorNameParams == null ? null : (string[])stringTutorNameParams.Clone();
 			s.tutorWind                 = tutorWind;
 			s.tutObjectsMagnetizedToTarget = tutObjectsMagnetizedToTarget.ToList();
 			s.tutorTargetPoint          = tutorTargetPoint;
@@ -162,6 +161,8 @@ public class MapCutScene : MonoBehaviour
 	public bool needShowLevelListInTheEnd;
 	
 	static Callback<Transform> onElementShowCallaback;
+	
+	private Coroutine scenarioRoutine;
 
 	void Awake()
 	{
@@ -177,7 +178,7 @@ public class MapCutScene : MonoBehaviour
 
 		var mapActList = CreateMapScenList(list);
 
-		StartCoroutine(ScenarioRoutine(mapActList));
+		scenarioRoutine = StartCoroutine(ScenarioRoutine(mapActList));
 	}
 	
 	private List<MapScenarioActionBase> CreateMapScenList(List<string> list)
@@ -262,6 +263,11 @@ public class MapCutScene : MonoBehaviour
 
 		isPlaying = false;
 		ZXInteraction.ControlCameraEnabled = true;
+		// The discarded scenario's routine would go on waiting and act on a later tutorial's clicks.
+		if (scenarioRoutine != null)
+			StopCoroutine(scenarioRoutine);
+		UIAssistant.onScreenResize -= UpdateCameraPosition;
+		ZXInteraction.SetGlobalInteraction(true, true);
 
 		continueButton.gameObject.SetActive(false);
 		isMapLocked = false;

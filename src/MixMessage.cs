@@ -2,7 +2,6 @@
  * Plain data message naming two combined chips, an extra chip and an effect key.
  */
 using Match3;
-using UniRx;
 using UnityEngine;
 
 public class MixMessage

@@ -30,7 +30,7 @@ public class OpenLevelBuilding : Building
         List<int> lastOpenLevels = new List<int>();
         foreach(LevelNumberInfo lvl in levelsRewards)
         {
-            if (lvl.Path == achievPathTypes.Main && !collectedRewardsOnLevels.Exists(x => x.Path == lvl.Path && x.Number == lvl.Number))
+            if (lvl.Path == (int)PathMap.Base && !collectedRewardsOnLevels.Exists(x => x.Path == lvl.Path && x.Number == lvl.Number))
             {
                 lastOpenLevels.Add(lvl.Number);
             }

@@ -3,6 +3,7 @@
  * is saved) and saves it. While TempProfileUsed is set, local_profile is the copy taken before the
  * last change, so the map can show that change happening, and nothing is written.
  */
+using System.Collections;
 using UnityEngine;
 
 public class ProfileAssistant : MonoBehaviour
@@ -10,6 +11,10 @@ public class ProfileAssistant : MonoBehaviour
     public static ProfileAssistant main;
 
     public bool TempProfileUsed;
+    /// <summary>
+    /// The game was started from the editor on a level rather than from the map.
+    /// </summary>
+    public bool StartedFromEditor;
 
     UserProfile tempProfile;
 
@@ -30,6 +35,17 @@ public class ProfileAssistant : MonoBehaviour
         RealLocalProfile = UserProfileUtils.ReadProfileFromDevice();
         if (!saved)
             UserProfileUtils.WriteProfileOnDevice(RealLocalProfile);
+    }
+
+    /// <summary>
+    /// The first time the map is loaded: the profile is written and the pass remembered.
+    /// </summary>
+    public IEnumerator FirstPass()
+    {
+        UserProfileUtils.WriteProfileOnDevice(RealLocalProfile);
+        PlayerPrefs.SetInt("FirstPass", 1);
+        PlayerPrefs.Save();
+        yield break;
     }
 
     public void CopyProfileToTemp()

@@ -9,7 +9,6 @@
  */
 using System.Collections;
 using System.Collections.Generic;
-using DefaultNamespace;
 using UnityEngine;
 using System.Linq;
 
@@ -76,7 +75,7 @@ public class QuestBuilding : Building {
             MapEventAssistant.main.AddEvent(MapEventNames.ShowQuestBuilding, () =>
             {
                 StartShowAnimation();
-            }, guiLocked: true, lockInteraction: false, lockControl: true);
+            }, blockInteraction: false);
         }
         
         // This can run in the same pass as the unlock block above, so a building that is already
@@ -91,7 +90,7 @@ public class QuestBuilding : Building {
             MapEventAssistant.main.AddEvent(MapEventNames.PurchaseQuestBuilding, () =>
             {
                 Purchase();
-            }, guiLocked: true, lockInteraction: false, lockControl: true);
+            }, blockInteraction: false);
         }
     }
 
@@ -188,7 +187,7 @@ public class QuestBuilding : Building {
         MapEventAssistant.main.AddEvent(MapEventNames.OpenLevels, () =>
         {
             PurchaseEvent();
-        }, guiLocked: true, lockInteraction: false, lockControl: true);
+        }, blockInteraction: false);
         
         // Clears the pending purchase event that CheckState queued, so Purchase does not run a
         // second time.

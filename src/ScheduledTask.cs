@@ -8,7 +8,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Linq;
-using UniRx.Triggers;
 using UnityEngine;
 
 /// <summary>

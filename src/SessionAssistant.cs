@@ -1,6 +1,7 @@
 /*
  * The session of the level being played (LevelProfile.main).
  */
+using System.Collections.Generic;
 using UnityEngine;
 
 public class SessionAssistant : MonoBehaviour
@@ -11,6 +12,15 @@ public class SessionAssistant : MonoBehaviour
     /// The root of the game's UI.
     /// </summary>
     public GameObject BaseUI;
+    /// <summary>
+    /// The camera that shows the field.
+    /// </summary>
+    public Camera FieldCamera;
+    /// <summary>
+    /// The map objects whose change the level just played has caused; they wait to be shown on the
+    /// map before they change again.
+    /// </summary>
+    public List<string> ObjectsToCheck = new List<string>();
 
     void Awake()
     {
@@ -23,6 +33,14 @@ public class SessionAssistant : MonoBehaviour
     public static void Reset()
     {
         LevelProfile.main = null;
+    }
+
+    /// <summary>
+    /// Forgets what the last level left for the map to show.
+    /// </summary>
+    public void ResetTempGameParams()
+    {
+        ObjectsToCheck.Clear();
     }
 
     /// <summary>

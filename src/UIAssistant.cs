@@ -114,6 +114,30 @@ public class UIAssistant : MonoBehaviour
         return currentPage;
     }
 
+    /// <summary>
+    /// The current page as the pages the game starts on name it.
+    /// </summary>
+    public PagesEnum CurrentPageId
+    {
+        get
+        {
+            return (PagesEnum)System.Enum.Parse(typeof(PagesEnum), currentPage);
+        }
+        set
+        {
+            currentPage = value.ToString();
+        }
+    }
+
+    /// <summary>
+    /// Lets the buttons of a page be pressed or not.
+    /// </summary>
+    public static void EnableButtons(MonoBehaviour page, bool enable)
+    {
+        foreach (UnityEngine.UI.Button button in page.GetComponentsInChildren<UnityEngine.UI.Button>(true))
+            button.interactable = enable;
+    }
+
     public CPanel GetCPanelByName(string panelName)
     {
         return panels.Find(x => x.name == panelName);

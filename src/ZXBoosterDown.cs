@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Berry.Utils;
-using I2.Loc;
 
 public class ZXBoosterDown : IBoosterLogic
 {

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using Berry.Utils;
 using UnityEngine;
-using I2.Loc;
 
 public class ZXBoosterFreezeTime: IBoosterLogicPrimitive
 {

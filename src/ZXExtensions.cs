@@ -33,4 +33,19 @@ public static class ZXExtensions
         foreach (Transform child in parent)
             child.gameObject.SetActive(active);
     }
+
+    public static void SetLayerRecursively(this GameObject gameObject, int layer)
+    {
+        gameObject.layer = layer;
+        foreach (Transform child in gameObject.transform)
+            child.gameObject.SetLayerRecursively(layer);
+    }
+
+    /// <summary>
+    /// The time as minutes and seconds ("05:09"), with hours in front when there are any.
+    /// </summary>
+    public static string ToShortString(this System.TimeSpan time)
+    {
+        return time.TotalHours >= 1 ? string.Format("{0}:{1:00}:{2:00}", (int)time.TotalHours, time.Minutes, time.Seconds) : string.Format("{0:00}:{1:00}", time.Minutes, time.Seconds);
+    }
 }

@@ -6,7 +6,6 @@ using System.Linq;
 using MEC;
 using Random = UnityEngine.Random;
 using UnityEngine;
-using DG.Tweening;
 
 /// <summary>
 /// Класс реализующий замораживание игрового времени.

@@ -1,0 +1,6 @@
+/*
+ * Counting achievement: lightnings used.
+ */
+public class AchievUseLightning : AchievCounter
+{
+}

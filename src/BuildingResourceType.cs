@@ -1,0 +1,9 @@
+/*
+ * The resources that mines give.
+ */
+public enum BuildingResourceType
+{
+    Wood,
+    Mana,
+    Gem,
+}

@@ -1,0 +1,10 @@
+/*
+ * The kinds of building a collection groups.
+ */
+public enum BuildingType
+{
+    Unknown,
+    Building,
+    Character,
+    Obstacle,
+}

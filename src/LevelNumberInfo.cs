@@ -1,0 +1,16 @@
+/*
+ * A level named in a view by its path and its number on that path.
+ */
+using System;
+
+[Serializable]
+public class LevelNumberInfo
+{
+    public int Path;
+    public int Number;
+
+    public int GetLevel()
+    {
+        return Level.GetLevelId(Path, Number);
+    }
+}

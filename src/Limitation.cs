@@ -1,0 +1,9 @@
+/*
+ * What limits a level being played: nothing (relax mode), moves or time.
+ */
+public enum Limitation
+{
+    None,
+    Moves,
+    Time,
+}

@@ -1,0 +1,6 @@
+/*
+ * World achievement: mines built.
+ */
+public class SecBuildAllMines : SecAchievBase
+{
+}

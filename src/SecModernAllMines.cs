@@ -1,0 +1,6 @@
+/*
+ * World achievement: mines upgraded.
+ */
+public class SecModernAllMines : SecAchievBase
+{
+}
