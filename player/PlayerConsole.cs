@@ -153,7 +153,7 @@ public class PlayerConsole
             .Select(component => component.GetType().Name).ToArray();
         if (names.Length > 0)
             line += " [" + string.Join(", ", names) + "]";
-        string label = gameObject.GetComponent<TMP_Text>()?.text ?? gameObject.GetComponent<Text>()?.text;
+        string label = gameObject.GetComponent<TMP_Text>()?.text ?? gameObject.GetComponent<Text>()?.text ?? gameObject.GetComponent<TextMesh>()?.text;
         if (label != null)
             line += " \"" + label.Replace("\n", "\\n") + "\"";
         Toggle toggle = gameObject.GetComponent<Toggle>();

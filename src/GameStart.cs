@@ -4,6 +4,8 @@
  * shown at a time, and the map's HUD "LevelListUI". A button's onClick wired here stands for the
  * event wired in the missing prefab.
  */
+using System.Linq;
+using Newtonsoft.Json;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Purchasing;
@@ -35,6 +37,9 @@ public static class GameStart
         game.AddComponent<Online>();
         game.AddComponent<ControlAssistant>();
         SessionAssistant session = game.AddComponent<SessionAssistant>();
+        session.FieldCamera = AddChild(game.transform, "FieldCamera").AddComponent<Camera>();
+        game.AddComponent<FieldAssistant>();
+        AchievAssistant achievements = game.AddComponent<AchievAssistant>();
         NotificationAssistant notifications = game.AddComponent<NotificationAssistant>();
 
         Transform ui = AddChild(game.transform, "UI").transform;
@@ -44,7 +49,8 @@ public static class GameStart
         help.autoRun = false;
         help.helpArr = new[] { AddHelpPage(ui, "HelpMatch", ShowLaw.once), AddHelpPage(ui, "HelpBoosters", ShowLaw.untilDeactivated) };
 
-        AddPage(ui, "LevelList");
+        AddWorldMaps(AddPage(ui, "LevelList"));
+        AddPage(ui, "Loading").AddComponent<LoadingScreen>();
         Transform hud = AddPage(ui, "LevelListUI").transform;
         hud.gameObject.SetActive(true);
         GameObject coins = AddChild(hud, "Coins");
@@ -53,6 +59,7 @@ public static class GameStart
         AddChild(hud, "Lives").AddComponent<ItemCounter>().itemID = "life";
         AddButton(hud, "BuyCoins").onClick.AddListener(() => UIAssistant.main.ShowPage("win_BuyCoins", false, true));
         AddButton(hud, "Settings").onClick.AddListener(() => UIAssistant.main.ShowPage("Settings"));
+        achievements.newAchievCounter = AddChild(AddChild(hud, "NewAchievements").transform, "Count").AddComponent<TextMeshProUGUI>();
         notifications.StoreCounter = AddBadge(hud, "Achievements", NotificationCounterNames.AchievementsCommon, NotificationCounterNames.AchievementsMap);
         AddWorldBadge(hud, "Collections", NotificationCounterNames.CollectionsBuildingsPanel, NotificationCounterNames.CollectionsCharactersPanel);
 
@@ -208,5 +215,90 @@ public static class GameStart
         back.gameObject.AddComponent<AndroidBackButton>();
         back.onClick.AddListener(() => UIAssistant.main.ShowPreviousPage());
         return back.gameObject;
+    }
+
+    /// <summary>
+    /// The world map page: LevelList loads the map and the levels of the current world from the
+    /// views registered here (Map1, Map2 and Levels1, Levels2), built from Resources/Levels.
+    /// </summary>
+    static void AddWorldMaps(GameObject page)
+    {
+        LevelList levelList = page.AddComponent<LevelList>();
+        LevelData[] levels = JsonConvert.DeserializeObject<LevelData[]>(Resources.Load<TextAsset>("Levels").text);
+        int worlds = levels.Max(x => x.world);
+        levelList.MapPrefabs = new GameObject[worlds];
+        levelList.LevelsPrefabs = new GameObject[worlds];
+        for (int world = 1; world <= worlds; world++)
+        {
+            LevelData[] worldLevels = levels.Where(x => x.world == world).ToArray();
+            levelList.LevelsPrefabs[world - 1] = AddLevels(world, worldLevels);
+            levelList.MapPrefabs[world - 1] = AddMap(world, worldLevels);
+        }
+    }
+
+    static GameObject AddLevels(int world, LevelData[] levels)
+    {
+        GameObject prefab = EngineHost.CreatePrefab("Levels" + world);
+        foreach (LevelData data in levels)
+        {
+            Level level = AddChild(prefab.transform, LevelName(data)).AddComponent<Level>();
+            for (int stage = 1; stage <= data.stages; stage++)
+                level.stages.Add(new LevelProfile { level = Level.GetLevelId(data.path, data.levelNumber), world = world, path = data.path, levelNumber = data.levelNumber, stageNumber = stage });
+        }
+        return prefab;
+    }
+
+    static GameObject AddMap(int world, LevelData[] levels)
+    {
+        GameObject prefab = EngineHost.CreatePrefab("Map" + world);
+        prefab.AddComponent<LevelMap>();
+        foreach (LevelData data in levels)
+        {
+            GameObject buttonObject = AddChild(prefab.transform, LevelName(data));
+            buttonObject.transform.localPosition = new Vector3(data.x, data.y, 0f);
+            buttonObject.AddComponent<BoxCollider2D>();
+            LevelButton button = buttonObject.AddComponent<LevelButton>();
+            button.anim = buttonObject.AddComponent<Animation>();
+            button.level = Level.GetLevelId(data.path, data.levelNumber);
+            button.path = data.path;
+            button.levelNumber = data.levelNumber;
+            AddChild(buttonObject.transform, "BG");
+            button.background = AddChild(buttonObject.transform, "Background");
+            Transform background = button.background.transform;
+            button.sprites = new[] { "Locked", "Unlocked", "Passed", "PassedFull" }.Select(x => AddChild(background, x)).ToArray();
+            button.levelNumberLabel = AddChild(background, "Number").AddComponent<TextMesh>();
+            button.stars = AddChild(background, "Stars").AddComponent<ScoreStarFromMemory>();
+            button.StagesObject = AddChild(background, "Stages");
+            for (int stage = 1; stage <= 3; stage++)
+            {
+                AddChild(button.stars.transform, "Star" + stage);
+                AddChild(button.StagesObject.transform, "Stage" + stage);
+            }
+            button.Reward = AddChild(buttonObject.transform, "Reward");
+            button.avatar = AddChild(buttonObject.transform, "Avatar").AddComponent<UserAvatarMap>();
+            AddChild(button.avatar.transform, "Name").AddComponent<TextMeshProUGUI>();
+        }
+        return prefab;
+    }
+
+    /// <summary>
+    /// "Level3" on the main road, "Level3-1" on the branch that leaves main level 3.
+    /// </summary>
+    static string LevelName(LevelData data)
+    {
+        return data.path == 0 ? "Level" + data.levelNumber : "Level" + data.path + "-" + data.levelNumber;
+    }
+
+    /// <summary>
+    /// A level of Resources/Levels: its world, path and number, its stages and its place on the map.
+    /// </summary>
+    class LevelData
+    {
+        public int world;
+        public int path;
+        public int levelNumber;
+        public int stages;
+        public float x;
+        public float y;
     }
 }

@@ -9,7 +9,18 @@ public class ScoreStarFromMemory : MonoBehaviour
 
     void OnEnable()
     {
-        int stage = ProfileAssistant.main.local_profile.levels[level].Stage;
+        Refresh();
+    }
+
+    void Start()
+    {
+        Refresh();
+    }
+
+    void Refresh()
+    {
+        LevelInfo info;
+        int stage = ProfileAssistant.main.local_profile.levels.container.TryGetValue(level, out info) ? info.Stage : 0;
         for (int i = 0; i < transform.childCount; i++)
             transform.GetChild(i).gameObject.SetActive(i < stage);
     }

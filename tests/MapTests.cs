@@ -1,8 +1,61 @@
 using System.Collections.Generic;
+using System.IO;
 using Xunit;
 
 public class MapTests
 {
+    const string Map = "Game/UI/LevelList/Map1(Clone)/";
+
+    static GameRun StartWith(string prefs)
+    {
+        string file = Path.GetTempFileName();
+        File.WriteAllText(file, prefs);
+        return new GameRun(file);
+    }
+
+    [Fact]
+    public void MapShowsLevelStatesFromTheProfile()
+    {
+        GameRun run = StartWith("{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":3}\", \"Profile_OpenLevel\": \"{\\\"0\\\":4}\", " +
+            "\"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":3},\\\"2\\\":{\\\"Stage\\\":1}}\"}");
+        string map = run.Do("wait 2", "tree " + Map.TrimEnd('/'));
+
+        Assert.Matches(@"Level1 \[[^\n]*\n    BG\n    Background\n      PassedFull\n      Number \[TextMesh\] ""1""\n      Stars \[ScoreStarFromMemory\]\n        Star1\n        Star2\n        Star3\n", map.Replace("\r", ""));
+        Assert.Contains("      Passed\n      Number [TextMesh] \"2\"\n      Stars [ScoreStarFromMemory]\n        Star1\n      Stages\n        Stage2\n        Stage3\n", map.Replace("\r", ""));
+        Assert.Contains("      Unlocked\n      Number [TextMesh] \"3\"", map.Replace("\r", ""));
+        Assert.Contains("      Locked\n      Number [TextMesh] \"4\"", map.Replace("\r", ""));
+        Assert.Contains("  Level5 [BoxCollider2D, LevelButton, Animation]\n    BG\n  Level3-1", map.Replace("\r", ""));
+    }
+
+    [Fact]
+    public void ClickingAnOpenLevelLoadsItAndAClosedOneDoesNot()
+    {
+        GameRun run = new GameRun();
+        Assert.DoesNotContain("Load level", run.Do("wait 2", "touch 2 0", "wait 1"));
+        Assert.Null(LevelProfile.main);
+
+        Assert.Contains("[LevelMap] Load level 1, stage 1", run.Do("touch 0 0", "wait 1"));
+        Assert.Equal(1, LevelProfile.main.level);
+    }
+
+    [Fact]
+    public void OpeningLevelsUnlocksTheButtonsAndMovesTheCurrentLevel()
+    {
+        GameRun run = new GameRun();
+        run.Do("wait 2");
+        OpenLevelHelper helper = LevelMap.main.gameObject.AddComponent<OpenLevelHelper>();
+        helper.OpenLevelsInRealProfile(3);
+        MapEventAssistant.main.AddEvent(MapEventNames.OpenLevels, () => helper.OpenLevels(3));
+        string map = run.Do("wait 4", "tree " + Map.TrimEnd('/'), "prefs Profile_OpenLevel", "prefs Profile_CurrentLevel").Replace("\r", "");
+
+        Assert.Contains("      Unlocked\n      Number [TextMesh] \"2\"", map);
+        Assert.Contains("      Locked\n      Number [TextMesh] \"3\"", map);
+        Assert.Contains("Profile_OpenLevel = {\"0\":3,\"3\":1}", map);
+        Assert.Contains("Profile_CurrentLevel = {\"0\":2}", map);
+        Assert.True(ZXInteraction.IsEnabled);
+        Assert.False(ProfileAssistant.main.TempProfileUsed);
+    }
+
     [Fact]
     public void MapEventsRunOneAtATimeWithInputBlockedUntilIdle()
     {
