@@ -1,6 +1,7 @@
 /*
- * Tells when the game is finished: every building of the map has done its part and every level is
- * passed. Then the profile says so and the game-finish popup opens.
+ * Tells when the game on a world map is finished: every building of the map has done its part
+ * and every level of the world is passed. Then the world is done (SelectMap.FinishMapData), the
+ * profile says the game is completed and the game-finish popup opens.
  */
 using System.Linq;
 using UnityEngine;
@@ -10,8 +11,11 @@ public static class GameFinishChecker
     public static void CheckGameCompletion()
     {
         UserProfile profile = ProfileAssistant.main.local_profile;
-        if (profile.GameCompleted || !LevelMap.main.mapBuildings.All(x => x.IsBuildingScenarioDone()) || !profile.AllLevelsComplete())
+        if (profile.worlds[profile.CurrentMap].State == MapCardState.Done || !LevelMap.main.mapBuildings.All(x => x.IsBuildingScenarioDone()))
             return;
+        if (Level.GetCurrentWorldLevels().Values.SelectMany(x => x).Any(x => profile.levels[x.level].Stage == Stage.Idle))
+            return;
+        SelectMap.FinishMapData(profile.CurrentMap);
         profile.GameCompleted = true;
         ProfileAssistant.main.SaveUserInventory();
         UIAssistant.main.ShowPageWithAnimControlDelay("GameFinish");

@@ -31,7 +31,7 @@ public static class GameStart
         game.AddComponent<UIAssistant>().cursor = Resources.Load<Texture2D>("Cursor");
         game.AddComponent<AudioAssistant>();
         game.AddComponent<LocalizationAssistant>();
-        game.AddComponent<ContentAssistant>();
+        AddContent(game.AddComponent<ContentAssistant>());
         game.AddComponent<GamePauseController>();
         game.AddComponent<MapEventAssistant>();
         game.AddComponent<Online>();
@@ -49,8 +49,10 @@ public static class GameStart
         help.autoRun = false;
         help.helpArr = new[] { AddHelpPage(ui, "HelpMatch", ShowLaw.once), AddHelpPage(ui, "HelpBoosters", ShowLaw.untilDeactivated) };
 
-        AddWorldMaps(AddPage(ui, "LevelList"));
+        LevelList levelList = AddWorldMaps(AddPage(ui, "LevelList"));
         AddPage(ui, "Loading").AddComponent<LoadingScreen>();
+        AddSelectMapPage(ui, levelList);
+        AddGameFinishPage(ui);
         Transform hud = AddPage(ui, "LevelListUI").transform;
         hud.gameObject.SetActive(true);
         GameObject coins = AddChild(hud, "Coins");
@@ -59,6 +61,7 @@ public static class GameStart
         AddChild(hud, "Lives").AddComponent<ItemCounter>().itemID = "life";
         AddButton(hud, "BuyCoins").onClick.AddListener(() => UIAssistant.main.ShowPage("win_BuyCoins", false, true));
         AddButton(hud, "Settings").onClick.AddListener(() => UIAssistant.main.ShowPage("Settings"));
+        AddButton(hud, "Worlds").onClick.AddListener(() => UIAssistant.main.ShowPage("SelectMap"));
         achievements.newAchievCounter = AddChild(AddChild(hud, "NewAchievements").transform, "Count").AddComponent<TextMeshProUGUI>();
         notifications.StoreCounter = AddBadge(hud, "Achievements", NotificationCounterNames.AchievementsCommon, NotificationCounterNames.AchievementsMap);
         AddWorldBadge(hud, "Collections", NotificationCounterNames.CollectionsBuildingsPanel, NotificationCounterNames.CollectionsCharactersPanel);
@@ -221,7 +224,7 @@ public static class GameStart
     /// The world map page: LevelList loads the map and the levels of the current world from the
     /// views registered here (Map1, Map2 and Levels1, Levels2), built from Resources/Levels.
     /// </summary>
-    static void AddWorldMaps(GameObject page)
+    static LevelList AddWorldMaps(GameObject page)
     {
         LevelList levelList = page.AddComponent<LevelList>();
         LevelData[] levels = JsonConvert.DeserializeObject<LevelData[]>(Resources.Load<TextAsset>("Levels").text);
@@ -234,6 +237,58 @@ public static class GameStart
             levelList.LevelsPrefabs[world - 1] = AddLevels(world, worldLevels);
             levelList.MapPrefabs[world - 1] = AddMap(world, worldLevels);
         }
+        return levelList;
+    }
+
+    /// <summary>
+    /// The prefabs that ContentAssistant hands out: the items' icons and an award's view.
+    /// </summary>
+    static void AddContent(ContentAssistant content)
+    {
+        ItemSprites sprites = EngineHost.CreatePrefab("RewardItemSprites").AddComponent<ItemSprites>();
+        sprites.Sprites = new[] { "seed", "life" }.Select(x => new ItemSprites.ItemSpriteInfo { ItemID = x, SpriteRef = Resources.Load<Sprite>(x) }).ToArray();
+        content.cItems.Add(sprites.gameObject);
+        GameObject award = EngineHost.CreatePrefab("UIAwardItem");
+        AddChild(award.transform, "Icon").AddComponent<Image>();
+        AddChild(award.transform, "Count").AddComponent<TextMeshProUGUI>();
+        content.cItems.Add(award);
+    }
+
+    /// <summary>
+    /// The world picker: a card a world; pressing an open world's card travels there.
+    /// </summary>
+    static void AddSelectMapPage(Transform ui, LevelList levelList)
+    {
+        GameObject page = AddPage(ui, "SelectMap");
+        page.AddComponent<ScrollRectEnsureVisible>();
+        SelectMap selectMap = page.AddComponent<SelectMap>();
+        selectMap.MapContainer = AddChild(page.transform, "Maps").transform;
+        for (int world = 1; world <= levelList.MapPrefabs.Length; world++)
+        {
+            int index = world;
+            Button card = AddButton(selectMap.MapContainer, "Map" + world);
+            card.gameObject.AddComponent<SelectMapCard>();
+            foreach (MapCardState state in System.Enum.GetValues(typeof(MapCardState)))
+                AddChild(card.transform, state.ToString());
+            AddLabel(card.transform, "Name", "Map" + world + "_MapName");
+            AddChild(card.transform, "Timer").AddComponent<WorldTravelTimer>();
+            card.onClick.AddListener(() => { levelList.LoadMap(index); });
+        }
+        AddBackButton(page.transform);
+    }
+
+    /// <summary>
+    /// The popup for a finished game: the awards of the map's GameFinishAwards, and Purchase to
+    /// claim them.
+    /// </summary>
+    static void AddGameFinishPage(Transform ui)
+    {
+        GameObject page = AddPage(ui, "GameFinish");
+        page.AddComponent<GameFinishPopup>();
+        ItemUIContainer awards = AddChild(AddChild(page.transform, "AwardContainer").transform, "Awards").AddComponent<ItemUIContainer>();
+        awards.Key = "awards";
+        awards.ItemsMax = 3;
+        AddButton(page.transform, "Claim").onClick.AddListener(page.GetComponent<GameFinishPopup>().Purchase);
     }
 
     static GameObject AddLevels(int world, LevelData[] levels)
@@ -252,6 +307,7 @@ public static class GameStart
     {
         GameObject prefab = EngineHost.CreatePrefab("Map" + world);
         prefab.AddComponent<LevelMap>();
+        prefab.AddComponent<GameFinishAwards>().awards = new[] { new InventoryPrefabItemInfo { ItemID = "seed", Count = 500 * world, ContentName = "UIAwardItem" } };
         foreach (LevelData data in levels)
         {
             GameObject buttonObject = AddChild(prefab.transform, LevelName(data));

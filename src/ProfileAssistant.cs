@@ -38,10 +38,13 @@ public class ProfileAssistant : MonoBehaviour
     }
 
     /// <summary>
-    /// The first time the map is loaded: the profile is written and the pass remembered.
+    /// The first time the map is loaded: the first world is open, the profile is written and the
+    /// pass remembered.
     /// </summary>
     public IEnumerator FirstPass()
     {
+        if (RealLocalProfile.worlds[1].State == MapCardState.Locked)
+            RealLocalProfile.worlds[1].State = MapCardState.Unlocked;
         UserProfileUtils.WriteProfileOnDevice(RealLocalProfile);
         PlayerPrefs.SetInt("FirstPass", 1);
         PlayerPrefs.Save();

@@ -1,6 +1,7 @@
 /*
  * A world's card in the world picker (the card's place among its siblings gives the world): its
- * child named after the world's state (Locked, Unlocked, UnlockedTemporally, Done) is the one shown.
+ * child named after the world's state (Locked, Unlocked, UnlockedTemporally, Done) is the one shown,
+ * and its button can be pressed unless the world is locked.
  */
 using System;
 using UnityEngine;
@@ -31,8 +32,14 @@ public class SelectMapCard : MonoBehaviour
         Show(MapCardState.Unlocked);
     }
 
+    /// <summary>
+    /// A locked world's card cannot be pressed.
+    /// </summary>
     void Show(MapCardState state)
     {
+        UnityEngine.UI.Button button = GetComponent<UnityEngine.UI.Button>();
+        if (button)
+            button.interactable = state != MapCardState.Locked;
         foreach (MapCardState each in Enum.GetValues(typeof(MapCardState)))
         {
             Transform child = transform.Find(each.ToString());

@@ -98,4 +98,34 @@ public class MapTests
         Assert.DoesNotContain("Badge", cleared);
         Assert.Contains("NotificationCounters = {\"AchievementsCommon\":-1,\"AchievementsMap\":-1}", cleared);
     }
+
+    const string AllWorldOneLevelsPassed = "{\"Profile_UserID\": \"\", \"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":1},\\\"2\\\":{\\\"Stage\\\":1}," +
+        "\\\"3\\\":{\\\"Stage\\\":1},\\\"4\\\":{\\\"Stage\\\":1},\\\"5\\\":{\\\"Stage\\\":1},\\\"3001\\\":{\\\"Stage\\\":1}}\"}";
+
+    [Fact]
+    public void FinishingTheGameClaimsTheAwardsAndOpensTheNextWorld()
+    {
+        GameRun run = StartWith(AllWorldOneLevelsPassed);
+        run.Do("wait 2");
+        GameFinishChecker.CheckGameCompletion();
+        Assert.Contains("Count [TextMeshProUGUI] \"500\"", run.Do("wait 0.2", "tree Game/UI/GameFinish"));
+
+        string worlds = run.Do("click Game/UI/GameFinish/Claim", "wait 0.5", "tree Game/UI/SelectMap/Maps", "tree Game/UI/LevelListUI/Coins").Replace("\r", "");
+        Assert.Contains("Map1 [Button, ButtonSound, SelectMapCard]\n    Done\n", worlds);
+        Assert.Contains("Map2 [Button, ButtonSound, SelectMapCard]\n    Unlocked\n", worlds);
+        Assert.Contains("Coins [TextMeshProUGUI, ItemCounter, CounterIncrementer] \"500\"", worlds);
+    }
+
+    [Fact]
+    public void TravelGoesOnlyToOpenWorlds()
+    {
+        GameRun run = new GameRun();
+        string locked = run.Do("wait 2", "click Game/UI/LevelListUI/Worlds", "click Game/UI/SelectMap/Maps/Map2", "wait 3", "prefs Profile_CurrentMap");
+        Assert.Contains("Profile_CurrentMap = 1", locked);
+
+        ProfileAssistant.main.local_profile.worlds[2].State = MapCardState.Unlocked;
+        string travelled = run.Do("click Game/UI/SelectMap/Back", "click Game/UI/LevelListUI/Worlds", "click Game/UI/SelectMap/Maps/Map2", "wait 3", "tree Game/UI/LevelList", "prefs Profile_CurrentMap");
+        Assert.Contains("Map2(Clone) [LevelMap", travelled);
+        Assert.Contains("Profile_CurrentMap = 2", travelled);
+    }
 }

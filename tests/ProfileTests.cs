@@ -10,7 +10,7 @@ public class ProfileTests
         string tree = new GameRun().Do("tree");
 
         Assert.Contains("Game [ProjectParameters, GameVariant, BerryStoreAssistant, ProfileAssistant, UIAssistant, AudioAssistant, LocalizationAssistant", tree);
-        Assert.Contains("    LevelList [CPanel, LevelList]\n      Map1(Clone) [LevelMap]", tree.Replace("\r", ""));
+        Assert.Contains("    LevelList [CPanel, LevelList]\n      Map1(Clone) [LevelMap", tree.Replace("\r", ""));
         Assert.Contains("      Coins [TextMeshProUGUI, ItemCounter, CounterIncrementer] \"0\"", tree);
         Assert.Contains("      Lives [TextMeshProUGUI, ItemCounter] \"0\"", tree);
     }
