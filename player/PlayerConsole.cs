@@ -159,9 +159,9 @@ public class PlayerConsole
         Toggle toggle = gameObject.GetComponent<Toggle>();
         if (toggle != null)
             line += toggle.isOn ? " on" : " off";
-        Image image = gameObject.GetComponent<Image>();
-        if (image != null && image.sprite != null)
-            line += " <" + image.sprite.name + ">";
+        Sprite sprite = gameObject.GetComponent<Image>()?.sprite ?? gameObject.GetComponent<SpriteRenderer>()?.sprite;
+        if (sprite != null)
+            line += " <" + sprite.name + ">";
         output.WriteLine(line);
         foreach (Transform child in gameObject.transform)
             PrintTree(child.gameObject, depth + 1);

@@ -37,6 +37,7 @@ public static class GameStart
         game.AddComponent<Online>();
         game.AddComponent<ControlAssistant>();
         SessionAssistant session = game.AddComponent<SessionAssistant>();
+        game.AddComponent<DialogCloudAssistant>();
         session.FieldCamera = AddChild(game.transform, "FieldCamera").AddComponent<Camera>();
         game.AddComponent<FieldAssistant>();
         AchievAssistant achievements = game.AddComponent<AchievAssistant>();
@@ -53,6 +54,7 @@ public static class GameStart
         AddPage(ui, "Loading").AddComponent<LoadingScreen>();
         AddSelectMapPage(ui, levelList);
         AddGameFinishPage(ui);
+        AddBuyBuildingPage(ui);
         Transform hud = AddPage(ui, "LevelListUI").transform;
         hud.gameObject.SetActive(true);
         GameObject coins = AddChild(hud, "Coins");
@@ -252,6 +254,39 @@ public static class GameStart
         AddChild(award.transform, "Icon").AddComponent<Image>();
         AddChild(award.transform, "Count").AddComponent<TextMeshProUGUI>();
         content.cItems.Add(award);
+
+        Animator sign = EngineHost.CreatePrefab("Sign").AddComponent<Animator>();
+        SignSprite signSprite = sign.gameObject.AddComponent<SignSprite>();
+        signSprite.SuccessSprite = Resources.Load<Sprite>("SignGreen");
+        signSprite.WarningSprite = Resources.Load<Sprite>("SignRed");
+        AddChild(sign.transform, "SignImage").AddComponent<SpriteRenderer>();
+        content.cItems.Add(sign.gameObject);
+
+        foreach (DialogCloudDirection direction in System.Enum.GetValues(typeof(DialogCloudDirection)))
+        {
+            GameObject cloud = EngineHost.CreatePrefab("DialogCloud" + direction);
+            cloud.AddComponent<Animation>();
+            DialogCloud dialog = cloud.AddComponent<DialogCloud>();
+            dialog.DescriptionLabel = AddChild(cloud.transform, "Text").AddComponent<TextMeshProUGUI>();
+            dialog.ShowWindowAnimationName = "ShowWindow";
+            dialog.HideWindowAnimationName = "HideWindow";
+            dialog.ShowPageAnimationName = "ShowPage";
+            dialog.HidePageAnimationName = "HidePage";
+            content.cItems.Add(cloud);
+        }
+    }
+
+    /// <summary>
+    /// The page where a building is bought: its title, price and Buy.
+    /// </summary>
+    static void AddBuyBuildingPage(Transform ui)
+    {
+        GameObject page = AddPage(ui, "BuyBuilding");
+        BuildingPurchaser purchaser = AddChild(page.transform, "BuyBuildings").AddComponent<BuildingPurchaser>();
+        AddChild(purchaser.transform, "TitleText").AddComponent<TextMeshProUGUI>();
+        AddChild(AddChild(AddChild(purchaser.transform, "PriceContainer").transform, "Seed").transform, "Count").AddComponent<TextMeshProUGUI>();
+        AddButton(purchaser.transform, "Buy").onClick.AddListener(purchaser.Purchase);
+        AddBackButton(page.transform);
     }
 
     /// <summary>
@@ -308,6 +343,8 @@ public static class GameStart
         GameObject prefab = EngineHost.CreatePrefab("Map" + world);
         prefab.AddComponent<LevelMap>();
         prefab.AddComponent<GameFinishAwards>().awards = new[] { new InventoryPrefabItemInfo { ItemID = "seed", Count = 500 * world, ContentName = "UIAwardItem" } };
+        foreach (BuildingData data in JsonConvert.DeserializeObject<BuildingData[]>(Resources.Load<TextAsset>("Buildings").text).Where(x => x.world == world))
+            AddBuilding(prefab.transform, data);
         foreach (LevelData data in levels)
         {
             GameObject buttonObject = AddChild(prefab.transform, LevelName(data));
@@ -335,6 +372,43 @@ public static class GameStart
             AddChild(button.avatar.transform, "Name").AddComponent<TextMeshProUGUI>();
         }
         return prefab;
+    }
+
+    /// <summary>
+    /// A building that opens levels, as Resources/Buildings gives it.
+    /// </summary>
+    static void AddBuilding(Transform map, BuildingData data)
+    {
+        GameObject buildingObject = AddChild(map, data.name);
+        buildingObject.transform.localPosition = new Vector3(data.x, data.y, 0f);
+        buildingObject.AddComponent<BoxCollider2D>();
+        OpenLevelBuilding building = buildingObject.AddComponent<OpenLevelBuilding>();
+        building.LevelToVisible.Number = data.visible;
+        building.LevelToActivate.Number = data.activate;
+        building.OpenLevelsTo = data.openLevelsTo;
+        building.RewardLevels = new string[0];
+        building.RequirementBuildings = new string[0];
+        building.TurnOffColliderWhenState = new string[0];
+        building.PriceItems = new[] { new InventoryPrefabItemInfo { ItemID = "seed", Count = data.price } };
+        building.PopupTitle.key = data.title;
+        building.CloudMessage_OneLevel.key = "building_one_level";
+        building.CloudMessage_Levels.key = "building_levels";
+        building.CloudMessage_Unavailable.key = "building_unavailable";
+        building.BuildingPrefab = EngineHost.CreatePrefab(data.name + "Visual");
+        building.BuildingPrefab.AddComponent<Animator>();
+    }
+
+    class BuildingData
+    {
+        public int world;
+        public string name;
+        public float x;
+        public float y;
+        public int visible;
+        public int activate;
+        public int openLevelsTo;
+        public int price;
+        public string title;
     }
 
     /// <summary>

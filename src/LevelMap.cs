@@ -53,6 +53,26 @@ public class LevelMap : MonoBehaviour
             button.Initialize();
         foreach (Building building in mapBuildings)
             building.Initialize();
+        StartWaitingEvents();
+    }
+
+    /// <summary>
+    /// Back on the map (LevelList.ShowPage with checkBuildingStates): the buildings look at the
+    /// levels again, and the map events that wait for the map start.
+    /// </summary>
+    void OnEnable()
+    {
+        if (!LevelList.CheckBuildingStates || main != this)
+            return;
+        LevelList.CheckBuildingStates = false;
+        CheckStateForAllBuildings();
+        StartWaitingEvents();
+    }
+
+    void StartWaitingEvents()
+    {
+        if (MapEventAssistant.main.CurrentEvent == MapEventNames.None)
+            MapEventAssistant.main.NextEvent();
     }
 
     void Update()

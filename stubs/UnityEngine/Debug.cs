@@ -24,7 +24,16 @@ namespace UnityEngine
         public static void LogErrorFormat(Object context, string format, params object[] args) => Write("Error: ", Format(format, args));
 
         public static void LogException(Exception exception) =>
-            Write("Exception: ", exception.GetType().FullName + ": " + exception.Message);
+            Write("Exception: ", exception.GetType().FullName + ": " + exception.Message + " " + FirstFrame(exception));
+
+        // Where in the game's code it was thrown: the first line of the stack trace outside the framework.
+        static string FirstFrame(Exception exception)
+        {
+            foreach (string frame in (exception.StackTrace ?? string.Empty).Split('\n'))
+                if (!frame.Trim().StartsWith("at System."))
+                    return frame.Trim();
+            return string.Empty;
+        }
         public static void LogException(Exception exception, Object context) => LogException(exception);
     }
 }

@@ -1,0 +1,57 @@
+using System.IO;
+using Xunit;
+
+public class BuildingTests
+{
+    const string Mill = "Game/UI/LevelList/Map1(Clone)/Mill";
+
+    static GameRun StartWith(string prefs)
+    {
+        string file = Path.GetTempFileName();
+        File.WriteAllText(file, prefs);
+        return new GameRun(file);
+    }
+
+    static string LevelOnePassedWithCoins(int coins)
+    {
+        return "{\"Profile_UserID\": \"\", \"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":1}}\", \"Profile_Inventory\": \"[{},{\\\"seed\\\":" + coins + "}]\"}";
+    }
+
+    [Fact]
+    public void ABuildingNotOpenYetTellsTheLevelsStillNeeded()
+    {
+        GameRun run = new GameRun();
+        string cloud = run.Do("wait 2", "touch 3 -2", "wait 0.5", "tree Game/DialogCloudSmallRight");
+
+        Assert.Contains("OpenLevelsBuilding OnClick", cloud);
+        Assert.Contains("Text [TextMeshProUGUI] \"Pass level 1 to open it\"", cloud);
+    }
+
+    [Fact]
+    public void APassedLevelMakesTheBuildingBuyableWithASignForThePlayersCoins()
+    {
+        GameRun run = StartWith(LevelOnePassedWithCoins(50));
+        string map = run.Do("wait 3", "tree " + Mill, "prefs Profile_BuildingsInfo");
+        Assert.Contains("SignImage [SpriteRenderer] <SignRed>", map);
+        Assert.Contains("\"Mill\":{\"State\":" + (int)BuildingState.CanPurchase, map);
+
+        string tooPoor = run.Do("touch 3 -2", "wait 1", "click Game/UI/BuyBuilding/BuyBuildings/Buy", "wait 1", "tree Game/UI/LevelListUI/Coins");
+        Assert.Contains("\"50\"", tooPoor);
+    }
+
+    [Fact]
+    public void BuyingABuildingPaysAndOpensItsLevels()
+    {
+        GameRun run = StartWith(LevelOnePassedWithCoins(150));
+        Assert.Contains("SignImage [SpriteRenderer] <SignGreen>", run.Do("wait 3", "tree " + Mill));
+
+        string bought = run.Do("touch 3 -2", "wait 1", "tree Game/UI/BuyBuilding", "click Game/UI/BuyBuilding/BuyBuildings/Buy", "wait 5",
+            "prefs Profile_BuildingsInfo", "prefs Profile_OpenLevel", "prefs Profile_CurrentLevel", "tree Game/UI/LevelListUI/Coins");
+        Assert.Contains("TitleText [TextMeshProUGUI] \"Mill\"", bought);
+        Assert.Contains("\"Mill\":{\"State\":" + (int)BuildingState.Active, bought);
+        Assert.Contains("Profile_OpenLevel = {\"0\":3,\"3\":1}", bought);
+        Assert.Contains("Profile_CurrentLevel = {\"0\":2}", bought);
+        Assert.Contains("Coins [TextMeshProUGUI, ItemCounter, CounterIncrementer] \"50\"", bought);
+        Assert.True(ZXInteraction.IsEnabled);
+    }
+}
