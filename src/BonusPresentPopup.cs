@@ -53,8 +53,7 @@ public class BonusPresentPopup : MonoBehaviour
             return;
 
         UIAssistant.main.ShowPreviousPage();
-        if (mBuilding.TryGiveReward())
-            mBuilding.Purchase();
+        mBuilding.Purchase();
         MapEventAssistant.main.RemoveEvent(MapEventNames.GetBonusTutorial);
     }
 }

@@ -139,11 +139,12 @@ public class Building : MonoBehaviour
     }
 
     /// <summary>
-    /// Whether the building has done all it has to do on the map.
+    /// Whether the building has done all it has to do on the map; a kind with nothing it must do
+    /// (a gift, a mine) is done.
     /// </summary>
     public virtual bool IsBuildingScenarioDone()
     {
-        return false;
+        return true;
     }
 
     public virtual DialogCloudInfo GetMessageForCloud()

@@ -70,6 +70,8 @@ public static class GameStart
 
         AddSettingsPage(ui, help);
         AddChangeGameModePage(ui);
+        AddBonusPage(ui);
+        AddUpgradeMinePage(ui);
         AddBuyCoinsPage(ui);
         Transform question = AddPage(ui, "CutSceneTurnOffConfirmation").transform;
         AddLabel(question, "Question", "tutorial_off_question");
@@ -106,6 +108,40 @@ public static class GameStart
         tutorials.LevTutorButton = tutorials.gameObject.AddComponent<Button>();
         AddButton(page, "Help").onClick.AddListener(help.StartHelpSequenceShow);
         AddBackButton(page);
+    }
+
+    /// <summary>
+    /// The bonus building's gift popup: the gift, and Claim.
+    /// </summary>
+    static void AddBonusPage(Transform ui)
+    {
+        GameObject page = AddPage(ui, "win_Getting_Bonus");
+        BonusPresentPopup popup = page.AddComponent<BonusPresentPopup>();
+        AddChild(page.transform, "TitleText").AddComponent<TextMeshProUGUI>();
+        Transform award = AddChild(page.transform, "AwardItem").transform;
+        AddChild(award, "Icon").AddComponent<Image>();
+        AddChild(award, "Count").AddComponent<TextMeshProUGUI>();
+        AddButton(page.transform, "Claim").onClick.AddListener(popup.Purchase);
+    }
+
+    /// <summary>
+    /// A mine's upgrade popup: the mine's picture for its level, the counts before and after, the
+    /// price, and Upgrade.
+    /// </summary>
+    static void AddUpgradeMinePage(Transform ui)
+    {
+        GameObject page = AddPage(ui, "UpgradeMine");
+        UpgradeMinePopup popup = page.AddComponent<UpgradeMinePopup>();
+        foreach (BuildingResourceType resource in System.Enum.GetValues(typeof(BuildingResourceType)))
+        {
+            Transform pictures = AddChild(AddChild(page.transform, "Upgrade" + resource).transform, "Building").transform;
+            for (int level = 1; level <= 3; level++)
+                AddChild(pictures, "Level" + level);
+        }
+        foreach (string label in new[] { "CountFromLabel", "CountToLabel", "PriceLabel" })
+            AddChild(page.transform, label).AddComponent<TextMeshProUGUI>();
+        AddButton(page.transform, "Upgrade").onClick.AddListener(popup.UpgradeMine);
+        AddBackButton(page.transform);
     }
 
     static void AddChangeGameModePage(Transform ui)
@@ -375,24 +411,46 @@ public static class GameStart
     }
 
     /// <summary>
-    /// A building that opens levels, as Resources/Buildings gives it.
+    /// A building as Resources/Buildings gives it: one that opens levels, a bonus gift or a mine.
     /// </summary>
     static void AddBuilding(Transform map, BuildingData data)
     {
         GameObject buildingObject = AddChild(map, data.name);
         buildingObject.transform.localPosition = new Vector3(data.x, data.y, 0f);
         buildingObject.AddComponent<BoxCollider2D>();
-        OpenLevelBuilding building = buildingObject.AddComponent<OpenLevelBuilding>();
+        Building building;
+        if (data.kind == "Bonus")
+        {
+            BonusBuilding bonus = buildingObject.AddComponent<BonusBuilding>();
+            bonus.itemID = data.reward;
+            bonus.itemCount = data.rewardCount;
+            building = bonus;
+        }
+        else if (data.kind == "Mine")
+        {
+            MineBuilding mine = buildingObject.AddComponent<MineBuilding>();
+            mine.Prices = data.prices;
+            mine.ItemCounts = data.itemCounts;
+            building = mine;
+        }
+        else
+        {
+            OpenLevelBuilding openLevels = buildingObject.AddComponent<OpenLevelBuilding>();
+            openLevels.OpenLevelsTo = data.openLevelsTo;
+            openLevels.RewardLevels = new string[0];
+            openLevels.RequirementBuildings = new string[0];
+            openLevels.TurnOffColliderWhenState = new string[0];
+            openLevels.CloudMessage_OneLevel.key = "building_one_level";
+            openLevels.CloudMessage_Levels.key = "building_levels";
+            building = openLevels;
+        }
         building.LevelToVisible.Number = data.visible;
         building.LevelToActivate.Number = data.activate;
-        building.OpenLevelsTo = data.openLevelsTo;
-        building.RewardLevels = new string[0];
-        building.RequirementBuildings = new string[0];
-        building.TurnOffColliderWhenState = new string[0];
-        building.PriceItems = new[] { new InventoryPrefabItemInfo { ItemID = "seed", Count = data.price } };
+        if (data.price > 0)
+            building.PriceItems = new[] { new InventoryPrefabItemInfo { ItemID = "seed", Count = data.price } };
+        if (data.reward != null)
+            building.RewardItems = new[] { new InventoryPrefabItemInfo { ItemID = data.reward, Count = data.rewardCount } };
         building.PopupTitle.key = data.title;
-        building.CloudMessage_OneLevel.key = "building_one_level";
-        building.CloudMessage_Levels.key = "building_levels";
         building.CloudMessage_Unavailable.key = "building_unavailable";
         building.BuildingPrefab = EngineHost.CreatePrefab(data.name + "Visual");
         building.BuildingPrefab.AddComponent<Animator>();
@@ -401,7 +459,12 @@ public static class GameStart
     class BuildingData
     {
         public int world;
+        public string kind;
         public string name;
+        public string reward;
+        public int rewardCount;
+        public int[] prices;
+        public int[] itemCounts;
         public float x;
         public float y;
         public int visible;

@@ -1,5 +1,5 @@
 /*
- * A mine on the map, once purchased, can be upgraded: each upgrade level costs Prices[level] coins
+ * A mine on the map, once purchased, can be upgraded from its popup: each upgrade level costs Prices[level] coins
  * and makes the mine give ItemCounts[level] of its resource.
  */
 using UnityEngine;
@@ -16,6 +16,17 @@ public class MineBuilding : Building
         {
             return Mathf.Max(1, ProfileAssistant.main.local_profile.buildings[gameObject.name].UpgradeLevel);
         }
+    }
+
+    /// <summary>
+    /// A purchased mine opens its upgrade popup.
+    /// </summary>
+    public override void OnClick()
+    {
+        if (State != (int)BuildingState.Purchased)
+            return;
+        UIAssistant.main.ShowPage("UpgradeMine", false, true);
+        FindObjectOfType<UpgradeMinePopup>().SetBuilding(this);
     }
 
     /// <summary>

@@ -48,10 +48,10 @@ public class UIAssistant : MonoBehaviour
     }
 
     /// <summary>
-    /// Hides the current page and shows the named one; addToHistory false shows it without
-    /// remembering it, so going back skips it.
+    /// Shows the named page and remembers it; the current page is hidden unless the new one shows
+    /// over it (a popup).
     /// </summary>
-    public void ShowPage(string pageName, bool immediately = false, bool addToHistory = true)
+    public void ShowPage(string pageName, bool immediately = false, bool overCurrent = false)
     {
         CPanel page = GetCPanelByName(pageName);
         if (page == null)
@@ -59,26 +59,29 @@ public class UIAssistant : MonoBehaviour
             Debug.LogError("No page " + pageName);
             return;
         }
-        if (currentPage != null && currentPage != pageName)
+        if (currentPage != null && currentPage != pageName && !overCurrent)
             SetPanelVisible(currentPage, false);
-        if (addToHistory)
-            pageHistory.Add(pageName);
+        pageHistory.Add(pageName);
         currentPage = pageName;
         page.SetVisible(true);
     }
 
+    /// <summary>
+    /// Hides the current page and shows the one shown before it.
+    /// </summary>
     public void ShowPreviousPage()
     {
-        if (pageHistory.Count > 0 && pageHistory[pageHistory.Count - 1] == currentPage)
-            pageHistory.RemoveAt(pageHistory.Count - 1);
-        if (pageHistory.Count == 0)
+        if (pageHistory.Count < 2)
             return;
-        ShowPage(pageHistory[pageHistory.Count - 1], false, false);
+        SetPanelVisible(currentPage, false);
+        pageHistory.RemoveAt(pageHistory.Count - 1);
+        currentPage = pageHistory[pageHistory.Count - 1];
+        SetPanelVisible(currentPage, true);
     }
 
-    public void ShowPageWithAnimControlDelay(string pageName, bool immediately = false, bool addToHistory = true)
+    public void ShowPageWithAnimControlDelay(string pageName, bool immediately = false, bool overCurrent = false)
     {
-        StartCoroutine(AfterPageAnimations(() => ShowPage(pageName, immediately, addToHistory)));
+        StartCoroutine(AfterPageAnimations(() => ShowPage(pageName, immediately, overCurrent)));
     }
 
     public void ShowPrevPageWithAnimControlDelay()

@@ -54,4 +54,36 @@ public class BuildingTests
         Assert.Contains("Coins [TextMeshProUGUI, ItemCounter, CounterIncrementer] \"50\"", bought);
         Assert.True(ZXInteraction.IsEnabled);
     }
+
+    const string GiftAndMineReady = "{\"Profile_UserID\": \"\", \"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":1},\\\"2\\\":{\\\"Stage\\\":1}}\", " +
+        "\"Profile_CurrentLevel\": \"{\\\"0\\\":3}\", \"Profile_OpenLevel\": \"{\\\"0\\\":3}\", \"Profile_Inventory\": \"[{},{\\\"seed\\\":120,\\\"life\\\":2}]\", " +
+        "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":4},\\\"Chest\\\":{\\\"State\\\":1},\\\"Sawmill\\\":{\\\"State\\\":3,\\\"UpgradeLevel\\\":1}}}\"}";
+
+    [Fact]
+    public void ClaimingTheBonusGiftAddsItOnceAndMarksItDone()
+    {
+        GameRun run = StartWith(GiftAndMineReady);
+        Assert.Contains("Icon [Image] <life>", run.Do("wait 3", "touch 1 2", "wait 2", "tree Game/UI/win_Getting_Bonus"));
+
+        string claimed = run.Do("click Game/UI/win_Getting_Bonus/Claim", "wait 1", "tree Game/UI/LevelListUI/Lives", "prefs Profile_BuildingsInfo");
+        Assert.Contains("Lives [TextMeshProUGUI, ItemCounter] \"3\"", claimed);
+        Assert.Contains("\"Chest\":{\"State\":" + (int)BonusBuilding.BonusState.Done, claimed);
+    }
+
+    [Fact]
+    public void UpgradingAMineRaisesItsLevelOrAsksForTheMissingCoins()
+    {
+        GameRun run = StartWith(GiftAndMineReady);
+        string popup = run.Do("wait 3", "touch 5 3", "wait 1", "tree Game/UI/UpgradeMine");
+        Assert.Contains("CountToLabel [TextMeshProUGUI] \"10\"", popup);
+        Assert.Contains("PriceLabel [TextMeshProUGUI] \"100\"", popup);
+
+        string upgraded = run.Do("click Game/UI/UpgradeMine/Upgrade", "wait 1", "tree Game/UI/LevelListUI/Coins", "prefs Profile_BuildingsInfo");
+        Assert.Contains("\"20\"", upgraded);
+        Assert.Contains("\"Sawmill\":{\"State\":3,\"UpgradeLevel\":2", upgraded);
+
+        string shortOfCoins = run.Do("touch 5 3", "wait 1", "click Game/UI/UpgradeMine/Upgrade", "wait 1", "tree Game/UI/win_BuyCoins/YouNeed");
+        Assert.Contains("YouNeed [TextMeshProUGUI, GoldEnoughCounter] \"230\"", shortOfCoins);
+        GoldEnoughCounter.Price = 0;
+    }
 }
