@@ -411,7 +411,8 @@ public static class GameStart
     }
 
     /// <summary>
-    /// A building as Resources/Buildings gives it: one that opens levels, a bonus gift or a mine.
+    /// A building as Resources/Buildings gives it: one that opens levels, a quest, a bonus gift or a
+    /// mine.
     /// </summary>
     static void AddBuilding(Transform map, BuildingData data)
     {
@@ -425,6 +426,13 @@ public static class GameStart
             bonus.itemID = data.reward;
             bonus.itemCount = data.rewardCount;
             building = bonus;
+        }
+        else if (data.kind == "Quest")
+        {
+            QuestBuilding quest = buildingObject.AddComponent<QuestBuilding>();
+            quest.OpenLevelsTo = data.openLevelsTo;
+            quest.RewardLevels = new string[0];
+            building = quest;
         }
         else if (data.kind == "Mine")
         {

@@ -86,4 +86,18 @@ public class BuildingTests
         Assert.Contains("YouNeed [TextMeshProUGUI, GoldEnoughCounter] \"230\"", shortOfCoins);
         GoldEnoughCounter.Price = 0;
     }
+
+    [Fact]
+    public void ACompletedQuestCompletesItsBuildingAndOpensItsLevels()
+    {
+        GameRun run = StartWith("{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":3}\", \"Profile_OpenLevel\": \"{\\\"0\\\":3}\", " +
+            "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":4},\\\"OldTree\\\":{\\\"Completed\\\":true}}}\"}");
+        run.Do("wait 2");
+        LevelMap.main.CheckStateForAllBuildings();
+        string done = run.Do("wait 4", "prefs Profile_BuildingsInfo", "prefs Profile_OpenLevel", "prefs Profile_CurrentLevel");
+
+        Assert.Contains("\"OldTree\":{\"State\":" + (int)BuildingState.InProgress, done);
+        Assert.Contains("Profile_OpenLevel = {\"0\":4}", done);
+        Assert.Contains("Profile_CurrentLevel = {\"0\":4}", done);
+    }
 }
