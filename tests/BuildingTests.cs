@@ -1,16 +1,8 @@
-using System.IO;
 using Xunit;
 
 public class BuildingTests
 {
     const string Mill = "Game/UI/LevelList/Map1(Clone)/Mill";
-
-    static GameRun StartWith(string prefs)
-    {
-        string file = Path.GetTempFileName();
-        File.WriteAllText(file, prefs);
-        return new GameRun(file);
-    }
 
     static string LevelOnePassedWithCoins(int coins)
     {
@@ -30,7 +22,7 @@ public class BuildingTests
     [Fact]
     public void APassedLevelMakesTheBuildingBuyableWithASignForThePlayersCoins()
     {
-        GameRun run = StartWith(LevelOnePassedWithCoins(50));
+        GameRun run = GameRun.WithPrefs(LevelOnePassedWithCoins(50));
         string map = run.Do("wait 3", "tree " + Mill, "prefs Profile_BuildingsInfo");
         Assert.Contains("SignImage [SpriteRenderer] <SignRed>", map);
         Assert.Contains("\"Mill\":{\"State\":" + (int)BuildingState.CanPurchase, map);
@@ -42,7 +34,7 @@ public class BuildingTests
     [Fact]
     public void BuyingABuildingPaysAndOpensItsLevels()
     {
-        GameRun run = StartWith(LevelOnePassedWithCoins(150));
+        GameRun run = GameRun.WithPrefs(LevelOnePassedWithCoins(150));
         Assert.Contains("SignImage [SpriteRenderer] <SignGreen>", run.Do("wait 3", "tree " + Mill));
 
         string bought = run.Do("touch 3 -2", "wait 1", "tree Game/UI/BuyBuilding", "click Game/UI/BuyBuilding/BuyBuildings/Buy", "wait 5",
@@ -62,7 +54,7 @@ public class BuildingTests
     [Fact]
     public void ClaimingTheBonusGiftAddsItOnceAndMarksItDone()
     {
-        GameRun run = StartWith(GiftAndMineReady);
+        GameRun run = GameRun.WithPrefs(GiftAndMineReady);
         Assert.Contains("Icon [Image] <life>", run.Do("wait 3", "touch 1 2", "wait 2", "tree Game/UI/win_Getting_Bonus"));
 
         string claimed = run.Do("click Game/UI/win_Getting_Bonus/Claim", "wait 1", "tree Game/UI/LevelListUI/Lives", "prefs Profile_BuildingsInfo");
@@ -73,7 +65,7 @@ public class BuildingTests
     [Fact]
     public void UpgradingAMineRaisesItsLevelOrAsksForTheMissingCoins()
     {
-        GameRun run = StartWith(GiftAndMineReady);
+        GameRun run = GameRun.WithPrefs(GiftAndMineReady);
         string popup = run.Do("wait 3", "touch 5 3", "wait 1", "tree Game/UI/UpgradeMine");
         Assert.Contains("CountToLabel [TextMeshProUGUI] \"10\"", popup);
         Assert.Contains("PriceLabel [TextMeshProUGUI] \"100\"", popup);
@@ -90,7 +82,7 @@ public class BuildingTests
     [Fact]
     public void ACompletedQuestCompletesItsBuildingAndOpensItsLevels()
     {
-        GameRun run = StartWith("{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":3}\", \"Profile_OpenLevel\": \"{\\\"0\\\":3}\", " +
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":3}\", \"Profile_OpenLevel\": \"{\\\"0\\\":3}\", " +
             "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":4},\\\"OldTree\\\":{\\\"Completed\\\":true}}}\"}");
         run.Do("wait 2");
         LevelMap.main.CheckStateForAllBuildings();

@@ -20,6 +20,16 @@ public class GameRun
     }
 
     /// <summary>
+    /// A start whose saved PlayerPrefs are the JSON given.
+    /// </summary>
+    public static GameRun WithPrefs(string json)
+    {
+        string file = Path.GetTempFileName();
+        File.WriteAllText(file, json);
+        return new GameRun(file);
+    }
+
+    /// <summary>
     /// Runs the commands; gives what they and the game printed.
     /// </summary>
     public string Do(params string[] commands)

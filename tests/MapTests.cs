@@ -1,22 +1,14 @@
 using System.Collections.Generic;
-using System.IO;
 using Xunit;
 
 public class MapTests
 {
     const string Map = "Game/UI/LevelList/Map1(Clone)/";
 
-    static GameRun StartWith(string prefs)
-    {
-        string file = Path.GetTempFileName();
-        File.WriteAllText(file, prefs);
-        return new GameRun(file);
-    }
-
     [Fact]
     public void MapShowsLevelStatesFromTheProfile()
     {
-        GameRun run = StartWith("{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":3}\", \"Profile_OpenLevel\": \"{\\\"0\\\":4}\", " +
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":3}\", \"Profile_OpenLevel\": \"{\\\"0\\\":4}\", " +
             "\"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":3},\\\"2\\\":{\\\"Stage\\\":1}}\"}");
         string map = run.Do("wait 2", "tree " + Map.TrimEnd('/'));
 
@@ -106,7 +98,7 @@ public class MapTests
     [Fact]
     public void FinishingTheGameClaimsTheAwardsAndOpensTheNextWorld()
     {
-        GameRun run = StartWith(AllWorldOneLevelsPassed);
+        GameRun run = GameRun.WithPrefs(AllWorldOneLevelsPassed);
         run.Do("wait 2");
         GameFinishChecker.CheckGameCompletion();
         Assert.Contains("Count [TextMeshProUGUI] \"500\"", run.Do("wait 0.2", "tree Game/UI/GameFinish"));

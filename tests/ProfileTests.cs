@@ -34,10 +34,7 @@ public class ProfileTests
     [Fact]
     public void MissingOrEmptyKeysStartFromDefaults()
     {
-        string file = Path.GetTempFileName();
-        File.WriteAllText(file, "{\"Profile_CurrentLevel\": \"\", \"Profile_LastSave\": \"\", \"Profile_Inventory\": \"\", \"Profile_Worlds\": \"\"}");
-
-        GameRun run = new GameRun(file);
+        GameRun run = GameRun.WithPrefs("{\"Profile_CurrentLevel\": \"\", \"Profile_LastSave\": \"\", \"Profile_Inventory\": \"\", \"Profile_Worlds\": \"\"}");
         string output = run.Do("tree Game/UI/LevelListUI", "prefs Profile_CurrentLevel", "prefs Profile_CurrentMap");
 
         Assert.DoesNotContain("Error", output);

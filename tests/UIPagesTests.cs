@@ -1,4 +1,3 @@
-using System.IO;
 using Xunit;
 
 public class UIPagesTests
@@ -88,9 +87,7 @@ public class UIPagesTests
     [Fact]
     public void BuyCoinsOffersThePacksClosestToTheShortfallAndBillingDoesNotPay()
     {
-        string file = Path.GetTempFileName();
-        File.WriteAllText(file, "{\"Profile_UserID\": \"\", \"Profile_Inventory\": \"[{},{\\\"seed\\\":50}]\"}");
-        GameRun run = new GameRun(file);
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_Inventory\": \"[{},{\\\"seed\\\":50}]\"}");
         GoldEnoughCounter.Price = 250;
 
         string page = run.Do("click Game/UI/LevelListUI/BuyCoins", "tree Game/UI/win_BuyCoins");
