@@ -92,4 +92,18 @@ public class BuildingTests
         Assert.Contains("Profile_OpenLevel = {\"0\":4}", done);
         Assert.Contains("Profile_CurrentLevel = {\"0\":4}", done);
     }
+
+    [Fact]
+    public void AHintCloudShowsItsPagesInTurnATapSkipsAndItClosesAtTheEnd()
+    {
+        GameRun run = new GameRun();
+        run.Do("wait 0.1");
+        DialogCloud cloud = DialogCloudAssistant.main.GetDialog(DialogCloudDirection.SmallRight,
+            new System.Collections.Generic.List<DialogCloudInfo> { new DialogCloudInfo { Message = "one" }, new DialogCloudInfo { Message = "two" } });
+        cloud.ShowDialog();
+
+        Assert.Contains("Text [TextMeshProUGUI] \"one\"", run.Do("wait 0.2", "tree Game/DialogCloudSmallRight"));
+        Assert.Contains("Text [TextMeshProUGUI] \"two\"", run.Do("key Escape", "wait 0.2", "tree Game/DialogCloudSmallRight"));
+        Assert.Contains("not found: Game/DialogCloudSmallRight", run.Do("wait 2", "tree Game/DialogCloudSmallRight"));
+    }
 }
