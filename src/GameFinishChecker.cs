@@ -11,7 +11,7 @@ public static class GameFinishChecker
     public static void CheckGameCompletion()
     {
         UserProfile profile = ProfileAssistant.main.local_profile;
-        if (profile.worlds[profile.CurrentMap].State == MapCardState.Done || !LevelMap.main.mapBuildings.All(x => x.IsBuildingScenarioDone()))
+        if (profile.worlds[profile.CurrentMap].State == MapCardState.Done || !LevelMap.main.mapBuildings.All(IsDone))
             return;
         if (Level.GetCurrentWorldLevels().Values.SelectMany(x => x).Any(x => profile.levels[x.level].Stage == Stage.Idle))
             return;
@@ -19,6 +19,14 @@ public static class GameFinishChecker
         profile.GameCompleted = true;
         ProfileAssistant.main.SaveUserInventory();
         UIAssistant.main.ShowPageWithAnimControlDelay("GameFinish");
+    }
+
+    /// <summary>
+    /// The air station's part is to be bought; every other building says when it is done.
+    /// </summary>
+    static bool IsDone(Building building)
+    {
+        return building is AirStation ? building.State == (int)BuildingState.Purchased : building.IsBuildingScenarioDone();
     }
 
     /// <summary>

@@ -71,6 +71,7 @@ public static class GameStart
         AddSettingsPage(ui, help);
         AddChangeGameModePage(ui);
         AddBonusPage(ui);
+        AddBackButton(AddPage(ui, "Award_AirStation").transform);
         AddUpgradeMinePage(ui);
         AddBuyCoinsPage(ui);
         Transform question = AddPage(ui, "CutSceneTurnOffConfirmation").transform;
@@ -411,8 +412,8 @@ public static class GameStart
     }
 
     /// <summary>
-    /// A building as Resources/Buildings gives it: one that opens levels, a quest, a bonus gift or a
-    /// mine.
+    /// A building as Resources/Buildings gives it: one that opens levels (or the air station), a
+    /// quest, a bonus gift or a mine.
     /// </summary>
     static void AddBuilding(Transform map, BuildingData data)
     {
@@ -443,7 +444,7 @@ public static class GameStart
         }
         else
         {
-            OpenLevelBuilding openLevels = buildingObject.AddComponent<OpenLevelBuilding>();
+            OpenLevelBuilding openLevels = data.kind == "AirStation" ? buildingObject.AddComponent<AirStation>() : buildingObject.AddComponent<OpenLevelBuilding>();
             openLevels.OpenLevelsTo = data.openLevelsTo;
             openLevels.RewardLevels = new string[0];
             openLevels.RequirementBuildings = new string[0];

@@ -106,4 +106,18 @@ public class BuildingTests
         Assert.Contains("Text [TextMeshProUGUI] \"two\"", run.Do("key Escape", "wait 0.2", "tree Game/DialogCloudSmallRight"));
         Assert.Contains("not found: Game/DialogCloudSmallRight", run.Do("wait 2", "tree Game/DialogCloudSmallRight"));
     }
+
+    [Fact]
+    public void BuyingTheAirStationSetsFirstTravellingAndShowsItsAward()
+    {
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":4}\", \"Profile_OpenLevel\": \"{\\\"0\\\":4}\", " +
+            "\"Profile_LevelsInfo\": \"{\\\"4\\\":{\\\"Stage\\\":1}}\", \"Profile_Inventory\": \"[{},{\\\"seed\\\":250}]\"}");
+        string bought = run.Do("wait 4", "touch 9 2", "wait 1", "click Game/UI/BuyBuilding/BuyBuildings/Buy", "wait 4", "tree Game/UI/Award_AirStation",
+            "prefs Profile_FirstTraveling", "prefs Profile_BuildingsInfo");
+        Assert.Contains("Award_AirStation [CPanel]", bought);
+        Assert.Contains("Profile_FirstTraveling = 1", bought);
+        Assert.Contains("\"AirStation\":{\"State\":" + (int)BuildingState.Purchased, bought);
+
+        Assert.Contains("Map2 [Button, ButtonSound, SelectMapCard]", run.Do("click Game/UI/Award_AirStation/Back", "wait 2", "touch 9 2", "wait 1", "tree Game/UI/SelectMap"));
+    }
 }
