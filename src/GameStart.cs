@@ -27,8 +27,10 @@ public static class GameStart
         BerryStoreAssistant store = game.AddComponent<BerryStoreAssistant>();
         store.items.Add(new BerryStoreAssistant.ItemInfo { id = "seed", isGlobal = true });
         store.items.Add(new BerryStoreAssistant.ItemInfo { id = "life", isGlobal = true });
+        store.items.Add(new BerryStoreAssistant.ItemInfo { id = "voucher", isGlobal = true });
         game.AddComponent<ProfileAssistant>();
-        game.AddComponent<UIAssistant>().cursor = Resources.Load<Texture2D>("Cursor");
+        UIAssistant uiAssistant = game.AddComponent<UIAssistant>();
+        uiAssistant.cursor = Resources.Load<Texture2D>("Cursor");
         game.AddComponent<AudioAssistant>();
         game.AddComponent<LocalizationAssistant>();
         AddContent(game.AddComponent<ContentAssistant>());
@@ -60,6 +62,7 @@ public static class GameStart
         GameObject coins = AddChild(hud, "Coins");
         coins.AddComponent<ItemCounter>().itemID = "seed";
         coins.AddComponent<CounterIncrementer>().Label = coins.GetComponent<TextMeshProUGUI>();
+        AddFlyerTarget(coins, IconFlyer.FlyerType.Gold);
         AddChild(hud, "Lives").AddComponent<ItemCounter>().itemID = "life";
         AddButton(hud, "BuyCoins").onClick.AddListener(() => UIAssistant.main.ShowPage("win_BuyCoins", false, true));
         AddButton(hud, "Settings").onClick.AddListener(() => UIAssistant.main.ShowPage("Settings"));
@@ -72,6 +75,13 @@ public static class GameStart
         AddChangeGameModePage(ui);
         AddBonusPage(ui);
         AddBackButton(AddPage(ui, "Award_AirStation").transform);
+        GameObject vouchers = AddChild(AddPage(ui, "LevelListUIVouchers").transform, "Vouchers");
+        UIAssistant.Page vouchersPage = new UIAssistant.Page { name = "LevelListUIVouchers" };
+        vouchersPage.panels.AddRange(new[] { "LevelList", "LevelListUIVouchers" });
+        uiAssistant.pages.Add(vouchersPage);
+        vouchers.AddComponent<ItemCounter>().itemID = "voucher";
+        vouchers.AddComponent<CounterIncrementer>().Label = vouchers.GetComponent<TextMeshProUGUI>();
+        AddFlyerTarget(vouchers, IconFlyer.FlyerType.Voucher);
         AddUpgradeMinePage(ui);
         AddBuyCoinsPage(ui);
         Transform question = AddPage(ui, "CutSceneTurnOffConfirmation").transform;
@@ -109,6 +119,18 @@ public static class GameStart
         tutorials.LevTutorButton = tutorials.gameObject.AddComponent<Button>();
         AddButton(page, "Help").onClick.AddListener(help.StartHelpSequenceShow);
         AddBackButton(page);
+    }
+
+    /// <summary>
+    /// A counter that flying icons of its kind go to.
+    /// </summary>
+    static void AddFlyerTarget(GameObject counter, IconFlyer.FlyerType type)
+    {
+        counter.tag = "FlyerTarget";
+        FlyerTarget target = counter.AddComponent<FlyerTarget>();
+        target.flyerType = type;
+        target.Label = counter;
+        target.Icon = counter;
     }
 
     /// <summary>
@@ -291,6 +313,13 @@ public static class GameStart
         AddChild(award.transform, "Icon").AddComponent<Image>();
         AddChild(award.transform, "Count").AddComponent<TextMeshProUGUI>();
         content.cItems.Add(award);
+
+        foreach (var flyer in IconFlyer.FlayerNames.GroupBy(x => x.Value))
+        {
+            IconUIFlyer icon = EngineHost.CreatePrefab(flyer.Key).AddComponent<IconUIFlyer>();
+            icon.flyerType = IconFlyer.GetFlyerType(flyer.First().Key);
+            content.cItems.Add(icon.gameObject);
+        }
 
         Animator sign = EngineHost.CreatePrefab("Sign").AddComponent<Animator>();
         SignSprite signSprite = sign.gameObject.AddComponent<SignSprite>();

@@ -1,6 +1,7 @@
 /*
- * Shows the UI's pages (CPanel) by name, one at a time, and remembers the pages shown so that
- * ShowPreviousPage can go back. Also applies the settings that the UI itself keeps: relax mode,
+ * Shows the UI's pages by name, one at a time, and remembers the pages shown so that
+ * ShowPreviousPage can go back. A page is the panel (CPanel) of its name, or the panels that pages
+ * lists for it; showing a page hides the other pages' panels, unless it shows over them (a popup). Also applies the settings that the UI itself keeps: relax mode,
  * level tutorials and the cursor.
  */
 using System.Collections;
@@ -18,9 +19,18 @@ public class UIAssistant : MonoBehaviour
     public static event System.Action onScreenResize;
 
     public List<CPanel> panels = new List<CPanel>();
+    public List<Page> pages = new List<Page>();
     public Texture2D cursor;
 
+    [System.Serializable]
+    public class Page
+    {
+        public string name;
+        public List<string> panels = new List<string>();
+    }
+
     List<string> pageHistory = new List<string>();
+    List<string> shownPanels = new List<string>();
     string currentPage;
     Vector2 screenSize;
 
@@ -48,22 +58,18 @@ public class UIAssistant : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the named page and remembers it; the current page is hidden unless the new one shows
-    /// over it (a popup).
+    /// Shows the named page and remembers it; the panels of the page shown before are hidden
+    /// unless the new one shows over them.
     /// </summary>
     public void ShowPage(string pageName, bool immediately = false, bool overCurrent = false)
     {
-        CPanel page = GetCPanelByName(pageName);
-        if (page == null)
+        if (GetCPanelByName(pageName) == null && pages.Find(x => x.name == pageName) == null)
         {
             Debug.LogError("No page " + pageName);
             return;
         }
-        if (currentPage != null && currentPage != pageName && !overCurrent)
-            SetPanelVisible(currentPage, false);
         pageHistory.Add(pageName);
-        currentPage = pageName;
-        page.SetVisible(true);
+        ShowPanelsOf(pageName, overCurrent);
     }
 
     /// <summary>
@@ -73,10 +79,27 @@ public class UIAssistant : MonoBehaviour
     {
         if (pageHistory.Count < 2)
             return;
-        SetPanelVisible(currentPage, false);
         pageHistory.RemoveAt(pageHistory.Count - 1);
-        currentPage = pageHistory[pageHistory.Count - 1];
-        SetPanelVisible(currentPage, true);
+        ShowPanelsOf(pageHistory[pageHistory.Count - 1], false);
+    }
+
+    void ShowPanelsOf(string pageName, bool overCurrent)
+    {
+        Page page = pages.Find(x => x.name == pageName);
+        List<string> pagePanels = page != null ? page.panels : new List<string> { pageName };
+        if (!overCurrent)
+            foreach (string shown in shownPanels.Except(pagePanels).ToList())
+            {
+                SetPanelVisible(shown, false);
+                shownPanels.Remove(shown);
+            }
+        foreach (string panel in pagePanels)
+        {
+            SetPanelVisible(panel, true);
+            if (!shownPanels.Contains(panel))
+                shownPanels.Add(panel);
+        }
+        currentPage = pageName;
     }
 
     public void ShowPageWithAnimControlDelay(string pageName, bool immediately = false, bool overCurrent = false)
@@ -118,7 +141,7 @@ public class UIAssistant : MonoBehaviour
     }
 
     /// <summary>
-    /// The current page as the pages the game starts on name it.
+    /// The current page as the pages the game starts on name it; setting it shows that page.
     /// </summary>
     public PagesEnum CurrentPageId
     {
@@ -128,7 +151,7 @@ public class UIAssistant : MonoBehaviour
         }
         set
         {
-            currentPage = value.ToString();
+            ShowPanelsOf(value.ToString(), false);
         }
     }
 

@@ -37,13 +37,16 @@ public class BuildingTests
         GameRun run = GameRun.WithPrefs(LevelOnePassedWithCoins(150));
         Assert.Contains("SignImage [SpriteRenderer] <SignGreen>", run.Do("wait 3", "tree " + Mill));
 
-        string bought = run.Do("touch 3 -2", "wait 1", "tree Game/UI/BuyBuilding", "click Game/UI/BuyBuilding/BuyBuildings/Buy", "wait 5",
-            "prefs Profile_BuildingsInfo", "prefs Profile_OpenLevel", "prefs Profile_CurrentLevel", "tree Game/UI/LevelListUI/Coins");
+        string bought = run.Do("touch 3 -2", "wait 1", "tree Game/UI/BuyBuilding", "click Game/UI/BuyBuilding/BuyBuildings/Buy", "wait 2",
+            "wait 4", "prefs Profile_BuildingsInfo", "prefs Profile_OpenLevel", "prefs Profile_CurrentLevel", "tree Game/UI/LevelListUI/Coins",
+            "prefs Profile_Inventory", "tree Game/UI/LevelList");
         Assert.Contains("TitleText [TextMeshProUGUI] \"Mill\"", bought);
         Assert.Contains("\"Mill\":{\"State\":" + (int)BuildingState.Active, bought);
         Assert.Contains("Profile_OpenLevel = {\"0\":3,\"3\":1}", bought);
         Assert.Contains("Profile_CurrentLevel = {\"0\":2}", bought);
-        Assert.Contains("Coins [TextMeshProUGUI, ItemCounter, CounterIncrementer] \"50\"", bought);
+        Assert.Contains("Coins [TextMeshProUGUI, ItemCounter, CounterIncrementer, FlyerTarget] \"50\"", bought);
+        Assert.Contains("Profile_Inventory = [{},{\"seed\":50,\"voucher\":2}]", bought);
+        Assert.Contains("Map1(Clone) [LevelMap", bought);
         Assert.True(ZXInteraction.IsEnabled);
     }
 

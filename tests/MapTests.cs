@@ -106,7 +106,7 @@ public class MapTests
         string worlds = run.Do("click Game/UI/GameFinish/Claim", "wait 0.5", "tree Game/UI/SelectMap/Maps", "tree Game/UI/LevelListUI/Coins").Replace("\r", "");
         Assert.Contains("Map1 [Button, ButtonSound, SelectMapCard]\n    Done\n", worlds);
         Assert.Contains("Map2 [Button, ButtonSound, SelectMapCard]\n    Unlocked\n", worlds);
-        Assert.Contains("Coins [TextMeshProUGUI, ItemCounter, CounterIncrementer] \"500\"", worlds);
+        Assert.Contains("Coins [TextMeshProUGUI, ItemCounter, CounterIncrementer, FlyerTarget] \"500\"", worlds);
     }
 
     [Fact]

@@ -11,7 +11,7 @@ public class ProfileTests
 
         Assert.Contains("Game [ProjectParameters, GameVariant, BerryStoreAssistant, ProfileAssistant, UIAssistant, AudioAssistant, LocalizationAssistant", tree);
         Assert.Contains("    LevelList [CPanel, LevelList]\n      Map1(Clone) [LevelMap", tree.Replace("\r", ""));
-        Assert.Contains("      Coins [TextMeshProUGUI, ItemCounter, CounterIncrementer] \"0\"", tree);
+        Assert.Contains("      Coins [TextMeshProUGUI, ItemCounter, CounterIncrementer, FlyerTarget] \"0\"", tree);
         Assert.Contains("      Lives [TextMeshProUGUI, ItemCounter] \"0\"", tree);
     }
 
@@ -27,7 +27,7 @@ public class ProfileTests
         File.WriteAllText(first.PrefsFile, prefs.ToString());
 
         string tree = new GameRun(first.PrefsFile).Do("tree Game/UI/LevelListUI");
-        Assert.Contains("Coins [TextMeshProUGUI, ItemCounter, CounterIncrementer] \"250\"", tree);
+        Assert.Contains("Coins [TextMeshProUGUI, ItemCounter, CounterIncrementer, FlyerTarget] \"250\"", tree);
         Assert.Contains("Lives [TextMeshProUGUI, ItemCounter] \"4\"", tree);
     }
 
@@ -38,7 +38,7 @@ public class ProfileTests
         string output = run.Do("tree Game/UI/LevelListUI", "prefs Profile_CurrentLevel", "prefs Profile_CurrentMap");
 
         Assert.DoesNotContain("Error", output);
-        Assert.Contains("Coins [TextMeshProUGUI, ItemCounter, CounterIncrementer] \"0\"", output);
+        Assert.Contains("Coins [TextMeshProUGUI, ItemCounter, CounterIncrementer, FlyerTarget] \"0\"", output);
         Assert.Contains("Profile_CurrentLevel = {\"0\":1}", output);
         Assert.Contains("Profile_CurrentMap = 1", output);
     }
