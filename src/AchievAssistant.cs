@@ -489,10 +489,10 @@ public class AchievAssistant : MonoBehaviour
 		}
 
 
+		int altars = LevelMap.main.CurrentLocation.GetComponentsInChildren<AltarBuilding>().Count();
 		active_val = FullWorldAchievementsSet.Count( x => x.achievType == achievTypes.SecHelpAllCharacters && x.isActive );
-		if( active_val == 1 )
+		if( active_val == 1 && altars > 0 )
 		{
-			int altars = LevelMap.main.CurrentLocation.GetComponentsInChildren<AltarBuilding>().Count();
 			AchievBase.AchieveRequirements item = new AchievBase.AchieveRequirements()
 			{
 				globalType = globalType,

@@ -55,6 +55,7 @@ public static class GameStart
         AddSelectMapPage(ui, levelList);
         AddGameFinishPage(ui);
         AddBuyBuildingPage(ui);
+        AddAchievementsPage(ui, achievements);
         Transform hud = AddPage(ui, "LevelListUI").transform;
         hud.gameObject.SetActive(true);
         GameObject coins = AddChild(hud, "Coins");
@@ -287,6 +288,122 @@ public static class GameStart
         AddChild(AddChild(AddChild(purchaser.transform, "PriceContainer").transform, "Seed").transform, "Count").AddComponent<TextMeshProUGUI>();
         AddButton(purchaser.transform, "Buy").onClick.AddListener(purchaser.Purchase);
         AddBackButton(page.transform);
+    }
+
+    /// <summary>
+    /// The achievements: the requirements and cup rewards of Resources/Achievements, and the page
+    /// with its common tab (the Local achievements) and its world tab (the shown world's ones).
+    /// Claimed coins fly to the page's coin counter.
+    /// </summary>
+    static void AddAchievementsPage(Transform ui, AchievAssistant achievements)
+    {
+        AchievementsData data = JsonConvert.DeserializeObject<AchievementsData>(Resources.Load<TextAsset>("Achievements").text);
+        foreach (AchievBase.AchieveRequirements requirement in data.requirements)
+            requirement.CreateStringId();
+        achievements.achivRequirements = data.requirements;
+        achievements.localRewards = data.localRewards;
+
+        GameObject page = AddPage(ui, "Achievements");
+        AchievPageController controller = page.AddComponent<AchievPageController>();
+        controller.AchievCommonParamsObject = page;
+        page.AddComponent<AchievPageCommonParams>();
+        ToggleGroup tabs = AddChild(page.transform, "Tabs").AddComponent<ToggleGroup>();
+        controller.buttonsParent = tabs.gameObject;
+        AddTab(tabs, "CommonTab", NotificationCounterNames.AchievementsCommon, true).onValueChanged.AddListener(controller.AchievCommonButtonPressed);
+        AddTab(tabs, "WorldTab", NotificationCounterNames.AchievementsMap, false).onValueChanged.AddListener(controller.AchievMapButtonPressed);
+
+        AchievCommonTypeLogic common = AddTabPage(page.transform, "Common").AddComponent<AchievCommonTypeLogic>();
+        common.MaskHelper = common.transform.Find("MaskHelper").gameObject;
+        common.CellParent = common.transform.Find("Cells");
+        common.AchivCellPrefab = AddCommonCell();
+        AchievMapTypeLogic world = AddTabPage(page.transform, "World").AddComponent<AchievMapTypeLogic>();
+        world.MaskHelper = world.transform.Find("MaskHelper").gameObject;
+        world.cellParent = world.transform.Find("Cells");
+        world.SubAchivCellPrefab = AddWorldCell(data.worldReward);
+
+        GameObject coins = AddChild(page.transform, "Coins");
+        coins.tag = "FlyerTarget";
+        coins.AddComponent<ItemCounter>().itemID = "seed";
+        coins.AddComponent<CounterIncrementer>().Label = coins.GetComponent<TextMeshProUGUI>();
+        FlyerTarget target = coins.AddComponent<FlyerTarget>();
+        target.flyerType = IconFlyer.FlyerType.Gold;
+        target.Label = coins;
+        target.Icon = coins;
+        achievements.popUpCloseBtnLocal = AddBackButton(page.transform).GetComponent<Button>();
+
+        IconUIFlyer flyer = EngineHost.CreatePrefab("CoinsFlyer").AddComponent<IconUIFlyer>();
+        flyer.flyerType = IconFlyer.FlyerType.Gold;
+        ui.parent.GetComponent<ContentAssistant>().cItems.Add(flyer.gameObject);
+    }
+
+    static Toggle AddTab(ToggleGroup tabs, string name, NotificationCounterNames counter, bool on)
+    {
+        Toggle tab = AddToggle(tabs.transform, name);
+        tab.isOn = on;
+        tab.group = tabs;
+        WorldNotificationCounter badge = tab.gameObject.AddComponent<WorldNotificationCounter>();
+        badge.CounterNames = new[] { counter };
+        badge.Label = AddChild(tab.transform, "Badge").AddComponent<TextMeshProUGUI>();
+        tab.gameObject.AddComponent<WorldNotificationCounterChanger>().CounterName = counter;
+        return tab;
+    }
+
+    static GameObject AddTabPage(Transform page, string name)
+    {
+        GameObject tabPage = AddChild(page, name);
+        tabPage.AddComponent<Animator>();
+        AddChild(tabPage.transform, "MaskHelper").AddComponent<SpriteAlphaMaskHelper>();
+        AddChild(tabPage.transform, "Cells").AddComponent<GridLayoutGroup>();
+        return tabPage;
+    }
+
+    /// <summary>
+    /// A common achievement's cell: its cups (none, 1, 2, 3; the one to show is on), texts,
+    /// progress and the Claim button.
+    /// </summary>
+    static GameObject AddCommonCell()
+    {
+        GameObject prefab = EngineHost.CreatePrefab("AchievementCell");
+        prefab.AddComponent<RectTransform>();
+        AchieveCommonTypeCell cell = prefab.AddComponent<AchieveCommonTypeCell>();
+        cell.cupContainer = AddChild(prefab.transform, "Cups").transform;
+        for (int cup = 0; cup <= 3; cup++)
+            AddChild(cell.cupContainer, "Cup" + cup);
+        cell.titleLabel = AddChild(prefab.transform, "Title").AddComponent<TextMeshProUGUI>();
+        cell.descriptionLabel = AddChild(prefab.transform, "Description").AddComponent<TextMeshProUGUI>();
+        cell.stem = AddChild(prefab.transform, "Progress").AddComponent<Image>().transform;
+        cell.stemText = AddChild(cell.stem, "Text").AddComponent<TextMeshProUGUI>();
+        cell.rewardIcon = AddChild(prefab.transform, "RewardIcon");
+        cell.rewardCountLabel = AddChild(prefab.transform, "Reward");
+        cell.rewardCountLabel.AddComponent<TextMeshProUGUI>();
+        cell.takeRewardBtn = AddButton(prefab.transform, "Claim");
+        cell.completeImage = AddChild(prefab.transform, "Completed");
+        return prefab;
+    }
+
+    /// <summary>
+    /// A world achievement's cell: pressing it claims its reached cup, worth reward coins.
+    /// </summary>
+    static GameObject AddWorldCell(int reward)
+    {
+        GameObject prefab = EngineHost.CreatePrefab("WorldAchievementCell");
+        prefab.AddComponent<Button>();
+        AchievMapTypeCell cell = prefab.AddComponent<AchievMapTypeCell>();
+        cell.RewardValue = reward;
+        cell.stem = AddChild(prefab.transform, "Progress").AddComponent<Image>().transform;
+        cell.stemText = AddChild(cell.stem, "Text").AddComponent<TextMeshProUGUI>();
+        return prefab;
+    }
+
+    /// <summary>
+    /// Resources/Achievements: the requirement list, the coins of the common cups 1-3 and of a
+    /// world cup.
+    /// </summary>
+    class AchievementsData
+    {
+        public System.Collections.Generic.List<AchievBase.AchieveRequirements> requirements;
+        public int[] localRewards;
+        public int worldReward;
     }
 
     /// <summary>
