@@ -1,0 +1,124 @@
+using System.IO;
+using Xunit;
+
+public class AchievementTests
+{
+    const string Page = "Game/UI/Achievements";
+    const string CommonCell = Page + "/Common/Cells/AchievementCell(Clone)";
+    const string WorldCell = Page + "/World/Cells/WorldAchievementCell(Clone)";
+
+    static GameRun StartWith(string prefs)
+    {
+        string file = Path.GetTempFileName();
+        File.WriteAllText(file, prefs);
+        return new GameRun(file);
+    }
+
+    const string LevelOnePassed = "{\"Profile_UserID\": \"\", \"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":1}}\"}";
+
+    /// <summary>
+    /// Every level of world 1 passed, the Mill built, the Bridge to buy and 300 coins.
+    /// </summary>
+    const string BridgeLeft = "{\"Profile_UserID\": \"\", \"Profile_OpenLevel\": \"{\\\"0\\\":5}\", \"Profile_CurrentLevel\": \"{\\\"0\\\":5}\", " +
+        "\"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":1},\\\"2\\\":{\\\"Stage\\\":1},\\\"3\\\":{\\\"Stage\\\":1},\\\"4\\\":{\\\"Stage\\\":1},\\\"5\\\":{\\\"Stage\\\":1},\\\"3001\\\":{\\\"Stage\\\":1}}\", " +
+        "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":4}}}\", \"Profile_Inventory\": \"[{},{\\\"seed\\\":300}]\"}";
+
+    static string OpenWorldOne(GameRun run)
+    {
+        return run.Do("wait 3", "click Game/UI/LevelListUI/Worlds", "click Game/UI/SelectMap/Maps/Map1", "wait 2", "prefs SavedAchiev");
+    }
+
+    [Fact]
+    public void GameEventsRaiseTheCountersWhichAreSavedAndCountedOnTheBadge()
+    {
+        GameRun first = StartWith(BridgeLeft);
+        OpenWorldOne(first);
+        Assert.Contains("Count [TextMeshProUGUI] \"1\"", first.Do("tree Game/UI/LevelListUI/NewAchievements"));
+
+        string bought = first.Do("touch 7 -2", "wait 1", "click Game/UI/BuyBuilding/BuyBuildings/Buy", "wait 5", "prefs SavedAchiev", "tree Game/UI/LevelListUI/NewAchievements");
+        Assert.Contains("{\"Id\":\"WorldSecondary_SecBuildAllBuildings__1\",\"CurrState\":1,", bought);
+        Assert.Contains("{\"Id\":\"Local_PassMap_1_\",\"CurrState\":1,", bought);
+        Assert.Contains("Count [TextMeshProUGUI] \"2\"", bought);
+        first.Quit();
+
+        GameRun second = new GameRun(first.PrefsFile);
+        Assert.Contains("Count [TextMeshProUGUI] \"2\"", second.Do("wait 1", "tree Game/UI/LevelListUI/NewAchievements"));
+        Assert.Contains("{\"Id\":\"WorldSecondary_SecBuildAllBuildings__1\",\"CurrState\":1,", OpenWorldOne(second));
+    }
+
+    [Fact]
+    public void OpeningThePageBuildsBothTabsSwitchesThemAndClearsTheirBadges()
+    {
+        GameRun run = new GameRun();
+        OpenWorldOne(run);
+        string opened = run.Do("send " + Page + "/Tabs/CommonTab ActivateCounter", "send " + Page + "/Tabs/WorldTab ActivateCounter",
+            "send " + Page + " SetVisible true", "tree " + Page, "prefs WorldNotificationCounters");
+        Assert.Equal(4, opened.Split("AchievementCell(Clone) [AchieveCommonTypeCell]").Length - 1);
+        Assert.Equal(4, opened.Split("WorldAchievementCell(Clone) [Button, AchievMapTypeCell]").Length - 1);
+        Assert.Contains("Text [TextMeshProUGUI] \"Build every building  0 / 2\"", opened);
+        Assert.Contains("\"AchievementsCommon\":{\"value\":-1}", opened);
+        Assert.Contains("\"AchievementsMap\":{\"value\":1}", opened);
+
+        string switched = run.Do("click " + Page + "/Tabs/WorldTab", "tree " + Page + "/Tabs", "prefs WorldNotificationCounters");
+        Assert.Contains("CommonTab [Toggle, ToggleSound, WorldNotificationCounter, WorldNotificationCounterChanger] off", switched);
+        Assert.Contains("WorldTab [Toggle, ToggleSound, WorldNotificationCounter, WorldNotificationCounterChanger] on", switched);
+        Assert.Contains("\"AchievementsMap\":{\"value\":-1}", switched);
+        Assert.Equal(1, UnityEngine.Object.FindObjectOfType<AchievPageCommonParams>().currentPage);
+    }
+
+    [Fact]
+    public void ClaimingAReachedCupPaysItsCoinsOnceAndShowsTheNextCup()
+    {
+        GameRun run = StartWith(LevelOnePassed);
+        string before = run.Do("wait 2", "send " + Page + " SetVisible true", "tree " + CommonCell);
+        Assert.Contains("Text [TextMeshProUGUI] \"1 / 1\"", before);
+        Assert.Contains("Reward [TextMeshProUGUI] \"50\"", before);
+
+        run.Do("click " + CommonCell + "/Claim");
+        Assert.False(AchievAssistant.main.popUpCloseBtnLocal.interactable);
+        string claimed = run.Do("wait 3", "click " + CommonCell + "/Claim", "tree " + CommonCell, "prefs Profile_Inventory", "prefs SavedAchiev", "tree " + Page + "/Coins");
+        Assert.Contains("Profile_Inventory = [{},{\"seed\":50}]", claimed);
+        Assert.Contains("{\"Id\":\"Local_PassDifferentLevels__\",\"CurrState\":null,\"IsRewardToken\":[true,false,false]}", claimed);
+        Assert.Contains("Description [TextMeshProUGUI] \"Pass 2 different levels\"", claimed);
+        Assert.Contains("Text [TextMeshProUGUI] \"0 / 2\"", claimed);
+        Assert.Contains("Reward [TextMeshProUGUI] \"100\"", claimed);
+        Assert.Contains("Coins [TextMeshProUGUI, ItemCounter, CounterIncrementer, FlyerTarget] \"50\"", claimed);
+        Assert.True(AchievAssistant.main.popUpCloseBtnLocal.interactable);
+    }
+
+    [Fact]
+    public void ACupNotReachedCannotBeClaimed()
+    {
+        GameRun run = new GameRun();
+        string shown = run.Do("wait 2", "send " + Page + " SetVisible true", "click " + CommonCell + "/Claim", "wait 1", "prefs SavedAchiev");
+        Assert.Equal(0, ProfileAssistant.main.RealLocalProfile["seed"]);
+        Assert.DoesNotContain("true", shown);
+    }
+
+    [Fact]
+    public void OpeningAWorldCreatesAndChecksItsAchievements()
+    {
+        GameRun run = StartWith(BridgeLeft);
+        Assert.DoesNotContain("WorldSecondary", run.Do("wait 3", "prefs SavedAchiev"));
+
+        string saved = OpenWorldOne(run);
+        Assert.Contains("WorldSecondary_SecAllLevels1Time__1", saved);
+        Assert.Contains("WorldSecondary_SecBuildAllBuildings__1", saved);
+        Assert.Equal(3, AchievAssistant.main.achievementDict["WorldSecondary_SecAllLevels1Time__1"].NeedTakeCup);
+        Assert.Equal(0, AchievAssistant.main.achievementDict["WorldSecondary_SecAllLevels2Time__1"].NeedTakeCup);
+        Assert.DoesNotContain("SecHelpAllCharacters", saved);
+        Assert.Equal(1, AchievAssistant.main.worldToShow);
+    }
+
+    [Fact]
+    public void AReachedWorldCupPaysTheWorldRewardOnce()
+    {
+        GameRun run = StartWith(BridgeLeft);
+        OpenWorldOne(run);
+        string claimed = run.Do("send " + Page + " SetVisible true", "click " + Page + "/Tabs/WorldTab", "tree " + WorldCell,
+            "click " + WorldCell, "wait 3", "click " + WorldCell, "wait 3", "tree " + WorldCell, "prefs Profile_Inventory");
+        Assert.Contains("Text [TextMeshProUGUI] \"Pass every level  6 / 6\"\n  Opened", claimed.Replace("\r", ""));
+        Assert.Contains("RewardIcon\n  Completed", claimed.Replace("\r", ""));
+        Assert.Contains("Profile_Inventory = [{},{\"seed\":400}]", claimed);
+    }
+}
