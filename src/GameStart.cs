@@ -68,6 +68,7 @@ public static class GameStart
         AddButton(hud, "BuyCoins").onClick.AddListener(() => UIAssistant.main.ShowPage("win_BuyCoins", false, true));
         AddButton(hud, "Settings").onClick.AddListener(() => UIAssistant.main.ShowPage("Settings"));
         AddButton(hud, "Worlds").onClick.AddListener(() => UIAssistant.main.ShowPage("SelectMap"));
+        AddWorldsDropDown(hud);
         achievements.newAchievCounter = AddChild(AddChild(hud, "NewAchievements").transform, "Count").AddComponent<TextMeshProUGUI>();
         notifications.StoreCounter = AddBadge(hud, "Achievements", NotificationCounterNames.AchievementsCommon, NotificationCounterNames.AchievementsMap);
         notifications.StoreCounter.GetComponent<Button>().onClick.AddListener(() => UIAssistant.main.ShowPage("Achievements"));
@@ -121,6 +122,27 @@ public static class GameStart
         tutorials.LevTutorButton = tutorials.gameObject.AddComponent<Button>();
         AddButton(page, "Help").onClick.AddListener(help.StartHelpSequenceShow);
         AddBackButton(page);
+    }
+
+    /// <summary>
+    /// The HUD's list of worlds: an item a world, its name localized, a locked world greyed.
+    /// </summary>
+    static void AddWorldsDropDown(Transform hud)
+    {
+        GameObject worlds = AddChild(hud, "WorldsDropDown");
+        TMP_Dropdown dropdown = worlds.AddComponent<TMP_Dropdown>();
+        dropdown.captionText = AddChild(worlds.transform, "Caption").AddComponent<TextMeshProUGUI>();
+        GameObject item = AddChild(worlds.transform, "Template");
+        item.AddComponent<Toggle>();
+        item.AddComponent<WorldsDropDownItem>().dropdown = dropdown;
+        AddChild(item.transform, "ItemLabel").AddComponent<TextMeshProUGUI>();
+        item.SetActive(false);
+        dropdown.template = item.AddComponent<RectTransform>();
+        worlds.AddComponent<WorldsDropDownMenu>();
+        GameObject timer = AddChild(worlds.transform, "Timer");
+        timer.AddComponent<Animation>();
+        AddChild(timer.transform, "Time").AddComponent<TextMeshProUGUI>();
+        timer.AddComponent<WorldTravelTimer>().ShowAnimationName = "TimerShow";
     }
 
     /// <summary>
@@ -487,7 +509,6 @@ public static class GameStart
             foreach (MapCardState state in System.Enum.GetValues(typeof(MapCardState)))
                 AddChild(card.transform, state.ToString());
             AddLabel(card.transform, "Name", "Map" + world + "_MapName");
-            AddChild(card.transform, "Timer").AddComponent<WorldTravelTimer>();
             card.onClick.AddListener(() => { levelList.LoadMap(index); });
         }
         AddBackButton(page.transform);

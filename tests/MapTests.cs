@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using Xunit;
 
@@ -120,5 +121,21 @@ public class MapTests
         string travelled = run.Do("click Game/UI/SelectMap/Back", "click Game/UI/LevelListUI/Worlds", "click Game/UI/SelectMap/Maps/Map2", "wait 3", "tree Game/UI/LevelList", "prefs Profile_CurrentMap");
         Assert.Contains("Map2(Clone) [LevelMap", travelled);
         Assert.Contains("Profile_CurrentMap = 2", travelled);
+    }
+
+    [Fact]
+    public void TheWorldListGreysLockedWorldsAndATemporaryWorldCountsDown()
+    {
+        string openUntil = System.DateTime.Now.AddHours(2).AddMinutes(5).ToString("yyyy-MM-ddTHH:mm:ss");
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_CurrentMap\": 2, \"Profile_Worlds\": \"{\\\"1\\\":{\\\"State\\\":3}," +
+            "\\\"2\\\":{\\\"State\\\":2,\\\"OpenDate\\\":\\\"" + openUntil + "\\\"},\\\"3\\\":{\\\"State\\\":0}}\"}");
+        string list = run.Do("wait 2", "tree Game/UI/LevelListUI/WorldsDropDown/Timer", "click Game/UI/LevelListUI/WorldsDropDown", "tree Game/UI/LevelListUI/WorldsDropDown");
+
+        Assert.Contains("Time [TextMeshProUGUI] \"2h 4m\"", list);
+        Assert.Contains("Caption [TextMeshProUGUI] \"Snow Hills\"", list);
+        Assert.Contains("ItemLabel [TextMeshProUGUI] \"Green Valley\"", list);
+        WorldsDropDownItem[] items = UnityEngine.Object.FindObjectsOfType<WorldsDropDownItem>();
+        Assert.True(items.Single(x => x.id == 2).GetComponent<UnityEngine.UI.Toggle>().interactable);
+        Assert.False(items.Single(x => x.id == 3).GetComponent<UnityEngine.UI.Toggle>().interactable);
     }
 }

@@ -31,12 +31,16 @@ namespace TMPro
         [SerializeField] int valueValue;
         [SerializeField] DropdownEvent onValueChangedValue = new DropdownEvent();
         [SerializeField] TMP_Text captionTextValue;
+        [SerializeField] RectTransform templateValue;
 
         public List<OptionData> options { get => optionsValue; set => optionsValue = value ?? new List<OptionData>(); }
         public DropdownEvent onValueChanged { get => onValueChangedValue; set => onValueChangedValue = value; }
 
         // The label that shows the chosen option.
         public TMP_Text captionText { get => captionTextValue; set => captionTextValue = value; }
+
+        // The item that the open list copies for each option.
+        public RectTransform template { get => templateValue; set => templateValue = value; }
 
         // Clamped to the options; a change calls onValueChanged.
         public int value
@@ -72,7 +76,8 @@ namespace TMPro
                 Destroy(list.gameObject);
         }
 
-        // One item an option, "Item N: TEXT", each a toggle (on for the current value) with a label.
+        // One item an option, "Item N: TEXT", each a toggle (on for the current value) with a label: a copy of the template's
+        // item when there is a template.
         void Show()
         {
             var list = new GameObject(ListName);
@@ -80,13 +85,26 @@ namespace TMPro
             list.transform.SetParent(transform, false);
             for (int index = 0; index < optionsValue.Count; index++)
             {
-                var item = new GameObject("Item " + index + ": " + optionsValue[index].text);
-                item.transform.SetParent(list.transform, false);
-                var toggle = item.AddComponent<Toggle>();
+                GameObject item;
+                TMP_Text label;
+                if (template != null)
+                {
+                    // A copy of the template's item, its first label holding the option's text.
+                    item = Instantiate(template.gameObject, list.transform);
+                    item.SetActive(true);
+                    label = item.GetComponentInChildren<TMP_Text>(true);
+                }
+                else
+                {
+                    item = new GameObject();
+                    item.transform.SetParent(list.transform, false);
+                    label = new GameObject("Item Label").AddComponent<TextMeshProUGUI>();
+                    label.transform.SetParent(item.transform, false);
+                }
+                item.name = "Item " + index + ": " + optionsValue[index].text;
+                label.text = optionsValue[index].text;
+                var toggle = item.GetComponent<Toggle>() ?? item.AddComponent<Toggle>();
                 toggle.isOn = index == valueValue;
-                var label = new GameObject("Item Label");
-                label.transform.SetParent(item.transform, false);
-                label.AddComponent<TextMeshProUGUI>().text = optionsValue[index].text;
                 int picked = index;
                 toggle.onValueChanged.AddListener(isOn => Pick(picked, list));
             }
