@@ -67,6 +67,9 @@ public class CallMapTutorial : MonoBehaviour
                 newData_from_berrypanel_CMT.stringTutorNameParams = tutorial.tutTypeInfoParams == null ? null : new List<string>( tutorial.tutTypeInfoParams).ToArray();
                 newData_from_berrypanel_CMT.sortingLayersDuringTutorSet = tutorial.sortingLayersDuringTutorSet;
                 newData_from_berrypanel_CMT.sortingLayersAfterTutorSet = tutorial.sortingLayersAfterTutorSet;
+                // The entry of an earlier enable (or of a map loaded before) gives way, so the tutorial targets this object.
+                MapCutScene.main.mapTutorList.RemoveAll(x => x.stringTutorName == newData_from_berrypanel_CMT.stringTutorName
+                    && x.GetParamsInOneString() == newData_from_berrypanel_CMT.GetParamsInOneString());
                 MapCutScene.main.mapTutorList.Add(newData_from_berrypanel_CMT);
       }
 

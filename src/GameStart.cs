@@ -53,6 +53,7 @@ public static class GameStart
         LevelList levelList = AddWorldMaps(AddPage(ui, "LevelList"));
         AddPage(ui, "Loading").AddComponent<LoadingScreen>();
         AddSelectMapPage(ui, levelList);
+        AddMapTutorials(ui, levelList);
         AddGameFinishPage(ui);
         AddBuyBuildingPage(ui);
         Transform hud = AddPage(ui, "LevelListUI").transform;
@@ -310,6 +311,104 @@ public static class GameStart
             card.onClick.AddListener(() => { levelList.LoadMap(index); });
         }
         AddBackButton(page.transform);
+    }
+
+    /// <summary>
+    /// The map tutorials: MapCutScene with the fog over the map, and over the UI the tutorial window
+    /// (its text and the pointer that follows the target), the interface fog and Continue. The
+    /// tutorials' base data and the CallMapTutorial on the map objects that carry tutorials come from
+    /// Resources/MapTutorials.
+    /// </summary>
+    static void AddMapTutorials(Transform ui, LevelList levelList)
+    {
+        MapTutorialsData data = JsonConvert.DeserializeObject<MapTutorialsData>(Resources.Load<TextAsset>("MapTutorials").text);
+        Transform tutorialUI = AddChild(ui, "MapTutorial").transform;
+        GameObject back = AddChild(tutorialUI, "UIBack");
+        back.tag = "BaseUIBack";
+        back.AddComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, Screen.height);
+        GameObject uiFog = AddChild(tutorialUI, "UIFog");
+        uiFog.AddComponent<Image>();
+        uiFog.AddComponent<MirrorTransform>();
+        uiFog.AddComponent<MirrorUIToUIScale>();
+        uiFog.SetActive(false);
+        Transform window = AddChild(tutorialUI, "TutorialWindow").transform;
+        AddChild(window, "Text").AddComponent<TextMeshProUGUI>();
+        Transform pointer = AddChild(window, "Pointer").transform;
+        window.gameObject.SetActive(false);
+
+        Transform root = ui.parent;
+        MapCutScene cutScene = AddChild(root, "MapCutScene").AddComponent<MapCutScene>();
+        cutScene.fieldCamera = root.GetComponent<SessionAssistant>().FieldCamera;
+        cutScene.UIFog = uiFog;
+        cutScene.continueButton = AddButton(tutorialUI, "Continue");
+        cutScene.continueButton.onClick.AddListener(cutScene.Continue);
+        cutScene.fogMask = AddChild(cutScene.transform, "FogMask");
+        cutScene.BlackObject = AddChild(cutScene.fogMask.transform, "black");
+        cutScene.BlackObject.AddComponent<SpriteRenderer>();
+        AddChild(cutScene.fogMask.transform, "FogAlphaSetup");
+        cutScene.fogMask.SetActive(false);
+        cutScene.mask = AddChild(cutScene.transform, "Mask");
+        cutScene.mask.AddComponent<MirrorTransform>();
+        cutScene.fogMaskCamera = AddChild(cutScene.transform, "FogMaskCamera").AddComponent<Camera>();
+        cutScene.fogMaskCamera.gameObject.AddComponent<MirrorCamera>();
+        cutScene.fogAlphaQuadPrefab = EngineHost.CreatePrefab("FogAlphaQuad");
+        cutScene.fogAlphaQuadPrefab.AddComponent<FogOfWarAlphaPositioner>();
+        foreach (MapTutorialScenarioData scenario in data.scenarios)
+            cutScene.mapTutorDataList.Add(new MapCutScene.MapScenarioData
+            {
+                tutorName = (MapCutScene.MapTutorialType)System.Enum.Parse(typeof(MapCutScene.MapTutorialType), scenario.id),
+                stringTutorName = scenario.id,
+                tutorWind = window,
+                tutObjectsMagnetizedToTarget = { pointer },
+                tutorCameraType = scenario.camera,
+                tutWinText = new LocalizedField()
+            });
+
+        foreach (MapTutorialCallData call in data.calls)
+        {
+            Transform holder = levelList.MapPrefabs[call.world - 1].transform.Find(call.path);
+            holder.gameObject.AddComponent<CallMapTutorial>().tutorialArray = call.tutorials.Select(x => new CallMapTutorial.CallMapTutorialSet
+            {
+                tutorialType = (MapCutScene.MapTutorialType)System.Enum.Parse(typeof(MapCutScene.MapTutorialType), x.id),
+                tutTypeInfo = new TutorialTypeInfo { TutorialTypeId = x.id },
+                tutTypeInfoParams = x.tags,
+                targetObject = holder,
+                waitClickType = x.wait,
+                WinText = new LocalizedField { key = x.text }
+            }).ToArray();
+        }
+    }
+
+    /// <summary>
+    /// Resources/MapTutorials: each tutorial's base data, and the map objects that carry tutorials (a
+    /// world and the object's path in its map) with what each tutorial waits for, its text and the
+    /// tags that pick it.
+    /// </summary>
+    class MapTutorialsData
+    {
+        public MapTutorialScenarioData[] scenarios;
+        public MapTutorialCallData[] calls;
+    }
+
+    class MapTutorialScenarioData
+    {
+        public string id;
+        public MapCutScene.MapTutCameraType camera;
+    }
+
+    class MapTutorialCallData
+    {
+        public int world;
+        public string path;
+        public MapTutorialData[] tutorials;
+    }
+
+    class MapTutorialData
+    {
+        public string id;
+        public string[] tags;
+        public WaitForClickType wait;
+        public string text;
     }
 
     /// <summary>

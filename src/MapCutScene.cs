@@ -167,6 +167,8 @@ public class MapCutScene : MonoBehaviour
 	void Awake()
 	{
 		main = this;
+		// A new start has no tutorial playing, whatever an earlier one left.
+		isPlaying = false;
 		continueButton.gameObject.SetActive(false);
 		BlackObject = fogMask.transform.FindDeepChild("black").gameObject;
 	}
@@ -261,6 +263,7 @@ public class MapCutScene : MonoBehaviour
 	{
         DebugHelper.LogFormat(DebugName.MapTutorials, " DiscardTutorial begin ActiveScenario = {0}", ActiveScenario);
 
+		bool wasPlaying = isPlaying;
 		isPlaying = false;
 		ZXInteraction.ControlCameraEnabled = true;
 		// The discarded scenario's routine would go on waiting and act on a later tutorial's clicks.
@@ -287,6 +290,11 @@ public class MapCutScene : MonoBehaviour
 		if (OnFinishEvent != null)
 		{
 		    OnFinishEvent();
+		}
+		// The stopped routine would have told the scenario's end: the map event that opened it goes on.
+		if (wasPlaying && OnFinishScenarioEvent != null)
+		{
+			OnFinishScenarioEvent();
 		}
 		ActiveScenario = null;
 		
