@@ -41,7 +41,7 @@ public class WinAwardBoosterPopup : MonoBehaviour, IOrientationUpdateListener
         if (CPanel.uiAnimation > 0) return;
 
         // Убираем событие
-        MapEventAssistant.main.RemoveEvent<string>(MapEventNames.RewardLevelBoosterWindow, true);
+        MapEventAssistant.main.RemoveEvent(MapEventNames.RewardLevelBoosterWindow, true);
     }
 
     public void OrientationChanged(bool visible)

@@ -127,7 +127,7 @@ public class WinAwardPopup : MonoBehaviour, IOrientationUpdateListener
             Building building = rewardTarget.GetComponent<Building>();
             building.AddEvent_ShowRewardDialogCloud();
             //Если здание улучшилось и что-то активировало, то не закрывать проходящие события.
-            MapEventAssistant.main.RemoveEvent<string>(MapEventNames.PurchaseQuestBuilding, false);
+            MapEventAssistant.main.RemoveEvent(MapEventNames.PurchaseQuestBuilding, false);
 
             Transform target = building.transform.FindDeepChild("AnchorCamera", true);
             bool toCustomTarget = target != null;
@@ -140,14 +140,14 @@ public class WinAwardPopup : MonoBehaviour, IOrientationUpdateListener
             LevelMap.main.GoToTarget(target, -1, null, toCustomTarget);
 
             //Убираем этот ивент и запускаем проверку состояния
-            MapEventAssistant.main.RemoveEvent<string>(MapEventNames.RewardLevelCommonWindow, true);
+            MapEventAssistant.main.RemoveEvent(MapEventNames.RewardLevelCommonWindow, true);
             MapEventAssistant.main.AddEvent(MapEventNames.CheckBuildingsState, CheckBuildingsState, 10);
         }
         else
         {
             foreach (Building building in LevelMap.main.mapBuildings)
                 building.CheckState();
-            MapEventAssistant.main.RemoveEvent<string>(MapEventNames.RewardLevelCommonWindow, true);
+            MapEventAssistant.main.RemoveEvent(MapEventNames.RewardLevelCommonWindow, true);
         }
     }
 
@@ -158,7 +158,7 @@ public class WinAwardPopup : MonoBehaviour, IOrientationUpdateListener
     {
         foreach (Building building in LevelMap.main.mapBuildings)
             building.CheckState();
-        MapEventAssistant.main.RemoveEvent<string>(MapEventNames.CheckBuildingsState, true);
+        MapEventAssistant.main.RemoveEvent(MapEventNames.CheckBuildingsState, true);
     }
 
     public void OrientationChanged(bool visible)
