@@ -18,7 +18,7 @@ public static class GameFinishChecker
         SelectMap.FinishMapData(profile.CurrentMap);
         profile.GameCompleted = true;
         ProfileAssistant.main.SaveUserInventory();
-        UIAssistant.main.ShowPageWithAnimControlDelay("GameFinish");
+        UIAssistant.main.ShowPageWithAnimControlDelay("GameFinish", false, true);
     }
 
     /// <summary>

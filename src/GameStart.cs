@@ -60,7 +60,9 @@ public static class GameStart
         AddBuyBuildingPage(ui);
         AddAchievementsPage(ui, achievements);
         Transform hud = AddPage(ui, "LevelListUI").transform;
-        hud.gameObject.SetActive(true);
+        UIAssistant.Page mapPage = new UIAssistant.Page { name = "LevelList" };
+        mapPage.panels.AddRange(new[] { "LevelList", "LevelListUI" });
+        uiAssistant.pages.Add(mapPage);
         GameObject coins = AddChild(hud, "Coins");
         coins.AddComponent<ItemCounter>().itemID = "seed";
         coins.AddComponent<CounterIncrementer>().Label = coins.GetComponent<TextMeshProUGUI>();
@@ -494,7 +496,8 @@ public static class GameStart
     }
 
     /// <summary>
-    /// The world picker: a card a world; pressing an open world's card travels there.
+    /// The world picker: a card a world; pressing an open world's card travels there, a locked
+    /// one's opens the vouchers page.
     /// </summary>
     static void AddSelectMapPage(Transform ui, LevelList levelList)
     {
@@ -504,15 +507,23 @@ public static class GameStart
         selectMap.MapContainer = AddChild(page.transform, "Maps").transform;
         for (int world = 1; world <= levelList.MapPrefabs.Length; world++)
         {
-            int index = world;
             Button card = AddButton(selectMap.MapContainer, "Map" + world);
-            card.gameObject.AddComponent<SelectMapCard>();
+            card.onClick.AddListener(card.gameObject.AddComponent<SelectMapCard>().OnClick);
             foreach (MapCardState state in System.Enum.GetValues(typeof(MapCardState)))
                 AddChild(card.transform, state.ToString());
             AddLabel(card.transform, "Name", "Map" + world + "_MapName");
-            card.onClick.AddListener(() => { levelList.LoadMap(index); });
         }
         AddBackButton(page.transform);
+
+        UseVouchersPopup vouchers = AddPage(ui, "UseVouchers").AddComponent<UseVouchersPopup>();
+        Button free = AddButton(vouchers.transform, "FreeTravel");
+        free.gameObject.AddComponent<ObjectActiveValue>().ActiveValue = true;
+        free.onClick.AddListener(vouchers.FreeTraveling);
+        free.onClick.AddListener(() => SelectMapCard.chosen.TravelTemporarily(true));
+        Button pay = AddButton(vouchers.transform, "PayVouchers");
+        pay.gameObject.AddComponent<ObjectActiveValue>().ActiveValue = false;
+        pay.onClick.AddListener(() => SelectMapCard.chosen.TravelTemporarily(false));
+        AddBackButton(vouchers.transform);
     }
 
     /// <summary>

@@ -1,13 +1,22 @@
 /*
  * A world's card in the world picker (the card's place among its siblings gives the world): its
- * child named after the world's state (Locked, Unlocked, UnlockedTemporally, Done) is the one shown,
- * and its button can be pressed unless the world is locked.
+ * child named after the world's state (Locked, Unlocked, UnlockedTemporally, Done) is the one shown.
+ * Pressing it travels to an open world; a locked one asks, on the vouchers page, to travel there for
+ * a while: free the first time, then for vouchers.
  */
 using System;
 using UnityEngine;
 
 public class SelectMapCard : MonoBehaviour
 {
+    /// <summary>
+    /// The card whose world the vouchers page is asked about.
+    /// </summary>
+    public static SelectMapCard chosen;
+
+    public int travelMinutes = 60;
+    public int travelVouchers = 1;
+
     int MapIndex
     {
         get
@@ -21,6 +30,35 @@ public class SelectMapCard : MonoBehaviour
         Show(ProfileAssistant.main.local_profile.worlds[MapIndex].State);
     }
 
+    public void OnClick()
+    {
+        if (ProfileAssistant.main.local_profile.worlds[MapIndex].State != MapCardState.Locked)
+        {
+            FindObjectOfType<LevelList>(true).LoadMap(MapIndex);
+            return;
+        }
+        chosen = this;
+        UIAssistant.main.ShowPage("UseVouchers", false, true);
+    }
+
+    /// <summary>
+    /// Opens the world for travelMinutes, free or for travelVouchers vouchers (not when the player
+    /// has too few), and travels there.
+    /// </summary>
+    public void TravelTemporarily(bool free)
+    {
+        UserProfile profile = ProfileAssistant.main.local_profile;
+        if (free)
+            profile.worlds[MapIndex].OpenDate = DateTime.Now.AddMinutes(travelMinutes);
+        else if (profile["voucher"] >= travelVouchers)
+            SelectMap.AddTravilingTime(MapIndex, travelMinutes, travelVouchers);
+        else
+            return;
+        profile.worlds[MapIndex].State = MapCardState.UnlockedTemporally;
+        UIAssistant.main.ShowPreviousPage();
+        FindObjectOfType<LevelList>(true).LoadMap(MapIndex);
+    }
+
     public void Done(Action finished)
     {
         Show(MapCardState.Done);
@@ -32,14 +70,8 @@ public class SelectMapCard : MonoBehaviour
         Show(MapCardState.Unlocked);
     }
 
-    /// <summary>
-    /// A locked world's card cannot be pressed.
-    /// </summary>
     void Show(MapCardState state)
     {
-        UnityEngine.UI.Button button = GetComponent<UnityEngine.UI.Button>();
-        if (button)
-            button.interactable = state != MapCardState.Locked;
         foreach (MapCardState each in Enum.GetValues(typeof(MapCardState)))
         {
             Transform child = transform.Find(each.ToString());

@@ -138,4 +138,24 @@ public class MapTests
         Assert.True(items.Single(x => x.id == 2).GetComponent<UnityEngine.UI.Toggle>().interactable);
         Assert.False(items.Single(x => x.id == 3).GetComponent<UnityEngine.UI.Toggle>().interactable);
     }
+
+    [Fact]
+    public void TravellingToALockedWorldIsFreeTheFirstTimeThenCostsVouchers()
+    {
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_FirstTraveling\": 1, \"Profile_Inventory\": \"[{},{\\\"voucher\\\":3}]\"}");
+        string free = run.Do("wait 2", "click Game/UI/LevelListUI/Worlds", "click Game/UI/SelectMap/Maps/Map2", "tree Game/UI/UseVouchers",
+            "click Game/UI/UseVouchers/FreeTravel", "wait 3", "prefs Profile_CurrentMap", "prefs Profile_FirstTraveling", "prefs Profile_Inventory",
+            "tree Game/UI/LevelListUI/WorldsDropDown/Timer");
+        Assert.DoesNotContain("PayVouchers [Button", free);
+        Assert.Contains("Profile_CurrentMap = 2", free);
+        Assert.Contains("Profile_FirstTraveling = 0", free);
+        Assert.Contains("Profile_Inventory = [{},{\"voucher\":3}]", free);
+        Assert.Contains("Time [TextMeshProUGUI] \"59m 59s\"", free);
+
+        ProfileAssistant.main.local_profile.worlds[2].State = MapCardState.Locked;
+        string paid = run.Do("click Game/UI/LevelListUI/Worlds", "click Game/UI/SelectMap/Maps/Map1", "wait 3", "click Game/UI/LevelListUI/Worlds",
+            "click Game/UI/SelectMap/Maps/Map2", "click Game/UI/UseVouchers/PayVouchers", "wait 3", "prefs Profile_CurrentMap", "prefs Profile_Inventory");
+        Assert.Contains("Profile_CurrentMap = 2", paid);
+        Assert.Contains("Profile_Inventory = [{},{\"voucher\":2}]", paid);
+    }
 }

@@ -82,11 +82,11 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object =>
             (T)Instantiate((Object)original, position, rotation, parent);
 
-        public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
+        public static T FindObjectOfType<T>(bool includeInactive = false) where T : Object => (T)FindObjectOfType(typeof(T), includeInactive);
 
-        public static Object FindObjectOfType(Type type)
+        public static Object FindObjectOfType(Type type, bool includeInactive = false)
         {
-            foreach (Object found in EngineHost.FindObjects(type))
+            foreach (Object found in EngineHost.FindObjects(type, includeInactive))
                 return found;
             return null;
         }
