@@ -72,6 +72,8 @@ public static class GameStart
         AddButton(hud, "Settings").onClick.AddListener(() => UIAssistant.main.ShowPage("Settings"));
         AddButton(hud, "Worlds").onClick.AddListener(() => UIAssistant.main.ShowPage("SelectMap"));
         AddWorldsDropDown(hud);
+        Button play = AddButton(hud, "Play");
+        play.onClick.AddListener(play.gameObject.AddComponent<LevelButtonUnited>().OnClick);
         achievements.newAchievCounter = AddChild(AddChild(hud, "NewAchievements").transform, "Count").AddComponent<TextMeshProUGUI>();
         notifications.StoreCounter = AddBadge(hud, "Achievements", NotificationCounterNames.AchievementsCommon, NotificationCounterNames.AchievementsMap);
         notifications.StoreCounter.GetComponent<Button>().onClick.AddListener(() => UIAssistant.main.ShowPage("Achievements"));

@@ -32,6 +32,13 @@ public class MapTests
     }
 
     [Fact]
+    public void ThePlayButtonLoadsTheCurrentLevel()
+    {
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":2}\", \"Profile_OpenLevel\": \"{\\\"0\\\":3}\"}");
+        Assert.Contains("[LevelMap] Load level 2, stage 1", run.Do("wait 2", "click Game/UI/LevelListUI/Play", "wait 1"));
+    }
+
+    [Fact]
     public void OpeningLevelsUnlocksTheButtonsAndMovesTheCurrentLevel()
     {
         GameRun run = new GameRun();
