@@ -523,6 +523,7 @@ public class AltarBuilding : Building
 				MapEventAssistant.main.AddEvent(MapEventNames.ShowDialogCloud, ShowDialogCloud);
 			}
 
+		    ProfileAssistant.main.SaveUserInventory();
 		    MapEventAssistant.main.RemoveEvent(MapEventNames.ShowAltarBuilding);
 			if (State == (int)AltarState.Show)
 			{

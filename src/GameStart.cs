@@ -57,6 +57,7 @@ public static class GameStart
         AddSelectMapPage(ui, levelList);
         AddMapTutorials(ui, levelList);
         AddGameFinishPage(ui);
+        AddAltarPages(ui);
         AddBuyBuildingPage(ui);
         AddAchievementsPage(ui, achievements);
         Transform hud = AddPage(ui, "LevelListUI").transform;
@@ -627,6 +628,205 @@ public static class GameStart
         AddButton(page.transform, "Claim").onClick.AddListener(page.GetComponent<GameFinishPopup>().Purchase);
     }
 
+    /// <summary>
+    /// The altar characters' popups (trading, gift, quest, chest, their level) and the page for no
+    /// lives left. Each popup sits in a child of its page, named as AltarBuilding finds it.
+    /// </summary>
+    static void AddAltarPages(Transform ui)
+    {
+        Transform trading = AddChild(AddMapPopup(ui, "AltarTrading").transform, "CharactersConverted").transform;
+        AltarTradingPopup trader = trading.gameObject.AddComponent<AltarTradingPopup>();
+        AddPopupTexts(trading);
+        Transform awards = AddChild(trading, "AwardContainer").transform;
+        Transform prices = AddChild(trading, "PriceContainer").transform;
+        foreach (string item in new[] { "Seed", "Life", "Voucher" })
+        {
+            AddFlyerSlot(awards, item);
+            AddFlyerSlot(prices, item);
+        }
+        AddButton(trading, "Buy").onClick.AddListener(trader.Purchase);
+        AddButton(trading, "NotEnoughResources").onClick.AddListener(trader.Purchase);
+        AddChild(trading, "TraiderAnchor");
+        GameObject hint = AddChild(trading, "Hint");
+        trader.hintText = hint.AddComponent<DinaLabel>();
+        trader.hintText.key = "altar_not_enough";
+        hint.SetActive(false);
+        AddCloseButton(trading, trader.ClosePopup);
+
+        Transform present = AddChild(AddMapPopup(ui, "AltarPresent").transform, "CharactersPresents").transform;
+        AltarPresentPopup gift = present.gameObject.AddComponent<AltarPresentPopup>();
+        AddPopupTexts(present);
+        ItemUIContainer giftAwards = AddChild(AddChild(present, "AwardContainer").transform, "Awards").AddComponent<ItemUIContainer>();
+        giftAwards.Key = "awards";
+        giftAwards.ItemsMax = 3;
+        AddButton(present, "Claim").onClick.AddListener(gift.Purchase);
+        AddCloseButton(present, gift.ClosePopup);
+
+        Transform questPage = AddChild(AddMapPopup(ui, "AltarQuest").transform, "CharactersQuest").transform;
+        AltarQuestPopup quest = questPage.gameObject.AddComponent<AltarQuestPopup>();
+        AddPopupTexts(questPage);
+        Transform priceItem = AddChild(questPage, "PriceItem").transform;
+        AddChild(priceItem, "Icon").AddComponent<Image>();
+        AddChild(priceItem, "Count").AddComponent<TextMeshProUGUI>();
+        AddButton(questPage, "Accept").onClick.AddListener(quest.Purchase);
+        AddCloseButton(questPage, quest.ClosePopup);
+
+        Transform chestPage = AddChild(AddMapPopup(ui, "AltarChest").transform, "CharactersChest").transform;
+        AltarChestPopup chest = chestPage.gameObject.AddComponent<AltarChestPopup>();
+        chest.ItemPrefab = EngineHost.CreatePrefab("ChestItem");
+        AddChild(chest.ItemPrefab.transform, "Icon").AddComponent<Image>();
+        AddChild(chest.ItemPrefab.transform, "Count").AddComponent<TextMeshProUGUI>();
+        AddChild(chestPage, "Chest").AddComponent<Animator>();
+        GameObject chestAwards = AddChild(chestPage, "Awards");
+        chestAwards.AddComponent<GridLayoutGroup>();
+        chestAwards.AddComponent<ItemUIContainer>().Key = "awards";
+        AddChild(chestPage, "PriceText").AddComponent<TextMeshProUGUI>();
+        AddButton(chestPage, "Buy").onClick.AddListener(chest.Purchase);
+        AddButton(chestPage, "OK").onClick.AddListener(chest.OKButtonPressed);
+        AddCloseButton(chestPage, chest.ClosePopup);
+
+        Transform levelPage = AddChild(AddMapPopup(ui, "AltarPlayLevel").transform, "CharactersLevels").transform;
+        AltarPlayLevelPopup level = levelPage.gameObject.AddComponent<AltarPlayLevelPopup>();
+        AddPopupTexts(levelPage);
+        Transform award = AddChild(levelPage, "Award").transform;
+        AddChild(award, "AwardRedChest");
+        AddChild(AddChild(award, "AwardQuest").transform, "PrefabContainer");
+        foreach (string container in new[] { "AwardContainer", "PriceContainer" })
+        {
+            Transform slots = AddChild(levelPage, container).transform;
+            AddChild(slots, "Title");
+            foreach (string item in new[] { "seed", "life" })
+            {
+                GameObject slot = AddChild(slots, item);
+                slot.AddComponent<ItemInfoSetter>().ItemInfo.ItemID = item;
+                AddChild(slot.transform, "Count").AddComponent<TextMeshProUGUI>();
+            }
+        }
+        AddButton(levelPage, "Start").onClick.AddListener(level.StartLevel);
+        AddCloseButton(levelPage, level.ClosePage);
+
+        Transform noLives = AddPage(ui, "NotEnoughLifes").transform;
+        AddLabel(noLives, "Title", "not_enough_lives");
+        AddBackButton(noLives);
+    }
+
+    /// <summary>
+    /// A page shown over the map and its HUD.
+    /// </summary>
+    static GameObject AddMapPopup(Transform ui, string name)
+    {
+        UIAssistant.Page page = new UIAssistant.Page { name = name };
+        page.panels.AddRange(new[] { "LevelList", "LevelListUI", name });
+        ui.parent.GetComponent<UIAssistant>().pages.Add(page);
+        return AddPage(ui, name);
+    }
+
+    static void AddPopupTexts(Transform popup)
+    {
+        AddChild(popup, "TitleText").AddComponent<TextMeshProUGUI>();
+        AddChild(popup, "DescriptionText").AddComponent<TextMeshProUGUI>();
+        AddChild(popup, "ImageParent");
+    }
+
+    /// <summary>
+    /// A popup's slot for an item: shown when the building gives or asks for the item; the item's
+    /// icons fly from or to it.
+    /// </summary>
+    static void AddFlyerSlot(Transform container, string item)
+    {
+        GameObject slot = AddChild(container, item);
+        FlyerTarget target = slot.AddComponent<FlyerTarget>();
+        target.flyerType = IconFlyer.GetFlyerType(item.ToLower());
+        target.Label = AddChild(slot.transform, "Count");
+        target.Label.AddComponent<TextMeshProUGUI>();
+        target.Icon = slot;
+    }
+
+    /// <summary>
+    /// A popup's back button that closes it through the popup (the back key presses it too).
+    /// </summary>
+    static void AddCloseButton(Transform popup, UnityEngine.Events.UnityAction close)
+    {
+        Button back = AddButton(popup, "Back");
+        back.gameObject.AddComponent<AndroidBackButton>();
+        back.onClick.AddListener(close);
+    }
+
+    /// <summary>
+    /// An altar character of Resources/Buildings: its class, levels, chest, the popups its scene
+    /// events open, its clouds, and a teleport's stages (inactive until their stone arrives), the
+    /// points its stones fly to and the stones on the map.
+    /// </summary>
+    static AltarBuilding AddAltar(GameObject altarObject, BuildingData data)
+    {
+        AltarBuilding altar;
+        if (data.altar == "Collector")
+        {
+            AltarCollector collector = altarObject.AddComponent<AltarCollector>();
+            collector.RewardLevels1 = data.rewardLevels ?? new string[0];
+            collector.RewardLevels2 = data.rewardLevels2 ?? new string[0];
+            altar = collector;
+        }
+        else if (data.altar == "Teleport")
+            altar = altarObject.AddComponent<AltarTeleport>();
+        else
+            altar = altarObject.AddComponent<AltarBuilding>();
+        altar.RewardLevels = data.rewardLevels ?? new string[0];
+        altar.OpenLevelsTo = data.openLevelsTo;
+        altar.LevelToDeactivate = new LevelNumberInfo();
+        altar.PlayLevelNumber = new LevelNumberInfo { Number = data.playLevel };
+        altar.VisibleModeEvent = AltarEvent(altar, data.visibleEvent);
+        altar.UnlockModeEvent = AltarEvent(altar, data.unlockEvent);
+        altar.GetAwardEvent = AltarEvent(altar, data.awardEvent);
+        altar.CloudMessage_OneLevel.key = data.altar == "Teleport" ? "teleport_stone" : "altar_one_level";
+        altar.CloudMessage_Levels.key = "altar_levels";
+        altar.CloudMessage_OneItem.key = "altar_one_item";
+        altar.CloudMessage_Items.key = "altar_items";
+        if (data.chest)
+        {
+            altar.ChestPrefab = EngineHost.CreatePrefab(data.name + "Chest");
+            altar.ChestPrefab.AddComponent<Animator>();
+            AddCharacterTransitions(altar.ChestPrefab);
+            altar.QuestRewardForPopup = EngineHost.CreatePrefab(data.name + "QuestReward");
+            altar.QuestRewardForPopup.AddComponent<RectTransform>();
+        }
+        if (data.stones != null)
+        {
+            Transform targets = AddChild(altarObject.transform, "Targets").transform;
+            foreach (StoneData stone in data.stones)
+            {
+                AddChild(altarObject.transform, stone.name).SetActive(false);
+                AddChild(targets, stone.name);
+                GameObject stoneObject = AddChild(altarObject.transform.parent, stone.name);
+                stoneObject.transform.localPosition = new Vector3(stone.x, stone.y, 0f);
+                stoneObject.AddComponent<TeleportStone>();
+            }
+        }
+        return altar;
+    }
+
+    /// <summary>
+    /// A scene event of an altar wired to the AltarBuilding method named.
+    /// </summary>
+    static UnityEngine.Events.UnityEvent AltarEvent(AltarBuilding altar, string method)
+    {
+        UnityEngine.Events.UnityEvent altarEvent = new UnityEngine.Events.UnityEvent();
+        if (method != null)
+            altarEvent.AddListener((UnityEngine.Events.UnityAction)System.Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), altar, method));
+        return altarEvent;
+    }
+
+    /// <summary>
+    /// A character's animator controller: it appears into its idle (Active) state and hides into
+    /// its Done state.
+    /// </summary>
+    static void AddCharacterTransitions(GameObject visual)
+    {
+        AnimatorTransitions transitions = visual.AddComponent<AnimatorTransitions>();
+        transitions.Triggers = new[] { BuildingStateNames.Show, BuildingStateNames.Hide };
+        transitions.States = new[] { BuildingStateTags.Active, BuildingStateTags.Done };
+    }
+
     static GameObject AddLevels(int world, LevelData[] levels)
     {
         GameObject prefab = EngineHost.CreatePrefab("Levels" + world);
@@ -699,6 +899,10 @@ public static class GameStart
             quest.RewardLevels = new string[0];
             building = quest;
         }
+        else if (data.kind == "Altar")
+        {
+            building = AddAltar(buildingObject, data);
+        }
         else if (data.kind == "Mine")
         {
             MineBuilding mine = buildingObject.AddComponent<MineBuilding>();
@@ -720,13 +924,15 @@ public static class GameStart
         building.LevelToVisible.Number = data.visible;
         building.LevelToActivate.Number = data.activate;
         if (data.price > 0)
-            building.PriceItems = new[] { new InventoryPrefabItemInfo { ItemID = "seed", Count = data.price } };
+            building.PriceItems = new[] { new InventoryPrefabItemInfo { ItemID = data.priceItem ?? "seed", Count = data.price } };
         if (data.reward != null)
-            building.RewardItems = new[] { new InventoryPrefabItemInfo { ItemID = data.reward, Count = data.rewardCount } };
+            building.RewardItems = new[] { new InventoryPrefabItemInfo { ItemID = data.reward, Count = data.rewardCount, ContentName = "UIAwardItem" } };
         building.PopupTitle.key = data.title;
         building.CloudMessage_Unavailable.key = "building_unavailable";
         building.BuildingPrefab = EngineHost.CreatePrefab(data.name + "Visual");
         building.BuildingPrefab.AddComponent<Animator>();
+        if (building is AltarBuilding)
+            AddCharacterTransitions(building.BuildingPrefab);
     }
 
     class BuildingData
@@ -745,6 +951,28 @@ public static class GameStart
         public int openLevelsTo;
         public int price;
         public string title;
+        public string priceItem;
+        /// <summary>
+        /// An altar's class ("Collector", "Teleport"; none for a plain one), its reward levels (the
+        /// collector's two sets), its level to play, its chest, the AltarBuilding methods its scene
+        /// events call, and a teleport's stones.
+        /// </summary>
+        public string altar;
+        public string[] rewardLevels;
+        public string[] rewardLevels2;
+        public int playLevel;
+        public bool chest;
+        public string visibleEvent;
+        public string unlockEvent;
+        public string awardEvent;
+        public StoneData[] stones;
+    }
+
+    class StoneData
+    {
+        public string name;
+        public float x;
+        public float y;
     }
 
     /// <summary>
