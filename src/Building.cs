@@ -281,6 +281,16 @@ public class Building : MonoBehaviour
         return AdditionalAttributeses.FirstOrDefault(x => x.ForWhom_Id == forWhomId);
     }
 
+    public string GetAttributeName(string forWhomId)
+    {
+        return GetBuildingAttributes(forWhomId).buildKey;
+    }
+
+    public BuildingType GetBuildTypeByKey(string forWhomId)
+    {
+        return GetBuildingAttributes(forWhomId).buildType;
+    }
+
     /// <summary>
     /// The map's buildings whose attributes for forWhomId are of that type.
     /// </summary>

@@ -46,6 +46,7 @@ public class CollectionChestGroup : MonoBehaviour
         {
             ProfileAssistant.main.local_profile[item.ItemID] += item.Count;
         }
+        ProfileAssistant.main.SaveUserInventory();
 
         UIAssistant.main.ShowPage("win_MixAwardCollection");
 

@@ -87,6 +87,7 @@ public static class GameStart
         vouchers.AddComponent<CounterIncrementer>().Label = vouchers.GetComponent<TextMeshProUGUI>();
         AddFlyerTarget(vouchers, IconFlyer.FlyerType.Voucher);
         AddUpgradeMinePage(ui);
+        AddCollections(ui, levelList);
         AddBuyCoinsPage(ui);
         Transform question = AddPage(ui, "CutSceneTurnOffConfirmation").transform;
         AddLabel(question, "Question", "tutorial_off_question");
@@ -190,6 +191,154 @@ public static class GameStart
             AddChild(page.transform, label).AddComponent<TextMeshProUGUI>();
         AddButton(page.transform, "Upgrade").onClick.AddListener(popup.UpgradeMine);
         AddBackButton(page.transform);
+    }
+
+    /// <summary>
+    /// The collections: the album (a tab a kind of collectable, a card each), the chest page (a panel
+    /// a set with its cards and chest), a card's popup and the popup of a claimed set's rewards. The
+    /// sets of each world, and which of the map's buildings are collectables, come from
+    /// Resources/Collections. The HUD's Collections button opens the album.
+    /// </summary>
+    static void AddCollections(Transform ui, LevelList levelList)
+    {
+        CollectionSetData[] sets = JsonConvert.DeserializeObject<CollectionSetData[]>(Resources.Load<TextAsset>("Collections").text);
+        for (int world = 1; world <= levelList.MapPrefabs.Length; world++)
+            AddCollectionSets(levelList.MapPrefabs[world - 1], sets.Where(x => x.world == world).ToArray());
+        GameObject card = AddCollectionCard();
+
+        GameObject album = AddPage(ui, "Collections");
+        CollectionsPageController controller = album.AddComponent<CollectionsPageController>();
+        controller.CollectionsCommonParamsObject = album;
+        album.AddComponent<CollectionsCommonParams>();
+        controller.ItemPrefab = card;
+        ToggleGroup tabs = AddChild(album.transform, "Tabs").AddComponent<ToggleGroup>();
+        controller.buttonsParent = tabs.gameObject;
+        AddCollectionTab(album.transform, AddTab(tabs, "CharactersTab", NotificationCounterNames.CollectionsCharactersPanel, true), "Characters", controller.CharactersOnPrepare, controller.CharactersOnShow);
+        AddCollectionTab(album.transform, AddTab(tabs, "BuildingsTab", NotificationCounterNames.CollectionsBuildingsPanel, false), "Buildings", controller.BuildingsOnPrepare, controller.BuildingsOnShow);
+        AddCollectionTab(album.transform, AddTab(tabs, "ObstaclesTab", NotificationCounterNames.CollectionsObstaclesPanel, false), "Obstacles", controller.ObstaclesOnPrepare, controller.ObstaclesOnShow);
+        AddWorldBadge(album.transform, "Chests", NotificationCounterNames.CollectionsChest);
+        album.transform.Find("Chests").GetComponent<Button>().onClick.AddListener(() => UIAssistant.main.ShowPage("CollectionChest"));
+        AddBackButton(album.transform);
+
+        GameObject chests = AddPage(ui, "CollectionChest");
+        CollectionChestController chestController = chests.AddComponent<CollectionChestController>();
+        chestController.ParentForGroups = AddChild(chests.transform, "Sets").transform;
+        chestController.CardPrefab = card;
+        chestController.GroupItemPrefab = AddCollectionSetPanel();
+        AddBackButton(chests.transform);
+
+        GameObject itemPage = AddPage(ui, "win_CollectionItem");
+        WinCollectionItemPopup itemPopup = itemPage.AddComponent<WinCollectionItemPopup>();
+        itemPopup.Title = AddChild(itemPage.transform, "Title").AddComponent<TextMeshProUGUI>();
+        itemPopup.Description = AddChild(itemPage.transform, "Description").AddComponent<TextMeshProUGUI>();
+        itemPopup.ImageContainer = AddChild(itemPage.transform, "Image").transform;
+        AddBackButton(itemPage.transform);
+
+        GameObject awardPage = AddPage(ui, "win_MixAwardCollection");
+        awardPage.AddComponent<MixAwardPopupCollection>();
+        ItemUIContainer awards = AddChild(AddChild(awardPage.transform, "AwardContainer").transform, "Awards").AddComponent<ItemUIContainer>();
+        awards.Key = "awards";
+        awards.ItemsMax = 3;
+        AddBackButton(awardPage.transform);
+
+        ui.Find("LevelListUI/Collections").GetComponent<Button>().onClick.AddListener(() => UIAssistant.main.ShowPage("Collections"));
+    }
+
+    /// <summary>
+    /// A world's sets on its map (CollectionChestMap), and on each building of a set its collection
+    /// attributes (its album key and kind, its set) and the changers of the album's and the chests'
+    /// badges.
+    /// </summary>
+    static void AddCollectionSets(GameObject map, CollectionSetData[] sets)
+    {
+        map.AddComponent<CollectionChestMap>().groups = sets.Select(x => new CollectionChestGroupInfo { GroupName = x.name, RewardItems = x.rewards, BackColor = Color.white }).ToArray();
+        foreach (CollectionSetData set in sets)
+            foreach (CollectionBuildingData data in set.buildings)
+            {
+                Building building = map.transform.Find(data.name).GetComponent<Building>();
+                building.AdditionalAttributeses = new[]
+                {
+                    new BuildingAttributes(CollectionsPageController.CollectionKey, data.name, data.type),
+                    new BuildingAttributes(CollectionChestController.CollectionKey, set.name, data.type)
+                };
+                building.PopupDescription.key = data.description;
+                building.gameObject.AddComponent<WorldNotifCountChangerCollect>().CounterName = data.type == BuildingType.Obstacle ? NotificationCounterNames.CollectionsObstaclesPanel
+                    : data.type == BuildingType.Character ? NotificationCounterNames.CollectionsCharactersPanel : NotificationCounterNames.CollectionsBuildingsPanel;
+                building.gameObject.AddComponent<WorldNotificationCounterChanger>().CounterName = NotificationCounterNames.CollectionsChest;
+            }
+    }
+
+    /// <summary>
+    /// A collection card: its title, picture and lock (with the hint the lock shows); pressing the
+    /// card opens its popup, pressing the lock shows the hint.
+    /// </summary>
+    static GameObject AddCollectionCard()
+    {
+        GameObject prefab = EngineHost.CreatePrefab("CollectionCard");
+        prefab.AddComponent<RectTransform>();
+        prefab.AddComponent<Animation>();
+        Button button = prefab.AddComponent<Button>();
+        CollectionOnPageItem card = prefab.AddComponent<CollectionOnPageItem>();
+        button.onClick.AddListener(card.OnClick);
+        card.UnlockingAnim = new AnimationClip { name = "CardUnlock" };
+        card.LockedClickAnim = new AnimationClip { name = "CardLockedClick" };
+        AddChild(prefab.transform, "Title").AddComponent<TextMeshProUGUI>();
+        card.imageContainer = AddChild(prefab.transform, "Image").AddComponent<RectTransform>();
+        Button locked = AddButton(prefab.transform, "Locked");
+        locked.onClick.AddListener(card.OnLockClick);
+        GameObject lockText = AddChild(locked.transform, "LockText");
+        lockText.AddComponent<TextMeshProUGUI>();
+        card.LockText = lockText.AddComponent<DinaLabel>();
+        card.LockText.key = "collection_locked";
+        return prefab;
+    }
+
+    static void AddCollectionTab(Transform album, Toggle tab, string name, UnityEngine.Events.UnityAction<TabPage> onPrepare, UnityEngine.Events.UnityAction<TabPage> onShow)
+    {
+        TabPage page = AddChild(album, name).AddComponent<TabPage>();
+        page.NotificationName = tab.GetComponent<WorldNotificationCounter>().CounterNames[0];
+        page.Tab = tab;
+        page.OnPrepare.AddListener(onPrepare);
+        page.OnShow.AddListener(onShow);
+        AddChild(page.transform, "Cards").AddComponent<GridLayoutGroup>();
+    }
+
+    /// <summary>
+    /// A set's panel on the chest page: its cards, its background, its chest closed, opened or
+    /// completed, and Claim.
+    /// </summary>
+    static GameObject AddCollectionSetPanel()
+    {
+        GameObject prefab = EngineHost.CreatePrefab("CollectionSet");
+        CollectionChestGroup group = prefab.AddComponent<CollectionChestGroup>();
+        group.ColorizedBack = AddChild(prefab.transform, "Back").AddComponent<Image>();
+        group.ParentForCards = AddChild(prefab.transform, "Cards").transform;
+        group.ChestClosed = AddChild(prefab.transform, "ChestClosed");
+        group.ChestOpened = AddChild(prefab.transform, "ChestOpened");
+        group.ChestCompleted = AddChild(prefab.transform, "ChestCompleted");
+        Button claim = AddButton(prefab.transform, "Claim");
+        claim.onClick.AddListener(group.ClaimBtnPressed);
+        group.ClaimButton = claim.gameObject;
+        return prefab;
+    }
+
+    /// <summary>
+    /// Resources/Collections: a set of a world, its rewards and its buildings, each with its kind in
+    /// the album and the key of its description.
+    /// </summary>
+    class CollectionSetData
+    {
+        public int world;
+        public string name;
+        public InventoryPrefabItemInfo[] rewards;
+        public CollectionBuildingData[] buildings;
+    }
+
+    class CollectionBuildingData
+    {
+        public string name;
+        public BuildingType type;
+        public string description;
     }
 
     static void AddChangeGameModePage(Transform ui)

@@ -36,7 +36,7 @@ public class WorldNotifCountChangerCollect : WorldNotificationCounterChanger
 					if (attr != null && 
 							attr.buildType == buildingAttribute.buildType &&
 							attr.buildKey == buildingAttribute.buildKey &&
-							CollectionsPageController.GetCollectionState(buildItem) >= CollectionsPageController.CollectableState.PlayerHave)
+							CollectionsPageController.GetCollectionState(buildItem) >= CollectionItemCardState.Unlocked)
 					{
 						return true;
 					}
@@ -49,6 +49,7 @@ public class WorldNotifCountChangerCollect : WorldNotificationCounterChanger
         {
             ProfileAssistant.main.RealLocalProfile.WorldNotificationCounters[CounterName] = 1;
             UserProfileUtils.WriteElementStates(true);
+            WorldNotificationCounter.RefreshAll();
         }
     }
 }
