@@ -45,8 +45,8 @@ public class CollectionTests
     public void OpeningATabClearsItsBadge()
     {
         GameRun run = StartWithBuildings("\"Mill\":{\"State\":4}");
-        string raised = run.Do("wait 3", "click Game/UI/LevelListUI/Collections", "send " + Album + "/Tabs/ObstaclesTab ActivateCounter",
-            "send " + Album + " SetVisible true", "tree " + Album + "/Tabs/ObstaclesTab");
+        string raised = run.Do("wait 3", "send " + Album + "/Tabs/ObstaclesTab ActivateCounter", "click Game/UI/LevelListUI/Collections",
+            "tree " + Album + "/Tabs/ObstaclesTab");
         Assert.Contains("Badge [TextMeshProUGUI] \"1\"", raised);
 
         string cleared = run.Do("click " + Album + "/Tabs/ObstaclesTab", "tree " + Album + "/Tabs/ObstaclesTab", "prefs WorldNotificationCounters");
