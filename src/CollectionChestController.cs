@@ -5,10 +5,8 @@
  * claimed sets last. It also clears the chest notification and saves collections on the device;
  * disabling destroys every created panel.
  */
-using Engine.UI;
 using UnityEngine;
 using System.Collections.Generic;
-using Game.GUIElements;
 using System;
 
 [System.Serializable]

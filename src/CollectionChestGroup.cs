@@ -5,7 +5,6 @@
  * award popup for this set, clears the chest notification, redraws the chest and saves. ShowChest
  * must run before ClaimBtnPressed, because it loads mData.
  */
-using Game.GUIElements;
 using UnityEngine;
 using UnityEngine.UI;
 
