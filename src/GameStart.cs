@@ -82,6 +82,7 @@ public static class GameStart
         AddSettingsPage(ui, help);
         AddChangeGameModePage(ui);
         AddBonusPage(ui);
+        AddMail(ui);
         AddBackButton(AddPage(ui, "Award_AirStation").transform);
         GameObject vouchers = AddChild(AddPage(ui, "LevelListUIVouchers").transform, "Vouchers");
         UIAssistant.Page vouchersPage = new UIAssistant.Page { name = "LevelListUIVouchers" };
@@ -174,6 +175,15 @@ public static class GameStart
         AddChild(award, "Icon").AddComponent<Image>();
         AddChild(award, "Count").AddComponent<TextMeshProUGUI>();
         AddButton(page.transform, "Claim").onClick.AddListener(popup.Purchase);
+    }
+
+    /// <summary>
+    /// The mailbox on the game's server, which the map's HUD asks for its requests when it shows.
+    /// </summary>
+    static void AddMail(Transform ui)
+    {
+        ui.parent.gameObject.AddComponent<MailController>();
+        ui.Find("LevelListUI").gameObject.AddComponent<LevelListUI>();
     }
 
     /// <summary>

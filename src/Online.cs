@@ -1,7 +1,10 @@
 /*
- * The players the game knows online: the local player and the friends.
+ * The players the game knows online: the local player and the friends, as the game's server lists
+ * them with their best scores. Gifts to friends go through the server.
  */
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class Online : MonoBehaviour
@@ -19,5 +22,25 @@ public class Online : MonoBehaviour
     {
         players.Clear();
         players.Add(ProfileAssistant.main.local_profile);
+        players.AddRange(GameServer.Friends.Select(x => new FriendUser
+        {
+            userID = x.id,
+            facebookID = x.id,
+            name = x.name,
+            lastLevelId = x.lastLevel,
+            score = new Dictionary<int, int>(x.scores)
+        }));
+    }
+
+    /// <summary>
+    /// Sends the gift to the friend through the server; the callback, if any, hears whether it went.
+    /// </summary>
+    public void TrySendGiftToFriend(string facebookId, string giftId, Action<bool> callback)
+    {
+        bool friend = GameServer.Friends.Any(x => x.id == facebookId);
+        if (friend)
+            GameServer.Send(facebookId, "Gift", giftId);
+        if (callback != null)
+            callback(friend);
     }
 }

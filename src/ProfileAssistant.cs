@@ -4,6 +4,8 @@
  * last change, so the map can show that change happening, and nothing is written.
  */
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class ProfileAssistant : MonoBehaviour
@@ -49,6 +51,14 @@ public class ProfileAssistant : MonoBehaviour
         PlayerPrefs.SetInt("FirstPass", 1);
         PlayerPrefs.Save();
         yield break;
+    }
+
+    /// <summary>
+    /// The player's friends among the players Online knows.
+    /// </summary>
+    public List<FriendUser> GetUserFriends()
+    {
+        return Online.main.players.OfType<FriendUser>().ToList();
     }
 
     public void CopyProfileToTemp()

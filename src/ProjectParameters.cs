@@ -9,6 +9,10 @@ public class ProjectParameters : MonoBehaviour
 
     public int dailyreward_hour;
     public bool RelaxModeTurnOnByDefault;
+    /// <summary>
+    /// The items, and their counts as text, that the first Facebook login gives.
+    /// </summary>
+    public StringPairContainer firstFBLoginReward = new StringPairContainer();
 
     void Awake()
     {
