@@ -83,6 +83,7 @@ public static class GameStart
         AddChangeGameModePage(ui);
         AddBonusPage(ui);
         AddMail(ui);
+        AddDailyBonus(ui);
         AddBackButton(AddPage(ui, "Award_AirStation").transform);
         GameObject vouchers = AddChild(AddPage(ui, "LevelListUIVouchers").transform, "Vouchers");
         UIAssistant.Page vouchersPage = new UIAssistant.Page { name = "LevelListUIVouchers" };
@@ -184,6 +185,61 @@ public static class GameStart
     {
         ui.parent.gameObject.AddComponent<MailController>();
         ui.Find("LevelListUI").gameObject.AddComponent<LevelListUI>();
+    }
+
+    /// <summary>
+    /// The gift rules and daily chests of Resources/DailyBonus, and the daily bonus page: the row of
+    /// small chests (today's marked), the day, the big chest that opens, the rolled awards and OK.
+    /// </summary>
+    static void AddDailyBonus(Transform ui)
+    {
+        DailyBonusData data = JsonConvert.DeserializeObject<DailyBonusData>(Resources.Load<TextAsset>("DailyBonus").text);
+        GiftAssistant gifts = ui.parent.gameObject.AddComponent<GiftAssistant>();
+        gifts.DailyScale = data.scale;
+        gifts.TransmittedGiftList = data.gifts;
+        gifts.DailyChestList = data.chests;
+        for (int i = 0; i < data.chests.Count; i++)
+        {
+            GameObject chest = EngineHost.CreatePrefab("Chest" + (i + 1));
+            chest.AddComponent<Animation>();
+            AddChild(chest.transform, "Image").AddComponent<Image>().sprite = Resources.Load<Sprite>(chest.name);
+            AddChild(chest.transform, "ChestOpen").AddComponent<Image>().sprite = Resources.Load<Sprite>(chest.name + "Open");
+            data.chests[i].ChestPrefab = chest;
+        }
+
+        GameObject page = AddPage(ui, "win_DailyBonus");
+        DailyBonusPopup popup = page.AddComponent<DailyBonusPopup>();
+        popup.SmallChestsContainers = new[] { AddChild(page.transform, "SmallChests").transform };
+        Transform bigChest = AddChild(page.transform, "BigChest").transform;
+        bigChest.gameObject.AddComponent<Animator>();
+        AddChild(bigChest, "RedCheast").AddComponent<Image>();
+        AddChild(bigChest, "RedCheastOpen").AddComponent<Image>();
+        popup.BigChestContainers = new[] { bigChest };
+        popup.calendarLabels = new[] { AddChild(page.transform, "Day").AddComponent<TextMeshProUGUI>() };
+        ItemUIContainer awards = AddChild(AddChild(page.transform, "AwardContainer").transform, "Awards").AddComponent<ItemUIContainer>();
+        awards.Key = "awards";
+        awards.ItemsMax = 3;
+        popup.AwardContainers = new[] { awards.transform.parent };
+
+        GameObject place = EngineHost.CreatePrefab("DailyChestPlace");
+        DailyBonusSmallChest smallChest = place.AddComponent<DailyBonusSmallChest>();
+        smallChest.DayText = AddChild(place.transform, "Days").AddComponent<TextMeshProUGUI>();
+        smallChest.ChestContainer = AddChild(place.transform, "Chest");
+        smallChest.TodayAnimation = "ChestToday";
+        smallChest.IdleAnimation = "ChestIdle";
+        popup.ChestPlacePrefab = place;
+        AddButton(page.transform, "OK").onClick.AddListener(popup.OKButtonPressed);
+    }
+
+    /// <summary>
+    /// Resources/DailyBonus: the period the daily bonus counts in, its chests, and the limits on
+    /// gifts sent to friends.
+    /// </summary>
+    class DailyBonusData
+    {
+        public DailyScaleTypes scale;
+        public System.Collections.Generic.List<DailyBonusChestData> chests;
+        public System.Collections.Generic.List<TransmittedGiftLimitation> gifts;
     }
 
     /// <summary>

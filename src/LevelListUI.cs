@@ -4,6 +4,7 @@ public class LevelListUI : MonoBehaviour
 {
         void Start()
         {
+            MapEventAssistant.main.AddEvent(MapEventNames.DailyBonusWindow, GiftAssistant.TryShowDailyRewardPopup, 0, true);
         }
 
         void OnEnable()

@@ -17,6 +17,10 @@ public class ProfileAssistant : MonoBehaviour
     /// The game was started from the editor on a level rather than from the map.
     /// </summary>
     public bool StartedFromEditor;
+    /// <summary>
+    /// Every booster counts as unlocked, whatever the profile says.
+    /// </summary>
+    public bool UnlockAllBoosters;
 
     UserProfile tempProfile;
 
