@@ -1,6 +1,7 @@
 /*
- * One tab of a page with tabs (the collections' album): its content and the toggle that chooses it.
- * Each time the page opens every tab prepares its content (OnPrepare), and the tab whose toggle is on
+ * One tab of a page with tabs (the collections' album, the mailbox): its content and the toggle that
+ * chooses it. The first time it opens it calls OnInit; each time the page opens every tab prepares
+ * its content (OnPrepare), and the tab whose toggle is on
  * shows (OnShow); turning a toggle on shows its tab. A tab made not Active cannot be chosen: its
  * toggle stops answering.
  */
@@ -18,6 +19,7 @@ public class TabPage : MonoBehaviour
 
     public NotificationCounterNames NotificationName;
     public Toggle Tab;
+    public TabPageEvent OnInit = new TabPageEvent();
     public TabPageEvent OnPrepare = new TabPageEvent();
     public TabPageEvent OnShow = new TabPageEvent();
 
@@ -36,8 +38,15 @@ public class TabPage : MonoBehaviour
         });
     }
 
+    bool initialized;
+
     void OnEnable()
     {
+        if (!initialized)
+        {
+            initialized = true;
+            OnInit.Invoke(this);
+        }
         Active = true;
         OnPrepare.Invoke(this);
         if (Tab.isOn && Active)
