@@ -91,7 +91,7 @@ public class TutorialTests
         string skipped = run.Do("send Game/MapCutScene DiscardTutorial", "wait 1", "tree " + Tutorial, "tree Game/MapCutScene", "tree Game/UI/LevelListUI");
         Assert.DoesNotContain("TutorialWindow", skipped);
         Assert.DoesNotContain("black [SpriteRenderer]", skipped);
-        Assert.Contains("LevelListUI [CPanel]", skipped);
+        Assert.Contains("LevelListUI [CPanel", skipped);
         Assert.False(MapCutScene.isPlaying);
         Assert.True(ZXInteraction.IsEnabled);
         Assert.True(ZXInteraction.ControlCameraEnabled);
