@@ -186,7 +186,46 @@ public static class GameStart
     static void AddMail(Transform ui)
     {
         ui.parent.gameObject.AddComponent<MailController>();
-        ui.Find("LevelListUI").gameObject.AddComponent<LevelListUI>();
+        Transform hud = ui.Find("LevelListUI");
+        hud.gameObject.AddComponent<LevelListUI>();
+        AddButton(hud, "Mail").onClick.AddListener(() => UIAssistant.main.ShowPage("Mail"));
+
+        MailPage mail = AddPage(ui, "Mail").AddComponent<MailPage>();
+        mail.MailRequestPrefabs = new[] { AddMailRequest("GiftLife", MailRequestTypes.Gift), AddMailRequest("WishLife", MailRequestTypes.Wish) };
+        ToggleGroup tabs = AddChild(mail.transform, "Tabs").AddComponent<ToggleGroup>();
+        AddMailTab(mail, tabs, "In", mail.OnInitPageIN, mail.OnShowPageMailIN).Tab.isOn = true;
+        AddMailTab(mail, tabs, "Out", mail.OnInitPageOUT, mail.OnShowPageMailOUT).Tab.isOn = false;
+        AddBackButton(mail.transform);
+    }
+
+    /// <summary>
+    /// A tab of the mailbox: its toggle, the area its requests fill and the no-mail label.
+    /// </summary>
+    static TabPage AddMailTab(MailPage mail, ToggleGroup tabs, string name, UnityEngine.Events.UnityAction<TabPage> init, UnityEngine.Events.UnityAction<TabPage> show)
+    {
+        TabPage tab = AddChild(mail.transform, name).AddComponent<TabPage>();
+        tab.Tab = AddToggle(tabs.transform, name + "Tab");
+        tab.Tab.group = tabs;
+        tab.OnInit.AddListener(init);
+        tab.OnShow.AddListener(show);
+        AddChild(tab.transform, "Area");
+        AddLabel(tab.transform, "Mail=0", "mail_empty");
+        return tab;
+    }
+
+    /// <summary>
+    /// A request in the mailbox (a life given, or a life wished for): the friend's avatar and name,
+    /// and OK.
+    /// </summary>
+    static MailRequest AddMailRequest(string name, MailRequestTypes type)
+    {
+        MailRequest request = EngineHost.CreatePrefab(name).AddComponent<MailRequest>();
+        request.RequestType = type;
+        request.ItemId = new InventoryItemInfo { ItemID = "life", Count = 1 };
+        request.Avatar = AddChild(request.transform, "Avatar").AddComponent<UserAvatarUI>();
+        request.Title = AddChild(request.transform, "Title").AddComponent<TextMeshProUGUI>();
+        AddButton(request.transform, "Ok").onClick.AddListener(request.OkButtonPressed);
+        return request;
     }
 
     /// <summary>

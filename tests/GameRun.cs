@@ -15,6 +15,7 @@ public class GameRun
     {
         PrefsFile = prefsFile ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N") + ".json");
         PlayerPrefs.FilePath = PrefsFile;
+        GameServer.FilePath = PrefsFile + ".server";
         EngineHost.Output = output;
         PlayerConsole.Boot();
     }

@@ -35,4 +35,26 @@ public class MailTests
             EngineHost.ClockOffset = TimeSpan.Zero;
         }
     }
+
+    [Fact]
+    public void TheMailboxTakesAGiftUnlessLivesAreFullAndAnswersAWish()
+    {
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_LifeLimit\": 5, \"Profile_Inventory\": \"[{},{\\\"life\\\":2}]\"}");
+        string inbox = run.Do("wait 2", "click Game/UI/LevelListUI/Mail", "wait 0.5", "tree Game/UI/Mail/In");
+        Assert.Contains("Title [TextMeshProUGUI] \"Anna\"", inbox);
+        Assert.Contains("Title [TextMeshProUGUI] \"Clara\"", inbox);
+
+        string taken = run.Do("click Game/UI/Mail/In/Area/GiftLife(Clone)/Ok", "wait 0.5", "tree Game/UI/Mail/In");
+        Assert.DoesNotContain("\"Anna\"", taken);
+        Assert.Equal(3, ProfileAssistant.main.local_profile["life"]);
+        Assert.DoesNotContain(GameServer.Requests, x => x.id == "r1");
+
+        ProfileAssistant.main.local_profile["life"] = 5;
+        run.Do("click Game/UI/Mail/In/Area/GiftLife(Clone)/Ok", "wait 0.5");
+        Assert.Contains(GameServer.Requests, x => x.id == "r2");
+
+        string wishes = run.Do("click Game/UI/Mail/Tabs/OutTab", "tree Game/UI/Mail/Out", "click Game/UI/Mail/Out/Area/WishLife(Clone)/Ok", "wait 0.5");
+        Assert.Contains("Title [TextMeshProUGUI] \"Boris\"", wishes);
+        Assert.DoesNotContain(GameServer.Requests, x => x.id == "r3");
+    }
 }
