@@ -181,7 +181,8 @@ public static class GameStart
     }
 
     /// <summary>
-    /// The mailbox on the game's server, which the map's HUD asks for its requests when it shows.
+    /// The mailbox on the game's server, which the map's HUD asks for its requests when it shows, its
+    /// page, and the page that sends extra moves to the friends picked.
     /// </summary>
     static void AddMail(Transform ui)
     {
@@ -196,6 +197,16 @@ public static class GameStart
         AddMailTab(mail, tabs, "In", mail.OnInitPageIN, mail.OnShowPageMailIN).Tab.isOn = true;
         AddMailTab(mail, tabs, "Out", mail.OnInitPageOUT, mail.OnShowPageMailOUT).Tab.isOn = false;
         AddBackButton(mail.transform);
+
+        SendGiftPopup sendGift = AddPage(ui, "ExtraMovesGift").AddComponent<SendGiftPopup>();
+        sendGift.itemInfo = new InventoryItemInfo { ItemID = "move", Count = 1 };
+        AddChild(sendGift.transform, "Area");
+        ToggledUserCell cell = EngineHost.CreatePrefab("FriendCell").AddComponent<ToggledUserCell>();
+        cell.Avatar = AddChild(cell.transform, "Avatar").AddComponent<UserAvatarUI>();
+        cell.Title = AddChild(cell.transform, "Title").AddComponent<TextMeshProUGUI>();
+        AddToggle(cell.transform, "Picked").isOn = false;
+        sendGift.UserCellPrefab = cell;
+        AddButton(sendGift.transform, "Send").onClick.AddListener(sendGift.Send);
     }
 
     /// <summary>

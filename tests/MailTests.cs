@@ -57,4 +57,20 @@ public class MailTests
         Assert.Contains("Title [TextMeshProUGUI] \"Boris\"", wishes);
         Assert.DoesNotContain(GameServer.Requests, x => x.id == "r3");
     }
+
+    [Fact]
+    public void ExtraMovesGoToTheFriendsPickedOnly()
+    {
+        GameRun run = new GameRun();
+        run.Do("wait 2");
+        UIAssistant.main.ShowPage("ExtraMovesGift");
+        string page = run.Do("wait 0.2", "tree Game/UI/ExtraMovesGift");
+        Assert.Contains("Title [TextMeshProUGUI] \"Boris\"", page);
+
+        run.Do("click Game/UI/ExtraMovesGift/Area/FriendCell(Clone)/Picked", "click Game/UI/ExtraMovesGift/Send", "wait 0.5");
+        Assert.Single(GameServer.Sent);
+        Assert.Equal("fb_anna", GameServer.Sent[0].friend);
+        Assert.Equal("move", GameServer.Sent[0].gift);
+        Assert.Contains("LevelList [CPanel", run.Do("tree Game/UI"));
+    }
 }
