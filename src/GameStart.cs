@@ -22,7 +22,7 @@ public static class GameStart
     {
         GameObject game = new GameObject("Game");
         game.SetActive(false);
-        game.AddComponent<ProjectParameters>();
+        game.AddComponent<ProjectParameters>().firstFBLoginReward.container.Add(new Pair { a = "seed", b = "200" });
         game.AddComponent<GameVariant>().CanUserChangeMode = true;
         BerryStoreAssistant store = game.AddComponent<BerryStoreAssistant>();
         store.items.Add(new BerryStoreAssistant.ItemInfo { id = "seed", isGlobal = true });
@@ -207,6 +207,16 @@ public static class GameStart
         AddToggle(cell.transform, "Picked").isOn = false;
         sendGift.UserCellPrefab = cell;
         AddButton(sendGift.transform, "Send").onClick.AddListener(sendGift.Send);
+
+        FacebookWindow facebook = AddPage(ui, "Facebook").AddComponent<FacebookWindow>();
+        facebook.nameLabel = AddChild(facebook.transform, "Name").AddComponent<TextMeshProUGUI>();
+        facebook.userAvatarUI = AddChild(facebook.transform, "Avatar").AddComponent<UserAvatarUI>();
+        facebook.userAvatarUI.currentUser = true;
+        AddChild(facebook.userAvatarUI.transform, "Label").AddComponent<TextMeshProUGUI>();
+        AddButton(facebook.transform, "Connect").onClick.AddListener(facebook.Connect);
+        AddButton(facebook.transform, "Disconnect").onClick.AddListener(facebook.Disconnect);
+        AddBackButton(facebook.transform);
+        AddButton(hud, "Facebook").onClick.AddListener(() => UIAssistant.main.ShowPage("Facebook"));
     }
 
     /// <summary>

@@ -1,10 +1,12 @@
 /*
  * The players the game knows online: the local player and the friends, as the game's server lists
- * them with their best scores. Gifts to friends go through the server.
+ * them with their best scores. Gifts to friends go through the server; signing in goes through
+ * Facebook.
  */
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Facebook.Unity;
 using UnityEngine;
 
 public class Online : MonoBehaviour
@@ -12,6 +14,9 @@ public class Online : MonoBehaviour
     public static Online main;
 
     public List<User> players = new List<User>();
+    public FacebookMode mode = FacebookMode.Offline;
+
+    const string FirstLoginKey = "FirstFBLoginRewardTaken";
 
     void Awake()
     {
@@ -42,5 +47,33 @@ public class Online : MonoBehaviour
             GameServer.Send(facebookId, "Gift", giftId);
         if (callback != null)
             callback(friend);
+    }
+
+    /// <summary>
+    /// Signs in to Facebook: the profile takes the player's name and id; the first sign-in ever
+    /// gives its reward.
+    /// </summary>
+    public void Login()
+    {
+        FB.LogInWithReadPermissions(new[] { "public_profile", "user_friends" }, success =>
+        {
+            if (!success)
+                return;
+            UserProfileUtils.UpdateProfileByFBData(ProfileAssistant.main.RealLocalProfile, FB.Me);
+            mode = FacebookMode.Online;
+            if (PlayerPrefs.GetInt(FirstLoginKey, 0) == 0)
+            {
+                GiftAssistant.main.TakeRewardForFirstLogin();
+                PlayerPrefs.SetInt(FirstLoginKey, 1);
+            }
+            ProfileAssistant.main.SaveUserInventory();
+            ItemCounter.RefreshAll();
+        });
+    }
+
+    public void Logout()
+    {
+        FB.LogOut();
+        mode = FacebookMode.Offline;
     }
 }

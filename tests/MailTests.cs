@@ -73,4 +73,17 @@ public class MailTests
         Assert.Equal("move", GameServer.Sent[0].gift);
         Assert.Contains("LevelList [CPanel", run.Do("tree Game/UI"));
     }
+
+    [Fact]
+    public void SigningInShowsTheNameAndGivesTheFirstLoginRewardOnce()
+    {
+        GameRun run = new GameRun();
+        string signedIn = run.Do("wait 2", "click Game/UI/LevelListUI/Facebook", "click Game/UI/Facebook/Connect", "wait 1.5", "tree Game/UI/Facebook", "prefs Profile_Inventory");
+        Assert.Contains("Name [TextMeshProUGUI] \"Sasha\"", signedIn);
+        Assert.Contains("Profile_Inventory = [{},{\"seed\":200}]", signedIn);
+
+        string again = run.Do("click Game/UI/Facebook/Disconnect", "click Game/UI/Facebook/Connect", "wait 1.5", "prefs Profile_Inventory");
+        Assert.Contains("Profile_Inventory = [{},{\"seed\":200}]", again);
+        Assert.Equal(FacebookMode.Online, Online.main.mode);
+    }
 }
