@@ -114,6 +114,11 @@ public class LevelMap : MonoBehaviour
         return true;
     }
 
+    public Vector2 TranslateFromMapToFieldCamera(Transform target)
+    {
+        return SessionAssistant.main.FieldCamera.ScreenToWorldPoint(mapCamera.WorldToScreenPoint(target.position));
+    }
+
     public void CheckStateForAllBuildings()
     {
         UserProfile profile = ProfileAssistant.main.local_profile;

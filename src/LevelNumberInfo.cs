@@ -9,6 +9,8 @@ public class LevelNumberInfo
     public int Path;
     public int Number;
 
+    public int RealLevelNumber => Path == 0 ? Number : Path;
+
     public int GetLevel()
     {
         return Level.GetLevelId(Path, Number);

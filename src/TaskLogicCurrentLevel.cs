@@ -63,7 +63,7 @@ public class TaskLogicCurrentLevel : TaskLogicBase
         
         base.OnClick();
         
-        var levelButton = LevelMap.main.levelButtons.Find(lb => lb.path == Path.Main && lb.levelNumber == ProfileAssistant.main.local_profile.current_level);
+        var levelButton = LevelMap.main.levelButtons.Find(lb => lb.path == (int)PathMap.Base && lb.levelNumber == ProfileAssistant.main.local_profile.current_level);
         LevelMap.main.ZoomToValue(LevelMap.main.ZoomMiddle);
         LevelMap.main.GoToTarget(levelButton.transform, -1f, tr =>
         {

@@ -92,7 +92,7 @@ public class TaskLogicLevelsCoins : TaskLogicBase
         // Levels whose saved Stage is 3 or more no longer count against the task.
         var levels = LevelMap.main.levelButtons
 
-            .FindAll(lb => lb.path == LevelPath.Main
+            .FindAll(lb => lb.path == (int)PathMap.Base
                 && lb.levelNumber >= mLevelStart
                 && lb.levelNumber <= mLevelEnd
                 && ProfileAssistant.main.local_profile.levels[lb.level].Stage < 3);

@@ -5,7 +5,7 @@ using TMPro;
 using UnityEngine;
 
 public class TaskLogicMine :
-    TaskLogicBase
+    TaskLogicBuilding
 {
     public TaskLogicMine() : base() { }
 

@@ -3,6 +3,7 @@
  * time, NowLocal the same moment in local time; IsKnown says the server has answered.
  */
 using System;
+using System.Collections.Generic;
 
 public static class TrueTime
 {
@@ -11,6 +12,10 @@ public static class TrueTime
     public static DateTime Now => Ask() ?? DateTime.UtcNow;
 
     public static DateTime NowLocal => Now.ToLocalTime();
+
+    static readonly List<ScheduledTask> scheduled = new List<ScheduledTask>();
+
+    public static void Unschedule(ScheduledTask task) { scheduled.Remove(task); }
 
     static DateTime? Ask()
     {
