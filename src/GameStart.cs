@@ -60,6 +60,7 @@ public static class GameStart
         AddAltarPages(ui);
         AddBuyBuildingPage(ui);
         AddAchievementsPage(ui, achievements);
+        AddTasksPanel(ui);
         Transform hud = AddPage(ui, "LevelListUI").transform;
         UIAssistant.Page mapPage = new UIAssistant.Page { name = "LevelList" };
         mapPage.panels.AddRange(new[] { "LevelList", "LevelListUI" });
@@ -641,6 +642,64 @@ public static class GameStart
         target.Icon = coins;
         achievements.popUpCloseBtnLocal = AddBackButton(page.transform).GetComponent<Button>();
 
+    }
+
+    /// <summary>
+    /// The tasks of Resources/Tasks (a logic view a kind of task, with its title and picture), the
+    /// highlight that marks a task's target on the map, the Tasks button with its badge of new tasks,
+    /// and the tasks panel over the map: its list of task cells, and its empty area that hides the
+    /// panel and hands the tap to the map.
+    /// </summary>
+    static void AddTasksPanel(Transform ui)
+    {
+        TasksAssistant tasks = ui.parent.gameObject.AddComponent<TasksAssistant>();
+        tasks.mTasks = JsonConvert.DeserializeObject<System.Collections.Generic.List<TaskParameters>>(Resources.Load<TextAsset>("Tasks").text);
+        foreach (TaskParameters task in tasks.mTasks)
+            task.LogicPrefab = AddTaskLogic(task.TaskType);
+        tasks.taskEffectPrefab = EngineHost.CreatePrefab("TaskEffect").AddComponent<TaskEffect>();
+        tasks.taskEffectPrefab.gameObject.AddComponent<SpriteAlpha>();
+        tasks.taskEffectPrefab.gameObject.AddComponent<Animation>();
+
+        Button open = AddButton(ui, "TasksButton");
+        open.onClick.AddListener(() => UIAssistant.main.ShowPage("TaskList"));
+        tasks.CounterLabel = AddChild(AddChild(open.transform, "Badge").transform, "Count").AddComponent<TextMeshProUGUI>();
+
+        GameObject page = AddMapPopup(ui, "TaskList");
+        TaskList list = page.AddComponent<TaskList>();
+        AddChild(page.transform, "Bg").AddComponent<RectTransform>().sizeDelta = new Vector2(Screen.width / 2f, Screen.height);
+        list.ScrollArea = AddChild(page.transform, "Cells").transform;
+        GameObject cell = EngineHost.CreatePrefab("TaskCell");
+        cell.AddComponent<RectTransform>();
+        cell.AddComponent<Button>();
+        cell.AddComponent<Animation>();
+        AddChild(cell.transform, "ImageContainer");
+        AddChild(cell.transform, "Title").AddComponent<TextMeshProUGUI>();
+        AddChild(cell.transform, "LevelCounter").AddComponent<TextMeshProUGUI>();
+        AddChild(cell.transform, "Progress").AddComponent<RectTransform>().sizeDelta = new Vector2(100f, 10f);
+        list.TaskCellPrefab = cell;
+        TaskPanelHider hider = AddChild(page.transform, "EmptyArea").AddComponent<TaskPanelHider>();
+        hider.OnPointerDownEvent = new UnityEngine.Events.UnityEvent();
+        hider.OnPointerDownEvent.AddListener(() =>
+        {
+            tasks.HidePanel();
+            UIAssistant.main.ShowPage("LevelList");
+        });
+    }
+
+    /// <summary>
+    /// A kind of task's logic view: its TaskLogic class, the title of its cell and its picture.
+    /// </summary>
+    static GameObject AddTaskLogic(TaskTypes type)
+    {
+        GameObject prefab = EngineHost.CreatePrefab("Task" + type);
+        TaskLogicBase logic = (TaskLogicBase)prefab.AddComponent(System.Type.GetType("TaskLogic" + type));
+        logic.TaskType = type;
+        logic.Title = new LocalizedField { key = "task_" + type.ToString().ToLower() };
+        logic.ImagePrefab = EngineHost.CreatePrefab("Task" + type + "Image");
+        logic.ImagePrefab.AddComponent<RectTransform>();
+        logic.ImagePrefab.AddComponent<Image>();
+        logic.Image = Resources.Load<Sprite>("Task" + type);
+        return prefab;
     }
 
     static Toggle AddTab(ToggleGroup tabs, string name, NotificationCounterNames counter, bool on)

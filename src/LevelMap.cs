@@ -53,6 +53,8 @@ public class LevelMap : MonoBehaviour
             button.Initialize();
         foreach (Building building in mapBuildings)
             building.Initialize();
+        TasksAssistant.main.ClearTasks();
+        TasksAssistant.main.CreateTasks();
         StartWaitingEvents();
     }
 
