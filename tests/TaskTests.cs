@@ -1,0 +1,75 @@
+using Xunit;
+
+public class TaskTests
+{
+    const string Cells = "Game/UI/TaskList/Cells";
+
+    const string GiftReady = "{\"Profile_UserID\": \"\", \"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":1},\\\"2\\\":{\\\"Stage\\\":1}}\", " +
+        "\"Profile_CurrentLevel\": \"{\\\"0\\\":3}\", \"Profile_OpenLevel\": \"{\\\"0\\\":3}\", \"Profile_Inventory\": \"[{},{\\\"seed\\\":120,\\\"life\\\":2}]\", " +
+        "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":4},\\\"Chest\\\":{\\\"State\\\":1}}}\"}";
+
+    [Fact]
+    public void AtStartTheTasksWhoseConditionIsMetBecomeNewAreSavedAndCounted()
+    {
+        GameRun run = new GameRun();
+        string started = run.Do("wait 3", "prefs SavedTasks", "tree Game/UI/TasksButton", "tree Game/Tasks");
+        Assert.Contains("SavedTasks = [{\"Id\":1,\"State\":1},{\"Id\":2,\"State\":1},{\"Id\":3,\"State\":0},{\"Id\":4,\"State\":0}]", started);
+        Assert.Contains("Count [TextMeshProUGUI] \"2\"", started);
+        Assert.Contains("TaskCurrentLevel(Clone) [TaskLogicCurrentLevel]", started);
+    }
+
+    [Fact]
+    public void OpeningTheListShowsTheNewTasksAndClearsTheBadge()
+    {
+        GameRun run = new GameRun();
+        string list = run.Do("wait 3", "click Game/UI/TasksButton", "wait 1", "tree " + Cells, "tree Game/UI/TasksButton", "prefs SavedTasks");
+        Assert.Contains("Title [TextMeshProUGUI] \"Pass level 1\"", list);
+        Assert.Contains("Title [TextMeshProUGUI] \"Get three stars on levels 1-2\"", list);
+        Assert.DoesNotContain("Badge", list);
+        Assert.Contains("{\"Id\":1,\"State\":2},{\"Id\":2,\"State\":2}", list);
+    }
+
+    [Fact]
+    public void ClickingATaskHighlightsItsTargetAndASecondClickHidesIt()
+    {
+        GameRun run = new GameRun();
+        string shown = run.Do("wait 3", "click Game/UI/TasksButton", "wait 1", "click " + Cells + "/TaskCell(Clone)", "wait 2", "tree TaskEffect(Clone)");
+        Assert.Contains("TaskAsistant: ShowTaskEffect", shown);
+        Assert.Contains("TaskEffect(Clone) [TaskEffect, SpriteAlpha, Animation]", shown);
+
+        string hidden = run.Do("click " + Cells + "/TaskCell(Clone)", "wait 1");
+        Assert.Contains("TaskLogicBase: Hide", hidden);
+        Assert.Contains("TaskAsistant: HideTaskEffect", hidden);
+    }
+
+    [Fact]
+    public void ATapOnThePanelsEmptyAreaHidesItAndReachesTheMap()
+    {
+        GameRun run = new GameRun();
+        string tapped = run.Do("wait 3", "click Game/UI/TasksButton", "wait 1", "click Game/UI/TaskList/EmptyArea", "wait 2", "tree Game/UI/TaskList");
+        Assert.Contains("Load level 1, stage 1", tapped);
+        Assert.Contains("not active: Game/UI/TaskList", tapped);
+    }
+
+    [Fact]
+    public void ClaimingTheGiftChestFinishesItsTask()
+    {
+        GameRun run = GameRun.WithPrefs(GiftReady);
+        Assert.Contains("{\"Id\":3,\"State\":1}", run.Do("wait 3", "prefs SavedTasks"));
+
+        string claimed = run.Do("touch 1 2", "wait 2", "click Game/UI/win_Getting_Bonus/Claim", "wait 2", "prefs SavedTasks", "tree Game/Tasks");
+        Assert.Contains("{\"Id\":3,\"State\":3}", claimed);
+        Assert.DoesNotContain("TaskCharacter(Clone)", claimed);
+    }
+
+    [Fact]
+    public void ASecondStartKeepsTheSavedStates()
+    {
+        GameRun run = new GameRun();
+        run.Do("wait 3", "click Game/UI/TasksButton", "wait 1");
+        run.Quit();
+        string again = new GameRun(run.PrefsFile).Do("wait 3", "prefs SavedTasks", "tree Game/UI/TasksButton");
+        Assert.Contains("{\"Id\":1,\"State\":2},{\"Id\":2,\"State\":2}", again);
+        Assert.DoesNotContain("Badge", again);
+    }
+}
