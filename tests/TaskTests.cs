@@ -72,4 +72,14 @@ public class TaskTests
         Assert.Contains("{\"Id\":1,\"State\":2},{\"Id\":2,\"State\":2}", again);
         Assert.DoesNotContain("Badge", again);
     }
+
+    [Fact]
+    public void ThreeStarsOnTheTasksLevelsFinishIt()
+    {
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":3},\\\"2\\\":{\\\"Stage\\\":3}}\", " +
+            "\"Profile_CurrentLevel\": \"{\\\"0\\\":3}\", \"Profile_OpenLevel\": \"{\\\"0\\\":3}\", \"SavedTasks\": \"[{\\\"Id\\\":2,\\\"State\\\":1}]\"}");
+        string done = run.Do("wait 3", "prefs SavedTasks", "tree Game/Tasks");
+        Assert.Contains("{\"Id\":2,\"State\":3}", done);
+        Assert.DoesNotContain("TaskLevelsCoins(Clone)", done);
+    }
 }
