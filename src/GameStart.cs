@@ -678,6 +678,7 @@ public static class GameStart
         AddChild(cell.transform, "Progress").AddComponent<RectTransform>().sizeDelta = new Vector2(100f, 10f);
         list.TaskCellPrefab = cell;
         TaskPanelHider hider = AddChild(page.transform, "EmptyArea").AddComponent<TaskPanelHider>();
+        hider.OnPointerDownEvent = new UnityEngine.Events.UnityEvent();
         hider.OnPointerDownEvent.AddListener(() =>
         {
             tasks.HidePanel();
