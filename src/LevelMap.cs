@@ -53,6 +53,8 @@ public class LevelMap : MonoBehaviour
             button.Initialize();
         foreach (Building building in mapBuildings)
             building.Initialize();
+        TasksAssistant.main.ClearTasks();
+        TasksAssistant.main.CreateTasks();
         StartWaitingEvents();
     }
 
@@ -112,6 +114,11 @@ public class LevelMap : MonoBehaviour
             return false;
         UIAssistant.main.ShowPage("SelectMap");
         return true;
+    }
+
+    public Vector2 TranslateFromMapToFieldCamera(Transform target)
+    {
+        return SessionAssistant.main.FieldCamera.ScreenToWorldPoint(mapCamera.WorldToScreenPoint(target.position));
     }
 
     public void CheckStateForAllBuildings()
