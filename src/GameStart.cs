@@ -60,7 +60,6 @@ public static class GameStart
         AddAltarPages(ui);
         AddBuyBuildingPage(ui);
         AddAchievementsPage(ui, achievements);
-        AddTasksPanel(ui);
         Transform hud = AddPage(ui, "LevelListUI").transform;
         UIAssistant.Page mapPage = new UIAssistant.Page { name = "LevelList" };
         mapPage.panels.AddRange(new[] { "LevelList", "LevelListUI" });
@@ -74,6 +73,7 @@ public static class GameStart
         AddButton(hud, "Settings").onClick.AddListener(() => UIAssistant.main.ShowPage("Settings"));
         AddButton(hud, "Worlds").onClick.AddListener(() => UIAssistant.main.ShowPage("SelectMap"));
         AddWorldsDropDown(hud);
+        AddTasksPanel(ui);
         Button play = AddButton(hud, "Play");
         play.onClick.AddListener(play.gameObject.AddComponent<LevelButtonUnited>().OnClick);
         achievements.newAchievCounter = AddChild(AddChild(hud, "NewAchievements").transform, "Count").AddComponent<TextMeshProUGUI>();
@@ -720,7 +720,7 @@ public static class GameStart
         tasks.taskEffectPrefab.gameObject.AddComponent<SpriteAlpha>();
         tasks.taskEffectPrefab.gameObject.AddComponent<Animation>();
 
-        Button open = AddButton(ui, "TasksButton");
+        Button open = AddButton(ui.Find("LevelListUI"), "TasksButton");
         open.onClick.AddListener(() => UIAssistant.main.ShowPage("TaskList"));
         tasks.CounterLabel = AddChild(AddChild(open.transform, "Badge").transform, "Count").AddComponent<TextMeshProUGUI>();
 

@@ -12,7 +12,7 @@ public class TaskTests
     public void AtStartTheTasksWhoseConditionIsMetBecomeNewAreSavedAndCounted()
     {
         GameRun run = new GameRun();
-        string started = run.Do("wait 3", "prefs SavedTasks", "tree Game/UI/TasksButton", "tree Game/Tasks");
+        string started = run.Do("wait 3", "prefs SavedTasks", "tree Game/UI/LevelListUI/TasksButton", "tree Game/Tasks");
         Assert.Contains("SavedTasks = [{\"Id\":1,\"State\":1},{\"Id\":2,\"State\":1},{\"Id\":3,\"State\":0},{\"Id\":4,\"State\":0}]", started);
         Assert.Contains("Count [TextMeshProUGUI] \"2\"", started);
         Assert.Contains("TaskCurrentLevel(Clone) [TaskLogicCurrentLevel]", started);
@@ -22,7 +22,7 @@ public class TaskTests
     public void OpeningTheListShowsTheNewTasksAndClearsTheBadge()
     {
         GameRun run = new GameRun();
-        string list = run.Do("wait 3", "click Game/UI/TasksButton", "wait 1", "tree " + Cells, "tree Game/UI/TasksButton", "prefs SavedTasks");
+        string list = run.Do("wait 3", "click Game/UI/LevelListUI/TasksButton", "wait 1", "tree " + Cells, "tree Game/UI/LevelListUI/TasksButton", "prefs SavedTasks");
         Assert.Contains("Title [TextMeshProUGUI] \"Pass level 1\"", list);
         Assert.Contains("Title [TextMeshProUGUI] \"Get three stars on levels 1-2\"", list);
         Assert.DoesNotContain("Badge", list);
@@ -33,7 +33,7 @@ public class TaskTests
     public void ClickingATaskHighlightsItsTargetAndASecondClickHidesIt()
     {
         GameRun run = new GameRun();
-        string shown = run.Do("wait 3", "click Game/UI/TasksButton", "wait 1", "click " + Cells + "/TaskCell(Clone)", "wait 2", "tree TaskEffect(Clone)");
+        string shown = run.Do("wait 3", "click Game/UI/LevelListUI/TasksButton", "wait 1", "click " + Cells + "/TaskCell(Clone)", "wait 2", "tree TaskEffect(Clone)");
         Assert.Contains("TaskAsistant: ShowTaskEffect", shown);
         Assert.Contains("TaskEffect(Clone) [TaskEffect, SpriteAlpha, Animation]", shown);
 
@@ -46,7 +46,7 @@ public class TaskTests
     public void ATapOnThePanelsEmptyAreaHidesItAndReachesTheMap()
     {
         GameRun run = new GameRun();
-        string tapped = run.Do("wait 3", "click Game/UI/TasksButton", "wait 1", "click Game/UI/TaskList/EmptyArea", "wait 2", "tree Game/UI/TaskList");
+        string tapped = run.Do("wait 3", "click Game/UI/LevelListUI/TasksButton", "wait 1", "click Game/UI/TaskList/EmptyArea", "wait 2", "tree Game/UI/TaskList");
         Assert.Contains("Load level 1, stage 1", tapped);
         Assert.Contains("not active: Game/UI/TaskList", tapped);
     }
@@ -66,9 +66,9 @@ public class TaskTests
     public void ASecondStartKeepsTheSavedStates()
     {
         GameRun run = new GameRun();
-        run.Do("wait 3", "click Game/UI/TasksButton", "wait 1");
+        run.Do("wait 3", "click Game/UI/LevelListUI/TasksButton", "wait 1");
         run.Quit();
-        string again = new GameRun(run.PrefsFile).Do("wait 3", "prefs SavedTasks", "tree Game/UI/TasksButton");
+        string again = new GameRun(run.PrefsFile).Do("wait 3", "prefs SavedTasks", "tree Game/UI/LevelListUI/TasksButton");
         Assert.Contains("{\"Id\":1,\"State\":2},{\"Id\":2,\"State\":2}", again);
         Assert.DoesNotContain("Badge", again);
     }
