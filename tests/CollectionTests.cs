@@ -27,7 +27,7 @@ public class CollectionTests
     [Fact]
     public void TheAlbumMakesACardPerCollectableAndANewlyOpenedCardUnlocksOnce()
     {
-        GameRun run = StartWithBuildings("\"Mill\":{\"State\":4}");
+        GameRun run = StartWithBuildings("\"Mill\":{\"State\":3}");
         string opened = run.Do("wait 3", "click Game/UI/LevelListUI/Collections", "click " + Album + "/Tabs/BuildingsTab", "wait 2",
             "tree " + Album + "/Buildings", "tree " + Album + "/Obstacles", "tree " + Album + "/Characters", "prefs Profile_Collections");
         Assert.Equal(1, Count(opened, "UNLOCK"));
@@ -44,7 +44,7 @@ public class CollectionTests
     [Fact]
     public void OpeningATabClearsItsBadge()
     {
-        GameRun run = StartWithBuildings("\"Mill\":{\"State\":4}");
+        GameRun run = StartWithBuildings("\"Mill\":{\"State\":3}");
         string raised = run.Do("wait 3", "send " + Album + "/Tabs/ObstaclesTab ActivateCounter", "click Game/UI/LevelListUI/Collections",
             "tree " + Album + "/Tabs/ObstaclesTab");
         Assert.Contains("Badge [TextMeshProUGUI] \"1\"", raised);
@@ -68,7 +68,7 @@ public class CollectionTests
     [Fact]
     public void AnUnlockedCardOpensItsPopupAndALockedOneItsHint()
     {
-        GameRun run = StartWithBuildings("\"Mill\":{\"State\":4}");
+        GameRun run = StartWithBuildings("\"Mill\":{\"State\":3}");
         string popup = run.Do("wait 3", "click Game/UI/LevelListUI/Collections", "click " + Album + "/Tabs/BuildingsTab", "wait 2",
             "click " + Album + "/Buildings/Cards/" + Card, "wait 0.5", "tree Game/UI/win_CollectionItem");
         Assert.Contains("Title [TextMeshProUGUI] \"Mill\"", popup);
@@ -84,7 +84,7 @@ public class CollectionTests
     [Fact]
     public void ClaimingACompletedSetPaysItsRewardsOnceAndIsKeptAfterASecondStart()
     {
-        GameRun first = StartWithBuildings("\"Mill\":{\"State\":4},\"OldTree\":{\"State\":6},\"AirStation\":{\"State\":4}", "[{},{\"seed\":10}]");
+        GameRun first = StartWithBuildings("\"Mill\":{\"State\":3},\"OldTree\":{\"State\":6},\"AirStation\":{\"State\":3}", "[{},{\"seed\":10}]");
         string sets = first.Do("wait 3", "click Game/UI/LevelListUI/Collections", "click " + Album + "/Chests", "wait 2.5", "tree " + Chests + "/Sets").Replace("\r", "");
         Assert.Equal(2, Count(sets, "CollectionSet(Clone) [CollectionChestGroup]"));
         Assert.Matches("(?s)Old tree.*ChestOpened\n    Claim.*Bridge.*ChestClosed\n", sets);

@@ -6,7 +6,7 @@ public class TaskTests
 
     const string GiftReady = "{\"Profile_UserID\": \"\", \"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":1},\\\"2\\\":{\\\"Stage\\\":1}}\", " +
         "\"Profile_CurrentLevel\": \"{\\\"0\\\":3}\", \"Profile_OpenLevel\": \"{\\\"0\\\":3}\", \"Profile_Inventory\": \"[{},{\\\"seed\\\":120,\\\"life\\\":2}]\", " +
-        "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":4},\\\"Chest\\\":{\\\"State\\\":1}}}\"}";
+        "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3},\\\"Chest\\\":{\\\"State\\\":1}}}\"}";
 
     [Fact]
     public void AtStartTheTasksWhoseConditionIsMetBecomeNewAreSavedAndCounted()
