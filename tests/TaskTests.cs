@@ -82,4 +82,15 @@ public class TaskTests
         Assert.Contains("{\"Id\":2,\"State\":3}", done);
         Assert.DoesNotContain("TaskLevelsCoins(Clone)", done);
     }
+
+    [Fact]
+    public void ABuildingThatCanBeBoughtIsANewTaskAndBuyingItFinishesIt()
+    {
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":1}}\", \"Profile_Inventory\": \"[{},{\\\"seed\\\":150}]\"}");
+        Assert.Contains("{\"Id\":4,\"State\":1}", run.Do("wait 3", "prefs SavedTasks"));
+
+        string bought = run.Do("touch 3 -2", "wait 1", "click Game/UI/BuyBuilding/BuyBuildings/Buy", "wait 6", "prefs SavedTasks", "tree Game/Tasks");
+        Assert.Contains("{\"Id\":4,\"State\":3}", bought);
+        Assert.DoesNotContain("TaskBuilding(Clone)", bought);
+    }
 }
