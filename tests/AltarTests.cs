@@ -9,7 +9,7 @@ public class AltarTests
     /// (Trader, Fairy, Hermit, Portal) and the coins and lives given; with sevenPassed off, level 7
     /// is not passed.
     /// </summary>
-    static GameRun WorldTwo(string states, int coins, int lives = 1, int openTo = 8, bool allPassed = false, bool sevenPassed = true)
+    internal static GameRun WorldTwo(string states, int coins, int lives = 1, int openTo = 8, bool allPassed = false, bool sevenPassed = true)
     {
         string levels = "{\\\"6\\\":{\\\"Stage\\\":1}" + (sevenPassed ? ",\\\"7\\\":{\\\"Stage\\\":1}" : "") + (allPassed ? ",\\\"8\\\":{\\\"Stage\\\":1}" : "") + "}";
         string[] names = { "Trader", "Fairy", "Hermit", "Portal" };

@@ -93,4 +93,14 @@ public class TaskTests
         Assert.Contains("{\"Id\":4,\"State\":3}", bought);
         Assert.DoesNotContain("TaskBuilding(Clone)", bought);
     }
+
+    [Fact]
+    public void WhenTheLastCharacterIsHelpedTheResidentsTaskIsDone()
+    {
+        GameRun run = AltarTests.WorldTwo("2,5,5,5", 250);
+        string traded = run.Do("wait 2", "click Game/UI/LevelListUI/Worlds", "click Game/UI/SelectMap/Maps/Map2", "wait 2", "prefs SavedTasks", "touch 1 -3", "wait 3",
+            "click Game/UI/AltarTrading/CharactersConverted/Buy", "wait 5", "prefs SavedTasks");
+        Assert.Contains("{\"Id\":5,\"State\":1}", traded);
+        Assert.Contains("{\"Id\":5,\"State\":3}", traded);
+    }
 }
