@@ -218,6 +218,41 @@ public static class GameStart
         AddButton(facebook.transform, "Disconnect").onClick.AddListener(facebook.Disconnect);
         AddBackButton(facebook.transform);
         AddButton(hud, "Facebook").onClick.AddListener(() => UIAssistant.main.ShowPage("Facebook"));
+        AddLevelSelectedPopUp(ui);
+    }
+
+    /// <summary>
+    /// The popup of the level picked on the map: the level's leaderboard in its scroll view (a row a
+    /// player with a score, the heart that sends a friend a life) and the share button.
+    /// </summary>
+    static void AddLevelSelectedPopUp(Transform ui)
+    {
+        Transform page = AddPage(ui, "LevelSelectedPopUp").AddComponent<LevelSelectedPopUp>().transform;
+        ScrollRect scroll = AddChild(page, "Scroll").AddComponent<ScrollRect>();
+        ScrollRectEnsureVisible snapper = scroll.gameObject.AddComponent<ScrollRectEnsureVisible>();
+        LeaderBoard board = AddChild(scroll.transform, "LeaderBoard").AddComponent<LeaderBoard>();
+        board.scrollRect = scroll;
+        snapper.content = board.gameObject.AddComponent<RectTransform>();
+
+        LeaderBoardItem item = EngineHost.CreatePrefab("LeaderBoardItem").AddComponent<LeaderBoardItem>();
+        item.gameObject.AddComponent<RectTransform>();
+        item.placeLabel = AddChild(item.transform, "Place").AddComponent<TextMeshProUGUI>();
+        item.nameLabel = AddChild(item.transform, "Name").AddComponent<TextMeshProUGUI>();
+        item.scoreLabel = AddChild(item.transform, "Score").AddComponent<TextMeshProUGUI>();
+        item.greenBg = AddChild(item.transform, "GreenBg");
+        item.arrowUp = AddChild(item.transform, "ArrowUp");
+        item.redBg = AddChild(item.transform, "RedBg");
+        item.arrowDown = AddChild(item.transform, "ArrowDown");
+        item.shining = AddChild(item.transform, "Shining");
+        item.avatar = AddChild(item.transform, "Avatar").AddComponent<UserAvatarUI>();
+        item.sendLifeButton = AddButton(item.transform, "SendLife");
+        item.sendLifeButton.onClick.AddListener(item.SendLifeToFriend);
+        AddChild(item.sendLifeButton.transform, "Icons");
+        AddChild(item.sendLifeButton.transform, "Arrow");
+        board.itemPrefab = item;
+
+        board.shareButton = AddButton(page, "Share").gameObject.AddComponent<ShareButton>();
+        AddBackButton(page);
     }
 
     /// <summary>

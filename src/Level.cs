@@ -69,8 +69,8 @@ public class Level : MonoBehaviour
     }
 
     /// <summary>
-    /// Makes the next unplayed stage of the level LevelProfile.main; false when the level is not
-    /// loaded.
+    /// Makes the next unplayed stage of the level LevelProfile.main and, with showPopup, opens the
+    /// level's popup; false when the level is not loaded.
     /// </summary>
     public static bool LoadLevel(int level, bool showPopup = true)
     {
@@ -84,6 +84,8 @@ public class Level : MonoBehaviour
         LevelProfile.main = loaded.stages[stage].GetClone();
         DefineRealLimitation();
         DebugHelper.LogFormat(DebugName.LevelMap, "Load level {0}, stage {1}", level, LevelProfile.main.stageNumber);
+        if (showPopup)
+            UIAssistant.main.ShowPage("LevelSelectedPopUp", false, true);
         return true;
     }
 }

@@ -21,6 +21,10 @@ public class SessionAssistant : MonoBehaviour
     /// map before they change again.
     /// </summary>
     public List<string> ObjectsToCheck = new List<string>();
+    /// <summary>
+    /// The score of the level being played.
+    /// </summary>
+    public int score;
 
     void Awake()
     {

@@ -4,6 +4,7 @@
  */
 using System.Collections;
 using System.Collections.Generic;
+using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -38,8 +39,13 @@ public class ShareButton : MonoBehaviour, INeedLocalization
 
 	private IEnumerator Share()
 	{
-		yield break;
-
+		string kind = type == Type.Score ? "score" : "reward";
+		bool? shared = null;
+		FB.ShareLink(LocalizationAssistant.main["share_" + kind + "_title"], LocalizationAssistant.main["share_" + kind + "_description"], result => shared = result);
+		while (shared == null)
+			yield return null;
+		if (shared.Value && HideOnSuccess)
+			gameObject.SetActive(false);
 	}
 
 	List<string> INeedLocalization.RequriedLocalizationKeys()

@@ -13,4 +13,13 @@ public class User
     /// The id of the level the player has reached.
     /// </summary>
     public int lastLevelId;
+
+    /// <summary>
+    /// The best score of the level, 0 when it was never played.
+    /// </summary>
+    public int GetScore(int level)
+    {
+        int value;
+        return score.TryGetValue(level, out value) ? value : 0;
+    }
 }

@@ -86,4 +86,24 @@ public class MailTests
         Assert.Contains("Profile_Inventory = [{},{\"seed\":200}]", again);
         Assert.Equal(FacebookMode.Online, Online.main.mode);
     }
+
+    [Fact]
+    public void ALevelsLeaderboardSortsThePlayersByScoreAndTheHeartSendsALife()
+    {
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_Score\": \"{\\\"1\\\":1000}\"}");
+        string board = run.Do("wait 2", "touch 0 0", "wait 2", "tree Game/UI/LevelSelectedPopUp/Scroll/LeaderBoard");
+        Assert.Matches("Name [^\\n]*\"Anna\"[\\s\\S]*Score [^\\n]*\"1000\"[\\s\\S]*Name [^\\n]*\"Boris\"", board);
+        Assert.DoesNotContain("Clara", board);
+
+        run.Do("click Game/UI/LevelSelectedPopUp/Scroll/LeaderBoard/LeaderBoardItem(Clone)/SendLife", "wait 1");
+        Assert.Contains(GameServer.Sent, x => x.friend == "fb_anna" && x.type == "Gift" && x.gift == "life");
+    }
+
+    [Fact]
+    public void TheShareButtonSharesTheScore()
+    {
+        GameRun run = new GameRun();
+        string shared = run.Do("wait 2", "touch 0 0", "wait 1", "click Game/UI/LevelSelectedPopUp/Share", "wait 1");
+        Assert.Contains("[FB] Shared \"A new score\": I have beaten my friends' score!", shared);
+    }
 }

@@ -27,6 +27,19 @@ namespace Facebook.Unity
             result(true);
         }
 
+        // Shares a post with the title and description; answers on the next frame, true when shared.
+        public static void ShareLink(string contentTitle, string contentDescription, Action<bool> callback)
+        {
+            MEC.Timing.RunCoroutine(Shared(contentTitle, contentDescription, callback));
+        }
+
+        static IEnumerator<float> Shared(string contentTitle, string contentDescription, Action<bool> callback)
+        {
+            yield return MEC.Timing.WaitForOneFrame;
+            UnityEngine.Debug.Log("[FB] Shared \"" + contentTitle + "\": " + contentDescription);
+            callback(true);
+        }
+
         public static void LogOut()
         {
             IsLoggedIn = false;
