@@ -5,6 +5,7 @@ public class LevelListUI : MonoBehaviour
         void Start()
         {
             MapEventAssistant.main.AddEvent(MapEventNames.DailyBonusWindow, GiftAssistant.TryShowDailyRewardPopup, 0, true);
+            MapEventAssistant.main.AddEvent(MapEventNames.DailyBonusWindow, GiftAssistant.TryOpenExtraMovesPopup);
         }
 
         void OnEnable()

@@ -59,6 +59,16 @@ public class MailTests
     }
 
     [Fact]
+    public void ADayAfterTheLastExtraMovesGiftThePromptOpensAndTheTimeIsSaved()
+    {
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_TransmittedGift\": \"{\\\"move\\\":{\\\"Id\\\":\\\"move\\\",\\\"Quantity\\\":0,\\\"FirstGiftTime\\\":\\\"2020-01-01T00:00:00\\\"}}\"}");
+        string prompt = run.Do("wait 3", "tree Game/UI/ExtraMovesGift", "prefs Profile_TransmittedGift");
+        Assert.Contains("Title [TextMeshProUGUI] \"Anna\"", prompt);
+        Assert.Contains("\"move\":{\"Id\":\"move\"", prompt);
+        Assert.DoesNotContain("2020-01-01", prompt);
+    }
+
+    [Fact]
     public void ExtraMovesGoToTheFriendsPickedOnly()
     {
         GameRun run = new GameRun();
