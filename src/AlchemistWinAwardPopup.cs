@@ -2,8 +2,9 @@
  * Fills the level-win popup with collected resources, the quest reward and seed coins, then flies
  * a bonus bottle into the coin counter. UpdateContent builds each section from SessionAssistant's
  * building inventory, marks the bottles against the level's stage and clones the bottle for that
- * stage. LaunchBottleToGold multiplies the seed total by the stage multiplier, waits for other UI
- * animations, moves the clone onto the coin image and writes the new total into the counter.
+ * stage. LaunchBottleToGold multiplies the seed total by the stage multiplier (once for a session
+ * inventory), waits for other UI animations, moves the clone onto the coin image and writes the new
+ * total into the counter.
  */
 using System.Collections.Generic;
 using Berry.Utils;
@@ -13,6 +14,11 @@ using UnityEngine;
 
 public class AlchemistWinAwardPopup : WinAwardPopup
 {
+    /// <summary>
+    /// The session inventory whose coins the bottle has multiplied.
+    /// </summary>
+    InventoryContainer mMultipliedInventory;
+
     public override void UpdateContent()
     {
         Transform itemsTransform = transform.FindDeepChild("Items", false);
@@ -148,11 +154,15 @@ public class AlchemistWinAwardPopup : WinAwardPopup
     {
         int stageLimit = 4;
         int stage = Mathf.Min(stageLimit, ProfileAssistant.main.local_profile.levels[LevelProfile.main.level].Stage);
-        int goldCount = SessionAssistant.main.buildingInventory["seed"];
-        // Applied on each run and written back to the inventory: 101 seeds at 1.5 give 151 after
-        // truncation.
-        goldCount = (int)(goldCount * GameVariant.main.GetStageMultiplier(stage));
-        SessionAssistant.main.buildingInventory["seed"] = goldCount;
+        InventoryContainer inventory = SessionAssistant.main.buildingInventory;
+        // Applied once to the session's inventory and written back: 101 seeds at 1.5 give 151
+        // after truncation. A rerun (an orientation change) finds it multiplied already.
+        if (mMultipliedInventory != inventory)
+        {
+            inventory["seed"] = (int)(inventory["seed"] * GameVariant.main.GetStageMultiplier(stage));
+            mMultipliedInventory = inventory;
+        }
+        int goldCount = inventory["seed"];
 
 
         Debug.Log("^^^^^^^^^^^^^^^^^^^^^ LaunchBottleToGold 1");

@@ -73,6 +73,7 @@ public static class GameStart
         AddButton(hud, "Settings").onClick.AddListener(() => UIAssistant.main.ShowPage("Settings"));
         AddButton(hud, "Worlds").onClick.AddListener(() => UIAssistant.main.ShowPage("SelectMap"));
         AddWorldsDropDown(hud);
+        AddWinAwards(ui);
         Button play = AddButton(hud, "Play");
         play.onClick.AddListener(play.gameObject.AddComponent<LevelButtonUnited>().OnClick);
         achievements.newAchievCounter = AddChild(AddChild(hud, "NewAchievements").transform, "Count").AddComponent<TextMeshProUGUI>();
@@ -150,6 +151,110 @@ public static class GameStart
         timer.AddComponent<Animation>();
         AddChild(timer.transform, "Time").AddComponent<TextMeshProUGUI>();
         timer.AddComponent<WorldTravelTimer>().ShowAnimationName = "TimerShow";
+    }
+
+    /// <summary>
+    /// The level-end rewards of Resources/LevelRewards: the buildings whose items the levels carry
+    /// (the item's pictures for the popup and the map), what each level's field holds, the booster
+    /// a level gives and the alchemist's stage multipliers (the alchemist variant is the start's
+    /// GAME_VARIANT=alchemist); and their popups over the map.
+    /// </summary>
+    static void AddWinAwards(Transform ui)
+    {
+        LevelRewardsData data = JsonConvert.DeserializeObject<LevelRewardsData>(Resources.Load<TextAsset>("LevelRewards").text);
+        LevelList levelList = ui.Find("LevelList").GetComponent<LevelList>();
+        foreach (BuildingRewardData reward in data.buildingRewards)
+        {
+            OpenLevelBuilding building = levelList.MapPrefabs[reward.world - 1].transform.Find(reward.building).GetComponent<OpenLevelBuilding>();
+            building.RewardLevels = reward.levels;
+            building.CloudMessage_OneItem.key = "building_one_item";
+            building.CloudMessage_Items.key = "building_items";
+            RewardPrefab prefab = EngineHost.CreatePrefab(reward.building + "Reward").AddComponent<RewardPrefab>();
+            prefab.UIPrefab = EngineHost.CreatePrefab(reward.building + "RewardUI").AddComponent<RectTransform>();
+            prefab.UIPrefab.gameObject.AddComponent<UIToMapFlyer>();
+            prefab.UIPrefab.gameObject.AddComponent<RewardAnimator>();
+            prefab.MapPrefab = EngineHost.CreatePrefab(reward.building + "RewardMap").transform;
+            building.RewardPrefab = prefab.gameObject;
+        }
+
+        Transform root = ui.parent;
+        SessionAssistant session = root.GetComponent<SessionAssistant>();
+        foreach (var level in data.fieldItems)
+            session.FieldItems[level.Key] = new InventoryContainer { inventory = level.Value };
+        foreach (var level in data.boosters)
+        {
+            level.Value.IconSprite = Resources.Load<Sprite>(level.Value.BoosterID);
+            session.BoosterRewards[level.Key] = level.Value;
+        }
+        GameVariant variant = root.GetComponent<GameVariant>();
+        variant.StageMultipliers = data.stageMultipliers;
+        variant.AlchemistWinAward = System.Environment.GetEnvironmentVariable("GAME_VARIANT") == "alchemist";
+        ItemSprites sprites = root.GetComponent<ContentAssistant>().cItems.Single(x => x.name == "RewardItemSprites").GetComponent<ItemSprites>();
+        sprites.Sprites = sprites.Sprites.Concat(new[] { 1, 2, 3 }.Select(x => new ItemSprites.ItemSpriteInfo { ItemID = "goldStage" + x, SpriteRef = Resources.Load<Sprite>("goldStage" + x) })).ToArray();
+
+        AddWinAwardPage(ui, "WinAward").gameObject.AddComponent<WinAwardPopup>();
+        Transform alchemist = AddWinAwardPage(ui, "AlchemistWinAward");
+        alchemist.gameObject.AddComponent<AlchemistWinAwardPopup>();
+        GameObject count = alchemist.Find("Items/GoldAndObject/Coins/Count").gameObject;
+        count.AddComponent<CounterIncrementer>().Label = count.GetComponent<TextMeshProUGUI>();
+        BottleContainer bottles = AddChild(alchemist, "Bottles").AddComponent<BottleContainer>();
+        bottles.Bottles = new GameObject[data.stageMultipliers.Length];
+        for (int i = 0; i < bottles.Bottles.Length; i++)
+        {
+            bottles.Bottles[i] = AddChild(bottles.transform, "Bottle" + (i + 1));
+            bottles.Bottles[i].AddComponent<Animation>().clip = new AnimationClip { name = "bottle_fly", length = 0.5f };
+            AddChild(bottles.Bottles[i].transform, "Empty");
+            AddChild(bottles.Bottles[i].transform, "Full");
+        }
+
+        Transform booster = AddMapPopup(ui, "WinAwardBooster").transform;
+        WinAwardBoosterPopup boosterPopup = booster.gameObject.AddComponent<WinAwardBoosterPopup>();
+        Transform boosterObject = AddChild(AddChild(booster, "AwardItem").transform, "BoosterObject").transform;
+        AddChild(boosterObject, "Icon").AddComponent<Image>();
+        AddChild(boosterObject, "Text").AddComponent<TextMeshProUGUI>();
+        AddChild(booster, "DescriptionText").AddComponent<TextMeshProUGUI>();
+        Button ok = AddButton(booster, "OK");
+        ok.onClick.AddListener(boosterPopup.OkButtonPressed);
+        ok.onClick.AddListener(() => LevelList.ShowPage(false));
+    }
+
+    /// <summary>
+    /// A level-win popup: the coins (with their stage's picture) and the quest item, the resources
+    /// a row each, and OK.
+    /// </summary>
+    static Transform AddWinAwardPage(Transform ui, string name)
+    {
+        Transform page = AddMapPopup(ui, name).transform;
+        Transform items = AddChild(page, "Items").transform;
+        Transform goldAndObject = AddChild(items, "GoldAndObject").transform;
+        Transform coins = AddChild(goldAndObject, "Coins").transform;
+        AddChild(coins, "Image").AddComponent<Image>();
+        AddChild(coins, "Count").AddComponent<TextMeshProUGUI>();
+        AddChild(AddChild(goldAndObject, "QuestObject").transform, "QuestContainer").AddComponent<RectTransform>();
+        Transform resources = AddChild(items, "Resources").transform;
+        foreach (string resource in new[] { "Wood", "Mana", "Gem" })
+            AddChild(AddChild(resources, resource).transform, "Count").AddComponent<TextMeshProUGUI>();
+        AddButton(page, "OK").onClick.AddListener(() => page.GetComponent<WinAwardPopup>().OkButtonPressed());
+        return page;
+    }
+
+    /// <summary>
+    /// Resources/LevelRewards: the buildings' items and the levels that carry them, each level's
+    /// field items and booster (by level id), and the alchemist's multiplier of stage 1, 2, ...
+    /// </summary>
+    class LevelRewardsData
+    {
+        public BuildingRewardData[] buildingRewards;
+        public System.Collections.Generic.Dictionary<int, System.Collections.Generic.Dictionary<string, int>> fieldItems;
+        public System.Collections.Generic.Dictionary<int, RewardBoosterPrefabInfo> boosters;
+        public float[] stageMultipliers;
+    }
+
+    class BuildingRewardData
+    {
+        public int world;
+        public string building;
+        public string[] levels;
     }
 
     /// <summary>

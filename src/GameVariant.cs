@@ -25,9 +25,25 @@ public class GameVariant : MonoBehaviour
     /// Where the maps come from.
     /// </summary>
     public AssetsPathType AssetsBundlesType;
+    /// <summary>
+    /// The level-win reward is the alchemist's: a bottle multiplies the coins by the level's stage.
+    /// </summary>
+    public bool AlchemistWinAward;
+    /// <summary>
+    /// The alchemist's coin multiplier for stage 1, 2, ...
+    /// </summary>
+    public float[] StageMultipliers = new float[0];
 
     void Awake()
     {
         main = this;
+    }
+
+    /// <summary>
+    /// The coins' multiplier for a stage; 1 for a stage that has none.
+    /// </summary>
+    public float GetStageMultiplier(int stage)
+    {
+        return stage >= 1 && stage <= StageMultipliers.Length ? StageMultipliers[stage - 1] : 1f;
     }
 }

@@ -3,6 +3,7 @@
  * "RewardItemSprites"; popups that list awards or prices look up each item's icon here.
  */
 using System;
+using System.Linq;
 using UnityEngine;
 
 public class ItemSprites : MonoBehaviour
@@ -15,4 +16,13 @@ public class ItemSprites : MonoBehaviour
     }
 
     public ItemSpriteInfo[] Sprites = new ItemSpriteInfo[0];
+
+    /// <summary>
+    /// The icon of an item ID from the content's RewardItemSprites; null when it has none.
+    /// </summary>
+    public static Sprite FindSprite(string itemId)
+    {
+        ItemSpriteInfo info = ContentAssistant.main.GetPrefab<ItemSprites>("RewardItemSprites").Sprites.FirstOrDefault(x => x.ItemID == itemId);
+        return info != null ? info.SpriteRef : null;
+    }
 }

@@ -88,13 +88,14 @@ public class WinAwardPopup : MonoBehaviour, IOrientationUpdateListener
     }
 
     /// <summary>
-    /// Ignored while a UI animation runs; otherwise it hides the level list page before launching
-    /// the reward.
+    /// Ignored while a UI animation runs; otherwise the profile gets what the session collected,
+    /// and the level list page shows (this popup hides) before the reward is launched.
     /// </summary>
     public void OkButtonPressed()
     {
         if (CPanel.uiAnimation > 0) return;
 
+        SessionAssistant.main.GiveCollectedItems();
         LevelList.ShowPage(false);
         LaunchRewardObject();
     }
