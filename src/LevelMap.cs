@@ -49,10 +49,10 @@ public class LevelMap : MonoBehaviour
 
     void Start()
     {
-        foreach (LevelButton button in levelButtons)
-            button.Initialize();
         foreach (Building building in mapBuildings)
             building.Initialize();
+        foreach (LevelButton button in levelButtons)
+            button.Initialize();
         TasksAssistant.main.ClearTasks();
         TasksAssistant.main.CreateTasks();
         StartWaitingEvents();

@@ -26,6 +26,7 @@ public class RewardTests
     public void TheWinPopupShowsTheCollectedRewardsAndOKFliesTheItemToItsBuilding()
     {
         GameRun run = PassedUpTo(2);
+        Assert.Contains("BridgeRewardMap(Clone)", run.Do("tree " + Map + "Level3"));
         Win(3);
         string popup = run.Do("wait 0.5", "tree Game/UI/WinAward").Replace("\r", "");
         Assert.Contains("Coins\n        Image [Image] <goldStage1>\n        Count [TextMeshProUGUI] \"101\"", popup);
