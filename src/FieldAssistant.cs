@@ -1,6 +1,10 @@
 /*
- * The field of the level being played.
+ * The field of the level being played: made from LevelProfile.main when the level starts (its
+ * slots under Slot.folder, their gravity, the generators on each column's top slot and the first
+ * chips, with no line ready-made), and the chips that come in.
  */
+using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class FieldAssistant : MonoBehaviour
@@ -11,17 +15,134 @@ public class FieldAssistant : MonoBehaviour
     /// True while the field is being made.
     /// </summary>
     public bool FieldCreation;
+    public Field field;
 
     void Awake()
     {
         main = this;
+        ClearField();
     }
 
     /// <summary>
-    /// Starts LevelProfile.main: the field page opens.
+    /// Starts LevelProfile.main: the field page opens on the level's new field and the session
+    /// begins.
     /// </summary>
     public void StartLevel()
     {
         UIAssistant.main.ShowPage("Field");
+        CreateField();
+        SessionAssistant.main.StartSession();
+    }
+
+    void CreateField()
+    {
+        ClearField();
+        FieldCreation = true;
+        LevelProfile level = LevelProfile.main;
+        field = new Field(level);
+        Slot.folder = new GameObject("Slots").transform;
+        Slot.folder.SetParent(transform, false);
+        for (int y = level.height - 1; y >= 0; y--)
+            for (int x = 0; x < level.width; x++)
+                if (LayoutAt(level, x, y) != '.')
+                {
+                    Slot slot = new GameObject("Slot_" + x + "_" + y).AddComponent<Slot>();
+                    slot.coord = new int2(x, y);
+                    slot.transform.SetParent(Slot.folder, false);
+                    slot.transform.localPosition = new Vector3(x, y, 0f);
+                    slot.gameObject.AddComponent<SlotGravity>();
+                    Slot.all[slot.coord] = slot;
+                }
+        foreach (Slot slot in Slot.all.Values)
+            if (!slot[Side.Top])
+                slot.gameObject.AddComponent<SlotGenerator>();
+        foreach (Slot slot in Slot.all.Values.OrderBy(s => s.coord.y).ThenBy(s => s.coord.x))
+        {
+            char cell = LayoutAt(level, slot.coord.x, slot.coord.y);
+            int colorIdx = cell >= '1' && cell <= '9' ? cell - '1' : FreeColor(slot);
+            GetNewSimpleChip(slot.coord, slot.transform.position, colorIdx);
+        }
+        SlotGravity.Reshading();
+        FieldCreation = false;
+    }
+
+    static char LayoutAt(LevelProfile level, int x, int y)
+    {
+        int row = level.height - 1 - y;
+        if (row >= level.layout.Length || x >= level.layout[row].Length)
+            return '0';
+        return level.layout[row][x];
+    }
+
+    /// <summary>
+    /// A colour drawn for a new chip of the field that makes no line with the two below or the two
+    /// to its left.
+    /// </summary>
+    int FreeColor(Slot slot)
+    {
+        List<int> banned = new List<int>();
+        foreach (Side side in new[] { Side.Left, Side.Bottom })
+        {
+            Slot first = slot[side];
+            Slot second = first ? first[side] : null;
+            if (first && second && first.chip && second.chip && first.chip.id == second.chip.id)
+                banned.Add(first.chip.id);
+        }
+        for (int attempt = 0; attempt < 100; attempt++)
+        {
+            int colorIdx = field.GetRandomSimpleChipColorId() - 1;
+            if (!banned.Contains(colorIdx))
+                return colorIdx;
+        }
+        return field.colorItems.Select(x => x.colorId - 1).First(x => !banned.Contains(x));
+    }
+
+    /// <summary>
+    /// Takes the field away: its slots and chips.
+    /// </summary>
+    public void ClearField()
+    {
+        if (Slot.folder)
+        {
+            Slot.folder.gameObject.SetActive(false);
+            Destroy(Slot.folder.gameObject);
+        }
+        Slot.all.Clear();
+        Chip.busyList.Clear();
+    }
+
+    /// <summary>
+    /// A simple chip of that colour (a random one for -1) put into the slot at coord, starting
+    /// from position.
+    /// </summary>
+    public Chip GetNewSimpleChip(int2 coord, Vector3 position, int colorIdx = -1)
+    {
+        if (colorIdx < 0)
+            colorIdx = field.GetRandomSimpleChipColorId() - 1;
+        Chip chip = GetNOTSimpleChip("SimpleChip", null, 1, coord, position, colorIdx);
+        chip.name = "SimpleChip" + Chip.chipTypes[colorIdx];
+        return chip;
+    }
+
+    /// <summary>
+    /// A chip of that kind (a prefab of ContentAssistant), level and colour put into the slot at
+    /// coord, starting from position.
+    /// </summary>
+    public Chip GetNOTSimpleChip(string type, string secondName, int level, int2 coord, Vector3 position, int colorIdx)
+    {
+        GameObject item = ContentAssistant.main.GetItem(type + secondName);
+        Chip chip = item.GetComponent<Chip>();
+        chip.id = colorIdx;
+        chip.chipType = type;
+        chip.logic.Level = level;
+        Slot.GetSlot(coord).chip = chip;
+        chip.transform.position = position;
+        chip.logic.Initialize();
+        return chip;
+    }
+
+    public Chip GetSugarChip(int2 coord, Vector3 position)
+    {
+        return GetNOTSimpleChip("SugarChip", null, 1, coord, position, -1);
     }
 }

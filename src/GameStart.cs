@@ -42,6 +42,14 @@ public static class GameStart
         game.AddComponent<DialogCloudAssistant>();
         session.FieldCamera = AddChild(game.transform, "FieldCamera").AddComponent<Camera>();
         game.AddComponent<FieldAssistant>();
+        game.AddComponent<ObjectBuffer>();
+        game.AddComponent<PoolManager>();
+        ColorGroupAssistant colors = game.AddComponent<ColorGroupAssistant>();
+        Color[] chipColors = { Color.red, new Color(0f, 1f, 0f), new Color(0f, 0f, 1f), Color.yellow, new Color(1f, 0f, 1f), new Color(1f, 0.5f, 0f) };
+        for (int id = 0; id < chipColors.Length; id++)
+            colors.colorItems.Add(new ContentColorItem { colorId = id + 1, color = chipColors[id] });
+        ScoreAssistant score = game.AddComponent<ScoreAssistant>();
+        score.CreateSpecialChipScoreList.Add(new ScoreAssistant.ChipScoreData { chipType = "SimpleChip", score = 20 });
         AchievAssistant achievements = game.AddComponent<AchievAssistant>();
         NotificationAssistant notifications = game.AddComponent<NotificationAssistant>();
 
@@ -75,6 +83,7 @@ public static class GameStart
         AddWorldsDropDown(hud);
         AddTasksPanel(ui);
         AddWinAwards(ui);
+        AddFieldPages(ui, score);
         Button play = AddButton(hud, "Play");
         play.onClick.AddListener(play.gameObject.AddComponent<LevelButtonUnited>().OnClick);
         achievements.newAchievCounter = AddChild(AddChild(hud, "NewAchievements").transform, "Count").AddComponent<TextMeshProUGUI>();
@@ -327,6 +336,34 @@ public static class GameStart
     }
 
     /// <summary>
+    /// The level's pages: the field's HUD (the combo praise, the counters the extra moves and
+    /// seconds fly to) and the no-more-moves popup (extra moves, extra time, or back to lose).
+    /// </summary>
+    static void AddFieldPages(Transform ui, ScoreAssistant score)
+    {
+        GameObject field = AddPage(ui, "Field");
+        field.AddComponent<FieldUISingleton>();
+        GameObject combo = AddChild(field.transform, "ComboFeedback");
+        combo.AddComponent<Animation>().clip = new AnimationClip { name = "Combo", length = 1f };
+        AddChild(combo.transform, "Text").AddComponent<TextMeshProUGUI>();
+        score.ComboFeedback = combo.AddComponent<ComboFeedback>();
+        foreach (string praise in new[] { "combo_great", "combo_excellent" })
+            ui.parent.GetComponent<ProjectParameters>().feedbacks.Add(new ComboFeedback.Feedback { text = praise, audioClipName = praise + "_sound", vertexColor = Color.white, gradientColor1 = Color.yellow, gradientColor2 = Color.red });
+        AddFlyerTarget(AddChild(field.transform, "Moves"), IconFlyer.FlyerType.Moves);
+        AddFlyerTarget(AddChild(field.transform, "Time"), IconFlyer.FlyerType.Time);
+
+        GameObject popup = AddPage(ui, "NoMoreMoves");
+        NoMoreMovesPopup noMoreMoves = popup.AddComponent<NoMoreMovesPopup>();
+        GameObject icon = AddChild(popup.transform, "Icon");
+        icon.AddComponent<IconUIFlyer>().flyerType = IconFlyer.FlyerType.Moves;
+        icon.AddComponent<FlyerTarget>();
+        AddLabel(popup.transform, "Title", "no_more_moves");
+        AddButton(popup.transform, "ExtraMoves").onClick.AddListener(noMoreMoves.AddExtraMoves);
+        AddButton(popup.transform, "ExtraTime").onClick.AddListener(noMoreMoves.AddExtraTime);
+        AddBackButton(popup.transform);
+    }
+
+    /// <summary>
     /// The popup of the level picked on the map: the level's leaderboard in its scroll view (a row a
     /// player with a score, the heart that sends a friend a life) and the share button.
     /// </summary>
@@ -357,6 +394,7 @@ public static class GameStart
         board.itemPrefab = item;
 
         board.shareButton = AddButton(page, "Share").gameObject.AddComponent<ShareButton>();
+        AddButton(page, "Play").onClick.AddListener(() => FieldAssistant.main.StartLevel());
         AddBackButton(page);
     }
 
@@ -766,6 +804,15 @@ public static class GameStart
             icon.flyerType = IconFlyer.GetFlyerType(flyer.First().Key);
             content.cItems.Add(icon.gameObject);
         }
+
+        GameObject chip = EngineHost.CreatePrefab("SimpleChip");
+        chip.AddComponent<Chip>();
+        chip.AddComponent<SimpleChip>().ChipType = "SimpleChip";
+        chip.AddComponent<FieldObjectAnimation>().Clips = new[] { ("Idle", 1f), ("MouseOver1", 0.2f), ("MouseOver2", 0.5f), ("MouseOver3", 0.2f) }
+            .Select(x => new AnimationClip { name = x.Item1, length = x.Item2 }).ToList();
+        chip.AddComponent<BoxCollider2D>();
+        chip.AddComponent<FieldObjectMouseOver>();
+        content.cItems.Add(chip);
 
         Animator sign = EngineHost.CreatePrefab("Sign").AddComponent<Animator>();
         SignSprite signSprite = sign.gameObject.AddComponent<SignSprite>();
@@ -1321,7 +1368,15 @@ public static class GameStart
         {
             Level level = AddChild(prefab.transform, LevelName(data)).AddComponent<Level>();
             for (int stage = 1; stage <= data.stages; stage++)
-                level.stages.Add(new LevelProfile { level = Level.GetLevelId(data.path, data.levelNumber), world = world, path = data.path, levelNumber = data.levelNumber, stageNumber = stage });
+            {
+                LevelProfile profile = data.field.GetClone();
+                profile.level = Level.GetLevelId(data.path, data.levelNumber);
+                profile.world = world;
+                profile.path = data.path;
+                profile.levelNumber = data.levelNumber;
+                profile.stageNumber = stage;
+                level.stages.Add(profile);
+            }
         }
         return prefab;
     }
@@ -1481,5 +1536,9 @@ public static class GameStart
         public int stages;
         public float x;
         public float y;
+        /// <summary>
+        /// The field of each stage: its size and slots, colours, limits and goals.
+        /// </summary>
+        public LevelProfile field;
     }
 }

@@ -2,6 +2,7 @@
  * The data of one stage of a level. LevelProfile.main is the stage being played.
  */
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 [Serializable]
@@ -21,6 +22,35 @@ public class LevelProfile
     /// The tutorial the loading page names while this level loads.
     /// </summary>
     public string loadingTutorialName;
+
+    /// <summary>
+    /// The field: its size, and its slots as rows from the top, a character a slot ('.' none,
+    /// '0' a random chip, '1' to '6' a chip of that colour id). With no rows every slot is there
+    /// with a random chip. The top slot of each column generates new chips.
+    /// </summary>
+    public int width = 6;
+    public int height = 6;
+    public string[] layout = new string[0];
+    /// <summary>
+    /// The limits: moves, or seconds.
+    /// </summary>
+    public int moveCount = 20;
+    public int duration = 60;
+    /// <summary>
+    /// The colours of the level's chips and their shares.
+    /// </summary>
+    public List<ContentColorItem> colorItems = new List<ContentColorItem>();
+    /// <summary>
+    /// The special objects the generators make now and then.
+    /// </summary>
+    public List<FieldObjectPortionInfo> objectsPortions = new List<FieldObjectPortionInfo>();
+    /// <summary>
+    /// The goals, and for the colour goal how many chips of each colour (by chip id).
+    /// </summary>
+    public List<FieldTarget> targets = new List<FieldTarget>();
+    public int[] targetColorCount = new int[0];
+    public int targetSugarDropsCount;
+    public int targetSugarMaxOnField;
 
     [NonSerialized]
     public Limitation realLimitation;

@@ -21,6 +21,10 @@ public class ProfileAssistant : MonoBehaviour
     /// Every booster counts as unlocked, whatever the profile says.
     /// </summary>
     public bool UnlockAllBoosters;
+    /// <summary>
+    /// The field shows its debug badges.
+    /// </summary>
+    public bool DebugMode;
 
     UserProfile tempProfile;
 

@@ -1,7 +1,11 @@
 /*
- * The session of the level being played (LevelProfile.main).
+ * The session of the level being played (LevelProfile.main): the player's swaps, the matches
+ * found on the settled field and destroyed, the moves or time left, the goals, and the end of the
+ * level as won or lost.
  */
+using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 public class SessionAssistant : MonoBehaviour
@@ -48,9 +52,425 @@ public class SessionAssistant : MonoBehaviour
     /// </summary>
     public Dictionary<int, RewardBoosterPrefabInfo> BoosterRewards = new Dictionary<int, RewardBoosterPrefabInfo>();
 
+    /// <summary>
+    /// The factor of every score.
+    /// </summary>
+    public static float scoreC = 1f;
+
+    /// <summary>
+    /// The target selectors' settings, by name.
+    /// </summary>
+    public List<TargetPriorityObject> TargetPriorities = new List<TargetPriorityObject>();
+    /// <summary>
+    /// The field objects that target selectors leave alone.
+    /// </summary>
+    public List<TargetGlobalIgnore> TargetGlobalIgnores = new List<TargetGlobalIgnore>();
+    /// <summary>
+    /// What the no-more-moves popup adds: moves, or seconds.
+    /// </summary>
+    public int extraMoves = 5;
+    public int extraTime = 15;
+
+    /// <summary>
+    /// True while the level is played: the limit counts and the player may swap.
+    /// </summary>
+    public bool isPlaying;
+    /// <summary>
+    /// False while a tutorial takes the player's input.
+    /// </summary>
+    public bool interaction = true;
+    /// <summary>
+    /// True while a swap runs: nothing else may start.
+    /// </summary>
+    public bool CriticalOperation;
+    public bool swaping;
+    public int movesCount;
+    public float timeLeft;
+    /// <summary>
+    /// The swaps made, the matches found and the field's events (destroys) since the level began.
+    /// </summary>
+    public int swapEvent;
+    public int matchCount;
+    public int eventCount;
+    /// <summary>
+    /// How many chips of each colour (by chip id) the level's colour goal still asks for.
+    /// </summary>
+    public int[] countOfEachTargetCount = new int[Chip.chipTypes.Length];
+    /// <summary>
+    /// The sugar drops still to come in.
+    /// </summary>
+    public int creatingSugarDropsCount;
+    public bool CanGenerateNewChips = true;
+    /// <summary>
+    /// How many flights to the level's counters are under way; the level does not end before
+    /// they land.
+    /// </summary>
+    public int CanStopGameCounter;
+    /// <summary>
+    /// The level ended won (target) or lost (limitation).
+    /// </summary>
+    public bool targetRoutineIsOver;
+    public bool limitationRoutineIsOver;
+
+    int mMovementID;
+    bool mSwapByPlayer;
+
     void Awake()
     {
         main = this;
+    }
+
+    /// <summary>
+    /// A move of the player: the swap of the chips at from and to, and the match it makes (null
+    /// for none); potencial is how many chips the match takes.
+    /// </summary>
+    public class Move
+    {
+        public int2 from;
+        public int2 to;
+        public Solution solution;
+        public int potencial;
+    }
+
+    /// <summary>
+    /// A line of three or more chips of one colour.
+    /// </summary>
+    public class Solution
+    {
+        public List<Chip> chips = new List<Chip>();
+        public int id;
+    }
+
+    /// <summary>
+    /// The goals are met: each colour asked for is collected, and every sugar drop has come in and
+    /// gone down.
+    /// </summary>
+    public bool reachedTheTarget
+    {
+        get
+        {
+            LevelProfile level = LevelProfile.main;
+            if (level == null || level.targets.Count == 0)
+                return false;
+            if (level.targets.Contains(FieldTarget.Color) && countOfEachTargetCount.Any(x => x > 0))
+                return false;
+            if (level.targets.Contains(FieldTarget.SugarDrop) && (creatingSugarDropsCount > 0 || SugarChip.live_count > 0))
+                return false;
+            return true;
+        }
+    }
+
+    /// <summary>
+    /// Starts the session of LevelProfile.main on the field just made.
+    /// </summary>
+    public void StartSession()
+    {
+        LevelProfile level = LevelProfile.main;
+        StopAllCoroutines();
+        score = 0;
+        swapEvent = matchCount = eventCount = CanStopGameCounter = 0;
+        movesCount = level.moveCount;
+        timeLeft = level.duration;
+        countOfEachTargetCount = new int[Chip.chipTypes.Length];
+        for (int i = 0; i < level.targetColorCount.Length && i < countOfEachTargetCount.Length; i++)
+            countOfEachTargetCount[i] = level.targetColorCount[i];
+        creatingSugarDropsCount = level.targetSugarDropsCount;
+        targetRoutineIsOver = limitationRoutineIsOver = false;
+        swaping = CriticalOperation = false;
+        isPlaying = true;
+        DebugHelper.LogFormat(DebugName.SessionAssistant, "Level {0} starts: {1}, goal {2}", level.level, LimitText(), TargetText());
+        StartCoroutine(SessionRoutine());
+    }
+
+    string LimitText()
+    {
+        switch (LevelProfile.main.realLimitation)
+        {
+            case Limitation.Moves: return movesCount + " moves";
+            case Limitation.Time: return Mathf.CeilToInt(timeLeft) + " seconds";
+            default: return "no limit";
+        }
+    }
+
+    string TargetText()
+    {
+        return string.Join(", ", LevelProfile.main.targets.Select(x => x != FieldTarget.Color ? x.ToString()
+            : string.Join(" ", countOfEachTargetCount.Select((count, id) => count > 0 ? count + " " + Chip.chipTypes[id] : null).Where(t => t != null))));
+    }
+
+    /// <summary>
+    /// Waits for the settled field after each change: the goals met win the level; the limit
+    /// reached opens the no-more-moves popup, which resumes the level or loses it.
+    /// </summary>
+    IEnumerator SessionRoutine()
+    {
+        while (true)
+        {
+            yield return null;
+            if (!CanIWait() || CanStopGameCounter > 0)
+                continue;
+            if (reachedTheTarget)
+            {
+                isPlaying = false;
+                targetRoutineIsOver = true;
+                Win();
+                yield break;
+            }
+            if (IsLimitReached() && !ProfileAssistant.main.local_profile.RelaxMode)
+            {
+                isPlaying = false;
+                UIAssistant.main.ShowPage("NoMoreMoves");
+                while (!isPlaying && UIAssistant.main.GetCurrentPage() == "NoMoreMoves")
+                    yield return null;
+                if (!isPlaying)
+                {
+                    limitationRoutineIsOver = true;
+                    Lose();
+                    yield break;
+                }
+                while (IsLimitReached())
+                    yield return null;
+            }
+        }
+    }
+
+    void Update()
+    {
+        if (!isPlaying || Slot.all.Count == 0)
+            return;
+        if (LevelProfile.main.realLimitation == Limitation.Time && !swaping)
+            timeLeft = Mathf.Max(0, timeLeft - Time.deltaTime);
+        if (!CanIWait())
+            return;
+        List<Solution> solutions = FindSolutions(false);
+        foreach (Solution solution in solutions)
+        {
+            matchCount++;
+            Chip center = solution.chips[solution.chips.Count / 2];
+            ScoreAssistant.main.SetScoreForSolutionCount(solution.chips.Count, center.transform.position, solution.id);
+        }
+        foreach (Chip chip in solutions.SelectMany(x => x.chips).Distinct().ToList())
+        {
+            chip.logic.SetScoreForShow(DestroyByWho.Matching);
+            chip.DestroyChip();
+        }
+    }
+
+    /// <summary>
+    /// The field has settled: no swap runs, no chip is busy, moving or being destroyed, and no
+    /// empty slot waits for a chip.
+    /// </summary>
+    public bool CanIWait()
+    {
+        if (swaping || Chip.busyList.Count > 0)
+            return false;
+        foreach (Slot slot in Slot.all.Values)
+        {
+            if (slot.chip && (slot.chip.destroying || slot.chip.IsMoving))
+                return false;
+            if (!slot.chip && !slot.block && (slot.generator || slot.slotGravity && slot.slotGravity.enabled
+                && slot[Berry.Utils.Utils.MirrorSide(slot.slotGravity.gravityDirection)]))
+                return false;
+        }
+        return true;
+    }
+
+    /// <summary>
+    /// The lines of three or more matchable chips of one colour, across and up; with anyState,
+    /// busy chips count too.
+    /// </summary>
+    List<Solution> FindSolutions(bool anyState)
+    {
+        List<Solution> solutions = new List<Solution>();
+        foreach (Side direction in new[] { Side.Right, Side.Top })
+            foreach (Slot start in Slot.all.Values)
+            {
+                int id = MatchId(start, anyState);
+                Slot before = start[Berry.Utils.Utils.MirrorSide(direction)];
+                if (id < 0 || before && MatchId(before, anyState) == id)
+                    continue;
+                Solution line = new Solution { id = id };
+                for (Slot slot = start; slot && MatchId(slot, anyState) == id; slot = slot[direction])
+                    line.chips.Add(slot.chip);
+                if (line.chips.Count >= 3)
+                    solutions.Add(line);
+            }
+        return solutions;
+    }
+
+    static int MatchId(Slot slot, bool anyState)
+    {
+        Chip chip = slot.chip;
+        if (!chip || !chip.IsColored() || chip.destroying || slot.block || !chip.logic.IsMatchable() || !anyState && chip.busy)
+            return -1;
+        return chip.id;
+    }
+
+    /// <summary>
+    /// The player swaps two neighbour chips; a swap that makes no line swaps back unless forced.
+    /// </summary>
+    public void SwapByPlayer(Chip a, Chip b, bool force)
+    {
+        if (!isPlaying || !interaction || CriticalOperation || !a || !b || !a.slot || !b.slot
+            || !a.logic.Swapable || !b.logic.Swapable || !a.FreeForCatch || !b.FreeForCatch || !CanIWait())
+            return;
+        StartCoroutine(SwapRoutine(a, b, force));
+    }
+
+    public bool IsSwapByPlayer()
+    {
+        return mSwapByPlayer;
+    }
+
+    IEnumerator SwapRoutine(Chip a, Chip b, bool force)
+    {
+        CriticalOperation = swaping = mSwapByPlayer = true;
+        a.busy = b.busy = true;
+        Slot slotA = a.slot, slotB = b.slot;
+        slotA.chip = b;
+        slotB.chip = a;
+        while (a.IsMoving || b.IsMoving)
+            yield return null;
+        if (!force && FindSolutions(true).Count == 0)
+        {
+            slotA.chip = a;
+            slotB.chip = b;
+            while (a.IsMoving || b.IsMoving)
+                yield return null;
+        }
+        else
+        {
+            swapEvent++;
+            if (LevelProfile.main.realLimitation == Limitation.Moves)
+                movesCount--;
+            DebugHelper.LogFormat(DebugName.SessionAssistant, "Swap {0}-{1}: {2} left", slotA.coord, slotB.coord, LimitText());
+            // The swap's watchers see it a frame before its lines are taken.
+            yield return null;
+        }
+        a.busy = b.busy = false;
+        CriticalOperation = swaping = mSwapByPlayer = false;
+    }
+
+    /// <summary>
+    /// The swaps that would make a line now, each with its line; with accidentalCombo every
+    /// swap of two swappable neighbours is listed, the ones that make no line with none.
+    /// </summary>
+    public List<Move> FindMoves(bool accidentalCombo = false)
+    {
+        List<Move> moves = new List<Move>();
+        foreach (Slot slot in Slot.all.Values.ToList())
+            foreach (Side side in new[] { Side.Right, Side.Top })
+            {
+                Slot other = slot[side];
+                if (!slot.chip || !other || !other.chip || !slot.chip.logic.Swapable || !other.chip.logic.Swapable)
+                    continue;
+                Chip a = slot.chip, b = other.chip;
+                slot.chip = b;
+                other.chip = a;
+                Solution solution = FindSolutions(true).Where(x => x.chips.Contains(a) || x.chips.Contains(b)).OrderByDescending(x => x.chips.Count).FirstOrDefault();
+                slot.chip = a;
+                other.chip = b;
+                if (solution != null || accidentalCombo)
+                    moves.Add(new Move { from = slot.coord, to = other.coord, solution = solution, potencial = solution == null ? 0 : solution.chips.Count });
+            }
+        return moves;
+    }
+
+    /// <summary>
+    /// A new field event; its number.
+    /// </summary>
+    public int EventCounter()
+    {
+        return ++eventCount;
+    }
+
+    /// <summary>
+    /// Something on the field moved or went: its number.
+    /// </summary>
+    public int GetMovementID()
+    {
+        return ++mMovementID;
+    }
+
+    /// <summary>
+    /// A chip of the field is destroyed: a colour the goal asks for counts down.
+    /// </summary>
+    public void OnChipDestroyed(Chip chip)
+    {
+        if (chip.IsColored() && chip.id < countOfEachTargetCount.Length && countOfEachTargetCount[chip.id] > 0)
+            countOfEachTargetCount[chip.id]--;
+    }
+
+    /// <summary>
+    /// Whether the field target is a goal of the level.
+    /// </summary>
+    public bool IsItTarget(FieldTarget target)
+    {
+        return LevelProfile.main != null && LevelProfile.main.targets.Contains(target);
+    }
+
+    /// <summary>
+    /// Whether an object of the field (a coloured chip by its colour, or a sugar drop) is still
+    /// asked for by the level's goals.
+    /// </summary>
+    public bool IsItTarget(string objectName, bool colored = false, int colorId = -1)
+    {
+        if (colored)
+            return IsItTarget(FieldTarget.Color) && colorId >= 0 && colorId < countOfEachTargetCount.Length && countOfEachTargetCount[colorId] > 0;
+        return objectName == "SugarChip" && IsItTarget(FieldTarget.SugarDrop);
+    }
+
+    public bool IsLimitReached()
+    {
+        switch (LevelProfile.main.realLimitation)
+        {
+            case Limitation.Moves: return movesCount <= 0;
+            case Limitation.Time: return timeLeft <= 0;
+            default: return false;
+        }
+    }
+
+    /// <summary>
+    /// How much of the level's limit is used, from 0 to 1.
+    /// </summary>
+    public float GetResource()
+    {
+        LevelProfile level = LevelProfile.main;
+        switch (level.realLimitation)
+        {
+            case Limitation.Moves: return level.moveCount > 0 ? 1f - (float)movesCount / level.moveCount : 0f;
+            case Limitation.Time: return level.duration > 0 ? 1f - timeLeft / level.duration : 0f;
+            default: return 0f;
+        }
+    }
+
+    public bool LevelIsOver()
+    {
+        return targetRoutineIsOver || limitationRoutineIsOver;
+    }
+
+    public void AddExtraMoves()
+    {
+        movesCount += extraMoves;
+    }
+
+    public void AddExtraTime()
+    {
+        timeLeft += extraTime;
+    }
+
+    /// <summary>
+    /// The level is lost: it costs a life, and the map comes back.
+    /// </summary>
+    void Lose()
+    {
+        UserProfile profile = ProfileAssistant.main.local_profile;
+        if (profile["life"] > 0)
+            profile["life"] -= 1;
+        ProfileAssistant.main.SaveUserInventory();
+        DebugHelper.LogFormat(DebugName.SessionAssistant, "Level {0} lost", LevelProfile.main.level);
+        FieldAssistant.main.ClearField();
+        LevelList.ShowPage(true);
     }
 
     /// <summary>
@@ -78,6 +498,9 @@ public class SessionAssistant : MonoBehaviour
         if (FieldItems.TryGetValue(LevelProfile.main.level, out fieldItems))
             foreach (KeyValuePair<string, int> item in fieldItems.inventory)
                 buildingInventory[item.Key] += item.Value;
+        StopAllCoroutines();
+        isPlaying = false;
+        targetRoutineIsOver = true;
         Win();
     }
 
@@ -113,9 +536,15 @@ public class SessionAssistant : MonoBehaviour
         MapEventAssistant.main.AddEvent(MapEventNames.RewardLevelCommonWindow, ShowRewardWindow, autoLaunch: false);
         if (collectedBoosterReward != null)
             MapEventAssistant.main.AddEvent(MapEventNames.RewardLevelBoosterWindow, ShowBoosterWindow, 5, autoLaunch: false);
-        // The field is not built, so the map never left: the events start as on the map's return.
+        // Won from the map (the cheat), the map never left: the events start as on the map's
+        // return; won on the field, the map comes back.
         if (LevelMap.main && LevelMap.main.isActiveAndEnabled && MapEventAssistant.main.CurrentEvent == MapEventNames.None)
             MapEventAssistant.main.NextEvent();
+        if (UIAssistant.main.GetCurrentPage() == "Field")
+        {
+            FieldAssistant.main.ClearField();
+            LevelList.ShowPage(true);
+        }
     }
 
     void ShowRewardWindow()

@@ -48,4 +48,14 @@ public static class ZXExtensions
     {
         return time.TotalHours >= 1 ? string.Format("{0}:{1:00}:{2:00}", (int)time.TotalHours, time.Minutes, time.Seconds) : string.Format("{0:00}:{1:00}", time.Minutes, time.Seconds);
     }
+
+    /// <summary>
+    /// Shows or hides the renderers of that type on the component's object (and its children).
+    /// </summary>
+    public static void EnableRenderers<T>(this Component component, bool enable, bool includeChildren) where T : Renderer
+    {
+        T[] renderers = includeChildren ? component.GetComponentsInChildren<T>(true) : component.GetComponents<T>();
+        foreach (T renderer in renderers)
+            renderer.enabled = enable;
+    }
 }

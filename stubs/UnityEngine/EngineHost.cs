@@ -56,6 +56,7 @@ namespace UnityEngine
                     if (Messages.Send(behaviour, "Start") is System.Collections.IEnumerator routine)
                         behaviour.StartCoroutine(routine);
                 }
+            SendMouseOver(current);
             SendToRunning(current, "Update");
             CoroutineScheduler.ResumeDue();
             MEC.Timing.RunSegment();
@@ -66,6 +67,24 @@ namespace UnityEngine
             InvokeScheduler.RunDue();
             Input.EndFrame();
             behaviours.RemoveAll(behaviour => behaviour.isDestroyed);
+        }
+
+        // OnMouseOver, each frame, to the behaviours of the first object whose enabled collider holds the pointer (screen and world map 1:1).
+        static void SendMouseOver(MonoBehaviour[] current)
+        {
+            Vector2 point = Input.mousePosition;
+            foreach (MonoBehaviour behaviour in current)
+                if (IsRunning(behaviour) && Messages.Find(behaviour.GetType(), "OnMouseOver") != null)
+                {
+                    Collider2D collider = behaviour.GetComponent<Collider2D>();
+                    if (collider != null && collider.enabled && collider.OverlapPoint(point))
+                    {
+                        foreach (MonoBehaviour receiver in behaviour.GetComponents<MonoBehaviour>())
+                            if (IsRunning(receiver))
+                                Messages.Send(receiver, "OnMouseOver");
+                        return;
+                    }
+                }
         }
 
         static bool IsRunning(MonoBehaviour behaviour) => !behaviour.isDestroyed && behaviour.isActiveAndEnabled;

@@ -44,6 +44,7 @@ namespace UnityEngine
 
         public static float Floor(float value) => (float)Math.Floor(value);
         public static int FloorToInt(float value) => (int)Math.Floor(value);
+        public static int CeilToInt(float value) => (int)Math.Ceiling(value);
         // Halves round to the even neighbour.
         public static int RoundToInt(float value) => (int)Math.Round(value);
 

@@ -1,0 +1,10 @@
+/*
+ * The log as the field's movers name it (using Debug = Berry.Utils.LogUtil); they log nothing
+ * through it yet.
+ */
+namespace Berry.Utils
+{
+    public static class LogUtil
+    {
+    }
+}
