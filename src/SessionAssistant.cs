@@ -452,11 +452,13 @@ public class SessionAssistant : MonoBehaviour
     public void AddExtraMoves()
     {
         movesCount += extraMoves;
+        DebugHelper.LogFormat(DebugName.SessionAssistant, "Level {0} goes on: {1} left", LevelProfile.main.level, LimitText());
     }
 
     public void AddExtraTime()
     {
         timeLeft += extraTime;
+        DebugHelper.LogFormat(DebugName.SessionAssistant, "Level {0} goes on: {1} left", LevelProfile.main.level, LimitText());
     }
 
     /// <summary>
