@@ -12,9 +12,9 @@ public class FieldTests
     /// The game started with levels up to open, the Mill built and three lives, and the level's
     /// Play pressed.
     /// </summary>
-    static GameRun Play(int level, int open = 3)
+    static GameRun Play(int level, int open = 3, string prefs = "")
     {
-        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":" + level + "}\", \"Profile_OpenLevel\": \"{\\\"0\\\":" + open +
+        GameRun run = GameRun.WithPrefs("{" + prefs + "\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":" + level + "}\", \"Profile_OpenLevel\": \"{\\\"0\\\":" + open +
             "}\", \"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\", \"Profile_Inventory\": \"[{},{\\\"life\\\":3}]\"}");
         run.Do("wait 3", "touch " + (level - 1) * 2 + " 0", "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1");
         return run;
@@ -96,6 +96,21 @@ public class FieldTests
         Assert.Contains("Level 3 lost", lost);
         Assert.Contains("{\"life\":2}", lost);
         Assert.Equal("LevelList", UIAssistant.main.GetCurrentPage());
+    }
+
+    [Fact]
+    public void InTimeModeTheClockRunsOutAndExtraTimeResumesInRelaxModeNothingRunsOut()
+    {
+        GameRun run = Play(3, prefs: "\"DominantGameplay\": 1, ");
+        Assert.Equal(Limitation.Time, LevelProfile.main.realLimitation);
+        Assert.Contains("Out of moves", run.Do("wait 6", "tree Game/UI/NoMoreMoves"));
+        Assert.Contains("Level 3 goes on: 15 seconds left", run.Do("click Game/UI/NoMoreMoves/ExtraTime", "wait 3"));
+        Assert.Equal("Field", UIAssistant.main.GetCurrentPage());
+
+        run = Play(3, prefs: "\"Profile_RelaxMode\": 1, ");
+        Assert.Contains("Swap (2, 2)-(3, 2): no limit left", run.Do(FourLines, "wait 8"));
+        Assert.Equal("Field", UIAssistant.main.GetCurrentPage());
+        Assert.True(SessionAssistant.main.isPlaying);
     }
 
     [Fact]
