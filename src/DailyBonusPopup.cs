@@ -179,6 +179,7 @@ public class DailyBonusPopup : MonoBehaviour, IOrientationUpdateListener
                 recievedDailyBonus.PassedDays = 0;
             }
             recievedDailyBonus.FirstGiftTime = TrueTime.NowLocal;
+            ProfileAssistant.main.RealLocalProfile.daily_raward = GiftAssistant.NextPeriodStart(TrueTime.NowLocal);
 
             UserProfileUtils.WriteProfileGiftsOnDevice(true);
         }

@@ -77,6 +77,8 @@ public static class GameStart
         coins.AddComponent<CounterIncrementer>().Label = coins.GetComponent<TextMeshProUGUI>();
         AddFlyerTarget(coins, IconFlyer.FlyerType.Gold);
         AddChild(hud, "Lives").AddComponent<ItemCounter>().itemID = "life";
+        TextMeshProUGUI dailyTime = AddChild(hud, "DailyBonusTime").AddComponent<TextMeshProUGUI>();
+        dailyTime.gameObject.AddComponent<DailyRewardTimeShower>().TimeLabel = dailyTime;
         AddButton(hud, "BuyCoins").onClick.AddListener(() => UIAssistant.main.ShowPage("win_BuyCoins", false, true));
         AddButton(hud, "Settings").onClick.AddListener(() => UIAssistant.main.ShowPage("Settings"));
         AddButton(hud, "Worlds").onClick.AddListener(() => UIAssistant.main.ShowPage("SelectMap"));
@@ -394,6 +396,11 @@ public static class GameStart
         board.itemPrefab = item;
 
         board.shareButton = AddButton(page, "Share").gameObject.AddComponent<ShareButton>();
+        WinScorePresentationMask best = AddChild(page, "NewBestScore").AddComponent<WinScorePresentationMask>();
+        best.mustBe = WinScorePresentationMask.ComparisonOperator.EqualGreater;
+        best.leaderBoard = board;
+        AddChild(best.transform, "Mark");
+        best.BestScoreLabel = AddChild(best.transform, "BestScore").AddComponent<TextMeshProUGUI>();
         AddButton(page, "Play").onClick.AddListener(() => FieldAssistant.main.StartLevel());
         AddBackButton(page);
     }

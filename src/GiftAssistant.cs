@@ -44,6 +44,23 @@ public class GiftAssistant : MonoBehaviour
     /// stored FirstGiftTime. Otherwise it restarts the count or waits, then closes the reward
     /// event.
     /// </summary>
+    /// <summary>
+    /// When the next daily period (day, hour or minute) begins after the time given: the next
+    /// bonus can be had then.
+    /// </summary>
+    public static DateTime NextPeriodStart(DateTime time)
+    {
+        switch (main.DailyScale)
+        {
+            case DailyScaleTypes.Hour:
+                return time.Date.AddHours(time.Hour + 1);
+            case DailyScaleTypes.Minute:
+                return time.Date.AddHours(time.Hour).AddMinutes(time.Minute + 1);
+            default:
+                return time.Date.AddDays(1);
+        }
+    }
+
     public static void TryShowDailyRewardPopup()
     {
         if (!TrueTime.IsKnown)

@@ -530,6 +530,7 @@ public class SessionAssistant : MonoBehaviour
         if (collectedBoosterReward != null)
             profile[collectedBoosterReward.BoosterID] += collectedBoosterReward.Quantity;
         info.Stage = Mathf.Max(info.Stage, level.stageNumber);
+        profile.score[level.level] = Mathf.Max(profile.GetScore(level.level), score);
         if (profile.CurrentLevelIndexer[level.path] == level.levelNumber && level.levelNumber < profile.LastOpenLevelIndexer[level.path])
             profile.CurrentLevelIndexer[level.path] = level.levelNumber + 1;
         ProfileAssistant.main.SaveUserInventory();

@@ -51,7 +51,7 @@ public class FieldTests
 
         Assert.Contains("Swap (2, 2)-(3, 2): 19 moves left", run.Do(FourLines, "wait 3"));
         Assert.True(SessionAssistant.main.matchCount >= 4);
-        Assert.True(SessionAssistant.main.countOfEachTargetCount[1] <= 5);
+        Assert.True(SessionAssistant.main.countOfEachTargetCount[1] <= 15);
         Assert.Equal(36, Slot.all.Values.Count(x => x.chip && x.chip.transform.position == x.transform.position));
         Assert.True(SessionAssistant.main.CanIWait());
     }

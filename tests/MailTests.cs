@@ -26,9 +26,11 @@ public class MailTests
 
             string opened = dayLater.Do("click " + Bonus + "/OK", "wait 1", "prefs Profile_RecievedDailyBonus");
             Assert.Contains("\"PassedDays\":1", opened);
-            string closed = dayLater.Do("click " + Bonus + "/OK", "wait 1", "tree " + Bonus, "tree Game/UI/LevelListUI/Coins");
+            string closed = dayLater.Do("click " + Bonus + "/OK", "wait 1", "tree " + Bonus, "tree Game/UI/LevelListUI/Coins", "tree Game/UI/LevelListUI/DailyBonusTime");
             Assert.Contains("not active: " + Bonus, closed);
             Assert.Contains("\"100\"", closed);
+            // The countdown to the next day's bonus.
+            Assert.Matches("DailyBonusTime [^\n]*\"\\d+:\\d\\d:\\d\\d\"", closed);
         }
         finally
         {
@@ -107,6 +109,22 @@ public class MailTests
 
         run.Do("click Game/UI/LevelSelectedPopUp/Scroll/LeaderBoard/LeaderBoardItem(Clone)/SendLife", "wait 1");
         Assert.Contains(GameServer.Sent, x => x.friend == "fb_anna" && x.type == "Gift" && x.gift == "life");
+    }
+
+    [Fact]
+    public void AWonLevelSavesItsBestScoreAndTheNewBestMarkShowsOnlyWhenItTopsTheBoard()
+    {
+        string prefs = "{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":2}\", \"Profile_OpenLevel\": \"{\\\"0\\\":3}\", " +
+            "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\"";
+        foreach (bool beaten in new[] { true, false })
+        {
+            GameRun run = GameRun.WithPrefs(prefs + (beaten ? "" : ", \"Profile_Score\": \"{\\\"2\\\":5000}\"") + "}");
+            run.Do("wait 3", "touch 2 0", "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1", "drag 2 2 3 2", "wait 3", "click Game/UI/WinAward/OK", "wait 6");
+            int score = SessionAssistant.main.score;
+            Assert.Equal(beaten ? score : 5000, ProfileAssistant.main.local_profile.GetScore(2));
+            string popup = run.Do("send Game/UI/LevelList/Map1(Clone)/Level2 OnClick", "wait 2", "tree Game/UI/LevelSelectedPopUp/NewBestScore");
+            Assert.Equal(beaten, popup.Contains("BestScore [TextMeshProUGUI] \"" + score + "\""));
+        }
     }
 
     [Fact]
