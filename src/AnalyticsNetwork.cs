@@ -23,7 +23,8 @@ public class AnalyticsNetworkData
 
 public static class AnalyticsNetwork
 {
-	static readonly string Host = "http://203.0.113.10:8080/projects/analytics";
+	// The analytics server's address: the setting ANALYTICS_HOST, else the stand-in's on this machine.
+	static readonly string Host = Environment.GetEnvironmentVariable("ANALYTICS_HOST") ?? "http://127.0.0.1:8090/projects/analytics";
 	public static string UserName = "Unknown";
 
 	public static void SendLevelInfo(string levels, string worlds, Action<ResponceData> onSuccess, Action onError)

@@ -32,5 +32,6 @@ public class BerryStoreAssistant : MonoBehaviour
         /// A global item has one count for all maps.
         /// </summary>
         public bool isGlobal;
+        public StoreItemType type;
     }
 }

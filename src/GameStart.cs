@@ -37,6 +37,7 @@ public static class GameStart
         game.AddComponent<GamePauseController>();
         game.AddComponent<MapEventAssistant>();
         game.AddComponent<Online>();
+        game.AddComponent<AnalyticsAssistant>();
         game.AddComponent<ControlAssistant>();
         SessionAssistant session = game.AddComponent<SessionAssistant>();
         game.AddComponent<DialogCloudAssistant>();

@@ -471,6 +471,7 @@ public class SessionAssistant : MonoBehaviour
             profile["life"] -= 1;
         ProfileAssistant.main.SaveUserInventory();
         DebugHelper.LogFormat(DebugName.SessionAssistant, "Level {0} lost", LevelProfile.main.level);
+        SendLevelStatistics(AnalyticsLevelInfo.LevelFinishType.Loss);
         FieldAssistant.main.ClearField();
         LevelList.ShowPage(true);
     }
@@ -534,6 +535,7 @@ public class SessionAssistant : MonoBehaviour
             profile.CurrentLevelIndexer[level.path] = level.levelNumber + 1;
         ProfileAssistant.main.SaveUserInventory();
         DebugHelper.LogFormat(DebugName.SessionAssistant, "Level {0} won, stage {1}", level.level, info.Stage);
+        SendLevelStatistics(AnalyticsLevelInfo.LevelFinishType.Win);
 
         MapEventAssistant.main.AddEvent(MapEventNames.RewardLevelCommonWindow, ShowRewardWindow, autoLaunch: false);
         if (collectedBoosterReward != null)
@@ -572,5 +574,26 @@ public class SessionAssistant : MonoBehaviour
         buildingInventory = new InventoryContainer();
         ProfileAssistant.main.SaveUserInventory();
         ItemCounter.RefreshAll();
+    }
+
+    /// <summary>
+    /// The level ends, won or lost: the moves or seconds it took and the goals met join its
+    /// statistics, which go to the game's analytics.
+    /// </summary>
+    void SendLevelStatistics(AnalyticsLevelInfo.LevelFinishType finishType)
+    {
+        AnalyticsLevelInfo info = AnalyticsAssistant.main ? AnalyticsAssistant.main.LevelInfo : null;
+        if (info == null)
+            return;
+        info.SetVictory(finishType);
+        if (LevelProfile.main.realLimitation == Limitation.Moves)
+            info.SetMovesMade(movesCount);
+        if (LevelProfile.main.realLimitation == Limitation.Time)
+            info.SetSpendTimeInTimeLevel(Mathf.CeilToInt(timeLeft));
+        foreach (FieldTarget target in LevelProfile.main.targets)
+            if (finishType == AnalyticsLevelInfo.LevelFinishType.Win || target == FieldTarget.Color && countOfEachTargetCount.All(x => x <= 0))
+                info.TargetReached(target, null);
+        info.SetResourcesReached();
+        AnalyticsAssistant.main.SendLevelInfo();
     }
 }

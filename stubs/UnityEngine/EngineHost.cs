@@ -41,6 +41,7 @@ namespace UnityEngine
             Screen.Reset();
             Cursor.Reset();
             QuitRequested = false;
+            AnalyticsServer.StartIfAsked();
         }
 
         public static void Frame()
