@@ -15,13 +15,15 @@ public static class AnalyticsServer
     static string filePath;
     static readonly object fileLock = new object();
 
-    // The player's boot starts the stand-in when the setting ANALYTICS_SERVER_FILE names its file; it listens
-    // at ANALYTICS_HOST, or the game's default address.
+    // The address it listens at: the setting ANALYTICS_HOST, else the game's default on this machine.
+    public static readonly string Host = Environment.GetEnvironmentVariable("ANALYTICS_HOST") ?? "http://127.0.0.1:8090/projects/analytics";
+
+    // The player's boot starts the stand-in when the setting ANALYTICS_SERVER_FILE names its file.
     public static void StartIfAsked()
     {
         string file = Environment.GetEnvironmentVariable("ANALYTICS_SERVER_FILE");
         if (!string.IsNullOrEmpty(file) && listener == null)
-            Start(Environment.GetEnvironmentVariable("ANALYTICS_HOST") ?? "http://127.0.0.1:8090/projects/analytics", file);
+            Start(Host, file);
     }
 
     public static void Start(string host, string file)
