@@ -133,6 +133,7 @@ public class AnalyticsAssistant : MonoBehaviour
         mLevelInfo.LevelComplete();
         mLevelInfo.MergeWithServerData(levels.GetLevelData(mLevelInfo));
         mLevelInfo = null;
+        mLevelProfile = null;
         worlds.ResourcesSpent = worldResourcesSpent;
         string levelsJson = JsonConvert.SerializeObject(levels);
         PlayerPrefs.SetString("AnalyticsLevels", levelsJson);
