@@ -9,6 +9,7 @@ public static class Program
     {
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        AnalyticsServer.StartIfAsked();
         PlayerConsole.Boot();
         var console = new PlayerConsole(Console.Out);
         string line;

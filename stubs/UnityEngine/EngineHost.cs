@@ -41,7 +41,6 @@ namespace UnityEngine
             Screen.Reset();
             Cursor.Reset();
             QuitRequested = false;
-            AnalyticsServer.StartIfAsked();
         }
 
         public static void Frame()
