@@ -21,7 +21,7 @@ public class AchievementTests
     /// </summary>
     const string BridgeLeft = "{\"Profile_UserID\": \"\", \"Profile_OpenLevel\": \"{\\\"0\\\":5}\", \"Profile_CurrentLevel\": \"{\\\"0\\\":5}\", " +
         "\"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":1},\\\"2\\\":{\\\"Stage\\\":1},\\\"3\\\":{\\\"Stage\\\":1},\\\"4\\\":{\\\"Stage\\\":1},\\\"5\\\":{\\\"Stage\\\":1},\\\"3001\\\":{\\\"Stage\\\":1}}\", " +
-        "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3},\\\"OldTree\\\":{\\\"State\\\":6},\\\"AirStation\\\":{\\\"State\\\":2}}}\", \"Profile_Inventory\": \"[{},{\\\"seed\\\":300}]\"}";
+        "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3},\\\"OldTree\\\":{\\\"State\\\":6},\\\"AirStation\\\":{\\\"State\\\":3}}}\", \"Profile_Inventory\": \"[{},{\\\"seed\\\":300}]\"}";
 
     static string OpenWorldOne(GameRun run)
     {

@@ -52,7 +52,7 @@ public class BuildingTests
 
     const string GiftAndMineReady = "{\"Profile_UserID\": \"\", \"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":1},\\\"2\\\":{\\\"Stage\\\":1}}\", " +
         "\"Profile_CurrentLevel\": \"{\\\"0\\\":3}\", \"Profile_OpenLevel\": \"{\\\"0\\\":3}\", \"Profile_Inventory\": \"[{},{\\\"seed\\\":120,\\\"life\\\":2}]\", " +
-        "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3},\\\"Chest\\\":{\\\"State\\\":1},\\\"Sawmill\\\":{\\\"State\\\":2,\\\"UpgradeLevel\\\":1}}}\"}";
+        "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3},\\\"Chest\\\":{\\\"State\\\":1},\\\"Sawmill\\\":{\\\"State\\\":3,\\\"UpgradeLevel\\\":1}}}\"}";
 
     [Fact]
     public void ClaimingTheBonusGiftAddsItOnceAndMarksItDone()
@@ -75,7 +75,7 @@ public class BuildingTests
 
         string upgraded = run.Do("click Game/UI/UpgradeMine/Upgrade", "wait 1", "tree Game/UI/LevelListUI/Coins", "prefs Profile_BuildingsInfo");
         Assert.Contains("\"20\"", upgraded);
-        Assert.Contains("\"Sawmill\":{\"State\":2,\"UpgradeLevel\":2", upgraded);
+        Assert.Contains("\"Sawmill\":{\"State\":3,\"UpgradeLevel\":2", upgraded);
 
         string shortOfCoins = run.Do("touch 5 3", "wait 1", "click Game/UI/UpgradeMine/Upgrade", "wait 1", "tree Game/UI/win_BuyCoins/YouNeed");
         Assert.Contains("YouNeed [TextMeshProUGUI, GoldEnoughCounter] \"230\"", shortOfCoins);

@@ -13,7 +13,7 @@ public class TaskTests
     {
         GameRun run = new GameRun();
         string started = run.Do("wait 3", "prefs SavedTasks", "tree Game/UI/LevelListUI/TasksButton", "tree Game/Tasks");
-        Assert.Contains("SavedTasks = [{\"Id\":1,\"State\":1},{\"Id\":2,\"State\":1},{\"Id\":3,\"State\":0},{\"Id\":4,\"State\":0},{\"Id\":7,\"State\":0}]", started);
+        Assert.Contains("SavedTasks = [{\"Id\":1,\"State\":1},{\"Id\":2,\"State\":1},{\"Id\":3,\"State\":0},{\"Id\":4,\"State\":0},{\"Id\":7,\"State\":0},{\"Id\":8,\"State\":0}]", started);
         Assert.Contains("Count [TextMeshProUGUI] \"2\"", started);
         Assert.Contains("TaskCurrentLevel(Clone) [TaskLogicCurrentLevel]", started);
     }
@@ -105,11 +105,22 @@ public class TaskTests
     }
 
     [Fact]
+    public void AMineThatCanBeBoughtIsANewTaskAndOnceBoughtItIsDone()
+    {
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Sawmill\\\":{\\\"State\\\":4}}}\"}");
+        Assert.Contains("{\"Id\":8,\"State\":1}", run.Do("wait 3", "prefs SavedTasks"));
+
+        GameRun bought = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Sawmill\\\":{\\\"State\\\":" + (int)BuildingState.Purchased +
+            "}}}\", \"SavedTasks\": \"[{\\\"Id\\\":8,\\\"State\\\":1}]\"}");
+        Assert.Contains("{\"Id\":8,\"State\":3}", bought.Do("wait 3", "prefs SavedTasks"));
+    }
+
+    [Fact]
     public void WinningTheLevelThatCarriesTheBuildingsItemFinishesTheItemsTaskAndPassesTheCurrentLevelsTask()
     {
         GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":1},\\\"2\\\":{\\\"Stage\\\":1}}\", " +
             "\"Profile_CurrentLevel\": \"{\\\"0\\\":3}\", \"Profile_OpenLevel\": \"{\\\"0\\\":3}\", \"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\"}");
-        Assert.Contains("[{\"Id\":1,\"State\":1},{\"Id\":2,\"State\":1},{\"Id\":3,\"State\":0},{\"Id\":4,\"State\":0},{\"Id\":7,\"State\":1}]", run.Do("wait 3", "prefs SavedTasks"));
+        Assert.Contains("[{\"Id\":1,\"State\":1},{\"Id\":2,\"State\":1},{\"Id\":3,\"State\":0},{\"Id\":4,\"State\":0},{\"Id\":7,\"State\":1},{\"Id\":8,\"State\":0}]", run.Do("wait 3", "prefs SavedTasks"));
 
         string won = run.Do("touch 4 0", "wait 2", "send Game YouWinHack", "wait 0.5", "click Game/UI/WinAward/OK", "wait 6", "prefs SavedTasks");
         Assert.Contains("{\"Id\":1,\"State\":0}", won);
