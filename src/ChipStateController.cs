@@ -26,4 +26,9 @@ public class ChipStateController : MonoBehaviour
         if (mChip.chip.destroying)
             Destroy(gameObject);
     }
+
+    /// <summary>
+    /// The state the chip takes when it is destroyed by its own generator or self-destructor.
+    /// </summary>
+    public ChipStateBase DestroyState;
 }

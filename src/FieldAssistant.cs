@@ -62,6 +62,7 @@ public class FieldAssistant : MonoBehaviour
             int colorIdx = cell >= '1' && cell <= '9' ? cell - '1' : FreeColor(slot);
             GetNewSimpleChip(slot.coord, slot.transform.position, colorIdx);
         }
+        CreateFieldObjects(level);
         SlotGravity.Reshading();
         FieldCreation = false;
     }
@@ -144,5 +145,61 @@ public class FieldAssistant : MonoBehaviour
     public Chip GetSugarChip(int2 coord, Vector3 position)
     {
         return GetNOTSimpleChip("SugarChip", null, 1, coord, position, -1);
+    }
+
+    /// <summary>
+    /// Puts the level's objects and teleports on the field being made. A block that holds no chip
+    /// takes its slot's chip away; a teleport's exit generates no chips.
+    /// </summary>
+    void CreateFieldObjects(LevelProfile level)
+    {
+        foreach (LevelProfile.SlotObjectInfo info in level.objects)
+        {
+            Slot slot = Slot.GetSlot(new int2(info.x, info.y));
+            FieldObject obj = ContentAssistant.main.GetItem<FieldObject>(info.type);
+            obj.transform.SetParent(slot.transform, false);
+            obj.Level = info.level;
+            obj.Initialize();
+            if (obj is IBlock && !((IBlock)obj).CanItContainChip && slot.chip)
+                slot.chip.HideChip(true);
+            slot.OccupyByObject(obj, true);
+        }
+        foreach (LevelProfile.TeleportInfo info in level.teleports)
+        {
+            Slot slot = Slot.GetSlot(new int2(info.x, info.y));
+            SlotTeleport teleport = slot.gameObject.AddComponent<SlotTeleport>();
+            teleport.targets_postions = info.targets;
+            teleport.slot = slot;
+            slot.slotTeleport = teleport;
+            foreach (int2 coord in info.targets)
+                if (Slot.GetSlot(coord) && Slot.GetSlot(coord).GetComponent<SlotGenerator>())
+                {
+                    Destroy(Slot.GetSlot(coord).GetComponent<SlotGenerator>());
+                    Slot.GetSlot(coord).generator = false;
+                }
+            teleport.Initialize();
+        }
+    }
+
+    /// <summary>
+    /// A power-up of that kind (and colour, -1 for any) flies from position into a slot that holds
+    /// a simple chip (the target, or one drawn at random), which it replaces.
+    /// </summary>
+    public Chip AddPowerupFromPosition(string powerup, Vector3 position, Slot target = null, int colorIdx = -1)
+    {
+        List<Slot> free = Slot.all.Values.Where(x => x.chip && x.chip.chipType == "SimpleChip" && x.chip.FreeForCatch && !x.block).ToList();
+        if (!target)
+            target = free[Random.Range(0, free.Count)];
+        if (colorIdx < 0)
+            colorIdx = field.GetRandomSimpleChipColorId() - 1;
+        target.chip.HideChip(true);
+        Chip chip = GetNOTSimpleChip(powerup, null, 1, target.coord, position, colorIdx);
+        chip.name = powerup;
+        return chip;
+    }
+
+    public Chip AddFreeBirdFromPosition(Vector3 position, int colorIdx = -1)
+    {
+        return AddPowerupFromPosition("Ladybird", position, null, colorIdx);
     }
 }

@@ -88,4 +88,12 @@ public class FieldObjectAnimation : MonoBehaviour
             speed = 1f;
         return mStart + GetAnimationLength(mPlaying) / speed;
     }
+
+    /// <summary>
+    /// Takes the clip of that name away.
+    /// </summary>
+    public void DeleteAnimByKey(string clipName)
+    {
+        Clips.RemoveAll(x => x.name == clipName);
+    }
 }

@@ -69,4 +69,28 @@ public class LevelProfile
     {
         return (LevelProfile)MemberwiseClone();
     }
+
+    /// <summary>
+    /// The field's objects (blocks, branches, generators ...: a prefab by name, its slot and level)
+    /// and its teleports (an entry slot and its exits).
+    /// </summary>
+    public List<SlotObjectInfo> objects = new List<SlotObjectInfo>();
+    public List<TeleportInfo> teleports = new List<TeleportInfo>();
+
+    [Serializable]
+    public class SlotObjectInfo
+    {
+        public string type;
+        public int x;
+        public int y;
+        public int level = 1;
+    }
+
+    [Serializable]
+    public class TeleportInfo
+    {
+        public int x;
+        public int y;
+        public List<int2> targets = new List<int2>();
+    }
 }

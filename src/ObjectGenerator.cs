@@ -41,7 +41,7 @@ public class ObjectGenerator : MonoBehaviour
         if(randomFromArray && generationArray.Count() > 0)
         {
             string newContetForGeneration = generationArray[UnityEngine.Random.Range(0, generationArray.Count())];
-            int colorId = FieldAssistant.main.field.GetRandomColorId() - 1;
+            int colorId = FieldAssistant.main.field.GetRandomSimpleChipColorId() - 1;
             ContentForGeneration = newContetForGeneration + Chip.chipTypes[colorId];
         }
 

@@ -231,6 +231,8 @@ public class SessionAssistant : MonoBehaviour
                 while (IsLimitReached())
                     yield return null;
             }
+            if (isPlaying && FindMoves().Count == 0)
+                Shuffle();
         }
     }
 
@@ -254,6 +256,7 @@ public class SessionAssistant : MonoBehaviour
             chip.logic.SetScoreForShow(DestroyByWho.Matching);
             chip.DestroyChip();
         }
+        HitBlocksBeside(solutions);
     }
 
     /// <summary>
@@ -572,5 +575,60 @@ public class SessionAssistant : MonoBehaviour
         buildingInventory = new InventoryContainer();
         ProfileAssistant.main.SaveUserInventory();
         ItemCounter.RefreshAll();
+    }
+
+    /// <summary>
+    /// Each block beside the lines' chips that a match beside it crushes is hit once.
+    /// </summary>
+    void HitBlocksBeside(List<Solution> solutions)
+    {
+        List<IBlock> blocks = new List<IBlock>();
+        foreach (Chip chip in solutions.SelectMany(x => x.chips))
+            foreach (Side side in Berry.Utils.Utils.straightSides)
+            {
+                Slot near = chip.slot ? chip.slot[side] : null;
+                if (near && near.block && near.block.CanBeCrushedByNearSlot && !near.block.destroying && !blocks.Contains(near.block))
+                    blocks.Add(near.block);
+            }
+        foreach (IBlock block in blocks)
+            block.Hit(false);
+    }
+
+    /// <summary>
+    /// No swap makes a line: the no-moves notice shows and the chips that may be shuffled change
+    /// places until a swap makes one and no line is ready-made.
+    /// </summary>
+    void Shuffle()
+    {
+        DebugHelper.Log(DebugName.SessionAssistant, "No moves: the field is shuffled");
+        ShuffleText notice = FindObjectOfType<ShuffleText>();
+        if (notice)
+            notice.ShowNoMovesAndShuffle();
+        List<Slot> slots = Slot.all.Values.Where(x => x.chip && !x.block && x.chip.logic.CanShuffle && x.chip.FreeForCatch).ToList();
+        List<Chip> chips = slots.Select(x => x.chip).ToList();
+        for (int attempt = 0; attempt < 100; attempt++)
+        {
+            List<Chip> order = chips.OrderBy(x => Random.value).ToList();
+            for (int i = 0; i < slots.Count; i++)
+                slots[i].chip = order[i];
+            if (FindMoves().Count > 0 && FindSolutions(true).Count == 0)
+                break;
+        }
+    }
+
+    /// <summary>
+    /// The power-ups launched onto the field go off once they have landed in their slots.
+    /// </summary>
+    public void CollapsePowerupsAndContinue(List<Chip> powerUps, bool waitForField)
+    {
+        StartCoroutine(CollapsePowerupsRoutine(powerUps));
+    }
+
+    IEnumerator CollapsePowerupsRoutine(List<Chip> powerUps)
+    {
+        while (powerUps.Any(x => x && x.IsMoving))
+            yield return null;
+        foreach (Chip chip in powerUps.Where(x => x))
+            chip.DestroyChip();
     }
 }

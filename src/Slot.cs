@@ -129,4 +129,10 @@ public class Slot : MonoBehaviour
             chip = ((AChipBase)obj).chip;
         obj.SetSlot(this);
     }
+
+    /// <summary>
+    /// The teleport whose entry is this slot, and whether the slot is a teleport's exit.
+    /// </summary>
+    public SlotTeleport slotTeleport;
+    public bool teleportTarget;
 }

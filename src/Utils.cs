@@ -113,5 +113,13 @@ namespace Berry.Utils
                 yield return Timing.WaitForOneFrame;
             }
         }
+
+        /// <summary>
+        /// The angle in degrees of the side's direction from the right, counter-clockwise.
+        /// </summary>
+        public static float SideToAngle(Side side)
+        {
+            return Mathf.Atan2(SideOffsetY(side), SideOffsetX(side)) * Mathf.Rad2Deg;
+        }
     }
 }
