@@ -34,11 +34,13 @@ public static class GameStart
         game.AddComponent<AudioAssistant>();
         game.AddComponent<LocalizationAssistant>();
         AddContent(game.AddComponent<ContentAssistant>());
+        AddFieldObjects(game);
         game.AddComponent<GamePauseController>();
         game.AddComponent<MapEventAssistant>();
         game.AddComponent<Online>();
         game.AddComponent<ControlAssistant>();
         SessionAssistant session = game.AddComponent<SessionAssistant>();
+        AddTargetPriorities(session);
         game.AddComponent<DialogCloudAssistant>();
         session.FieldCamera = AddChild(game.transform, "FieldCamera").AddComponent<Camera>();
         game.AddComponent<FieldAssistant>();
@@ -833,6 +835,92 @@ public static class GameStart
             dialog.HidePageAnimationName = "HidePage";
             content.cItems.Add(cloud);
         }
+    }
+
+    /// <summary>
+    /// The field's objects: the teleport animator, the no-moves notice, and the prefabs of blocks,
+    /// branches, teleports, the generator and the self-destructing block and chip, with the debug
+    /// badges.
+    /// </summary>
+    static void AddFieldObjects(GameObject game)
+    {
+        ContentAssistant content = game.GetComponent<ContentAssistant>();
+        game.AddComponent<AnimationAssistant>();
+        GameObject notice = AddChild(game.transform, "ShuffleText");
+        notice.AddComponent<Animation>().clip = new AnimationClip { name = "NoMoves", length = 1f };
+        notice.AddComponent<ShuffleText>();
+        foreach (string badge in new[] { "DebugDestroying", "DebugDestroyable" })
+            content.cItems.Add(EngineHost.CreatePrefab(badge));
+        foreach (string portal in new[] { "TeleportIn", "TeleportOut" })
+        {
+            GameObject sprite = EngineHost.CreatePrefab(portal);
+            sprite.AddComponent<Animation>().clip = new AnimationClip { name = "TeleportActivateSimple", length = 0.3f };
+            sprite.AddComponent<TeleportSubObject>().FadeDuration = 0.2f;
+            content.cItems.Add(sprite);
+        }
+
+        content.cItems.Add(AddBlock<Block>("Block", 2, true).gameObject);
+        content.cItems.Add(AddBlock<Branch>("Branch", 1, true).gameObject);
+        Block generatorBlock = AddBlock<Block>("Generator", 1, false);
+        generatorBlock.Destroyable = generatorBlock.CanBeCrushedByNearSlot = false;
+        TargetSelectorBase selector = generatorBlock.gameObject.AddComponent<TargetSelectorBase>();
+        selector.Key = "Generator";
+        ObjectGenerator generator = generatorBlock.gameObject.AddComponent<ObjectGenerator>();
+        generator.ContentForGeneration = "SelfDestructChip";
+        generator.StepsForGenerate = 3;
+        generator.GenerateIfZeroChilds = true;
+        generator.FinishGenerationEvent = new UnityEngine.Events.UnityEvent();
+        AddSwapListener(generatorBlock.gameObject).AddListener(generator.OneStepMoved);
+        content.cItems.Add(generatorBlock.gameObject);
+
+        Block selfDestructBlock = AddBlock<Block>("SelfDestructBlock", 1, true);
+        AddSwapListener(selfDestructBlock.gameObject).AddListener(AddSelfDestructor<BlockSelfDestructor>(selfDestructBlock.gameObject).HandleSwap);
+        content.cItems.Add(selfDestructBlock.gameObject);
+        GameObject chip = EngineHost.CreatePrefab("SelfDestructChip");
+        chip.AddComponent<Chip>().chipType = "SelfDestructChip";
+        chip.AddComponent<SimpleChip>().ChipType = "SelfDestructChip";
+        AddSwapListener(chip).AddListener(AddSelfDestructor<ChipSelfDestructor>(chip).HandleSwap);
+        content.cItems.Add(chip);
+    }
+
+    static T AddBlock<T>(string name, int levels, bool canContainChip) where T : BlockBase
+    {
+        T block = EngineHost.CreatePrefab(name).AddComponent<T>();
+        block.Levels = levels;
+        block.CanItContainChip = canContainChip;
+        block.CanBeCrushedByNearSlot = true;
+        return block;
+    }
+
+    static UnityEngine.Events.UnityEvent AddSwapListener(GameObject item)
+    {
+        SwapListener listener = item.AddComponent<SwapListener>();
+        listener.PauseEndedEvent = new UnityEngine.Events.UnityEvent();
+        return listener.EveryStepEvent = new UnityEngine.Events.UnityEvent();
+    }
+
+    static T AddSelfDestructor<T>(GameObject item) where T : SelfDestructor
+    {
+        T destructor = item.AddComponent<T>();
+        destructor.StepsToDestruction = 2;
+        destructor.StartDestructionEvent = new UnityEngine.Events.UnityEvent();
+        destructor.FinishDestructionEvent = new UnityEngine.Events.UnityEvent();
+        destructor.FailDestructionEvent = new UnityEngine.Events.UnityEvent();
+        return destructor;
+    }
+
+    /// <summary>
+    /// The target selectors' settings: a generator takes simple chips, never its own objects, and
+    /// no selector takes a generator.
+    /// </summary>
+    static void AddTargetPriorities(SessionAssistant session)
+    {
+        TargetPriorityObject generator = new TargetPriorityObject { Name = "Generator" };
+        generator.IncludeDataList.Add(new TargetPriorityData { Priority = 1, PriorityType = TargetPriorityTypes.RandomChip, TargetSubtype = "SimpleChip" });
+        generator.IncludeDataList.Add(new TargetPriorityData { Priority = 2, PriorityType = TargetPriorityTypes.TargetColor, IsTarget = true, TargetType = FieldTarget.Color });
+        generator.IgnoreList.Add("SelfDestructChip");
+        session.TargetPriorities.Add(generator);
+        session.TargetGlobalIgnores.Add(new TargetGlobalIgnore { ObjectName = "Generator", IgnoreType = TargetIgnoreType.None });
     }
 
     /// <summary>
