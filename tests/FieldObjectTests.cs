@@ -1,0 +1,108 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class FieldObjectTests
+{
+    // Level 4: level 1's field with a block of two levels at (1,0), a branch at (3,0) and a
+    // teleport from (0,0) to (5,5); the drag of (2,2) to (3,2) makes lines beside both, and the
+    // line down column 5 empties (5,5). Level 5: no move at start, a generator at (0,0) and a block
+    // that destroys itself after two swaps at (5,0).
+    const string FourLines = "drag 2 2 3 2";
+
+    static GameRun Play(int level)
+    {
+        string log;
+        return Play(level, out log);
+    }
+
+    static GameRun Play(int level, out string log)
+    {
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":" + level + "}\", \"Profile_OpenLevel\": \"{\\\"0\\\":5}\", " +
+            "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\", \"Profile_Inventory\": \"[{},{\\\"life\\\":3}]\"}");
+        log = run.Do("wait 3", "touch " + (level - 1) * 2 + " 0", "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1");
+        return run;
+    }
+
+    static string SwapAnyMove(GameRun run)
+    {
+        SessionAssistant.Move move = SessionAssistant.main.FindMoves().First(m => !Slot.GetSlot(m.from).block && !Slot.GetSlot(m.to).block);
+        return run.Do("drag " + move.from.x + " " + move.from.y + " " + move.to.x + " " + move.to.y, "wait 3");
+    }
+
+    [Fact]
+    public void AMatchBesideABlockStepsItDownAndDestroysTheBranchFreeingItsSlot()
+    {
+        GameRun run = Play(4);
+        Transform branch = Slot.GetSlot(new int2(3, 0)).block.transform;
+        Assert.Null(branch.Find("DebugDestroying"));
+        ProfileAssistant.main.DebugMode = true;
+        run.Do("wait 0.1");
+        ProfileAssistant.main.DebugMode = false;
+        Assert.NotNull(branch.Find("DebugDestroying"));
+
+        string log = run.Do(FourLines, "wait 3");
+        Assert.Contains("Block Destroy, slot (3, 0)", log);
+        Assert.False(Slot.GetSlot(new int2(3, 0)).block);
+        Assert.Equal(1, Slot.GetSlot(new int2(1, 0)).block.Level);
+        Assert.DoesNotContain("Block Hide, slot (1, 0)", log);
+    }
+
+    [Fact]
+    public void AChipAtRestOnTheEntryMovesToTheEmptiedExitWithThePortals()
+    {
+        GameRun run = Play(4);
+        Assert.Contains("TeleportIn [Animation, TeleportSubObject]", run.Do("tree Game/Slots/Slot_0_0"));
+        string log = run.Do(FourLines, "wait 0.5");
+        Assert.Contains("Teleport (0, 0) -> (5, 5)", log);
+        Assert.True(Slot.GetSlot(new int2(0, 0)).slotTeleport.teleportSpriteIn.GetComponent<UnityEngine.Animation>().isPlaying
+            || Slot.GetSlot(new int2(5, 5)).chip);
+        run.Do("wait 3");
+        Assert.NotNull(Slot.GetSlot(new int2(5, 5)).chip);
+        Assert.False(Slot.GetSlot(new int2(5, 5)).generator);
+        Assert.True(SessionAssistant.main.CanIWait());
+    }
+
+    [Fact]
+    public void AFieldWithNoMoveShowsTheNoticeAndShuffles()
+    {
+        string log;
+        GameRun run = Play(5, out log);
+        Assert.Contains("No moves: the field is shuffled", log);
+        run.Do("wait 2");
+        Assert.NotEmpty(SessionAssistant.main.FindMoves());
+        Assert.Equal(0, SessionAssistant.main.matchCount);
+        Assert.Equal(35, Slot.all.Values.Count(x => x.chip && x.chip.chipType == "SimpleChip"));
+    }
+
+    [Fact]
+    public void TheGeneratorPutsItsObjectWhenNoneIsLeftAndTheSelfDestructorsGoAfterTheirSwaps()
+    {
+        GameRun run = Play(5);
+        run.Do("wait 2");
+        SwapAnyMove(run);
+        Assert.Single(Slot.all.Values, x => x.chip && x.chip.chipType == "SelfDestructChip");
+        Assert.NotNull(Slot.GetSlot(new int2(5, 0)).block);
+
+        string log = SwapAnyMove(run);
+        Assert.Contains("Block Destroy, slot (5, 0)", log);
+        Assert.False(Slot.GetSlot(new int2(5, 0)).block);
+        // The chip went after its two swaps, and none being left, the generator put a new one.
+        Assert.Single(Slot.all.Values, x => x.chip && x.chip.chipType == "SelfDestructChip");
+        Assert.True(SessionAssistant.main.CanIWait());
+    }
+
+    [Fact]
+    public void TheGeneratorsSelectorTakesAFreeChipOfTheGoalColourAndFreezesIt()
+    {
+        GameRun run = Play(5);
+        run.Do("wait 2");
+        Slot source = Slot.GetSlot(new int2(0, 0));
+        var slots = source.block.GetComponent<TargetSelectorBase>().FindSlots(source, "SelfDestructChip");
+        Slot chosen = Assert.Single(slots);
+        Assert.Equal("SimpleChip", chosen.chip.chipType);
+        Assert.Equal(0, chosen.chip.id);
+        Assert.True(chosen.Freezed);
+        Assert.Null(chosen.block);
+    }
+}
