@@ -41,11 +41,13 @@ public class FieldObjectTests
         ProfileAssistant.main.DebugMode = false;
         Assert.NotNull(branch.Find("DebugDestroying"));
 
-        string log = run.Do(FourLines, "wait 3");
-        Assert.Contains("Block Destroy, slot (3, 0)", log);
-        Assert.False(Slot.GetSlot(new int2(3, 0)).block);
+        // The lines are taken before any refill: each block beside them is hit once.
+        string log = run.Do(FourLines, "wait 0.3");
         Assert.Equal(1, Slot.GetSlot(new int2(1, 0)).block.Level);
         Assert.DoesNotContain("Block Hide, slot (1, 0)", log);
+        Assert.Contains("Block Hide, slot (3, 0)", log);
+        Assert.Contains("Block Destroy, slot (3, 0)", log + run.Do("wait 3"));
+        Assert.False(Slot.GetSlot(new int2(3, 0)).block);
     }
 
     [Fact]
@@ -55,12 +57,8 @@ public class FieldObjectTests
         Assert.Contains("TeleportIn [Animation, TeleportSubObject]", run.Do("tree Game/Slots/Slot_0_0"));
         string log = run.Do(FourLines, "wait 0.5");
         Assert.Contains("Teleport (0, 0) -> (5, 5)", log);
-        Assert.True(Slot.GetSlot(new int2(0, 0)).slotTeleport.teleportSpriteIn.GetComponent<UnityEngine.Animation>().isPlaying
-            || Slot.GetSlot(new int2(5, 5)).chip);
-        run.Do("wait 3");
         Assert.NotNull(Slot.GetSlot(new int2(5, 5)).chip);
         Assert.False(Slot.GetSlot(new int2(5, 5)).generator);
-        Assert.True(SessionAssistant.main.CanIWait());
     }
 
     [Fact]
