@@ -50,6 +50,8 @@ public class FieldTests
         Assert.Equal(20, SessionAssistant.main.movesCount);
 
         Assert.Contains("Swap (2, 2)-(3, 2): 19 moves left", run.Do(FourLines, "wait 3"));
+        for (int step = 0; step < 10 && !SessionAssistant.main.CanIWait(); step++)
+            run.Do("wait 0.5");
         Assert.True(SessionAssistant.main.matchCount >= 4);
         Assert.True(SessionAssistant.main.countOfEachTargetCount[1] <= 15);
         Assert.Equal(36, Slot.all.Values.Count(x => x.chip && x.chip.transform.position == x.transform.position));
