@@ -144,7 +144,7 @@ public class Chip : MonoBehaviour
     /// <summary>
     /// The chip goes without being counted; with needRemoveFromSlot its slot is free at once.
     /// </summary>
-    public void HideChip(bool needRemoveFromSlot)
+    public void HideChip(bool needRemoveFromSlot = true)
     {
         destroying = true;
         if (needRemoveFromSlot)
@@ -157,5 +157,48 @@ public class Chip : MonoBehaviour
         if (slot && slot.chip == this)
             slot.chip = null;
         slot = null;
+    }
+
+    /// <summary>
+    /// The jam the chip spreads where it is destroyed ("" for none).
+    /// </summary>
+    public string jamType = "";
+    /// <summary>
+    /// The match that made the chip (0 for none): what that match makes leaves it alone.
+    /// </summary>
+    public int uniqueSolutionId;
+    /// <summary>
+    /// The sounds of the chip's events ("Show" ...), by event.
+    /// </summary>
+    public Dictionary<string, string> sounds = new Dictionary<string, string>();
+
+    public void AddSounds(Dictionary<string, string> eventSounds)
+    {
+        foreach (KeyValuePair<string, string> sound in eventSounds)
+            sounds[sound.Key] = sound.Value;
+    }
+
+    public void Play(string clipName)
+    {
+        if (logic.ObjectAnimation)
+            logic.ObjectAnimation.Play(clipName);
+    }
+
+    public bool IsPlaying(string clipName)
+    {
+        return logic.ObjectAnimation && logic.ObjectAnimation.IsPlaying(clipName);
+    }
+
+    public void ChangeAnimationSpeed(string clipName, float speed)
+    {
+        if (logic.ObjectAnimation)
+            logic.ObjectAnimation.ChangeAnimationSpeed(clipName, speed);
+    }
+
+    /// <summary>
+    /// The chip stops showing itself as the hint; no hint flashes here.
+    /// </summary>
+    public void StopFlashing()
+    {
     }
 }

@@ -62,6 +62,7 @@ public class FieldAssistant : MonoBehaviour
             int colorIdx = cell >= '1' && cell <= '9' ? cell - '1' : FreeColor(slot);
             GetNewSimpleChip(slot.coord, slot.transform.position, colorIdx);
         }
+        AddLevelPowerups(level);
         SlotGravity.Reshading();
         FieldCreation = false;
     }
@@ -144,5 +145,86 @@ public class FieldAssistant : MonoBehaviour
     public Chip GetSugarChip(int2 coord, Vector3 position)
     {
         return GetNOTSimpleChip("SugarChip", null, 1, coord, position, -1);
+    }
+
+    /// <summary>
+    /// A hit on the jelly of the slot at coord.
+    /// </summary>
+    public void JellyCrush(int2 coord)
+    {
+        Slot slot = Slot.GetSlot(coord);
+        if (slot && slot.jelly)
+            slot.jelly.Hit(false);
+    }
+
+    /// <summary>
+    /// A hit on the block of the slot at coord, scored as byWho's.
+    /// </summary>
+    public void BlockCrush(int2 coord, bool radius, DestroyByWho byWho, bool force)
+    {
+        Slot slot = Slot.GetSlot(coord);
+        if (!slot || !slot.block)
+            return;
+        slot.block.SetScoreForShow(byWho);
+        slot.block.Hit(force);
+    }
+
+    /// <summary>
+    /// A hit on the jelly of the slot at coord and, with crushBlock, on its block.
+    /// </summary>
+    public void CrushBlockAndJelly(int2 coord, bool crushBlock, DestroyByWho byWho, bool force)
+    {
+        JellyCrush(coord);
+        if (crushBlock)
+            BlockCrush(coord, false, byWho, force);
+    }
+
+    /// <summary>
+    /// The special chip of that kind put in the slot at coord in place of its chip, in the chip's
+    /// colour (a random one when it has none).
+    /// </summary>
+    public Chip AddPowerup(int2 coord, string type)
+    {
+        Slot slot = Slot.GetSlot(coord);
+        if (!slot || slot.block)
+            return null;
+        int colorIdx = slot.chip && slot.chip.IsColored() ? slot.chip.id : field.GetRandomSimpleChipColorId() - 1;
+        return AddColorPowerup(coord, type, colorIdx);
+    }
+
+    /// <summary>
+    /// The chip of that kind and colour put in the slot at coord; the chip it replaces goes
+    /// without being counted.
+    /// </summary>
+    public Chip AddColorPowerup(int2 coord, string type, int colorIdx)
+    {
+        Slot slot = Slot.GetSlot(coord);
+        if (slot.chip)
+            slot.chip.HideChip(true);
+        return GetNewBomb(coord, type, slot.transform.position, colorIdx);
+    }
+
+    /// <summary>
+    /// A new chip of that kind put into the slot at coord, starting from position: of that colour
+    /// when the kind has coloured prefabs ("Paint" + "Red"), else colourless.
+    /// </summary>
+    public Chip GetNewBomb(int2 coord, string type, Vector3 position, int colorIdx)
+    {
+        bool colored = colorIdx >= 0 && ContentAssistant.main.cItems.Exists(x => x.name == type + Chip.chipTypes[colorIdx]);
+        Chip chip = GetNOTSimpleChip(type, colored ? Chip.chipTypes[colorIdx] : null, 1, coord, position, colored ? colorIdx : -1);
+        SessionAssistant.main.EventCounter();
+        return chip;
+    }
+
+    /// <summary>
+    /// Puts the level's special chips (LevelProfile.powerups: "x y kind") in their slots, and marks
+    /// the bottom slots where sugar drops leave.
+    /// </summary>
+    void AddLevelPowerups(LevelProfile level)
+    {
+        foreach (string[] powerup in level.powerups.Select(x => x.Split(' ')))
+            AddPowerup(new int2(int.Parse(powerup[0]), int.Parse(powerup[1])), powerup[2]);
+        foreach (Slot slot in Slot.all.Values)
+            slot.sugarDropSlot = !slot[slot.slotGravity.gravityDirection];
     }
 }

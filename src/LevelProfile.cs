@@ -69,4 +69,10 @@ public class LevelProfile
     {
         return (LevelProfile)MemberwiseClone();
     }
+
+    /// <summary>
+    /// The special chips the field starts with, each "x y kind" (kind: a prefab name such as
+    /// Paint, Plasma, Ladybird, ReduceLimitChip, TimeBomb, SugarChip).
+    /// </summary>
+    public string[] powerups = new string[0];
 }

@@ -5,3 +5,5 @@
 namespace Berry.Common { }
 namespace Berry.SimpleRenderer { }
 namespace Berry.CustomSpriteAnimation { }
+namespace Match3 { }
+namespace Tweening { }

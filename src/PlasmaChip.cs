@@ -67,19 +67,21 @@ public class PlasmaChip: AChipBase, IAnimateChip
             }
             //Определяем направление полета
             Side side = Side.Null;
-            if (plasmaSlot.coord.x > secondary.slot.coord.x)
+            // Destroyed on its own, the plasma goes up, as if its partner lay below.
+            int2 partner = secondary == chip ? plasmaSlot.coord + Utils.SideOffset(Side.Bottom) : secondary.slot.coord;
+            if (plasmaSlot.coord.x > partner.x)
             {
                 side = Side.Right;
             }
-            else if (plasmaSlot.coord.x < secondary.slot.coord.x)
+            else if (plasmaSlot.coord.x < partner.x)
             {
                 side = Side.Left;
             }
-            else if (plasmaSlot.coord.y < secondary.slot.coord.y)
+            else if (plasmaSlot.coord.y < partner.y)
             {
                 side = Side.Bottom;
             }
-            else if (plasmaSlot.coord.y > secondary.slot.coord.y)
+            else if (plasmaSlot.coord.y > partner.y)
             {
                 side = Side.Top;
             }

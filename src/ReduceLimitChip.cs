@@ -40,7 +40,7 @@ public class ReduceLimitChip : AChipBase, IAnimateChip
         _chip = GetComponent<Chip>();
         // The same limit test in LaunchChipToPanelRoutine decides whether the bonus goes to moves
         // or to time.
-        if (LevelProfile.main.realLimitation == LevelLimit.Moves)
+        if (LevelProfile.main.realLimitation == Limitation.Moves)
         {
             mVisualBasePart = Instantiate(movesPrefab, BodyTransform);
             mVisualUIPart = Instantiate(movesUIPrefab, BodyTransform);
@@ -130,7 +130,7 @@ public class ReduceLimitChip : AChipBase, IAnimateChip
         Destroy(uiPart);
         var anim = target.GetComponent<Animation>();
         if (anim) { anim.Play(); }
-        if (LevelProfile.main.realLimitation == LevelLimit.Moves)
+        if (LevelProfile.main.realLimitation == Limitation.Moves)
             SessionAssistant.main.movesCount += qToAddMovesTime;
         else
             SessionAssistant.main.timeLeft += qToAddMovesTime;

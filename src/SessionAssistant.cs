@@ -248,6 +248,7 @@ public class SessionAssistant : MonoBehaviour
             matchCount++;
             Chip center = solution.chips[solution.chips.Count / 2];
             ScoreAssistant.main.SetScoreForSolutionCount(solution.chips.Count, center.transform.position, solution.id);
+            MakePowerup(solution, center);
         }
         foreach (Chip chip in solutions.SelectMany(x => x.chips).Distinct().ToList())
         {
@@ -327,11 +328,12 @@ public class SessionAssistant : MonoBehaviour
         CriticalOperation = swaping = mSwapByPlayer = true;
         a.busy = b.busy = true;
         Slot slotA = a.slot, slotB = b.slot;
+        Chip mixer = GetMixer(a, b);
         slotA.chip = b;
         slotB.chip = a;
         while (a.IsMoving || b.IsMoving)
             yield return null;
-        if (!force && FindSolutions(true).Count == 0)
+        if (!force && !mixer && FindSolutions(true).Count == 0)
         {
             slotA.chip = a;
             slotB.chip = b;
@@ -349,6 +351,8 @@ public class SessionAssistant : MonoBehaviour
         }
         a.busy = b.busy = false;
         CriticalOperation = swaping = mSwapByPlayer = false;
+        if (mixer)
+            Mix(mixer, a, b);
     }
 
     /// <summary>
@@ -572,5 +576,77 @@ public class SessionAssistant : MonoBehaviour
         buildingInventory = new InventoryContainer();
         ProfileAssistant.main.SaveUserInventory();
         ItemCounter.RefreshAll();
+    }
+
+    /// <summary>
+    /// The chips a swap mixes, by priority, and the message each takes.
+    /// </summary>
+    static readonly string[] mixTypes = { "Plasma", "Paint", "Ladybird" };
+    static readonly string[] mixMessages = { "PlasmaMix", "PaintMix", "LadybirdsMix" };
+
+    /// <summary>
+    /// Of two swapped chips, the special one that mixes them, or null.
+    /// </summary>
+    Chip GetMixer(Chip a, Chip b)
+    {
+        int ia = System.Array.IndexOf(mixTypes, a.chipType), ib = System.Array.IndexOf(mixTypes, b.chipType);
+        if (ia < 0 && ib < 0)
+            return null;
+        return ia >= 0 && (ib < 0 || ia <= ib) ? a : b;
+    }
+
+    void Mix(Chip mixer, Chip from, Chip to)
+    {
+        Chip secondary = mixer == from ? to : from;
+        mixer.SendMessage(mixMessages[System.Array.IndexOf(mixTypes, mixer.chipType)],
+            new MixMessage { Secondary = secondary, ChipFrom = from, ChipTo = to, EffectKey = mixer.chipType + secondary.chipType });
+    }
+
+    /// <summary>
+    /// A line of four makes a ladybird, of five or more a paint chip, in the line's colour at its
+    /// centre.
+    /// </summary>
+    void MakePowerup(Solution solution, Chip center)
+    {
+        string type = solution.chips.Count >= 5 ? "Paint" : solution.chips.Count == 4 ? "Ladybird" : null;
+        if (type == null || !center.slot)
+            return;
+        FieldAssistant.main.GetNewBomb(center.slot.coord, type, center.transform.position, solution.id);
+        ScoreAssistant.main.SetScoreForCreation(type, center.transform.position, solution.id);
+    }
+
+    public void StopHintFlashing()
+    {
+    }
+
+    /// <summary>
+    /// The ladybirds sitting on the field.
+    /// </summary>
+    public List<Ladybird> FindBirdsOnDesk()
+    {
+        return Slot.all.Values.Where(x => x.chip && !x.chip.destroying && x.chip.logic is Ladybird).Select(x => (Ladybird)x.chip.logic).ToList();
+    }
+
+    /// <summary>
+    /// The number of chips of each colour on the field (by chip id), the most first.
+    /// </summary>
+    public Dictionary<int, int> FindMaxColors()
+    {
+        return Slot.all.Values.Where(x => x.chip && x.chip.IsColored() && !x.chip.destroying).GroupBy(x => x.chip.id)
+            .OrderByDescending(x => x.Count()).ToDictionary(x => x.Key, x => x.Count());
+    }
+
+    /// <summary>
+    /// A time bomb's timer ran out: the level is lost.
+    /// </summary>
+    public void TimeBombExploded()
+    {
+        if (!isPlaying)
+            return;
+        DebugHelper.LogFormat(DebugName.SessionAssistant, "Level {0}: the time bomb went off", LevelProfile.main.level);
+        StopAllCoroutines();
+        isPlaying = false;
+        limitationRoutineIsOver = true;
+        Lose();
     }
 }

@@ -129,4 +129,10 @@ public class Slot : MonoBehaviour
             chip = ((AChipBase)obj).chip;
         obj.SetSlot(this);
     }
+
+    /// <summary>
+    /// The jam spread on the slot, or null; sugar drops that reach a sugarDropSlot leave the field.
+    /// </summary>
+    public Jam jam;
+    public bool sugarDropSlot;
 }

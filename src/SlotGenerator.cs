@@ -110,7 +110,7 @@ public class SlotGenerator : MonoBehaviour
         }
         else
         if (
-               canSugarGenerate 
+               slot.canSugarGenerate 
                && LevelProfile.main.targets.Contains(FieldTarget.SugarDrop)
                && SessionAssistant.main.creatingSugarDropsCount > 0
                && (

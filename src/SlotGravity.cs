@@ -50,4 +50,12 @@ public class SlotGravity : MonoBehaviour
         if (chip && chip.logic.Gravity && chip.gravity && !chip.busy && !chip.destroying && !mSource.block)
             mSlot.chip = chip;
     }
+
+    /// <summary>
+    /// The side the slot's chips fall from.
+    /// </summary>
+    public Side fallingDirection
+    {
+        get { return Utils.MirrorSide(gravityDirection); }
+    }
 }

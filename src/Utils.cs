@@ -113,5 +113,18 @@ namespace Berry.Utils
                 yield return Timing.WaitForOneFrame;
             }
         }
+
+        /// <summary>
+        /// The side, as animations name it (Left, Right, Up, Down), where a neighbour lies that is
+        /// diffX, diffY away the other way; "" for none.
+        /// </summary>
+        public static string GetAnimDirectionName(int diffX, int diffY)
+        {
+            if (diffX != 0)
+                return diffX > 0 ? "Left" : "Right";
+            if (diffY != 0)
+                return diffY > 0 ? "Down" : "Up";
+            return string.Empty;
+        }
     }
 }

@@ -59,4 +59,12 @@ public struct int2 : IEquatable<int2>
     {
         return "(" + x + ", " + y + ")";
     }
+
+    /// <summary>
+    /// Whether the point lies in the rectangle from (minX, minY) to (maxX, maxY), edges included.
+    /// </summary>
+    public bool IsItHit(int minX, int minY, int maxX, int maxY)
+    {
+        return x >= minX && x <= maxX && y >= minY && y <= maxY;
+    }
 }

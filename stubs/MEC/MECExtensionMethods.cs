@@ -13,6 +13,12 @@ public static class MECExtensionMethods
             yield return coroutine.Current;
     }
 
+    // Runs while both objects exist and are active in the hierarchy.
+    public static IEnumerator<float> CancelWith(this IEnumerator<float> coroutine, GameObject gameObject1, GameObject gameObject2)
+    {
+        return coroutine.CancelWith(gameObject1).CancelWith(gameObject2);
+    }
+
     // Runs while the condition holds.
     public static IEnumerator<float> CancelWith(this IEnumerator<float> coroutine, Func<bool> condition)
     {
