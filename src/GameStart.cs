@@ -84,6 +84,7 @@ public static class GameStart
         AddTasksPanel(ui);
         AddWinAwards(ui);
         AddFieldPages(ui, score);
+        AddSpecialChips(game.GetComponent<ContentAssistant>(), session, score, ui);
         Button play = AddButton(hud, "Play");
         play.onClick.AddListener(play.gameObject.AddComponent<LevelButtonUnited>().OnClick);
         achievements.newAchievCounter = AddChild(AddChild(hud, "NewAchievements").transform, "Count").AddComponent<TextMeshProUGUI>();
@@ -396,6 +397,79 @@ public static class GameStart
         board.shareButton = AddButton(page, "Share").gameObject.AddComponent<ShareButton>();
         AddButton(page, "Play").onClick.AddListener(() => FieldAssistant.main.StartLevel());
         AddBackButton(page);
+    }
+
+    /// <summary>
+    /// The special chips' prefabs (paint, plasma, ladybird, +moves/+time, time bomb, line bombs,
+    /// sugar; the coloured ones a prefab a colour, named kind + colour), the paint's drop and the
+    /// ladybird's feathers, the selectors' target settings, the mix scores, and the icons on the
+    /// field's moves and time where a +moves/+time chip flies.
+    /// </summary>
+    static void AddSpecialChips(ContentAssistant content, SessionAssistant session, ScoreAssistant score, Transform ui)
+    {
+        GameObject drop = EngineHost.CreatePrefab("PaintDrop");
+        drop.AddComponent<ThrowSimulation>();
+        AddChild(drop.transform, "Shadow").AddComponent<SpriteRenderer>();
+        AddChild(drop.transform, "Drop").AddComponent<SpriteRenderer>();
+        GameObject feather = EngineHost.CreatePrefab("Feather");
+        feather.AddComponent<ZXParticleColorSetter>();
+        content.cItems.AddRange(new[] { drop, feather });
+        foreach (string color in Chip.chipTypes)
+        {
+            AddChipPrefab(content, "SimpleChip", color).AddComponent<SimpleChip>().ChipType = "SimpleChip";
+            AddChipPrefab(content, "VLineBomb", color).AddComponent<SimpleChip>().ChipType = "VLineBomb";
+            AddChipPrefab(content, "HLineBomb", color).AddComponent<SimpleChip>().ChipType = "HLineBomb";
+            AddChipPrefab(content, "TimeBomb", color).AddComponent<TimeBomb>().ChipType = "TimeBomb";
+            GameObject paint = AddChipPrefab(content, "Paint", color, "Eat_Right", "Eat_Left", "Eat_Up", "Eat_Down", "PaintEatDestroy", "Destroying");
+            paint.AddComponent<TargetSelectorBase>().Key = "Paint";
+            PaintChip paintChip = paint.AddComponent<PaintChip>();
+            paintChip.ChipType = "Paint";
+            paintChip.DropPrefab = drop;
+            GameObject bird = AddChipPrefab(content, "Ladybird", color, "Flying", "Destroying");
+            bird.AddComponent<TargetSelectorBase>().Key = "Ladybird";
+            bird.AddComponent<ZXColorGetter>();
+            Ladybird ladybird = bird.AddComponent<Ladybird>();
+            ladybird.ChipType = "Ladybird";
+            ladybird.featherStartPrefab = ladybird.featherFinishPrefab = feather;
+        }
+        GameObject plasma = AddChipPrefab(content, "Plasma", null, "Move", "Hide");
+        plasma.AddComponent<Animation>();
+        plasma.AddComponent<TargetSelectorBase>().Key = "Plasma";
+        PlasmaChip plasmaChip = plasma.AddComponent<PlasmaChip>();
+        plasmaChip.ChipType = "Plasma";
+        plasmaChip.swapAndBornSame = new[] { "Paint", "Ladybird" };
+        ReduceLimitChip reduceLimit = AddChipPrefab(content, "ReduceLimitChip", null, "Destroying").AddComponent<ReduceLimitChip>();
+        reduceLimit.ChipType = "ReduceLimitChip";
+        reduceLimit.QToAdd = 5;
+        AddChipPrefab(content, "SugarChip", null).AddComponent<SugarChip>().ChipType = "SugarChip";
+
+        foreach (string selector in new[] { "Paint", "Plasma", "Ladybird" })
+            session.TargetPriorities.Add(new TargetPriorityObject { Name = selector });
+        session.TargetPriorities.Last().IncludeDataList.AddRange(new[] {
+            new TargetPriorityData { Priority = 3, PriorityType = TargetPriorityTypes.SugarDrop, IsTarget = true, TargetType = FieldTarget.SugarDrop, Potential = 20 },
+            new TargetPriorityData { Priority = 2, PriorityType = TargetPriorityTypes.RandomChip, IsTarget = true, TargetType = FieldTarget.Color, Potential = 10 },
+            new TargetPriorityData { Priority = 1, PriorityType = TargetPriorityTypes.Scores, Potential = 1 } });
+        string[] special = { "Paint", "Plasma", "Ladybird" };
+        foreach (string a in special)
+            foreach (string b in special.Concat(new[] { "SimpleChip", "TimeBomb", "VLineBomb", "HLineBomb", "ReduceLimitChip" }))
+                score.ChipMixScoreList.Add(new ScoreAssistant.MixScoreData { a = a, b = b, score = 200 });
+        score.CreateSpecialChipScoreList.Add(new ScoreAssistant.ChipScoreData { chipType = "Ladybird", score = 60 });
+        score.CreateSpecialChipScoreList.Add(new ScoreAssistant.ChipScoreData { chipType = "Paint", score = 100 });
+        foreach (string counter in new[] { "Moves", "Time" })
+            AddChild(ui.Find("Field/" + counter), "Icon");
+    }
+
+    /// <summary>
+    /// A chip's prefab named kind + colour, with its animation clips.
+    /// </summary>
+    static GameObject AddChipPrefab(ContentAssistant content, string type, string color, params string[] clips)
+    {
+        GameObject chip = EngineHost.CreatePrefab(type + color);
+        chip.AddComponent<Chip>();
+        chip.AddComponent<FieldObjectAnimation>().Clips = clips.Select(x => new AnimationClip { name = x, length = 0.3f }).ToList();
+        chip.AddComponent<BoxCollider2D>();
+        content.cItems.Add(chip);
+        return chip;
     }
 
     /// <summary>
