@@ -93,4 +93,10 @@ public class LevelProfile
         public int y;
         public List<int2> targets = new List<int2>();
     }
+
+    /// <summary>
+    /// The special chips the field starts with, each "x y kind" (kind: a prefab name such as
+    /// Paint, Plasma, Ladybird, ReduceLimitChip, TimeBomb, SugarChip).
+    /// </summary>
+    public string[] powerups = new string[0];
 }

@@ -135,4 +135,10 @@ public class Slot : MonoBehaviour
     /// </summary>
     public SlotTeleport slotTeleport;
     public bool teleportTarget;
+
+    /// <summary>
+    /// The jam spread on the slot, or null; sugar drops that reach a sugarDropSlot leave the field.
+    /// </summary>
+    public Jam jam;
+    public bool sugarDropSlot;
 }

@@ -121,5 +121,18 @@ namespace Berry.Utils
         {
             return Mathf.Atan2(SideOffsetY(side), SideOffsetX(side)) * Mathf.Rad2Deg;
         }
+
+        /// <summary>
+        /// The side, as animations name it (Left, Right, Up, Down), where a neighbour lies that is
+        /// diffX, diffY away the other way; "" for none.
+        /// </summary>
+        public static string GetAnimDirectionName(int diffX, int diffY)
+        {
+            if (diffX != 0)
+                return diffX > 0 ? "Left" : "Right";
+            if (diffY != 0)
+                return diffY > 0 ? "Down" : "Up";
+            return string.Empty;
+        }
     }
 }
