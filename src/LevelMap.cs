@@ -32,11 +32,11 @@ public class LevelMap : MonoBehaviour
     /// </summary>
     public event Action<Transform> OnMoveFinishEvent;
 
-    public GameObject CurrentLocation
+    public LevelMap CurrentLocation
     {
         get
         {
-            return gameObject;
+            return this;
         }
     }
 
@@ -217,4 +217,9 @@ public class LevelMap : MonoBehaviour
         if (callback != null)
             callback();
     }
+
+    /// <summary>
+    /// The field's background on this map's levels that name none.
+    /// </summary>
+    public GameObject background;
 }

@@ -69,4 +69,22 @@ public class LevelProfile
     {
         return (LevelProfile)MemberwiseClone();
     }
+
+    /// <summary>
+    /// The field's dressing: the background (by ItemID in BackgroundPrefabs), the character icon
+    /// (an item), the quest's sugar chip; and the trailer group whose items the field's objects
+    /// carry.
+    /// </summary>
+    public string backgroundName;
+    public string CharacterIcon;
+    public string questName;
+    public string SubChipGroupName;
+
+    /// <summary>
+    /// The share of the slots that carry a trailer, in percent: none on a level without a trailer group.
+    /// </summary>
+    public int GetTrailersPercentOnField()
+    {
+        return string.IsNullOrEmpty(SubChipGroupName) || !TrailerGroupsAssistant.Exists ? 0 : TrailerGroupsAssistant.main.percentOnField;
+    }
 }

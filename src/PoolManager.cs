@@ -46,4 +46,17 @@ public class PoolManager : MonoBehaviour
         if (!free.Contains(pooled))
             free.Push(pooled);
     }
+
+    /// <summary>
+    /// The object of that pool to look at without handing it out: its prefab.
+    /// </summary>
+    public GameObject GetObjectToExplore(string objectName)
+    {
+        return ContentAssistant.main.GetPrefab(objectName);
+    }
+}
+
+// The pools' namespace, which the HUD's colour-goals bar opens.
+namespace ObjectsPool
+{
 }

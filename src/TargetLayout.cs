@@ -61,7 +61,7 @@ public class TargetLayout : MonoBehaviour
             targetIndicator.Init();
 
 
-        var TargetColorMaskList = targetsOnScena.Select(x => x.GetComponentInChildren<TargetColorMask>()).Where(y => y != null).ToList();
+        var TargetColorMaskList = targetsOnScena.Select(x => x.GetComponentInChildren<TargetColorMask>(true)).Where(y => y != null).ToList();
 
         var isTargers = LevelProfile.main.targets.Contains(FieldTarget.Color);
 
