@@ -351,6 +351,7 @@ public static class GameStart
             ui.parent.GetComponent<ProjectParameters>().feedbacks.Add(new ComboFeedback.Feedback { text = praise, audioClipName = praise + "_sound", vertexColor = Color.white, gradientColor1 = Color.yellow, gradientColor2 = Color.red });
         AddFlyerTarget(AddChild(field.transform, "Moves"), IconFlyer.FlyerType.Moves);
         AddFlyerTarget(AddChild(field.transform, "Time"), IconFlyer.FlyerType.Time);
+        AddFieldHud(field.transform, ui.parent.GetComponent<SessionAssistant>().FieldCamera);
 
         GameObject popup = AddPage(ui, "NoMoreMoves");
         NoMoreMovesPopup noMoreMoves = popup.AddComponent<NoMoreMovesPopup>();
@@ -361,6 +362,27 @@ public static class GameStart
         AddButton(popup.transform, "ExtraMoves").onClick.AddListener(noMoreMoves.AddExtraMoves);
         AddButton(popup.transform, "ExtraTime").onClick.AddListener(noMoreMoves.AddExtraTime);
         AddBackButton(popup.transform);
+    }
+
+    /// <summary>
+    /// The field's HUD: the area the field fills (its camera fits the field into it), and the limit
+    /// counters, each shown only when the level has it.
+    /// </summary>
+    static void AddFieldHud(Transform field, Camera fieldCamera)
+    {
+        fieldCamera.gameObject.AddComponent<GameCamera>();
+        field = field.gameObject.AddComponent<RectTransform>();
+        ((RectTransform)field).sizeDelta = new Vector2(1080, 1920);
+        GameObject area = AddChild(field, "FieldArea");
+        area.AddComponent<RectTransform>().sizeDelta = new Vector2(1080, 1080);
+        area.AddComponent<FieldArea>();
+
+        foreach (GameLimitationForUI limit in new[] { GameLimitationForUI.Moves, GameLimitationForUI.Time, GameLimitationForUI.Relax })
+        {
+            GameObject mask = AddChild(field, limit + "Limit");
+            mask.AddComponent<LimitationMask>().visibleMaskSettings = new[] { limit };
+            AddChild(mask.transform, "Icon");
+        }
     }
 
     /// <summary>

@@ -171,9 +171,10 @@ public class SessionAssistant : MonoBehaviour
         swapEvent = matchCount = eventCount = CanStopGameCounter = 0;
         movesCount = level.moveCount;
         timeLeft = level.duration;
-        countOfEachTargetCount = new int[Chip.chipTypes.Length];
+        countOfEachTargetCount = Enumerable.Repeat(-1000000, Chip.chipTypes.Length).ToArray();
         for (int i = 0; i < level.targetColorCount.Length && i < countOfEachTargetCount.Length; i++)
-            countOfEachTargetCount[i] = level.targetColorCount[i];
+            if (level.targetColorCount[i] > 0)
+                countOfEachTargetCount[i] = level.targetColorCount[i];
         creatingSugarDropsCount = level.targetSugarDropsCount;
         targetRoutineIsOver = limitationRoutineIsOver = false;
         swaping = CriticalOperation = false;

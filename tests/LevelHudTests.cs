@@ -1,0 +1,34 @@
+using Xunit;
+
+public class LevelHudTests
+{
+    /// <summary>
+    /// Level 1 (moves, a colour goal) started with the Mill built and three lives.
+    /// </summary>
+    static GameRun PlayLevelOne()
+    {
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":1}\", \"Profile_OpenLevel\": \"{\\\"0\\\":3}\", " +
+            "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\", \"Profile_Inventory\": \"[{},{\\\"life\\\":3}]\"}");
+        run.Do("wait 3", "touch 0 0", "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1");
+        return run;
+    }
+
+    [Fact]
+    public void OnlyTheLevelsLimitShowsAndTheCameraFitsTheFieldArea()
+    {
+        GameRun run = PlayLevelOne();
+        string hud = run.Do("tree Game/UI/Field").Replace("\r", "");
+        Assert.Contains("MovesLimit [LimitationMask]\n    Icon", hud);
+        Assert.DoesNotContain("TimeLimit [LimitationMask]\n    Icon", hud);
+        Assert.DoesNotContain("RelaxLimit [LimitationMask]\n    Icon", hud);
+        Assert.Equal(new UnityEngine.Vector2(1080, 1080), FieldArea.size);
+    }
+
+    [Fact]
+    public void ColoursNotAskedForHaveNoCount()
+    {
+        PlayLevelOne();
+        Assert.Equal(-1000000, SessionAssistant.main.countOfEachTargetCount[0]);
+        Assert.Equal(10, SessionAssistant.main.countOfEachTargetCount[1]);
+    }
+}
