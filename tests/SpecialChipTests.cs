@@ -21,9 +21,16 @@ public class SpecialChipTests
     {
         GameRun run = PlayBranch();
         Assert.Contains("PaintRed [Chip", run.Do("tree Game/Slots/Slot_1_0"));
-        string log = run.Do("drag 2 1 2 0", "wait 0.5");
+        string log = run.Do("drag 2 1 2 0");
+        // One colour is gone once repainted, until new chips come in.
+        bool colourGone = false;
+        for (int step = 0; step < 20 && !colourGone; step++)
+        {
+            log += run.Do("wait 0.05");
+            colourGone = new[] { 1, 2, 3 }.Any(id => Slot.all.Values.Count(x => x.chip && x.chip.id == id && !x.chip.destroying) == 0);
+        }
         Assert.Contains("PaintRed plays PaintEatDestroy", log);
-        Assert.Contains(new[] { 1, 2, 3 }, id => Slot.all.Values.Count(x => x.chip && x.chip.id == id && !x.chip.destroying) == 0);
+        Assert.True(colourGone);
     }
 
     [Fact]
