@@ -229,7 +229,7 @@ public class FieldAssistant : MonoBehaviour
     /// <summary>
     /// A hit on the jelly of the slot at coord and, with crushBlock, on its block.
     /// </summary>
-    public void CrushBlockAndJelly(int2 coord, bool crushBlock, DestroyByWho byWho, bool force)
+    public void CrushBlockAndJelly(int2 coord, bool crushBlock, DestroyByWho byWho, bool force = false)
     {
         JellyCrush(coord);
         if (crushBlock)

@@ -732,4 +732,20 @@ public class SessionAssistant : MonoBehaviour
         limitationRoutineIsOver = true;
         Lose();
     }
+
+    /// <summary>
+    /// The time bombs on the field.
+    /// </summary>
+    public List<TimeBomb> FindTimeBombs()
+    {
+        return Slot.all.Values.Where(x => x.chip && x.chip.logic is TimeBomb).Select(x => (TimeBomb)x.chip.logic).ToList();
+    }
+
+    /// <summary>
+    /// The special chips on the field, those going too.
+    /// </summary>
+    public List<Chip> FindPowerups()
+    {
+        return Slot.all.Values.Where(x => x.chip && x.chip.chipType != "SimpleChip").Select(x => x.chip).ToList();
+    }
 }

@@ -60,7 +60,7 @@ public class TargetSelectorBase : MonoBehaviour
 		}
 	}
 
-	public virtual List<Slot> FindSlots(Slot slotFrom, string ignoredSourceObjName = null)
+	public virtual List<Slot> FindSlots(Slot slotFrom = null, string ignoredSourceObjName = null)
 	{
 		List<Slot> list = Slot.all.Values.ToList();
 		List<Slot> list2 = new List<Slot>();

@@ -1,0 +1,54 @@
+/*
+ * An in-level booster's button: a click starts its logic (a child object), if the profile holds
+ * one of the booster or it is free; the backlight shows while the logic waits for its target.
+ */
+using UnityEngine;
+
+public class BoosterButton : MonoBehaviour
+{
+    public string boosterItemId;
+    public IBoosterLogicPrimitive logic;
+    BoosterBacklight backlight;
+
+    public void OnClick()
+    {
+        if (!SessionAssistant.main.isPlaying || logic.gameObject.activeSelf && logic is IBoosterLogic)
+            return;
+        if (ProfileAssistant.main.local_profile[boosterItemId] <= 0 && !BoosterList.isFreeBooster(boosterItemId))
+        {
+            Debug.Log("No booster " + boosterItemId);
+            return;
+        }
+        logic.boosterButton = this;
+        logic.gameObject.SetActive(true);
+        if (logic is IBoosterLogic coroutineLogic)
+        {
+            var light = new GameObject("Backlight");
+            light.transform.SetParent(transform, false);
+            light.AddComponent<Animator>();
+            backlight = light.AddComponent<BoosterBacklight>();
+            backlight.Show();
+            ControlAssistant.swap = null;
+            logic.StartCoroutine(coroutineLogic.Logic());
+        }
+        else
+            logic.SendMessage("BoosterActivate");
+    }
+
+    public void HandleBackButtLight(string boosterId = "")
+    {
+        if (backlight)
+            backlight.Hide();
+        backlight = null;
+    }
+
+    public void UselessBoosterClick()
+    {
+        Debug.Log("Booster " + boosterItemId + " has nothing to do");
+    }
+
+    public void BoosterCANTBeAppliedToThisSlot()
+    {
+        Debug.Log("Booster " + boosterItemId + " can't be applied to this slot");
+    }
+}
