@@ -368,6 +368,7 @@ public static class GameStart
         AddButton(popup.transform, "ExtraMoves").onClick.AddListener(noMoreMoves.AddExtraMoves);
         AddButton(popup.transform, "ExtraTime").onClick.AddListener(noMoreMoves.AddExtraTime);
         AddBackButton(popup.transform);
+        AddBoosterButtons(field.transform);
     }
 
     /// <summary>
@@ -389,6 +390,39 @@ public static class GameStart
             mask.AddComponent<LimitationMask>().visibleMaskSettings = new[] { limit };
             AddChild(mask.transform, "Icon");
         }
+    }
+
+    /// <summary>
+    /// The in-level boosters' buttons on the field's HUD, each with its count in the profile and
+    /// its logic, a child that the button wakes: the rocket (a tap clears the column) and the
+    /// nuclear bomb (the time bombs go at once).
+    /// </summary>
+    static void AddBoosterButtons(Transform field)
+    {
+        Transform list = AddChild(field, "Boosters").AddComponent<BoosterList>().transform;
+        ZXBoosterRocket rocket = AddBoosterButton<ZXBoosterRocket>(list, "rocket");
+        rocket.rocket = AddChild(rocket.transform, "Rocket").AddComponent<Animation>();
+        rocket.rocket.clip = new AnimationClip { name = "Rocket", length = 1f };
+        AddBoosterButton<ZXBoosterNuclearBomb>(list, "nuclearBomb");
+    }
+
+    /// <summary>
+    /// A booster's button with its count label and its logic, which waits, inactive.
+    /// </summary>
+    static T AddBoosterButton<T>(Transform list, string itemId) where T : IBoosterLogicPrimitive
+    {
+        Button button = AddButton(list, itemId);
+        BoosterButton booster = button.gameObject.AddComponent<BoosterButton>();
+        booster.boosterItemId = itemId;
+        button.onClick.AddListener(booster.OnClick);
+        GameObject count = AddChild(button.transform, "Count");
+        count.AddComponent<TextMeshProUGUI>();
+        count.AddComponent<ItemCounter>().itemID = itemId;
+        GameObject logic = AddChild(button.transform, "Logic");
+        logic.SetActive(false);
+        T logicComponent = logic.AddComponent<T>();
+        booster.logic = logicComponent;
+        return logicComponent;
     }
 
     /// <summary>
