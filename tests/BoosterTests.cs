@@ -1,0 +1,53 @@
+using System.Linq;
+using Xunit;
+
+public class BoosterTests
+{
+    /// <summary>
+    /// The game started with the inventory given (as JSON fields), the level's Play pressed: level
+    /// 1 of world 0, or of the branch (world 3), whose field holds a time bomb at (5,5).
+    /// </summary>
+    static GameRun Play(string inventory, bool branch = false)
+    {
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_OpenLevel\": \"{\\\"0\\\":3,\\\"3\\\":3}\", \"Profile_CurrentLevel\": \"{\\\"0\\\":1,\\\"3\\\":1}\", " +
+            "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\", \"Profile_Inventory\": \"[{},{\\\"life\\\":3" + inventory + "}]\"}");
+        run.Do("wait 3", branch ? "touch 4 2" : "touch 0 0", "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1");
+        return run;
+    }
+
+    [Fact]
+    public void TheRocketTappedOnAChipClearsItsColumnAndIsTakenFromTheProfile()
+    {
+        GameRun run = Play(",\\\"rocket\\\":2");
+        Assert.Contains("Count [TextMeshProUGUI, ItemCounter] \"2\"", run.Do("tree Game/UI/Field/Boosters/rocket"));
+        var column = Slot.all.Values.Where(x => x.coord.x == 2).Select(x => x.chip).ToList();
+        var others = Slot.all.Values.Where(x => x.coord.x == 4).Select(x => x.chip).ToList();
+        string log = run.Do("click Game/UI/Field/Boosters/rocket", "wait 0.5", "touch 2 2", "wait 2");
+        Assert.Contains("Booster used: rocket", log);
+        Assert.All(column, chip => Assert.True(chip == null || chip.destroying));
+        Assert.Contains(others, chip => chip != null && !chip.destroying);
+        Assert.Equal(1, ProfileAssistant.main.local_profile["rocket"]);
+        Assert.Contains("\"1\"", run.Do("tree Game/UI/Field/Boosters/rocket"));
+        Assert.Equal(ControlAssistant.swap, (System.Action<Chip, Side>)Chip.Swap);
+    }
+
+    [Fact]
+    public void ABoosterWithACountOfZeroDoesNotStart()
+    {
+        GameRun run = Play("");
+        var column = Slot.all.Values.Where(x => x.coord.x == 2).Select(x => x.chip).ToList();
+        Assert.Contains("No booster rocket", run.Do("click Game/UI/Field/Boosters/rocket", "wait 0.5", "touch 2 2", "wait 2"));
+        Assert.All(column, chip => Assert.True(chip != null && !chip.destroying));
+        Assert.Equal(0, ProfileAssistant.main.local_profile["rocket"]);
+    }
+
+    [Fact]
+    public void TheNuclearBombDestroysTheTimeBombsAtOnce()
+    {
+        GameRun run = Play(",\\\"nuclearBomb\\\":1", true);
+        Assert.Single(SessionAssistant.main.FindTimeBombs(), x => !x.chip.destroying);
+        run.Do("click Game/UI/Field/Boosters/nuclearBomb", "wait 1");
+        Assert.DoesNotContain(SessionAssistant.main.FindTimeBombs(), x => !x.chip.destroying);
+        Assert.Equal(0, ProfileAssistant.main.local_profile["nuclearBomb"]);
+    }
+}
