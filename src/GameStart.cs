@@ -394,8 +394,8 @@ public static class GameStart
 
     /// <summary>
     /// The in-level boosters' buttons on the field's HUD, each with its count in the profile and
-    /// its logic, a child that the button wakes: the rocket (a tap clears the column) and the
-    /// nuclear bomb (the time bombs go at once).
+    /// its logic, a child that the button wakes: the rocket (a tap clears the column), the nuclear
+    /// bomb (the time bombs go at once) and the freeze (the timer stops for a while).
     /// </summary>
     static void AddBoosterButtons(Transform field)
     {
@@ -404,6 +404,7 @@ public static class GameStart
         rocket.rocket = AddChild(rocket.transform, "Rocket").AddComponent<Animation>();
         rocket.rocket.clip = new AnimationClip { name = "Rocket", length = 1f };
         AddBoosterButton<ZXBoosterNuclearBomb>(list, "nuclearBomb");
+        AddBoosterButton<ZXBoosterFreezeTime>(list, "freezeTime").freezeActionPrefab = EngineHost.CreatePrefab("FreezeTimeAction");
     }
 
     /// <summary>

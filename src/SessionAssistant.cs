@@ -241,7 +241,7 @@ public class SessionAssistant : MonoBehaviour
     {
         if (!isPlaying || Slot.all.Count == 0)
             return;
-        if (LevelProfile.main.realLimitation == Limitation.Time && !swaping)
+        if (LevelProfile.main.realLimitation == Limitation.Time && !swaping && !timeIsFreeze)
             timeLeft = Mathf.Max(0, timeLeft - Time.deltaTime);
         if (!CanIWait())
             return;
@@ -748,4 +748,9 @@ public class SessionAssistant : MonoBehaviour
     {
         return Slot.all.Values.Where(x => x.chip && x.chip.chipType != "SimpleChip").Select(x => x.chip).ToList();
     }
+
+    /// <summary>
+    /// The timer stands still while a freeze booster runs.
+    /// </summary>
+    public bool timeIsFreeze;
 }

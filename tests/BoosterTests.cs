@@ -5,13 +5,14 @@ public class BoosterTests
 {
     /// <summary>
     /// The game started with the inventory given (as JSON fields), the level's Play pressed: level
-    /// 1 of world 0, or of the branch (world 3), whose field holds a time bomb at (5,5).
+    /// level of world 0, or level 1 of the branch (touched at 4 2), whose field holds a time bomb at
+    /// (5,5).
     /// </summary>
-    static GameRun Play(string inventory, bool branch = false)
+    static GameRun Play(string inventory, int level = 1, string prefs = "", string touch = null)
     {
-        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_OpenLevel\": \"{\\\"0\\\":3,\\\"3\\\":3}\", \"Profile_CurrentLevel\": \"{\\\"0\\\":1,\\\"3\\\":1}\", " +
+        GameRun run = GameRun.WithPrefs("{" + prefs + "\"Profile_UserID\": \"\", \"Profile_OpenLevel\": \"{\\\"0\\\":3,\\\"3\\\":3}\", \"Profile_CurrentLevel\": \"{\\\"0\\\":" + level + ",\\\"3\\\":1}\", " +
             "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\", \"Profile_Inventory\": \"[{},{\\\"life\\\":3" + inventory + "}]\"}");
-        run.Do("wait 3", branch ? "touch 4 2" : "touch 0 0", "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1");
+        run.Do("wait 3", touch ?? "touch " + (level - 1) * 2 + " 0", "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1");
         return run;
     }
 
@@ -44,10 +45,24 @@ public class BoosterTests
     [Fact]
     public void TheNuclearBombDestroysTheTimeBombsAtOnce()
     {
-        GameRun run = Play(",\\\"nuclearBomb\\\":1", true);
+        GameRun run = Play(",\\\"nuclearBomb\\\":1", touch: "touch 4 2");
         Assert.Single(SessionAssistant.main.FindTimeBombs(), x => !x.chip.destroying);
         run.Do("click Game/UI/Field/Boosters/nuclearBomb", "wait 1");
         Assert.DoesNotContain(SessionAssistant.main.FindTimeBombs(), x => !x.chip.destroying);
         Assert.Equal(0, ProfileAssistant.main.local_profile["nuclearBomb"]);
+    }
+
+    [Fact]
+    public void TheFreezeStopsTheLevelsTimerForItsTime()
+    {
+        GameRun run = Play(",\\\"freezeTime\\\":1", 3, "\"DominantGameplay\": 1, ");
+        Assert.Equal(Limitation.Time, LevelProfile.main.realLimitation);
+        run.Do("click Game/UI/Field/Boosters/freezeTime", "wait 0.1");
+        float timeLeft = SessionAssistant.main.timeLeft;
+        run.Do("wait 10");
+        Assert.Equal(timeLeft, SessionAssistant.main.timeLeft);
+        Assert.Equal("Field", UIAssistant.main.GetCurrentPage());
+        Assert.Equal(0, ProfileAssistant.main.local_profile["freezeTime"]);
+        Assert.Contains("Out of moves", run.Do("wait 56", "tree Game/UI/NoMoreMoves"));
     }
 }
