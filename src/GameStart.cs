@@ -368,7 +368,7 @@ public static class GameStart
         AddButton(popup.transform, "ExtraMoves").onClick.AddListener(noMoreMoves.AddExtraMoves);
         AddButton(popup.transform, "ExtraTime").onClick.AddListener(noMoreMoves.AddExtraTime);
         AddBackButton(popup.transform);
-        AddBoosterButtons(field.transform);
+        AddBoosterButtons(field.transform, ui.parent.GetComponent<SessionAssistant>());
     }
 
     /// <summary>
@@ -395,9 +395,10 @@ public static class GameStart
     /// <summary>
     /// The in-level boosters' buttons on the field's HUD, each with its count in the profile and
     /// its logic, a child that the button wakes: the rocket (a tap clears the column), the nuclear
-    /// bomb (the time bombs go at once) and the freeze (the timer stops for a while).
+    /// bomb (the time bombs go at once), the freeze (the timer stops for a while) and the sapper
+    /// (each time bomb gets more moves; its selector picks every time bomb).
     /// </summary>
-    static void AddBoosterButtons(Transform field)
+    static void AddBoosterButtons(Transform field, SessionAssistant session)
     {
         Transform list = AddChild(field, "Boosters").AddComponent<BoosterList>().transform;
         ZXBoosterRocket rocket = AddBoosterButton<ZXBoosterRocket>(list, "rocket");
@@ -405,6 +406,11 @@ public static class GameStart
         rocket.rocket.clip = new AnimationClip { name = "Rocket", length = 1f };
         AddBoosterButton<ZXBoosterNuclearBomb>(list, "nuclearBomb");
         AddBoosterButton<ZXBoosterFreezeTime>(list, "freezeTime").freezeActionPrefab = EngineHost.CreatePrefab("FreezeTimeAction");
+        TargetSelectorBase bombs = AddBoosterButton<ZXBoosterSapper>(list, "sapper").gameObject.AddComponent<TargetSelectorBase>();
+        bombs.Key = "Sapper";
+        bombs.TargetCount = 100;
+        session.TargetPriorities.Add(new TargetPriorityObject { Name = "Sapper" });
+        session.TargetPriorities.Last().IncludeDataList.Add(new TargetPriorityData { Priority = 1, PriorityType = TargetPriorityTypes.RandomChip, TargetSubtype = "TimeBomb" });
     }
 
     /// <summary>

@@ -753,4 +753,20 @@ public class SessionAssistant : MonoBehaviour
     /// The timer stands still while a freeze booster runs.
     /// </summary>
     public bool timeIsFreeze;
+
+    /// <summary>
+    /// Set while the level's end is being played out.
+    /// </summary>
+    public bool finishGameActivated;
+
+    /// <summary>
+    /// The level goes on after its limit or a time bomb stopped it: the session's watch starts again.
+    /// </summary>
+    public void Continue()
+    {
+        isPlaying = true;
+        limitationRoutineIsOver = false;
+        StopAllCoroutines();
+        StartCoroutine(SessionRoutine());
+    }
 }

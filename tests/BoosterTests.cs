@@ -65,4 +65,16 @@ public class BoosterTests
         Assert.Equal(0, ProfileAssistant.main.local_profile["freezeTime"]);
         Assert.Contains("Out of moves", run.Do("wait 56", "tree Game/UI/NoMoreMoves"));
     }
+
+    [Fact]
+    public void TheSapperGivesEveryTimeBombFiveMoreMoves()
+    {
+        GameRun run = Play(",\\\"sapper\\\":1", touch: "touch 4 2");
+        TimeBomb bomb = SessionAssistant.main.FindTimeBombs().Single();
+        int moves = bomb.CurrTimerVal;
+        run.Do("click Game/UI/Field/Boosters/sapper", "wait 0.5");
+        Assert.Equal(moves + 5, bomb.CurrTimerVal);
+        Assert.False(bomb.chip.slot.Freezed);
+        Assert.Equal(0, ProfileAssistant.main.local_profile["sapper"]);
+    }
 }
