@@ -217,7 +217,7 @@ public class FieldAssistant : MonoBehaviour
     /// <summary>
     /// A hit on the block of the slot at coord, scored as byWho's.
     /// </summary>
-    public void BlockCrush(int2 coord, bool radius, DestroyByWho byWho, bool force)
+    public void BlockCrush(int2 coord, bool radius, DestroyByWho byWho, bool force = false)
     {
         Slot slot = Slot.GetSlot(coord);
         if (!slot || !slot.block)
