@@ -152,4 +152,37 @@ public class AnalyticsAssistant : MonoBehaviour
             left[item] = profile[item];
         worlds.ResourcesLeftAfter10sLevel[profile.CurrentMap + "-" + levelNumber] = left;
     }
+
+    /// <summary>
+    /// The bandit's counts in each world: spins, awards by kind, losses and paid spins.
+    /// </summary>
+    public Dictionary<int, Dictionary<string, int>> worldBandit = new Dictionary<int, Dictionary<string, int>>();
+
+    public void SetWBanditPlays()
+    {
+        AddWBandit("Plays");
+    }
+
+    public void SetWBanditAwards(string award)
+    {
+        AddWBandit("Award " + award);
+    }
+
+    public void SetWBanditLosses()
+    {
+        AddWBandit("Losses");
+    }
+
+    public void SetWBanditPurchases()
+    {
+        AddWBandit("Purchases");
+    }
+
+    void AddWBandit(string key)
+    {
+        int world = ProfileAssistant.main.local_profile.CurrentMap;
+        if (!worldBandit.ContainsKey(world))
+            worldBandit[world] = new Dictionary<string, int>();
+        worldBandit[world][key] = (worldBandit[world].ContainsKey(key) ? worldBandit[world][key] : 0) + 1;
+    }
 }

@@ -177,7 +177,7 @@ public class BanditPopup : MonoBehaviour
     {
         // The first spin ever, on a level whose realLimitation is None, always gives Moves and
         // stores the flag so this happens only once.
-        if (mFirstUse && LevelProfile.main.realLimitation == MoveOrTime.None)
+        if (mFirstUse && LevelProfile.main.realLimitation == Limitation.None)
         {
             mFirstUse = false;
             PlayerPrefs.SetInt(SaveKey_FirstUse, 1);
@@ -195,7 +195,7 @@ public class BanditPopup : MonoBehaviour
 
         // Moves is offered only under that same limitation, and Life only while lives are below
         // LifeLimit.
-        if (LevelProfile.main.realLimitation == MoveOrTime.None)
+        if (LevelProfile.main.realLimitation == Limitation.None)
         {
             Chances.Add(SlotStates.Moves, MovesChance);
         }
