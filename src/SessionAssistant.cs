@@ -241,7 +241,7 @@ public class SessionAssistant : MonoBehaviour
     {
         if (!isPlaying || Slot.all.Count == 0)
             return;
-        if (LevelProfile.main.realLimitation == Limitation.Time && !swaping)
+        if (LevelProfile.main.realLimitation == Limitation.Time && !swaping && !timeIsFreeze)
             timeLeft = Mathf.Max(0, timeLeft - Time.deltaTime);
         if (!CanIWait())
             return;
@@ -731,5 +731,42 @@ public class SessionAssistant : MonoBehaviour
         isPlaying = false;
         limitationRoutineIsOver = true;
         Lose();
+    }
+
+    /// <summary>
+    /// The time bombs on the field.
+    /// </summary>
+    public List<TimeBomb> FindTimeBombs()
+    {
+        return Slot.all.Values.Where(x => x.chip && x.chip.logic is TimeBomb).Select(x => (TimeBomb)x.chip.logic).ToList();
+    }
+
+    /// <summary>
+    /// The special chips on the field, those going too.
+    /// </summary>
+    public List<Chip> FindPowerups()
+    {
+        return Slot.all.Values.Where(x => x.chip && x.chip.chipType != "SimpleChip").Select(x => x.chip).ToList();
+    }
+
+    /// <summary>
+    /// The timer stands still while a freeze booster runs.
+    /// </summary>
+    public bool timeIsFreeze;
+
+    /// <summary>
+    /// Set while the level's end is being played out.
+    /// </summary>
+    public bool finishGameActivated;
+
+    /// <summary>
+    /// The level goes on after its limit or a time bomb stopped it: the session's watch starts again.
+    /// </summary>
+    public void Continue()
+    {
+        isPlaying = true;
+        limitationRoutineIsOver = false;
+        StopAllCoroutines();
+        StartCoroutine(SessionRoutine());
     }
 }
