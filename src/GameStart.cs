@@ -452,6 +452,9 @@ public static class GameStart
             AddChipPrefab(content, "VLineBomb", color).AddComponent<SimpleChip>().ChipType = "VLineBomb";
             AddChipPrefab(content, "HLineBomb", color).AddComponent<SimpleChip>().ChipType = "HLineBomb";
             AddChipPrefab(content, "TimeBomb", color).AddComponent<TimeBomb>().ChipType = "TimeBomb";
+            ReduceLimitChip reduceLimit = AddChipPrefab(content, "ReduceLimitChip", color, "Destroying").AddComponent<ReduceLimitChip>();
+            reduceLimit.ChipType = "ReduceLimitChip";
+            reduceLimit.QToAdd = 5;
             GameObject paint = AddChipPrefab(content, "Paint", color, "Eat_Right", "Eat_Left", "Eat_Up", "Eat_Down", "PaintEatDestroy", "Destroying");
             paint.AddComponent<TargetSelectorBase>().Key = "Paint";
             PaintChip paintChip = paint.AddComponent<PaintChip>();
@@ -470,9 +473,6 @@ public static class GameStart
         PlasmaChip plasmaChip = plasma.AddComponent<PlasmaChip>();
         plasmaChip.ChipType = "Plasma";
         plasmaChip.swapAndBornSame = new[] { "Paint", "Ladybird" };
-        ReduceLimitChip reduceLimit = AddChipPrefab(content, "ReduceLimitChip", null, "Destroying").AddComponent<ReduceLimitChip>();
-        reduceLimit.ChipType = "ReduceLimitChip";
-        reduceLimit.QToAdd = 5;
         AddChipPrefab(content, "SugarChip", null).AddComponent<SugarChip>().ChipType = "SugarChip";
 
         foreach (string selector in new[] { "Paint", "Plasma", "Ladybird" })

@@ -1,7 +1,9 @@
 /*
- * A sugar drop: a chip that no match takes; live_count is how many are on the field.
+ * A sugar drop: a chip that no match takes; live_count is how many are on the field. Once it
+ * rests in a bottom slot (sugarDropSlot) it drops: it leaves the field and counts toward the goal.
  */
 using System.Collections.Generic;
+using UnityEngine;
 
 public class SugarChip : AChipBase
 {
@@ -10,6 +12,14 @@ public class SugarChip : AChipBase
     void Awake()
     {
         live_count++;
+    }
+
+    void Update()
+    {
+        if (!chip.slot || !chip.slot.sugarDropSlot || chip.IsMoving || chip.busy || chip.destroying)
+            return;
+        DebugHelper.LogFormat(DebugName.SessionAssistant, "Sugar drop {0} leaves the field", chip.slot.coord);
+        chip.DestroyChip();
     }
 
     void OnDestroy()
