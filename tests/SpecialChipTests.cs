@@ -4,15 +4,16 @@ using Xunit;
 public class SpecialChipTests
 {
     /// <summary>
-    /// The game started with the branch's level 1 open and its Play pressed: the field holds a paint
+    /// The game started with the branch's level open and its Play pressed. Level 1 holds a paint
     /// chip at (1,0), a plasma at (1,3), a ladybird at (4,5) beside a time bomb at (5,5), a +moves
-    /// chip at (0,5) and a sugar drop at (3,1).
+    /// chip at (0,5) and a sugar drop at (3,1); level 2 a red +moves chip at (0,0) and a sugar drop
+    /// at (5,1); level 3 a time bomb at (0,5) that no line reaches and one at (3,1).
     /// </summary>
-    static GameRun PlayBranch()
+    static GameRun PlayBranch(int level = 1)
     {
-        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_OpenLevel\": \"{\\\"0\\\":3,\\\"3\\\":3}\", \"Profile_CurrentLevel\": \"{\\\"0\\\":3,\\\"3\\\":1}\", " +
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_OpenLevel\": \"{\\\"0\\\":3,\\\"3\\\":3}\", \"Profile_CurrentLevel\": \"{\\\"0\\\":3,\\\"3\\\":" + level + "}\", " +
             "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\", \"Profile_Inventory\": \"[{},{\\\"life\\\":3}]\"}");
-        run.Do("wait 3", "touch 4 2", "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1");
+        run.Do("wait 3", "touch 4 " + 2 * level, "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1");
         return run;
     }
 
@@ -54,15 +55,52 @@ public class SpecialChipTests
     }
 
     [Fact]
-    public void ATimeBombThatRunsOutLosesTheLevel()
+    public void ATimeBombThatRunsOutLosesALifeAndBringsTheMapBack()
     {
-        GameRun run = PlayBranch();
+        GameRun run = PlayBranch(3);
         string log = "";
-        for (int move = 0; move < 5 && !log.Contains("went off"); move++)
-            log += run.Do("drag 1 3 2 3", "drag 4 5 5 5", "wait 3");
-        foreach (Slot slot in Slot.all.Values.ToList())
-            if (slot.chip && slot.chip.chipType == "Plasma" || slot.chip && slot.chip.chipType == "Ladybird")
-                log += run.Do("drag " + slot.coord.x + " " + slot.coord.y + " " + slot.coord.x + " " + (slot.coord.y == 0 ? 1 : slot.coord.y - 1), "wait 3");
-        Assert.Contains("Time bomb", log);
+        for (int move = 0; move < 10 && !log.Contains("the time bomb went off"); move++)
+        {
+            SessionAssistant.Move next = SessionAssistant.main.FindMoves().FirstOrDefault(x => x.from.x >= 2 && x.to.x >= 2);
+            log += next == null ? run.Do("wait 1") : run.Do("drag " + next.from.x + " " + next.from.y + " " + next.to.x + " " + next.to.y, "wait 2");
+        }
+        Assert.Contains("Time bomb (0, 5): 0 moves left", log);
+        Assert.Contains("Level 3003 lost", log);
+        Assert.Contains("{\"life\":2}", run.Do("prefs Profile_Inventory"));
+        Assert.Equal("LevelList", UIAssistant.main.GetCurrentPage());
+    }
+
+    [Fact]
+    public void ATimeBombALineTakesInTimeIsRemovedAndThePlayGoesOn()
+    {
+        GameRun run = PlayBranch(3);
+        string log = run.Do("drag 4 1 4 0", "wait 2");
+        Assert.Contains("Time bomb (3, 1): 4 moves left", log);
+        Assert.Single(Slot.all.Values, x => x.chip && x.chip.logic is TimeBomb);
+        Assert.True(SessionAssistant.main.isPlaying);
+    }
+
+    [Fact]
+    public void ADestroyedPlusMovesChipFliesToTheMovesCounterAndAddsItsMoves()
+    {
+        GameRun run = PlayBranch(2);
+        Assert.Contains("ReduceLimitChipRed [Chip", run.Do("tree Game/Slots/Slot_0_0"));
+        run.Do("drag 1 1 1 0", "wait 2");
+        Assert.Equal(0, SessionAssistant.main.CanStopGameCounter);
+        Assert.Equal(20 - 1 + 5, SessionAssistant.main.movesCount);
+        Assert.Contains("23 moves left", run.Do("drag 3 1 3 0"));
+    }
+
+    [Fact]
+    public void ASugarDropThatReachesTheBottomLeavesTheFieldAndMeetsTheSugarGoal()
+    {
+        // The fields of earlier tests are left undestroyed when the engine starts again.
+        SugarChip.live_count = 0;
+        GameRun run = PlayBranch(2);
+        Assert.Equal(1, SugarChip.live_count);
+        string log = run.Do("drag 3 1 3 0", "wait 4");
+        Assert.Contains("Sugar drop (5, 0) leaves the field", log);
+        Assert.Equal(0, SugarChip.live_count);
+        Assert.Contains("Level 3002 won", log);
     }
 }
