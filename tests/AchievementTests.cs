@@ -20,7 +20,7 @@ public class AchievementTests
     /// Every level of world 1 passed, the other buildings done, the Bridge to buy and 300 coins.
     /// </summary>
     const string BridgeLeft = "{\"Profile_UserID\": \"\", \"Profile_OpenLevel\": \"{\\\"0\\\":5}\", \"Profile_CurrentLevel\": \"{\\\"0\\\":5}\", " +
-        "\"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":1},\\\"2\\\":{\\\"Stage\\\":1},\\\"3\\\":{\\\"Stage\\\":1},\\\"4\\\":{\\\"Stage\\\":1},\\\"5\\\":{\\\"Stage\\\":1},\\\"3001\\\":{\\\"Stage\\\":1}}\", " +
+        "\"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":1},\\\"2\\\":{\\\"Stage\\\":1},\\\"3\\\":{\\\"Stage\\\":1},\\\"4\\\":{\\\"Stage\\\":1},\\\"5\\\":{\\\"Stage\\\":1},\\\"3001\\\":{\\\"Stage\\\":1},\\\"3002\\\":{\\\"Stage\\\":1},\\\"3003\\\":{\\\"Stage\\\":1}}\", " +
         "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3},\\\"OldTree\\\":{\\\"State\\\":6},\\\"AirStation\\\":{\\\"State\\\":3}}}\", \"Profile_Inventory\": \"[{},{\\\"seed\\\":300}]\"}";
 
     static string OpenWorldOne(GameRun run)
@@ -117,7 +117,7 @@ public class AchievementTests
         OpenWorldOne(run);
         string claimed = run.Do("send " + Page + " SetVisible true", "click " + Page + "/Tabs/WorldTab", "tree " + WorldCell,
             "click " + WorldCell, "wait 3", "click " + WorldCell, "wait 3", "tree " + WorldCell, "prefs Profile_Inventory");
-        Assert.Contains("Text [TextMeshProUGUI] \"Pass every level  6 / 6\"\n  Opened", claimed.Replace("\r", ""));
+        Assert.Contains("Text [TextMeshProUGUI] \"Pass every level  8 / 8\"\n  Opened", claimed.Replace("\r", ""));
         Assert.Contains("RewardIcon\n  Completed", claimed.Replace("\r", ""));
         Assert.Contains("Profile_Inventory = [{},{\"seed\":400}]", claimed);
     }

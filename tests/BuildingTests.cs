@@ -42,7 +42,7 @@ public class BuildingTests
             "prefs Profile_Inventory", "tree Game/UI/LevelList");
         Assert.Contains("TitleText [TextMeshProUGUI] \"Mill\"", bought);
         Assert.Contains("\"Mill\":{\"State\":" + (int)BuildingState.Active, bought);
-        Assert.Contains("Profile_OpenLevel = {\"0\":3,\"3\":1}", bought);
+        Assert.Contains("Profile_OpenLevel = {\"0\":3,\"3\":3}", bought);
         Assert.Contains("Profile_CurrentLevel = {\"0\":2}", bought);
         Assert.Contains("Coins [TextMeshProUGUI, ItemCounter, CounterIncrementer, FlyerTarget] \"50\"", bought);
         Assert.Contains("Profile_Inventory = [{},{\"seed\":50,\"voucher\":2}]", bought);

@@ -50,7 +50,7 @@ public class MapTests
 
         Assert.Contains("      Unlocked\n      Number [TextMesh] \"2\"", map);
         Assert.Contains("      Locked\n      Number [TextMesh] \"3\"", map);
-        Assert.Contains("Profile_OpenLevel = {\"0\":3,\"3\":1}", map);
+        Assert.Contains("Profile_OpenLevel = {\"0\":3,\"3\":3}", map);
         Assert.Contains("Profile_CurrentLevel = {\"0\":2}", map);
         Assert.True(ZXInteraction.IsEnabled);
         Assert.False(ProfileAssistant.main.TempProfileUsed);
@@ -100,7 +100,7 @@ public class MapTests
     }
 
     const string AllWorldOneLevelsPassed = "{\"Profile_UserID\": \"\", \"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":1},\\\"2\\\":{\\\"Stage\\\":1}," +
-        "\\\"3\\\":{\\\"Stage\\\":1},\\\"4\\\":{\\\"Stage\\\":1},\\\"5\\\":{\\\"Stage\\\":1},\\\"3001\\\":{\\\"Stage\\\":1}}\", " +
+        "\\\"3\\\":{\\\"Stage\\\":1},\\\"4\\\":{\\\"Stage\\\":1},\\\"5\\\":{\\\"Stage\\\":1},\\\"3001\\\":{\\\"Stage\\\":1},\\\"3002\\\":{\\\"Stage\\\":1},\\\"3003\\\":{\\\"Stage\\\":1}}\", " +
         "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3},\\\"Bridge\\\":{\\\"State\\\":3},\\\"OldTree\\\":{\\\"State\\\":6},\\\"AirStation\\\":{\\\"State\\\":3}}}\"}";
 
     [Fact]
