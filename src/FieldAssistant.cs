@@ -194,7 +194,7 @@ public class FieldAssistant : MonoBehaviour
         if (colorIdx < 0)
             colorIdx = field.GetRandomSimpleChipColorId() - 1;
         target.chip.HideChip(true);
-        Chip chip = GetNOTSimpleChip(powerup, null, 1, target.coord, position, colorIdx);
+        Chip chip = GetNewBomb(target.coord, powerup, position, colorIdx);
         chip.name = powerup;
         return chip;
     }

@@ -985,6 +985,24 @@ public static class GameStart
         chip.AddComponent<SimpleChip>().ChipType = "SelfDestructChip";
         AddSwapListener(chip).AddListener(AddSelfDestructor<ChipSelfDestructor>(chip).HandleSwap);
         content.cItems.Add(chip);
+
+        // The in-slot generator: after its third swap its destruction starts, it fires two
+        // ladybirds, takes its destroy state and is hit a second later.
+        GameObject launcher = AddChipPrefab(content, "LaunchGenerator", null, "Launch");
+        launcher.GetComponent<Chip>().chipType = "LaunchGenerator";
+        launcher.GetComponent<Chip>().id = -1;
+        launcher.AddComponent<SimpleChip>().ChipType = "LaunchGenerator";
+        ChipStateBase launched = launcher.AddComponent<ChipStateBase>();
+        launched.AnimationName = "Launch";
+        launcher.AddComponent<ChipStateController>().DestroyState = launched;
+        ObjGeneratorInThisSlotToLaunch launch = launcher.AddComponent<ObjGeneratorInThisSlotToLaunch>();
+        launch.ContentForGeneration = "Ladybird";
+        launch.GenQuantity = 2;
+        launch.FinishGenerationEvent = new UnityEngine.Events.UnityEvent();
+        ChipSelfDestructor fuse = AddSelfDestructor<ChipSelfDestructor>(launcher);
+        fuse.StepsToDestruction = 3;
+        AddSwapListener(launcher).AddListener(fuse.HandleSwap);
+        UnityEditor.Events.UnityEventTools.AddBoolPersistentListener(fuse.StartDestructionEvent, launch.GenerateAndLaunch, false);
     }
 
     static T AddBlock<T>(string name, int levels, bool canContainChip) where T : BlockBase

@@ -70,7 +70,7 @@ public class FieldObjectTests
         run.Do("wait 2");
         Assert.NotEmpty(SessionAssistant.main.FindMoves());
         Assert.Equal(0, SessionAssistant.main.matchCount);
-        Assert.Equal(35, Slot.all.Values.Count(x => x.chip && x.chip.chipType == "SimpleChip"));
+        Assert.Equal(34, Slot.all.Values.Count(x => x.chip && x.chip.chipType == "SimpleChip"));
     }
 
     [Fact]
@@ -102,5 +102,22 @@ public class FieldObjectTests
         Assert.Equal(0, chosen.chip.id);
         Assert.True(chosen.Freezed);
         Assert.Null(chosen.block);
+    }
+
+    [Fact]
+    public void TheInSlotGeneratorFiresItsLadybirdsAfterItsThirdSwapAndIsHit()
+    {
+        GameRun run = Play(5);
+        run.Do("wait 2");
+        SwapAnyMove(run);
+        SwapAnyMove(run);
+        Assert.Single(Slot.all.Values, x => x.chip && x.chip.chipType == "LaunchGenerator");
+
+        string log = SwapAnyMove(run) + run.Do("wait 2");
+        Assert.Contains("Generate count 2, Name Ladybird", log);
+        Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(log, "LaunchCoroutine3 created").Count);
+        Assert.Contains("GenerateAndLaunchArcRoutine mFieldObject.Hit", log);
+        Assert.DoesNotContain(Slot.all.Values, x => x.chip && x.chip.chipType == "LaunchGenerator");
+        Assert.True(SessionAssistant.main.CanIWait());
     }
 }

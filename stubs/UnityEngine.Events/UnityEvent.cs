@@ -11,6 +11,7 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            InvokePersistentCalls();
             foreach (Delegate listener in Snapshot())
                 ((UnityAction)listener)();
         }

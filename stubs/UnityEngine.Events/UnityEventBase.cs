@@ -22,6 +22,17 @@ namespace UnityEngine.Events
                 listeners.RemoveAt(index);
         }
 
+        // The calls a prefab holds with a fixed argument (set in the editor), called before the others.
+        internal readonly List<KeyValuePair<Delegate, object>> persistentCalls = new List<KeyValuePair<Delegate, object>>();
+
+        internal void AddPersistentCall(Delegate call, object argument) => persistentCalls.Add(new KeyValuePair<Delegate, object>(call, argument));
+
+        protected void InvokePersistentCalls()
+        {
+            foreach (KeyValuePair<Delegate, object> call in persistentCalls.ToArray())
+                call.Key.DynamicInvoke(call.Value);
+        }
+
         public void RemoveAllListeners() => listeners.Clear();
         protected Delegate[] Snapshot() => listeners.ToArray();
 
@@ -36,6 +47,8 @@ namespace UnityEngine.Events
                     ? listener
                     : Delegate.CreateDelegate(listener.GetType(), target, listener.Method));
             }
+            foreach (KeyValuePair<Delegate, object> call in persistentCalls)
+                copy.AddPersistentCall(Delegate.CreateDelegate(call.Key.GetType(), mapTarget(call.Key.Target), call.Key.Method), call.Value);
             return copy;
         }
     }
