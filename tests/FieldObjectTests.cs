@@ -24,8 +24,17 @@ public class FieldObjectTests
         return run;
     }
 
+    // A drag counts only once the field has settled; cascades may take a while.
+    static bool Settle(GameRun run)
+    {
+        for (int i = 0; i < 20 && !SessionAssistant.main.CanIWait(); i++)
+            run.Do("wait 0.5");
+        return SessionAssistant.main.CanIWait();
+    }
+
     static string SwapAnyMove(GameRun run)
     {
+        Settle(run);
         SessionAssistant.Move move = SessionAssistant.main.FindMoves().First(m => !Slot.GetSlot(m.from).block && !Slot.GetSlot(m.to).block);
         return run.Do("drag " + move.from.x + " " + move.from.y + " " + move.to.x + " " + move.to.y, "wait 3");
     }
@@ -118,6 +127,6 @@ public class FieldObjectTests
         Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(log, "LaunchCoroutine3 created").Count);
         Assert.Contains("GenerateAndLaunchArcRoutine mFieldObject.Hit", log);
         Assert.DoesNotContain(Slot.all.Values, x => x.chip && x.chip.chipType == "LaunchGenerator");
-        Assert.True(SessionAssistant.main.CanIWait());
+        Assert.True(Settle(run));
     }
 }
