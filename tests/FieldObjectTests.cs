@@ -96,7 +96,7 @@ public class FieldObjectTests
         Assert.False(Slot.GetSlot(new int2(5, 0)).block);
         // The chip went after its two swaps, and none being left, the generator put a new one.
         Assert.Single(Slot.all.Values, x => x.chip && x.chip.chipType == "SelfDestructChip");
-        Assert.True(SessionAssistant.main.CanIWait());
+        Assert.True(Settle(run));
     }
 
     [Fact]
