@@ -1033,7 +1033,7 @@ public static class GameStart
 
     /// <summary>
     /// The target selectors' settings: a generator takes simple chips, never its own objects, and
-    /// no selector takes a generator.
+    /// no selector takes a generator or the in-slot generator.
     /// </summary>
     static void AddTargetPriorities(SessionAssistant session)
     {
@@ -1043,6 +1043,7 @@ public static class GameStart
         generator.IgnoreList.Add("SelfDestructChip");
         session.TargetPriorities.Add(generator);
         session.TargetGlobalIgnores.Add(new TargetGlobalIgnore { ObjectName = "Generator", IgnoreType = TargetIgnoreType.None });
+        session.TargetGlobalIgnores.Add(new TargetGlobalIgnore { ObjectName = "LaunchGenerator", IgnoreType = TargetIgnoreType.None });
     }
 
     /// <summary>
