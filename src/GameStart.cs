@@ -1026,6 +1026,24 @@ public static class GameStart
         chip.AddComponent<SimpleChip>().ChipType = "SelfDestructChip";
         AddSwapListener(chip).AddListener(AddSelfDestructor<ChipSelfDestructor>(chip).HandleSwap);
         content.cItems.Add(chip);
+
+        // The in-slot generator: after its third swap its destruction starts, it fires two
+        // ladybirds, takes its destroy state and is hit a second later.
+        GameObject launcher = AddChipPrefab(content, "LaunchGenerator", null, "Launch");
+        launcher.GetComponent<Chip>().chipType = "LaunchGenerator";
+        launcher.GetComponent<Chip>().id = -1;
+        launcher.AddComponent<SimpleChip>().ChipType = "LaunchGenerator";
+        ChipStateBase launched = launcher.AddComponent<ChipStateBase>();
+        launched.AnimationName = "Launch";
+        launcher.AddComponent<ChipStateController>().DestroyState = launched;
+        ObjGeneratorInThisSlotToLaunch launch = launcher.AddComponent<ObjGeneratorInThisSlotToLaunch>();
+        launch.ContentForGeneration = "Ladybird";
+        launch.GenQuantity = 2;
+        launch.FinishGenerationEvent = new UnityEngine.Events.UnityEvent();
+        ChipSelfDestructor fuse = AddSelfDestructor<ChipSelfDestructor>(launcher);
+        fuse.StepsToDestruction = 3;
+        AddSwapListener(launcher).AddListener(fuse.HandleSwap);
+        UnityEditor.Events.UnityEventTools.AddBoolPersistentListener(fuse.StartDestructionEvent, launch.GenerateAndLaunch, false);
     }
 
     static T AddBlock<T>(string name, int levels, bool canContainChip) where T : BlockBase
@@ -1056,7 +1074,7 @@ public static class GameStart
 
     /// <summary>
     /// The target selectors' settings: a generator takes simple chips, never its own objects, and
-    /// no selector takes a generator.
+    /// no selector takes a generator or the in-slot generator.
     /// </summary>
     static void AddTargetPriorities(SessionAssistant session)
     {
@@ -1066,6 +1084,7 @@ public static class GameStart
         generator.IgnoreList.Add("SelfDestructChip");
         session.TargetPriorities.Add(generator);
         session.TargetGlobalIgnores.Add(new TargetGlobalIgnore { ObjectName = "Generator", IgnoreType = TargetIgnoreType.None });
+        session.TargetGlobalIgnores.Add(new TargetGlobalIgnore { ObjectName = "LaunchGenerator", IgnoreType = TargetIgnoreType.None });
     }
 
     /// <summary>

@@ -24,8 +24,17 @@ public class FieldObjectTests
         return run;
     }
 
+    // A drag counts only once the field has settled; cascades may take a while.
+    static bool Settle(GameRun run)
+    {
+        for (int i = 0; i < 20 && !SessionAssistant.main.CanIWait(); i++)
+            run.Do("wait 0.5");
+        return SessionAssistant.main.CanIWait();
+    }
+
     static string SwapAnyMove(GameRun run)
     {
+        Settle(run);
         SessionAssistant.Move move = SessionAssistant.main.FindMoves().First(m => !Slot.GetSlot(m.from).block && !Slot.GetSlot(m.to).block);
         return run.Do("drag " + move.from.x + " " + move.from.y + " " + move.to.x + " " + move.to.y, "wait 3");
     }
@@ -70,7 +79,7 @@ public class FieldObjectTests
         run.Do("wait 2");
         Assert.NotEmpty(SessionAssistant.main.FindMoves());
         Assert.Equal(0, SessionAssistant.main.matchCount);
-        Assert.Equal(35, Slot.all.Values.Count(x => x.chip && x.chip.chipType == "SimpleChip"));
+        Assert.Equal(34, Slot.all.Values.Count(x => x.chip && x.chip.chipType == "SimpleChip"));
     }
 
     [Fact]
@@ -87,7 +96,7 @@ public class FieldObjectTests
         Assert.False(Slot.GetSlot(new int2(5, 0)).block);
         // The chip went after its two swaps, and none being left, the generator put a new one.
         Assert.Single(Slot.all.Values, x => x.chip && x.chip.chipType == "SelfDestructChip");
-        Assert.True(SessionAssistant.main.CanIWait());
+        Assert.True(Settle(run));
     }
 
     [Fact]
@@ -102,5 +111,22 @@ public class FieldObjectTests
         Assert.Equal(0, chosen.chip.id);
         Assert.True(chosen.Freezed);
         Assert.Null(chosen.block);
+    }
+
+    [Fact]
+    public void TheInSlotGeneratorFiresItsLadybirdsAfterItsThirdSwapAndIsHit()
+    {
+        GameRun run = Play(5);
+        run.Do("wait 2");
+        SwapAnyMove(run);
+        SwapAnyMove(run);
+        Assert.Single(Slot.all.Values, x => x.chip && x.chip.chipType == "LaunchGenerator");
+
+        string log = SwapAnyMove(run) + run.Do("wait 2");
+        Assert.Contains("Generate count 2, Name Ladybird", log);
+        Assert.Equal(2, System.Text.RegularExpressions.Regex.Matches(log, "LaunchCoroutine3 created").Count);
+        Assert.Contains("GenerateAndLaunchArcRoutine mFieldObject.Hit", log);
+        Assert.DoesNotContain(Slot.all.Values, x => x.chip && x.chip.chipType == "LaunchGenerator");
+        Assert.True(Settle(run));
     }
 }
