@@ -389,6 +389,24 @@ public static class GameStart
             mask.AddComponent<LimitationMask>().visibleMaskSettings = new[] { limit };
             AddChild(mask.transform, "Icon");
         }
+        AddColorTargetBar(field);
+    }
+
+    /// <summary>
+    /// The colour goals bar: a counter a chip colour, shown while the level asks for that colour.
+    /// </summary>
+    static void AddColorTargetBar(Transform field)
+    {
+        GameObject bar = AddChild(field, "ColorTargetBar");
+        bar.AddComponent<ModeMask>().visibleMask = new[] { FieldTarget.Color };
+        ColorTargetBar colorBar = bar.AddComponent<ColorTargetBar>();
+        colorBar.items = new Transform[Chip.chipTypes.Length];
+        colorBar.counters = new TextMeshProUGUI[Chip.chipTypes.Length];
+        for (int i = 0; i < colorBar.items.Length; i++)
+        {
+            colorBar.items[i] = AddChild(bar.transform, Chip.chipTypes[i]).transform;
+            colorBar.counters[i] = AddChild(colorBar.items[i], "Count").AddComponent<TextMeshProUGUI>();
+        }
     }
 
     /// <summary>

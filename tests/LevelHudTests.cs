@@ -31,4 +31,17 @@ public class LevelHudTests
         Assert.Equal(-1000000, SessionAssistant.main.countOfEachTargetCount[0]);
         Assert.Equal(20, SessionAssistant.main.countOfEachTargetCount[1]);
     }
+
+    [Fact]
+    public void TheColourBarShowsOnlyTheGoalColourAndALineLowersIt()
+    {
+        GameRun run = PlayLevelOne();
+        string before = run.Do("tree Game/UI/Field/ColorTargetBar").Replace("\r", "");
+        Assert.Contains("Green\n    Count [TextMeshProUGUI] \"20\"", before);
+        Assert.DoesNotContain("Red", before);
+        run.Do("drag 2 2 3 2", "wait 2");
+        string after = run.Do("tree Game/UI/Field/ColorTargetBar").Replace("\r", "");
+        Assert.Contains("Green\n    Count [TextMeshProUGUI] \"" + SessionAssistant.main.countOfEachTargetCount[1] + "\"", after);
+        Assert.True(SessionAssistant.main.countOfEachTargetCount[1] < 20);
+    }
 }
