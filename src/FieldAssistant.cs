@@ -24,14 +24,14 @@ public class FieldAssistant : MonoBehaviour
     }
 
     /// <summary>
-    /// Starts LevelProfile.main: the field page opens on the level's new field and the session
-    /// begins.
+    /// Starts LevelProfile.main: the level's new field is built, the session begins and the
+    /// field page opens on it.
     /// </summary>
     public void StartLevel()
     {
-        UIAssistant.main.ShowPage("Field");
         CreateField();
         SessionAssistant.main.StartSession();
+        UIAssistant.main.ShowPage("Field");
     }
 
     void CreateField()

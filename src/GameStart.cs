@@ -390,6 +390,31 @@ public static class GameStart
             AddChild(mask.transform, "Icon");
         }
         AddColorTargetBar(field);
+        AddTargetLayout(field);
+    }
+
+    /// <summary>
+    /// The goal cells: one a chip colour (its count, its tick when done), and the sugar drops' cell
+    /// that the layout makes when the level asks for them.
+    /// </summary>
+    static void AddTargetLayout(Transform field)
+    {
+        TargetLayout layout = AddChild(field, "Targets").AddComponent<TargetLayout>();
+        GameObject sugarDrops = EngineHost.CreatePrefab("SugarDropTarget");
+        sugarDrops.AddComponent<ModeMask>().visibleMask = new[] { FieldTarget.SugarDrop };
+        AddChild(sugarDrops.transform, "Icon");
+        layout.targetPrefabs = new[] { sugarDrops };
+        layout.targetsOnScena = new Transform[Chip.chipTypes.Length];
+        for (int i = 0; i < layout.targetsOnScena.Length; i++)
+        {
+            layout.targetsOnScena[i] = AddChild(layout.transform, Chip.chipTypes[i]).transform;
+            GameObject cell = AddChild(layout.targetsOnScena[i], "Cell");
+            TargetColorMask mask = cell.AddComponent<TargetColorMask>();
+            mask.ColorItem = new ContentColorItem { colorId = i + 1 };
+            mask.counter = AddChild(cell.transform, "Count").AddComponent<TextMeshProUGUI>();
+            mask.ImageCompleted = AddChild(cell.transform, "Done");
+            cell.AddComponent<CounterIncrementer>().Label = mask.counter;
+        }
     }
 
     /// <summary>

@@ -44,4 +44,14 @@ public class LevelHudTests
         Assert.Contains("Green\n    Count [TextMeshProUGUI] \"" + SessionAssistant.main.countOfEachTargetCount[1] + "\"", after);
         Assert.True(SessionAssistant.main.countOfEachTargetCount[1] < 20);
     }
+
+    [Fact]
+    public void LevelOneBuildsOneGoalCellWithItsCount()
+    {
+        GameRun run = PlayLevelOne();
+        string targets = run.Do("tree Game/UI/Field/Targets").Replace("\r", "");
+        Assert.Contains("Green\n    Cell [TargetColorMask, CounterIncrementer]\n      Count [TextMeshProUGUI] \"20\"", targets);
+        Assert.DoesNotContain("Red\n    Cell", targets);
+        Assert.DoesNotContain("SugarDropTarget", targets);
+    }
 }
