@@ -404,11 +404,16 @@ public static class GameStart
         sugarDrops.AddComponent<ModeMask>().visibleMask = new[] { FieldTarget.SugarDrop };
         AddChild(sugarDrops.transform, "Icon");
         layout.targetPrefabs = new[] { sugarDrops };
+        FieldObjectUIFlyer flyer = EngineHost.CreatePrefab("TargetFlyer").AddComponent<FieldObjectUIFlyer>();
+        flyer.isTarget = true;
+        flyer.ChangeValue = -1;
+        flyer.speedRange = flyer.StartAnimaSpeedRange = new Vector2(4, 4);
+        field.root.GetComponent<ContentAssistant>().cItems.Add(flyer.gameObject);
         layout.targetsOnScena = new Transform[Chip.chipTypes.Length];
         for (int i = 0; i < layout.targetsOnScena.Length; i++)
         {
             layout.targetsOnScena[i] = AddChild(layout.transform, Chip.chipTypes[i]).transform;
-            GameObject cell = AddChild(layout.targetsOnScena[i], "Cell");
+            GameObject cell = AddChild(layout.targetsOnScena[i], Chip.chipTypes[i] + "Target");
             TargetColorMask mask = cell.AddComponent<TargetColorMask>();
             mask.ColorItem = new ContentColorItem { colorId = i + 1 };
             mask.counter = AddChild(cell.transform, "Count").AddComponent<TextMeshProUGUI>();

@@ -406,7 +406,10 @@ public class SessionAssistant : MonoBehaviour
     public void OnChipDestroyed(Chip chip)
     {
         if (chip.IsColored() && chip.id < countOfEachTargetCount.Length && countOfEachTargetCount[chip.id] > 0)
+        {
             countOfEachTargetCount[chip.id]--;
+            LaunchTargetFlyer(chip);
+        }
     }
 
     /// <summary>
@@ -731,5 +734,18 @@ public class SessionAssistant : MonoBehaviour
         isPlaying = false;
         limitationRoutineIsOver = true;
         Lose();
+    }
+
+    /// <summary>
+    /// A collected goal chip flies from its slot to its colour's goal cell, whose counter changes
+    /// when it lands.
+    /// </summary>
+    void LaunchTargetFlyer(Chip chip)
+    {
+        GameObject flyer = PoolManager.main.GetObject("TargetFlyer");
+        if (!flyer)
+            return;
+        flyer.transform.position = chip.transform.position;
+        flyer.GetComponent<FieldObjectUIFlyer>().Launch(Chip.chipTypes[chip.id] + "Target");
     }
 }

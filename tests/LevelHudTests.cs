@@ -50,8 +50,18 @@ public class LevelHudTests
     {
         GameRun run = PlayLevelOne();
         string targets = run.Do("tree Game/UI/Field/Targets").Replace("\r", "");
-        Assert.Contains("Green\n    Cell [TargetColorMask, CounterIncrementer]\n      Count [TextMeshProUGUI] \"20\"", targets);
+        Assert.Contains("Green\n    GreenTarget [TargetColorMask, CounterIncrementer]\n      Count [TextMeshProUGUI] \"20\"", targets);
         Assert.DoesNotContain("Red\n    Cell", targets);
         Assert.DoesNotContain("SugarDropTarget", targets);
+    }
+
+    [Fact]
+    public void CollectedPiecesFlyToTheirGoalCellWhichCountsWhenTheyLand()
+    {
+        GameRun run = PlayLevelOne();
+        string landed = run.Do("drag 2 2 3 2", "wait 3", "tree Game/UI/Field/Targets/Green");
+        Assert.Contains("TargetHandle", landed);
+        Assert.Contains("Count [TextMeshProUGUI] \"" + SessionAssistant.main.countOfEachTargetCount[1] + "\"", landed);
+        Assert.DoesNotContain("TargetFlyer", run.Do("tree Game"));
     }
 }
