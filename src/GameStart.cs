@@ -390,6 +390,54 @@ public static class GameStart
             mask.AddComponent<LimitationMask>().visibleMaskSettings = new[] { limit };
             AddChild(mask.transform, "Icon");
         }
+        AddColorTargetBar(field);
+        AddTargetLayout(field);
+    }
+
+    /// <summary>
+    /// The goal cells: one a chip colour (its count, its tick when done), and the sugar drops' cell
+    /// that the layout makes when the level asks for them.
+    /// </summary>
+    static void AddTargetLayout(Transform field)
+    {
+        TargetLayout layout = AddChild(field, "Targets").AddComponent<TargetLayout>();
+        GameObject sugarDrops = EngineHost.CreatePrefab("SugarDropTarget");
+        sugarDrops.AddComponent<ModeMask>().visibleMask = new[] { FieldTarget.SugarDrop };
+        AddChild(sugarDrops.transform, "Icon");
+        layout.targetPrefabs = new[] { sugarDrops };
+        FieldObjectUIFlyer flyer = EngineHost.CreatePrefab("TargetFlyer").AddComponent<FieldObjectUIFlyer>();
+        flyer.isTarget = true;
+        flyer.ChangeValue = -1;
+        flyer.speedRange = flyer.StartAnimaSpeedRange = new Vector2(4, 4);
+        field.root.GetComponent<ContentAssistant>().cItems.Add(flyer.gameObject);
+        layout.targetsOnScena = new Transform[Chip.chipTypes.Length];
+        for (int i = 0; i < layout.targetsOnScena.Length; i++)
+        {
+            layout.targetsOnScena[i] = AddChild(layout.transform, Chip.chipTypes[i]).transform;
+            GameObject cell = AddChild(layout.targetsOnScena[i], Chip.chipTypes[i] + "Target");
+            TargetColorMask mask = cell.AddComponent<TargetColorMask>();
+            mask.ColorItem = new ContentColorItem { colorId = i + 1 };
+            mask.counter = AddChild(cell.transform, "Count").AddComponent<TextMeshProUGUI>();
+            mask.ImageCompleted = AddChild(cell.transform, "Done");
+            cell.AddComponent<CounterIncrementer>().Label = mask.counter;
+        }
+    }
+
+    /// <summary>
+    /// The colour goals bar: a counter a chip colour, shown while the level asks for that colour.
+    /// </summary>
+    static void AddColorTargetBar(Transform field)
+    {
+        GameObject bar = AddChild(field, "ColorTargetBar");
+        bar.AddComponent<ModeMask>().visibleMask = new[] { FieldTarget.Color };
+        ColorTargetBar colorBar = bar.AddComponent<ColorTargetBar>();
+        colorBar.items = new Transform[Chip.chipTypes.Length];
+        colorBar.counters = new TextMeshProUGUI[Chip.chipTypes.Length];
+        for (int i = 0; i < colorBar.items.Length; i++)
+        {
+            colorBar.items[i] = AddChild(bar.transform, Chip.chipTypes[i]).transform;
+            colorBar.counters[i] = AddChild(colorBar.items[i], "Count").AddComponent<TextMeshProUGUI>();
+        }
     }
 
     /// <summary>

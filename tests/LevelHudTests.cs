@@ -31,4 +31,37 @@ public class LevelHudTests
         Assert.Equal(-1000000, SessionAssistant.main.countOfEachTargetCount[0]);
         Assert.Equal(20, SessionAssistant.main.countOfEachTargetCount[1]);
     }
+
+    [Fact]
+    public void TheColourBarShowsOnlyTheGoalColourAndALineLowersIt()
+    {
+        GameRun run = PlayLevelOne();
+        string before = run.Do("tree Game/UI/Field/ColorTargetBar").Replace("\r", "");
+        Assert.Contains("Green\n    Count [TextMeshProUGUI] \"20\"", before);
+        Assert.DoesNotContain("Red", before);
+        run.Do("drag 2 2 3 2", "wait 2");
+        string after = run.Do("tree Game/UI/Field/ColorTargetBar").Replace("\r", "");
+        Assert.Contains("Green\n    Count [TextMeshProUGUI] \"" + SessionAssistant.main.countOfEachTargetCount[1] + "\"", after);
+        Assert.True(SessionAssistant.main.countOfEachTargetCount[1] < 20);
+    }
+
+    [Fact]
+    public void LevelOneBuildsOneGoalCellWithItsCount()
+    {
+        GameRun run = PlayLevelOne();
+        string targets = run.Do("tree Game/UI/Field/Targets").Replace("\r", "");
+        Assert.Contains("Green\n    GreenTarget [TargetColorMask, CounterIncrementer]\n      Count [TextMeshProUGUI] \"20\"", targets);
+        Assert.DoesNotContain("Red\n    Cell", targets);
+        Assert.DoesNotContain("SugarDropTarget", targets);
+    }
+
+    [Fact]
+    public void CollectedPiecesFlyToTheirGoalCellWhichCountsWhenTheyLand()
+    {
+        GameRun run = PlayLevelOne();
+        string landed = run.Do("drag 2 2 3 2", "wait 3", "tree Game/UI/Field/Targets/Green");
+        Assert.Contains("TargetHandle", landed);
+        Assert.Contains("Count [TextMeshProUGUI] \"" + SessionAssistant.main.countOfEachTargetCount[1] + "\"", landed);
+        Assert.DoesNotContain("TargetFlyer", run.Do("tree Game"));
+    }
 }
