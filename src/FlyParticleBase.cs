@@ -1,12 +1,10 @@
 /*
- * A trail on a flying object: launched for the flight's time, it shows and then hides.
+ * A trail on a flying object, launched for the flight's time; nothing is drawn here.
  */
 using UnityEngine;
 
 public class FlyParticleBase : MonoBehaviour
 {
-    public bool IsFlying { get; private set; }
-
     /// <summary>
     /// Launches the trails the object holds.
     /// </summary>
@@ -27,13 +25,5 @@ public class FlyParticleBase : MonoBehaviour
 
     public virtual void Launch(float time)
     {
-        IsFlying = true;
-        CancelInvoke("Stop");
-        Invoke("Stop", time);
-    }
-
-    void Stop()
-    {
-        IsFlying = false;
     }
 }

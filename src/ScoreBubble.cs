@@ -7,7 +7,6 @@ public class ScoreBubble : MonoBehaviour
 {
     public float lifeTime = 1f;
     public float speed = 1f;
-    public Color color;
 
     public static void Bubbling(int score, Vector3 position, Color color, float scale)
     {
@@ -16,7 +15,6 @@ public class ScoreBubble : MonoBehaviour
         bubble.transform.position = position;
         bubble.transform.localScale = Vector3.one * scale;
         bubble.gameObject.AddComponent<TextMesh>().text = score.ToString();
-        bubble.color = color;
         Destroy(bubble.gameObject, bubble.lifeTime);
     }
 
