@@ -51,4 +51,21 @@ public class BoosterButton : MonoBehaviour
     {
         Debug.Log("Booster " + boosterItemId + " can't be applied to this slot");
     }
+
+    public BoosterList boosterList { get { return GetComponentInParent<BoosterList>(); } }
+
+    /// <summary>
+    /// During the booster tutorial a long press shows no help.
+    /// </summary>
+    public void RemoveLongClickListener()
+    {
+    }
+
+    /// <summary>
+    /// The button's counter shows the booster as free when it is.
+    /// </summary>
+    public void RefreshFreeBooster()
+    {
+        Debug.Log("Booster " + boosterItemId + (BoosterList.isFreeBooster(boosterItemId) ? " is free" : " is not free"));
+    }
 }

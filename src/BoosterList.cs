@@ -12,4 +12,13 @@ public class BoosterList : MonoBehaviour
     {
         return freeBoosters.Contains(boosterItemId);
     }
+
+    /// <summary>
+    /// The tutorial's booster comes first among the level's buttons.
+    /// </summary>
+    public void SortingLockedBoosterList()
+    {
+        if (CutScene.main && !string.IsNullOrEmpty(CutScene.main.CurrTutorBoosterId))
+            transform.Find(CutScene.main.CurrTutorBoosterId)?.SetAsFirstSibling();
+    }
 }

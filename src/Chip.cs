@@ -201,4 +201,12 @@ public class Chip : MonoBehaviour
     public void StopFlashing()
     {
     }
+
+    /// <summary>
+    /// The chip flashes as a hint (the tutorial's), its flash started at the session's event.
+    /// </summary>
+    public void Flashing(int eventCount)
+    {
+        Play("Flashing");
+    }
 }

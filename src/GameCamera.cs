@@ -27,4 +27,12 @@ public class GameCamera : MonoBehaviour
         float height = Mathf.Max(fieldSize.y, fieldSize.x * FieldArea.size.y / FieldArea.size.x);
         GetComponent<Camera>().orthographicSize = height / areaShare / 2;
     }
+
+    /// <summary>
+    /// The camera goes back to the whole field.
+    /// </summary>
+    public void ShowField()
+    {
+        OnScreenResize();
+    }
 }

@@ -27,4 +27,21 @@ public abstract class IBoosterLogicPrimitive : MonoBehaviour
     {
         UIAssistant.main.SetPanelVisible("MUBoostersHelp", true, false);
     }
+
+    /// <summary>
+    /// A tutorial's booster step goes on once the booster has been applied.
+    /// </summary>
+    protected void CutScenaGoOn(bool value)
+    {
+        if (value && CutScene.IsPlaying)
+            CutScene.main.Continue();
+    }
+
+    /// <summary>
+    /// During a tutorial only its unlocked slots take a booster.
+    /// </summary>
+    protected bool DoesCutScenaAllowPressThisSlot(Slot slot)
+    {
+        return CutScene.IsFreePlaying || slot != null && CutScene.main.IsSlotUnlocked(slot);
+    }
 }

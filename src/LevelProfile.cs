@@ -117,4 +117,9 @@ public class LevelProfile
     {
         return string.IsNullOrEmpty(SubChipGroupName) || !TrailerGroupsAssistant.Exists ? 0 : TrailerGroupsAssistant.main.percentOnField;
     }
+
+    /// <summary>
+    /// The level's tutorial: the cut-scene's actions, played at the session's start.
+    /// </summary>
+    public List<ScenarioAction> scenario = new List<ScenarioAction>();
 }

@@ -785,4 +785,9 @@ public class SessionAssistant : MonoBehaviour
         flyer.transform.position = chip.transform.position;
         flyer.GetComponent<FieldObjectUIFlyer>().Launch(Chip.chipTypes[chip.id] + "Target");
     }
+
+    /// <summary>
+    /// Set while the start-level boosters are flying onto the field: the tutorial waits for them.
+    /// </summary>
+    public bool NeedDelayCutScene;
 }
