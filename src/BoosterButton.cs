@@ -40,6 +40,7 @@ public class BoosterButton : MonoBehaviour
         if (backlight)
             backlight.Hide();
         backlight = null;
+        ControlAssistant.swap = Chip.Swap;
     }
 
     public void UselessBoosterClick()

@@ -209,4 +209,27 @@ public class Chip : MonoBehaviour
     {
         Play("Flashing");
     }
+
+    /// <summary>
+    /// The movement that last put the chip in its slot (SessionAssistant.GetMovementID).
+    /// </summary>
+    public int movementID;
+
+    /// <summary>
+    /// The chip is drawn above the field while it is carried over other chips.
+    /// </summary>
+    public void ChipUp()
+    {
+        foreach (Renderer renderer in GetComponentsInChildren<Renderer>())
+            renderer.sortingOrder += 10;
+    }
+
+    /// <summary>
+    /// The chip is drawn among the field's chips again.
+    /// </summary>
+    public void ChipDown()
+    {
+        foreach (Renderer renderer in GetComponentsInChildren<Renderer>())
+            renderer.sortingOrder -= 10;
+    }
 }

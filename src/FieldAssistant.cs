@@ -284,4 +284,19 @@ public class FieldAssistant : MonoBehaviour
         foreach (Slot slot in Slot.all.Values)
             slot.sugarDropSlot = !slot[slot.slotGravity.gravityDirection];
     }
+
+    /// <summary>
+    /// A hit jolts the field's view for a frame.
+    /// </summary>
+    public void ShakeField()
+    {
+        StartCoroutine(Shaking(SessionAssistant.main.FieldCamera.transform));
+    }
+
+    System.Collections.IEnumerator Shaking(Transform view)
+    {
+        view.position -= Vector3.up * 0.1f;
+        yield return null;
+        view.position += Vector3.up * 0.1f;
+    }
 }

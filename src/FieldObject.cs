@@ -119,7 +119,7 @@ public abstract class FieldObject : MonoBehaviour, IFieldObjectName
     public abstract void Initialize();
     public abstract Slot GetSlot();
     public abstract void SetSlot(Slot s);
-    public abstract void Hit(bool force);
+    public abstract void Hit(bool force = false);
     public abstract void HideAndDestroy(bool needRemoveFromSlot);
 
     public abstract bool destroying { get; set; }

@@ -459,6 +459,25 @@ public static class GameStart
         bombs.TargetCount = 100;
         session.TargetPriorities.Add(new TargetPriorityObject { Name = "Sapper" });
         session.TargetPriorities.Last().IncludeDataList.Add(new TargetPriorityData { Priority = 1, PriorityType = TargetPriorityTypes.RandomChip, TargetSubtype = "TimeBomb" });
+        AddBoosterButton<ZXBoosterAddLine>(list, "addLine");
+        ZXBoosterBroom broom = AddBoosterButton<ZXBoosterBroom>(list, "broom");
+        AddBoosterTargets(broom, "Broom", 100, session, TargetPriorityTypes.Block);
+        broom.broomLocator = EngineHost.CreatePrefab("Broom").AddComponent<Animation>().gameObject;
+        ZXBoosterColorWhizzbang whizzbang = AddBoosterButton<ZXBoosterColorWhizzbang>(list, "colorWhizzbang");
+        AddBoosterTargets(whizzbang, "ColorWhizzbang", 100, session, TargetPriorityTypes.RandomChip);
+        whizzbang.splintersPrefabs.Add(EngineHost.CreatePrefab("Splinter").AddComponent<ThrowSimulationWhizzbang>().gameObject);
+        ZXBoosterDown down = AddBoosterButton<ZXBoosterDown>(list, "down");
+        AddBoosterTargets(down, "Down", 0, session);
+        down.downLocator = EngineHost.CreatePrefab("Down").AddComponent<Animation>().gameObject;
+        ZXBoosterExchange exchange = AddBoosterButton<ZXBoosterExchange>(list, "exchange");
+        AddBoosterTargets(exchange, "Exchange", 0, session);
+        AddChild(exchange.transform, "Shining").SetActive(false);
+        ZXBoosterFire fire = AddBoosterButton<ZXBoosterFire>(list, "fire");
+        AddBoosterTargets(fire, "Fire", 3, session, TargetPriorityTypes.Block);
+        fire.fireLocator = EngineHost.CreatePrefab("Fire").AddComponent<Animation>().gameObject;
+        ZXBoosterVolcano volcano = AddBoosterButton<ZXBoosterVolcano>(list, "volcano");
+        AddBoosterTargets(volcano, "Volcano", 5, session, TargetPriorityTypes.RandomChip);
+        volcano.fireballsPrefabs.Add(EngineHost.CreatePrefab("Fireball").AddComponent<ThrowSimulationVolcanoFireballs>().gameObject);
     }
 
     /// <summary>
@@ -478,6 +497,20 @@ public static class GameStart
         T logicComponent = logic.AddComponent<T>();
         booster.logic = logicComponent;
         return logicComponent;
+    }
+
+    /// <summary>
+    /// The booster's target selector, with its settings in the session under key: up to count
+    /// targets of those kinds.
+    /// </summary>
+    static void AddBoosterTargets(IBoosterLogic logic, string key, int count, SessionAssistant session, params TargetPriorityTypes[] kinds)
+    {
+        TargetSelectorBase selector = logic.gameObject.AddComponent<TargetSelectorBase>();
+        selector.Key = key;
+        selector.TargetCount = count;
+        session.TargetPriorities.Add(new TargetPriorityObject { Name = key });
+        foreach (TargetPriorityTypes kind in kinds)
+            session.TargetPriorities.Last().IncludeDataList.Add(new TargetPriorityData { Priority = 1, PriorityType = kind });
     }
 
     /// <summary>

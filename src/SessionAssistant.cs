@@ -322,9 +322,21 @@ public class SessionAssistant : MonoBehaviour
         StartCoroutine(SwapRoutine(a, b, force));
     }
 
-    public bool IsSwapByPlayer()
+    /// <summary>
+    /// Whether the player's swap runs; a swap the player makes another way (the exchange booster)
+    /// sets it, and counts as a move.
+    /// </summary>
+    public bool IsSwapByPlayer
     {
-        return mSwapByPlayer;
+        get { return mSwapByPlayer; }
+        set
+        {
+            if (!value)
+                return;
+            swapEvent++;
+            if (LevelProfile.main.realLimitation == Limitation.Moves)
+                movesCount--;
+        }
     }
 
     IEnumerator SwapRoutine(Chip a, Chip b, bool force)
@@ -790,4 +802,12 @@ public class SessionAssistant : MonoBehaviour
     /// Set while the start-level boosters are flying onto the field: the tutorial waits for them.
     /// </summary>
     public bool NeedDelayCutScene;
+
+    /// <summary>
+    /// The sugar drops on the field.
+    /// </summary>
+    public List<SugarChip> FindSugar()
+    {
+        return Slot.all.Values.Where(x => x.chip && x.chip.logic is SugarChip).Select(x => (SugarChip)x.chip.logic).ToList();
+    }
 }

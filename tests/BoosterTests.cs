@@ -77,4 +77,86 @@ public class BoosterTests
         Assert.False(bomb.chip.slot.Freezed);
         Assert.Equal(0, ProfileAssistant.main.local_profile["sapper"]);
     }
+
+    [Fact]
+    public void TheLineBoosterDraggedOnAChipMakesItALineBombOfTheDragsDirection()
+    {
+        GameRun run = Play(",\\\"addLine\\\":2");
+        string log = run.Do("click Game/UI/Field/Boosters/addLine", "wait 0.5", "drag 2 2 3 2", "wait 0.5");
+        Assert.Contains("Booster used: addLine", log);
+        Assert.Equal("HLineBomb", Slot.GetSlot(new int2(2, 2)).chip.chipType);
+        run.Do("click Game/UI/Field/Boosters/addLine", "wait 0.5", "drag 4 4 4 5", "wait 0.5");
+        Assert.Equal("VLineBomb", Slot.GetSlot(new int2(4, 4)).chip.chipType);
+        Assert.Equal(0, ProfileAssistant.main.local_profile["addLine"]);
+        Assert.Equal(ControlAssistant.swap, (System.Action<Chip, Side>)Chip.Swap);
+    }
+
+    [Fact]
+    public void TheBroomHitsEveryBlockOnceAndTheFireDestroysThemOutright()
+    {
+        GameRun run = Play(",\\\"broom\\\":1,\\\"fire\\\":1", 4);
+        string log = run.Do("click Game/UI/Field/Boosters/broom", "wait 0.5", "touch 2 2", "wait 2");
+        Assert.Contains("Booster used: broom", log);
+        Assert.Equal(1, Slot.GetSlot(new int2(1, 0)).block.Level);
+        Assert.Contains("Block Hide, slot (3, 0)", log);
+        log = run.Do("click Game/UI/Field/Boosters/fire", "wait 0.5", "touch 2 2", "wait 2");
+        Assert.Contains("Block Hide, slot (1, 0)", log);
+        Assert.False(Slot.GetSlot(new int2(1, 0)).block);
+        Assert.Equal(0, ProfileAssistant.main.local_profile["broom"]);
+        Assert.Equal(0, ProfileAssistant.main.local_profile["fire"]);
+    }
+
+    [Fact]
+    public void TheColorWhizzbangClearsEveryChipOfTheTappedColour()
+    {
+        GameRun run = Play(",\\\"colorWhizzbang\\\":1");
+        var reds = Slot.all.Values.Where(x => x.chip.id == 0).Select(x => x.chip).ToList();
+        var others = Slot.all.Values.Where(x => x.chip.id != 0).Select(x => x.chip).ToList();
+        Assert.Equal(5, reds.Count);
+        string log = run.Do("click Game/UI/Field/Boosters/colorWhizzbang", "wait 0.5", "touch 2 2", "wait 3");
+        Assert.Contains("Booster used: colorWhizzbang", log);
+        Assert.All(reds, chip => Assert.True(chip == null || chip.destroying));
+        Assert.Contains(others, chip => chip != null && !chip.destroying);
+        Assert.Equal(0, ProfileAssistant.main.local_profile["colorWhizzbang"]);
+    }
+
+    [Fact]
+    public void TheDownBoosterCrushesTheChipsUnderTheSugarSoItDrops()
+    {
+        SugarChip.live_count = 0;
+        GameRun run = Play(",\\\"down\\\":1", touch: "touch 4 2");
+        Assert.Equal(1, SugarChip.live_count);
+        string log = run.Do("click Game/UI/Field/Boosters/down", "wait 0.5", "touch 2 2", "wait 4");
+        Assert.Contains("Booster used: down", log);
+        Assert.Contains("Sugar drop (3, 0) leaves the field", log);
+        Assert.Equal(0, ProfileAssistant.main.local_profile["down"]);
+    }
+
+    [Fact]
+    public void TheExchangeSwapsTwoChipsAnywhereAndCountsAsAMove()
+    {
+        GameRun run = Play(",\\\"exchange\\\":1");
+        Chip first = Slot.GetSlot(new int2(1, 1)).chip, second = Slot.GetSlot(new int2(4, 4)).chip;
+        int moves = SessionAssistant.main.movesCount;
+        string log = run.Do("click Game/UI/Field/Boosters/exchange", "wait 0.5", "touch 1 1", "wait 0.2", "touch 4 4", "wait 2");
+        Assert.Contains("Booster used: exchange", log);
+        Assert.Equal(first, Slot.GetSlot(new int2(4, 4)).chip);
+        Assert.Equal(second, Slot.GetSlot(new int2(1, 1)).chip);
+        Assert.Equal(moves - 1, SessionAssistant.main.movesCount);
+        Assert.Equal(0, ProfileAssistant.main.local_profile["exchange"]);
+        Assert.Equal(ControlAssistant.swap, (System.Action<Chip, Side>)Chip.Swap);
+    }
+
+    [Fact]
+    public void TheVolcanoThrowsFireballsOnTheTappedChipAndOthers()
+    {
+        GameRun run = Play(",\\\"volcano\\\":1");
+        var chips = Slot.all.Values.Select(x => x.chip).ToList();
+        Chip tapped = Slot.GetSlot(new int2(2, 2)).chip;
+        string log = run.Do("click Game/UI/Field/Boosters/volcano", "wait 0.5", "touch 2 2", "wait 2");
+        Assert.Contains("Booster used: volcano", log);
+        Assert.True(tapped == null || tapped.destroying);
+        Assert.True(chips.Count(chip => chip == null || chip.destroying) >= 5);
+        Assert.Equal(0, ProfileAssistant.main.local_profile["volcano"]);
+    }
 }
