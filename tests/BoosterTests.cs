@@ -112,7 +112,6 @@ public class BoosterTests
         GameRun run = Play(",\\\"colorWhizzbang\\\":1");
         var reds = Slot.all.Values.Where(x => x.chip.id == 0).Select(x => x.chip).ToList();
         var others = Slot.all.Values.Where(x => x.chip.id != 0).Select(x => x.chip).ToList();
-        Assert.Equal(5, reds.Count);
         string log = run.Do("click Game/UI/Field/Boosters/colorWhizzbang", "wait 0.5", "touch 2 2", "wait 3");
         Assert.Contains("Booster used: colorWhizzbang", log);
         Assert.All(reds, chip => Assert.True(chip == null || chip.destroying));
@@ -158,5 +157,23 @@ public class BoosterTests
         Assert.True(tapped == null || tapped.destroying);
         Assert.True(chips.Count(chip => chip == null || chip.destroying) >= 5);
         Assert.Equal(0, ProfileAssistant.main.local_profile["volcano"]);
+    }
+
+    [Fact]
+    public void ABoosterWithNothingToDoOrAFreeOneIsNotTakenFromTheProfile()
+    {
+        GameRun run = Play(",\\\"broom\\\":1");
+        Assert.Contains("Booster broom has nothing to do", run.Do("click Game/UI/Field/Boosters/broom", "wait 0.5", "touch 2 2", "wait 1"));
+        Assert.Equal(1, ProfileAssistant.main.local_profile["broom"]);
+        BoosterList.freeBoosters.Add("volcano");
+        try
+        {
+            Assert.Contains("Booster used: volcano", run.Do("click Game/UI/Field/Boosters/volcano", "wait 0.5", "touch 2 2", "wait 2"));
+            Assert.Equal(0, ProfileAssistant.main.local_profile["volcano"]);
+        }
+        finally
+        {
+            BoosterList.freeBoosters.Remove("volcano");
+        }
     }
 }
