@@ -138,6 +138,7 @@ public class Chip : MonoBehaviour
         SessionAssistant.main.OnChipDestroyed(this);
         logic.SendStartDestructionEvent();
         logic.LaunchTrailer();
+        Jam.JamIt(slot, jamType);
         logic.Hit();
     }
 

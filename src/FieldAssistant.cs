@@ -64,6 +64,8 @@ public class FieldAssistant : MonoBehaviour
         }
         CreateFieldObjects(level);
         AddLevelPowerups(level);
+        foreach (string[] jam in level.jams.Select(x => x.Split(new[] { ' ' }, 3)))
+            Jam.JamIt(Slot.GetSlot(new int2(int.Parse(jam[0]), int.Parse(jam[1]))), jam[2]);
         SlotGravity.Reshading();
         FieldCreation = false;
     }

@@ -89,6 +89,10 @@ public static class GameStart
         AddTasksPanel(ui);
         AddWinAwards(ui);
         AddFieldPages(ui, score);
+        AddDuelTargetPanel(ui.Find("Field"));
+        AddFieldDressing(ui.Find("Field"), levelList, game.GetComponent<ContentAssistant>());
+        AddTrailers(game, ui.Find("Field"), game.GetComponent<ContentAssistant>());
+        AddHive(game.GetComponent<ContentAssistant>());
         AddSpecialChips(game.GetComponent<ContentAssistant>(), session, score, ui);
         Button play = AddButton(hud, "Play");
         play.onClick.AddListener(play.gameObject.AddComponent<LevelButtonUnited>().OnClick);
@@ -438,6 +442,89 @@ public static class GameStart
             colorBar.items[i] = AddChild(bar.transform, Chip.chipTypes[i]).transform;
             colorBar.counters[i] = AddChild(colorBar.items[i], "Count").AddComponent<TextMeshProUGUI>();
         }
+    }
+
+    /// <summary>
+    /// The duel's bar and the two sides' faces, shown on a duel level.
+    /// </summary>
+    static void AddDuelTargetPanel(Transform field)
+    {
+        GameObject panel = AddChild(field, "DuelTargetPanel");
+        panel.AddComponent<ModeMask>().visibleMask = new[] { FieldTarget.Duel };
+        DuelTargetPanel duel = panel.AddComponent<DuelTargetPanel>();
+        duel.playerAngry = Resources.Load<Sprite>("PlayerAngry");
+        duel.playerNeutral = Resources.Load<Sprite>("PlayerNeutral");
+        duel.playerHappy = Resources.Load<Sprite>("PlayerHappy");
+        duel.aiAngry = Resources.Load<Sprite>("AiAngry");
+        duel.aiNeutral = Resources.Load<Sprite>("AiNeutral");
+        duel.aiHappy = Resources.Load<Sprite>("AiHappy");
+        duel.aiSad = Resources.Load<Sprite>("AiSad");
+    }
+
+    /// <summary>
+    /// The field's dressing: its background (the level's by name in BackgroundPrefabs, else the
+    /// map's) and the level's character icon in place of the level icon.
+    /// </summary>
+    static void AddFieldDressing(Transform field, LevelList levelList, ContentAssistant content)
+    {
+        AddChild(field, "Background").AddComponent<FieldBackground>();
+        ItemPrefabs backgrounds = EngineHost.CreatePrefab("BackgroundPrefabs").AddComponent<ItemPrefabs>();
+        backgrounds.Prefabs = new[] { new ItemPrefabs.ItemInfo { ItemID = "Forest", PrefabRef = EngineHost.CreatePrefab("ForestBackground") } };
+        content.cItems.Add(backgrounds.gameObject);
+        for (int world = 1; world <= levelList.MapPrefabs.Length; world++)
+            levelList.MapPrefabs[world - 1].GetComponent<LevelMap>().background = EngineHost.CreatePrefab("Map" + world + "Background");
+        AddChild(field, "LevelIconMask").AddComponent<FieldLevelIconMask>();
+        content.cItems.Add(EngineHost.CreatePrefab("Fox"));
+    }
+
+    /// <summary>
+    /// The trailers: the groups (Resources/TrailerGroups), a trailer a group's item (hit, it sends
+    /// its items flying to the item's counter on the task panel), and the task panel's counters, shown for the level's group.
+    /// </summary>
+    static void AddTrailers(GameObject game, Transform field, ContentAssistant content)
+    {
+        TrailerGroupsAssistant groups = game.AddComponent<TrailerGroupsAssistant>();
+        JsonConvert.PopulateObject(Resources.Load<TextAsset>("TrailerGroups").text, groups);
+        game.AddComponent<TrailerAssistant>();
+        GameObject panel = AddChild(field, "TrailerResources");
+        panel.AddComponent<TrailerResourcesLayout>();
+        Transform items = AddChild(panel.transform, "Items").transform;
+        foreach (string item in groups.TrailerGroupInfoList.SelectMany(x => x.NonEmptyItemsInfo).Select(x => x.ItemId).Distinct())
+        {
+            AddChild(items, "MaterialTargetItem_" + item).AddComponent<TrailerResourceMask>().ResourceName = item;
+            FieldObjectUIFlyer flyer = EngineHost.CreatePrefab(item + "Flyer").AddComponent<FieldObjectUIFlyer>();
+            flyer.speedRange = flyer.StartAnimaSpeedRange = new Vector2(4, 4);
+            content.cItems.Add(flyer.gameObject);
+            TrailerGenerator generator = EngineHost.CreatePrefab("Trailer_" + item).AddComponent<TrailerGenerator>();
+            generator.ItemID = item;
+            generator.UIContentForGeneration = flyer.gameObject;
+            generator.CountForGeneration = 2;
+            generator.StartMoveAnimations = new MoveAnimationParameters[0];
+            generator.gameObject.AddComponent<Trailer>().hitEvent = new UnityEngine.Events.UnityEvent();
+            generator.GetComponent<Trailer>().hitEvent.AddListener(generator.Generate);
+            content.cItems.Add(generator.gameObject);
+        }
+    }
+
+    /// <summary>
+    /// The hive: a field object from which, every second move, two bees pop out and fly to the
+    /// moves counter.
+    /// </summary>
+    static void AddHive(ContentAssistant content)
+    {
+        Block hive = AddBlock<Block>("Hive", 1, true);
+        hive.Destroyable = hive.CanBeCrushedByNearSlot = false;
+        GameObject bee = EngineHost.CreatePrefab("Bee");
+        bee.AddComponent<FieldObjectAnimation>().Clips.Add(new AnimationClip { name = "PopOut", length = 0.3f });
+        content.cItems.Add(bee);
+        UIObjGenerator generator = hive.gameObject.AddComponent<UIObjGenerator>();
+        generator.ContentForGeneration = bee;
+        generator.DestinationObjName = "Moves";
+        generator.ContentCount = 2;
+        generator.StartAnimName = "PopOut";
+        generator.StepsForGenerate = 2;
+        AddSwapListener(hive.gameObject).AddListener(generator.OneStepMoved);
+        content.cItems.Add(hive.gameObject);
     }
 
     /// <summary>

@@ -117,4 +117,9 @@ public class LevelProfile
     {
         return string.IsNullOrEmpty(SubChipGroupName) || !TrailerGroupsAssistant.Exists ? 0 : TrailerGroupsAssistant.main.percentOnField;
     }
+
+    /// <summary>
+    /// The jam the field starts with, each "x y type" (type: "Jam A", the player's, or "Jam B").
+    /// </summary>
+    public string[] jams = new string[0];
 }

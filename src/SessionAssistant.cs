@@ -156,6 +156,8 @@ public class SessionAssistant : MonoBehaviour
                 return false;
             if (level.targets.Contains(FieldTarget.SugarDrop) && (creatingSugarDropsCount > 0 || SugarChip.live_count > 0))
                 return false;
+            if (level.targets.Contains(FieldTarget.Duel) && Slot.all.Values.Any(x => Jam.GetType(x) == "Jam B"))
+                return false;
             return true;
         }
     }
@@ -179,6 +181,7 @@ public class SessionAssistant : MonoBehaviour
         targetRoutineIsOver = limitationRoutineIsOver = false;
         swaping = CriticalOperation = false;
         isPlaying = true;
+        TrailerAssistant.CreateNewTrailers();
         DebugHelper.LogFormat(DebugName.SessionAssistant, "Level {0} starts: {1}, goal {2}", level.level, LimitText(), TargetText());
         StartCoroutine(SessionRoutine());
     }
@@ -252,6 +255,7 @@ public class SessionAssistant : MonoBehaviour
             Chip center = solution.chips[solution.chips.Count / 2];
             ScoreAssistant.main.SetScoreForSolutionCount(solution.chips.Count, center.transform.position, solution.id);
             MakePowerup(solution, center);
+            SpreadJam(solution);
         }
         foreach (Chip chip in solutions.SelectMany(x => x.chips).Distinct().ToList())
         {
@@ -697,7 +701,9 @@ public class SessionAssistant : MonoBehaviour
         string type = solution.chips.Count >= 5 ? "Paint" : solution.chips.Count == 4 ? "Ladybird" : null;
         if (type == null || !center.slot)
             return;
-        FieldAssistant.main.GetNewBomb(center.slot.coord, type, center.transform.position, solution.id);
+        Chip bomb = FieldAssistant.main.GetNewBomb(center.slot.coord, type, center.transform.position, solution.id);
+        if (bomb)
+            TrailerAssistant.TryReplaceTrailers(center.logic, bomb.logic);
         ScoreAssistant.main.SetScoreForCreation(type, center.transform.position, solution.id);
     }
 
@@ -784,5 +790,17 @@ public class SessionAssistant : MonoBehaviour
             return;
         flyer.transform.position = chip.transform.position;
         flyer.GetComponent<FieldObjectUIFlyer>().Launch(Chip.chipTypes[chip.id] + "Target");
+    }
+
+    /// <summary>
+    /// A line with chips on jam spreads it where its chips go: the jam most of them sit on.
+    /// </summary>
+    void SpreadJam(Solution solution)
+    {
+        string jam = solution.chips.Select(x => Jam.GetType(x.slot)).Where(x => x != string.Empty)
+            .GroupBy(x => x).OrderByDescending(x => x.Count()).Select(x => x.Key).FirstOrDefault();
+        if (jam != null)
+            foreach (Chip chip in solution.chips)
+                chip.jamType = jam;
     }
 }
