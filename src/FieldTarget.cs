@@ -6,4 +6,5 @@ public enum FieldTarget
     Color,
     SugarDrop,
     Duel,
+    Score,
 }

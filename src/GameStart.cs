@@ -89,6 +89,7 @@ public static class GameStart
         AddTasksPanel(ui);
         AddWinAwards(ui);
         AddFieldPages(ui, score);
+        AddScoreAndObjectTargets(ui.Find("Field/Targets").GetComponent<TargetLayout>());
         AddDuelTargetPanel(ui.Find("Field"));
         AddFieldDressing(ui.Find("Field"), levelList, game.GetComponent<ContentAssistant>());
         AddTrailers(game, ui.Find("Field"), game.GetComponent<ContentAssistant>());
@@ -442,6 +443,39 @@ public static class GameStart
             colorBar.items[i] = AddChild(bar.transform, Chip.chipTypes[i]).transform;
             colorBar.counters[i] = AddChild(colorBar.items[i], "Count").AddComponent<TextMeshProUGUI>();
         }
+    }
+
+    /// <summary>
+    /// The score goal's cell (the score asked for, ticked when reached, and the score still
+    /// missing) and the sugar drops' count and tick in their cell, both made by the goals' layout.
+    /// </summary>
+    static void AddScoreAndObjectTargets(TargetLayout layout)
+    {
+        GameObject score = EngineHost.CreatePrefab("ScoreTarget");
+        score.AddComponent<RectTransform>();
+        layout.targetPrefabs[0].AddComponent<RectTransform>();
+        score.AddComponent<ModeMask>().visibleMask = new[] { FieldTarget.Score };
+        AddChild(score.transform, "Icon");
+        AddTargetIndicator<TargetScoreIndicator>(score.transform, "TargetScore");
+        AddTargetCount(score.transform, "ScoreLeft").gameObject.AddComponent<SUTargetScoreIndicator>();
+        AddTargetIndicator<TargetIndicator>(layout.targetPrefabs[0].transform, "SugarDropsLeft");
+        layout.targetPrefabs = new[] { layout.targetPrefabs[0], score };
+    }
+
+    static void AddTargetIndicator<T>(Transform cell, string word) where T : TargetIndicator
+    {
+        T indicator = AddChild(cell, "Indicator").AddComponent<T>();
+        indicator.ImageCompleted = AddChild(indicator.transform, "Done");
+        indicator.ImageCompleted.SetActive(false);
+        AddTargetCount(indicator.transform, word);
+    }
+
+    static DinaLabel AddTargetCount(Transform parent, string word)
+    {
+        DinaLabel count = AddChild(parent, "Count").AddComponent<DinaLabel>();
+        count.key = "{0}";
+        count.masks.Add(new DinaLabel.Mask { value = word });
+        return count;
     }
 
     /// <summary>

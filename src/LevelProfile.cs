@@ -122,4 +122,8 @@ public class LevelProfile
     /// The jam the field starts with, each "x y type" (type: "Jam A", the player's, or "Jam B").
     /// </summary>
     public string[] jams = new string[0];
+    /// <summary>
+    /// The score the score goal asks for.
+    /// </summary>
+    public int targetScore;
 }

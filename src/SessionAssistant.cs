@@ -158,6 +158,8 @@ public class SessionAssistant : MonoBehaviour
                 return false;
             if (level.targets.Contains(FieldTarget.Duel) && Slot.all.Values.Any(x => Jam.GetType(x) == "Jam B"))
                 return false;
+            if (level.targets.Contains(FieldTarget.Score) && score < level.targetScore)
+                return false;
             return true;
         }
     }
@@ -182,6 +184,9 @@ public class SessionAssistant : MonoBehaviour
         swaping = CriticalOperation = false;
         isPlaying = true;
         TrailerAssistant.CreateNewTrailers();
+        DinaLabel.words["TargetScore"] = () => LevelProfile.main.targetScore.ToString();
+        DinaLabel.words["ScoreLeft"] = () => Mathf.Max(0, LevelProfile.main.targetScore - score).ToString();
+        DinaLabel.words["SugarDropsLeft"] = () => (creatingSugarDropsCount + SugarChip.live_count).ToString();
         DebugHelper.LogFormat(DebugName.SessionAssistant, "Level {0} starts: {1}, goal {2}", level.level, LimitText(), TargetText());
         StartCoroutine(SessionRoutine());
     }

@@ -66,4 +66,32 @@ public class LevelHud2Tests
         Assert.Equal(2, bees.Length);
         Assert.All(bees, x => Assert.Equal(GameObject.Find("Moves").transform.position, x.transform.position));
     }
+
+    [Fact]
+    public void TheScoreCellCountsDownAndTicksWhenTheScoreIsReached()
+    {
+        GameRun run = PlayWorldTwo(7);
+        Assert.Contains("Count [TextMeshProUGUI, DinaLabel, SUTargetScoreIndicator] \"2000\"", run.Do("tree Game/UI/Field/Targets"));
+        run.Do("drag 2 2 3 2", "wait 3");
+        Assert.Contains("SUTargetScoreIndicator] \"" + (2000 - SessionAssistant.main.score) + "\"", run.Do("tree Game/UI/Field/Targets"));
+        for (int i = 0; i < 10 && SessionAssistant.main.score < 2000; i++)
+        {
+            SessionAssistant.Move move = SessionAssistant.main.FindMoves().First();
+            run.Do("drag " + move.from.x + " " + move.from.y + " " + move.to.x + " " + move.to.y, "wait 3");
+        }
+        string done = run.Do("tree Game/UI/Field/Targets/ScoreTarget(Clone)").Replace("\r", "");
+        Assert.Contains("Indicator [TargetScoreIndicator]\n    Done", done);
+        Assert.DoesNotContain("DinaLabel", done);
+    }
+
+    [Fact]
+    public void TheSugarDropsCellCountsTheDropsStillToCome()
+    {
+        SugarChip.live_count = 0;
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_OpenLevel\": \"{\\\"0\\\":3,\\\"3\\\":3}\", \"Profile_CurrentLevel\": \"{\\\"0\\\":3,\\\"3\\\":2}\", " +
+            "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\", \"Profile_Inventory\": \"[{},{\\\"life\\\":3}]\"}");
+        run.Do("wait 3", "touch 4 4", "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1");
+        Assert.Contains("Count [TextMeshProUGUI, DinaLabel] \"1\"", run.Do("tree Game/UI/Field/Targets/SugarDropTarget(Clone)"));
+        Assert.Contains("Count [TextMeshProUGUI, DinaLabel] \"0\"", run.Do("drag 3 1 3 0", "wait 0.4", "tree Game/UI/Field/Targets/SugarDropTarget(Clone)"));
+    }
 }
