@@ -486,6 +486,9 @@ public static class GameStart
         GameObject panel = AddChild(field, "DuelTargetPanel");
         panel.AddComponent<ModeMask>().visibleMask = new[] { FieldTarget.Duel };
         DuelTargetPanel duel = panel.AddComponent<DuelTargetPanel>();
+        duel.playerHead = AddChild(panel.transform, "PlayerHead").AddComponent<Image>();
+        duel.aiHead = AddChild(panel.transform, "AiHead").AddComponent<Image>();
+        duel.progressBar = AddChild(panel.transform, "ProgressBar").AddComponent<Image>();
         duel.playerAngry = Resources.Load<Sprite>("PlayerAngry");
         duel.playerNeutral = Resources.Load<Sprite>("PlayerNeutral");
         duel.playerHappy = Resources.Load<Sprite>("PlayerHappy");

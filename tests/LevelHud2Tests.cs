@@ -22,7 +22,7 @@ public class LevelHud2Tests
         GameRun run = PlayWorldTwo(6);
         DuelTargetPanel duel = Object.FindObjectOfType<DuelTargetPanel>();
         Assert.Equal(2f / 3, duel.progressBar.fillAmount, 3);
-        Assert.Contains("aiHead [Image] <AiNeutral>", run.Do("tree Game/UI/Field/DuelTargetPanel"));
+        Assert.Contains("AiHead [Image] <AiNeutral>", run.Do("tree Game/UI/Field/DuelTargetPanel"));
         run.Do("drag 2 2 3 2", "wait 0.4");
         Assert.Equal(0, DuelTargetPanel.jamBcount);
         Assert.Equal(1f, duel.progressBar.fillAmount);
