@@ -40,7 +40,8 @@ public class TargetLayout : MonoBehaviour
     {
         foreach (Transform child in transform)
         {
-
+            if (!targetsOnScena.Contains(child))
+                Destroy(child.gameObject);
         }
     }
 

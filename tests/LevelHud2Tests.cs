@@ -72,8 +72,9 @@ public class LevelHud2Tests
     {
         GameRun run = PlayWorldTwo(7);
         Assert.Contains("Count [TextMeshProUGUI, DinaLabel, SUTargetScoreIndicator] \"2000\"", run.Do("tree Game/UI/Field/Targets"));
-        run.Do("drag 2 2 3 2", "wait 3");
-        Assert.Contains("SUTargetScoreIndicator] \"" + (2000 - SessionAssistant.main.score) + "\"", run.Do("tree Game/UI/Field/Targets"));
+        string left = run.Do("drag 2 2 3 2", "wait 3", "tree Game/UI/Field/Targets");
+        if (SessionAssistant.main.score < 2000) // a long run of falling lines may reach it at once
+            Assert.Contains("SUTargetScoreIndicator] \"" + (2000 - SessionAssistant.main.score) + "\"", left);
         for (int i = 0; i < 10 && SessionAssistant.main.score < 2000; i++)
         {
             SessionAssistant.Move move = SessionAssistant.main.FindMoves().First();
@@ -85,7 +86,7 @@ public class LevelHud2Tests
     }
 
     [Fact]
-    public void TheSugarDropsCellCountsTheDropsStillToCome()
+    public void TheSugarDropsCellCountsTheDropsStillToComeAndIsMadeOnceAPlay()
     {
         SugarChip.live_count = 0;
         GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_OpenLevel\": \"{\\\"0\\\":3,\\\"3\\\":3}\", \"Profile_CurrentLevel\": \"{\\\"0\\\":3,\\\"3\\\":2}\", " +
@@ -93,5 +94,7 @@ public class LevelHud2Tests
         run.Do("wait 3", "touch 4 4", "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1");
         Assert.Contains("Count [TextMeshProUGUI, DinaLabel] \"1\"", run.Do("tree Game/UI/Field/Targets/SugarDropTarget(Clone)"));
         Assert.Contains("Count [TextMeshProUGUI, DinaLabel] \"0\"", run.Do("drag 3 1 3 0", "wait 0.4", "tree Game/UI/Field/Targets/SugarDropTarget(Clone)"));
+        string again = run.Do("wait 6", "click Game/UI/WinAward/OK", "wait 3", "touch 4 4", "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1", "tree Game/UI/Field/Targets");
+        Assert.Single(again.Split('\n'), x => x.Contains("SugarDropTarget"));
     }
 }
