@@ -122,4 +122,13 @@ public class LevelProfile
     /// The level's tutorial: the cut-scene's actions, played at the session's start.
     /// </summary>
     public List<ScenarioAction> scenario = new List<ScenarioAction>();
+
+    /// <summary>
+    /// The jam the field starts with, each "x y type" (type: "Jam A", the player's, or "Jam B").
+    /// </summary>
+    public string[] jams = new string[0];
+    /// <summary>
+    /// The score the score goal asks for.
+    /// </summary>
+    public int targetScore;
 }

@@ -156,6 +156,10 @@ public class SessionAssistant : MonoBehaviour
                 return false;
             if (level.targets.Contains(FieldTarget.SugarDrop) && (creatingSugarDropsCount > 0 || SugarChip.live_count > 0))
                 return false;
+            if (level.targets.Contains(FieldTarget.Duel) && Slot.all.Values.Any(x => Jam.GetType(x) == "Jam B"))
+                return false;
+            if (level.targets.Contains(FieldTarget.Score) && score < level.targetScore)
+                return false;
             return true;
         }
     }
@@ -179,6 +183,10 @@ public class SessionAssistant : MonoBehaviour
         targetRoutineIsOver = limitationRoutineIsOver = false;
         swaping = CriticalOperation = false;
         isPlaying = true;
+        TrailerAssistant.CreateNewTrailers();
+        DinaLabel.words["TargetScore"] = () => LevelProfile.main.targetScore.ToString();
+        DinaLabel.words["ScoreLeft"] = () => Mathf.Max(0, LevelProfile.main.targetScore - score).ToString();
+        DinaLabel.words["SugarDropsLeft"] = () => (creatingSugarDropsCount + SugarChip.live_count).ToString();
         DebugHelper.LogFormat(DebugName.SessionAssistant, "Level {0} starts: {1}, goal {2}", level.level, LimitText(), TargetText());
         StartCoroutine(SessionRoutine());
     }
@@ -252,6 +260,7 @@ public class SessionAssistant : MonoBehaviour
             Chip center = solution.chips[solution.chips.Count / 2];
             ScoreAssistant.main.SetScoreForSolutionCount(solution.chips.Count, center.transform.position, solution.id);
             MakePowerup(solution, center);
+            SpreadJam(solution);
         }
         foreach (Chip chip in solutions.SelectMany(x => x.chips).Distinct().ToList())
         {
@@ -709,7 +718,9 @@ public class SessionAssistant : MonoBehaviour
         string type = solution.chips.Count >= 5 ? "Paint" : solution.chips.Count == 4 ? "Ladybird" : null;
         if (type == null || !center.slot)
             return;
-        FieldAssistant.main.GetNewBomb(center.slot.coord, type, center.transform.position, solution.id);
+        Chip bomb = FieldAssistant.main.GetNewBomb(center.slot.coord, type, center.transform.position, solution.id);
+        if (bomb)
+            TrailerAssistant.TryReplaceTrailers(center.logic, bomb.logic);
         ScoreAssistant.main.SetScoreForCreation(type, center.transform.position, solution.id);
     }
 
@@ -809,5 +820,17 @@ public class SessionAssistant : MonoBehaviour
     public List<SugarChip> FindSugar()
     {
         return Slot.all.Values.Where(x => x.chip && x.chip.logic is SugarChip).Select(x => (SugarChip)x.chip.logic).ToList();
+    }
+
+    /// <summary>
+    /// A line with chips on jam spreads it where its chips go: the jam most of them sit on.
+    /// </summary>
+    void SpreadJam(Solution solution)
+    {
+        string jam = solution.chips.Select(x => Jam.GetType(x.slot)).Where(x => x != string.Empty)
+            .GroupBy(x => x).OrderByDescending(x => x.Count()).Select(x => x.Key).FirstOrDefault();
+        if (jam != null)
+            foreach (Chip chip in solution.chips)
+                chip.jamType = jam;
     }
 }
