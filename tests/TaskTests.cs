@@ -126,4 +126,15 @@ public class TaskTests
         Assert.Contains("{\"Id\":1,\"State\":0}", won);
         Assert.Contains("{\"Id\":7,\"State\":3}", won);
     }
+
+    [Fact]
+    public void TradingWithTheTraderFinishesTheAltarsTask()
+    {
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_CurrentMap\": 2, \"Profile_Worlds\": \"{\\\"1\\\":{\\\"State\\\":3},\\\"2\\\":{\\\"State\\\":1}}\", " +
+            "\"Profile_CurrentLevel\": \"{\\\"0\\\":8}\", \"Profile_OpenLevel\": \"{\\\"0\\\":8}\", \"Profile_LevelsInfo\": \"{\\\"6\\\":{\\\"Stage\\\":1},\\\"7\\\":{\\\"Stage\\\":1}}\", " +
+            "\"Profile_Inventory\": \"[{},{\\\"seed\\\":250}]\", \"Profile_BuildingsInfo\": \"{\\\"2\\\":{\\\"Trader\\\":{\\\"State\\\":2}}}\", \"SavedTasks\": \"[{\\\"Id\\\":6,\\\"State\\\":1}]\"}");
+        string traded = run.Do("wait 3", "touch 1 -3", "wait 3", "click Game/UI/AltarTrading/CharactersConverted/Buy", "wait 5", "prefs SavedTasks", "tree Game/Tasks");
+        Assert.Contains("{\"Id\":6,\"State\":3}", traded);
+        Assert.DoesNotContain("TaskAltar", traded);
+    }
 }
