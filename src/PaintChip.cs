@@ -462,7 +462,8 @@ public class PaintChip : IBomb, IAnimateChip
     {
         foreach (Slot slot in Slot.all.Values)
         {
-            TryFreezeTarget(slot, needPaint);
+            if (slot != chip.slot)
+                TryFreezeTarget(slot, needPaint);
         }
         if (targetsFrosen != null)
         {

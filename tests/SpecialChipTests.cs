@@ -7,12 +7,15 @@ public class SpecialChipTests
     /// The game started with the branch's level open and its Play pressed. Level 1 holds a paint
     /// chip at (1,0), a plasma at (1,3), a ladybird at (4,5) beside a time bomb at (5,5), a +moves
     /// chip at (0,5) and a sugar drop at (3,1); level 2 a red +moves chip at (0,0) and a sugar drop
-    /// at (5,1); level 3 a time bomb at (0,5) that no line reaches and one at (3,1).
+    /// at (5,1); level 3 a time bomb at (0,5) that no line reaches and one at (3,1), and in its
+    /// columns 0 and 1 (purple and orange chips that no new chip matches) a paint chip at (0,0) beside
+    /// a line bomb at (1,0), two paint chips at (0,3) and (0,4) and a plasma at (1,3). The inventory
+    /// given (JSON fields) is added to the lives.
     /// </summary>
-    static GameRun PlayBranch(int level = 1)
+    static GameRun PlayBranch(int level = 1, string inventory = "")
     {
         GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_OpenLevel\": \"{\\\"0\\\":3,\\\"3\\\":3}\", \"Profile_CurrentLevel\": \"{\\\"0\\\":3,\\\"3\\\":" + level + "}\", " +
-            "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\", \"Profile_Inventory\": \"[{},{\\\"life\\\":3}]\"}");
+            "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\", \"Profile_Inventory\": \"[{},{\\\"life\\\":3" + inventory + "}]\"}");
         run.Do("wait 3", "touch 4 " + 2 * level, "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1");
         return run;
     }
@@ -109,5 +112,52 @@ public class SpecialChipTests
         Assert.Contains("Sugar drop (5, 0) leaves the field", log);
         Assert.Equal(0, SugarChip.live_count);
         Assert.Contains("Level 3002 won", log);
+    }
+
+    [Fact]
+    public void APaintChipSwappedWithALineBombTurnsBothColoursIntoLineBombsThatGoOff()
+    {
+        GameRun run = PlayBranch(3);
+        run.Do("drag 0 0 1 0", "wait 0.8");
+        var bombs = Slot.all.Values.Where(x => x.chip && x.chip.chipType.EndsWith("LineBomb") && x.chip.id >= 4).Select(x => x.chip).ToList();
+        Assert.True(bombs.Count >= 8);
+        run.Do("wait 3");
+        Assert.DoesNotContain(Slot.all.Values, x => x.chip && (bombs.Contains(x.chip) || x.chip.id >= 4));
+    }
+
+    [Fact]
+    public void TwoPaintChipsSwappedRepaintTheBoardInOneColourAndCrushIt()
+    {
+        GameRun run = PlayBranch(3);
+        run.Do("drag 0 3 0 4");
+        // The board turns orange drop by drop.
+        var repainted = new System.Collections.Generic.List<Chip>();
+        for (int step = 0; step < 40 && repainted.Count < 30; step++)
+        {
+            run.Do("wait 0.05");
+            repainted = Slot.all.Values.Where(x => x.chip && x.chip.IsColored() && x.chip.id == 5).Select(x => x.chip).ToList();
+        }
+        Assert.True(repainted.Count >= 30);
+        run.Do("wait 3");
+        Assert.DoesNotContain(Slot.all.Values, x => x.chip && repainted.Contains(x.chip));
+    }
+
+    [Fact]
+    public void APlasmaDestroyedOnItsOwnSetsItsBombsUpwardAndGoes()
+    {
+        GameRun run = PlayBranch(3, ",\\\"rocket\\\":1");
+        string log = run.Do("click Game/UI/Field/Boosters/rocket", "wait 0.5", "touch 1 2", "wait 4");
+        Assert.Contains("Plasma plays Hide", log);
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<PlasmaChip>());
+        Assert.Contains(Slot.all.Values, x => x.chip && x.chip.chipType == "HLineBomb");
+    }
+
+    [Fact]
+    public void ADestroyedLadybirdCrushesTheChipUnderASugarDropThatIsAGoal()
+    {
+        GameRun run = PlayBranch(1, ",\\\"rocket\\\":1");
+        string log = run.Do("click Game/UI/Field/Boosters/rocket", "wait 0.5", "touch 4 3", "wait 6");
+        Assert.Contains("Ladybird TargetReal.fieldObj =SimpleChip coord = (3, 0)", log);
+        Assert.Contains("Sugar drop (3, 0) leaves the field", log);
     }
 }
