@@ -25,13 +25,14 @@ public class FieldAssistant : MonoBehaviour
 
     /// <summary>
     /// Starts LevelProfile.main: the level's new field is built, the session begins and the
-    /// field page opens on it.
+    /// field page opens on it, where the start-level boosters picked fly.
     /// </summary>
     public void StartLevel()
     {
         CreateField();
         SessionAssistant.main.StartSession();
         UIAssistant.main.ShowPage("Field");
+        SUBoosterList.Show();
     }
 
     void CreateField()
@@ -283,5 +284,13 @@ public class FieldAssistant : MonoBehaviour
             AddPowerup(new int2(int.Parse(powerup[0]), int.Parse(powerup[1])), powerup[2]);
         foreach (Slot slot in Slot.all.Values)
             slot.sugarDropSlot = !slot[slot.slotGravity.gravityDirection];
+    }
+
+    /// <summary>
+    /// The level's field is built and shown.
+    /// </summary>
+    public bool FieldAppeared
+    {
+        get { return Slot.folder && Slot.folder.gameObject.activeSelf; }
     }
 }

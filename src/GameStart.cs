@@ -516,8 +516,91 @@ public static class GameStart
         best.leaderBoard = board;
         AddChild(best.transform, "Mark");
         best.BestScoreLabel = AddChild(best.transform, "BestScore").AddComponent<TextMeshProUGUI>();
-        AddButton(page, "Play").onClick.AddListener(() => FieldAssistant.main.StartLevel());
-        AddBackButton(page);
+        Button play = AddButton(page, "Play");
+        play.onClick.AddListener(() => FieldAssistant.main.StartLevel());
+        AddBackButton(page).GetComponent<Button>().onClick.AddListener(SUBoosterButton.Reset);
+        AddStartLevelBoosters(ui, page, play);
+    }
+
+    /// <summary>
+    /// The start-level boosters: in the level popup their icons (a prefab each, its count and its
+    /// chosen and free marks; a click picks it) and the booster tutorial of level 3 (the lightning
+    /// given free, then Play); over the field the SUBoostersOnStartLevel page, a launcher a booster
+    /// that puts it on the field when the level starts.
+    /// </summary>
+    static void AddStartLevelBoosters(Transform ui, Transform popup, Button play)
+    {
+        GameObject list = AddChild(popup, "Boosters");
+        SUBoosterList boosters = list.AddComponent<SUBoosterList>();
+        GameObject page = AddPage(ui, "SUBoostersOnStartLevel");
+        UIAssistant.Page launchPage = new UIAssistant.Page { name = page.name };
+        launchPage.panels.AddRange(new[] { "Field", page.name });
+        ui.parent.GetComponent<UIAssistant>().pages.Add(launchPage);
+        (string kind, string id, SUBoosterBase booster)[] kinds =
+        {
+            ("NuclearBomb", "suNuclearBomb", EngineHost.CreatePrefab("SUBoosterNuclearBomb").AddComponent<ZXSUBoosterNuclearBomb>()),
+            ("FreezeTime", "suFreezeTime", EngineHost.CreatePrefab("SUBoosterFreezeTime").AddComponent<ZXSUBoosterFreezeTime>()),
+            ("Lightning", "suLightning", EngineHost.CreatePrefab("SUBoosterLightning").AddComponent<SUBoosterLightning>()),
+            ("Ladybird", "suLadybird", EngineHost.CreatePrefab("SUBoosterLadybird").AddComponent<SUBoosterLadybird>()),
+            ("Bombs", "suBombs", EngineHost.CreatePrefab("SUBoosterBombs").AddComponent<SUBoosterBombs>())
+        };
+        boosters.boosterPrefabsList = kinds.Select(x =>
+        {
+            GameObject icon = EngineHost.CreatePrefab("Booster" + x.kind);
+            icon.AddComponent<RectTransform>();
+            Button button = icon.AddComponent<ButtonSound>().GetComponent<Button>();
+            SUBoosterButton booster = icon.AddComponent<SUBoosterButton>();
+            booster.boosterItemId = x.id;
+            booster.visualPartIcon = Resources.Load<Sprite>(x.id);
+            button.onClick.AddListener(booster.OnClick);
+            AddChild(icon.transform, "Count").AddComponent<TextMeshProUGUI>();
+            AddChild(icon.transform, "Chosen");
+            AddChild(icon.transform, "Free");
+            SUBoosterLauncher launcher = AddChild(page.transform, x.kind + "Launcher").AddComponent<SUBoosterLauncher>();
+            launcher.BoosterId = x.id;
+            launcher.boosterPrefab = x.booster;
+            return icon;
+        }).ToArray();
+
+        SessionAssistant session = ui.parent.GetComponent<SessionAssistant>();
+        TargetSelectorBase timeBombs = kinds[0].booster.gameObject.AddComponent<TargetSelectorBase>();
+        timeBombs.Key = "NuclearBomb";
+        timeBombs.TargetCount = 100;
+        session.TargetPriorities.Add(new TargetPriorityObject { Name = "NuclearBomb" });
+        session.TargetPriorities.Last().IncludeDataList.Add(new TargetPriorityData { Priority = 1, PriorityType = TargetPriorityTypes.RandomChip, TargetSubtype = "TimeBomb" });
+        ContentAssistant content = ui.parent.GetComponent<ContentAssistant>();
+        foreach (GameObject bomb in content.cItems.Where(x => x.GetComponent<TimeBomb>()))
+            AddChild(bomb.transform, "BombSectors");
+        content.cItems.Add(EngineHost.CreatePrefab("NuclearBombUI"));
+        ZXSUBoosterFreezeTime freeze = (ZXSUBoosterFreezeTime)kinds[1].booster;
+        freeze.flyerUIPrefab = EngineHost.CreatePrefab("FreezeTimeUI");
+        content.cItems.Add(freeze.flyerUIPrefab);
+        kinds[2].booster.powerups = new[] { "HLineBomb", "VLineBomb" };
+        kinds[3].booster.powerups = new[] { "Ladybird", "Ladybird" };
+        kinds[4].booster.powerups = new[] { "Plasma" };
+
+        MapCutScene cutScene = ui.parent.GetComponentInChildren<MapCutScene>(true);
+        Transform window = ui.Find("MapTutorial/TutorialWindow");
+        foreach (var step in new[] { ("Tut_LevSelPopUp_Lightning", "BoosterLightning"), ("Tut_LevSelPopUp_Play", "Play") })
+            cutScene.mapTutorDataList.Add(new MapCutScene.MapScenarioData
+            {
+                tutorName = (MapCutScene.MapTutorialType)System.Enum.Parse(typeof(MapCutScene.MapTutorialType), step.Item1),
+                stringTutorName = step.Item1,
+                tutorTargetObjName = step.Item2,
+                tutorWind = window,
+                tutObjectsMagnetizedToTarget = { window.Find("Pointer") },
+                tutorCameraType = MapCutScene.MapTutCameraType.UI,
+                tutWinText = new LocalizedField()
+            });
+        list.AddComponent<CallMapTutorial>().tutorialArray = new[]
+        {
+            new CallMapTutorial.CallMapTutorialSet { tutorialType = MapCutScene.MapTutorialType.Tut_LevSelPopUp_Lightning, tutTypeInfo = new TutorialTypeInfo { TutorialTypeId = "Tut_LevSelPopUp_Lightning" },
+                waitClickType = WaitForClickType.WaitForElementClick, WinText = new LocalizedField { key = "tutorial_start_booster" } },
+            new CallMapTutorial.CallMapTutorialSet { tutorialType = MapCutScene.MapTutorialType.Tut_LevSelPopUp_Play, tutTypeInfo = new TutorialTypeInfo { TutorialTypeId = "Tut_LevSelPopUp_Play" },
+                targetObject = play.transform, waitClickType = WaitForClickType.WaitForElementClick, WinText = new LocalizedField { key = "tutorial_level_play" } }
+        };
+        boosters.LevSelPopupPlayTutor = new TutorialTypeInfo { TutorialTypeId = "Tut_LevSelPopUp_Play" };
+        boosters.tutorials = new System.Collections.Generic.List<SUTutorData> { new SUTutorData { boosterID = "suLightning", tutorLevel = 3, tutorTypeAndParams = "Tut_LevSelPopUp_Lightning1" + list.name + "0" } };
     }
 
     /// <summary>

@@ -88,4 +88,13 @@ public class Level : MonoBehaviour
             UIAssistant.main.ShowPage("LevelSelectedPopUp", false, true);
         return true;
     }
+
+    /// <summary>
+    /// Puts a booster on this level as its reward: the session gives quantity of it, with its icon,
+    /// on the level's first win (the level's record at stage 0).
+    /// </summary>
+    public void SetRewardBoosterPrefab(string boosterId, Sprite icon, int stage, int quantity)
+    {
+        SessionAssistant.main.BoosterRewards[FirstStageProfile.level] = new RewardBoosterPrefabInfo { BoosterID = boosterId, IconSprite = icon, Quantity = quantity };
+    }
 }

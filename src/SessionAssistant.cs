@@ -556,7 +556,7 @@ public class SessionAssistant : MonoBehaviour
         // return; won on the field, the map comes back.
         if (LevelMap.main && LevelMap.main.isActiveAndEnabled && MapEventAssistant.main.CurrentEvent == MapEventNames.None)
             MapEventAssistant.main.NextEvent();
-        if (UIAssistant.main.GetCurrentPage() == "Field")
+        if (FieldAssistant.main.FieldAppeared)
         {
             FieldAssistant.main.ClearField();
             LevelList.ShowPage(true);
