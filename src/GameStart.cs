@@ -524,7 +524,7 @@ public static class GameStart
 
     /// <summary>
     /// The start-level boosters: in the level popup their icons (a prefab each, its count and its
-    /// chosen and free marks; a click picks it) and the booster tutorial of level 3 (the lightning
+    /// chosen and free marks; a click picks it) and the booster tutorial of level 4 (the lightning
     /// given free, then Play); over the field the SUBoostersOnStartLevel page, a launcher a booster
     /// that puts it on the field when the level starts.
     /// </summary>
@@ -600,7 +600,7 @@ public static class GameStart
                 targetObject = play.transform, waitClickType = WaitForClickType.WaitForElementClick, WinText = new LocalizedField { key = "tutorial_level_play" } }
         };
         boosters.LevSelPopupPlayTutor = new TutorialTypeInfo { TutorialTypeId = "Tut_LevSelPopUp_Play" };
-        boosters.tutorials = new System.Collections.Generic.List<SUTutorData> { new SUTutorData { boosterID = "suLightning", tutorLevel = 3, tutorTypeAndParams = "Tut_LevSelPopUp_Lightning1" + list.name + "0" } };
+        boosters.tutorials = new System.Collections.Generic.List<SUTutorData> { new SUTutorData { boosterID = "suLightning", tutorLevel = 4, tutorTypeAndParams = "Tut_LevSelPopUp_Lightning1" + list.name + "0" } };
     }
 
     /// <summary>
