@@ -47,7 +47,7 @@ public class StartBoosterTests
     }
 
     [Fact]
-    public void TheTutorialLevelGivesItsBoosterFreeOnceNotTwice()
+    public void TheTutorialLevelGivesItsBoosterFreeOnceNotTwiceAndThreeOnItsFirstWin()
     {
         GameRun run = Open("", 4);
         string shown = run.Do("tree " + Popup + "Boosters/BoosterLightning", "tree Game/UI/MapTutorial");
@@ -59,8 +59,13 @@ public class StartBoosterTests
         Assert.DoesNotContain("TutorialWindow", again);
         Assert.Contains("\"suLightning\":1", again);
         run.Quit();
-        new GameRun(run.PrefsFile).Do("wait 3", "touch 6 0", "wait 2");
+        run = new GameRun(run.PrefsFile);
+        run.Do("wait 3", "touch 6 0", "wait 2");
         Assert.Equal(1, ProfileAssistant.main.local_profile["suLightning"]);
+
+        run.Do("click " + Popup + "Back", "wait 1", "send Game/UI/LevelList/Map1(Clone)/Level4 PassLevelHack", "wait 3", "click Game/UI/WinAward/OK", "wait 6");
+        Assert.Equal(4, ProfileAssistant.main.local_profile["suLightning"]);
+        Assert.Contains("Text [TextMeshProUGUI] \"3\"", run.Do("tree Game/UI/WinAwardBooster"));
     }
 
     [Fact]
