@@ -589,8 +589,7 @@ public static class GameStart
                 tutorTargetObjName = step.Item2,
                 tutorWind = window,
                 tutObjectsMagnetizedToTarget = { window.Find("Pointer") },
-                tutorCameraType = MapCutScene.MapTutCameraType.UI,
-                tutWinText = new LocalizedField()
+                tutorCameraType = MapCutScene.MapTutCameraType.UI
             });
         list.AddComponent<CallMapTutorial>().tutorialArray = new[]
         {

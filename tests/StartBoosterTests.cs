@@ -86,8 +86,9 @@ public class StartBoosterTests
         run.Do("click " + Popup + "Boosters/BoosterFreezeTime", "click " + Popup + "Play", "wait 3");
         Assert.True(SessionAssistant.main.timeIsFreeze);
         float timeLeft = SessionAssistant.main.timeLeft;
-        Assert.Contains("Level 2 won", run.Do("wait 2", "drag 2 2 3 2", "wait 5"));
-        Assert.True(timeLeft > 0 && timeLeft == SessionAssistant.main.timeLeft);
+        run.Do("wait 3");
+        Assert.Equal(timeLeft, SessionAssistant.main.timeLeft);
+        Assert.Contains("Level 2 won", run.Do("drag 2 2 3 2", "wait 5"));
         Assert.Equal("LevelList", UIAssistant.main.GetCurrentPage());
         Assert.Empty(Slot.all);
     }
