@@ -25,13 +25,14 @@ public class FieldAssistant : MonoBehaviour
 
     /// <summary>
     /// Starts LevelProfile.main: the level's new field is built, the session begins and the
-    /// field page opens on it.
+    /// field page opens on it, where the start-level boosters picked fly.
     /// </summary>
     public void StartLevel()
     {
         CreateField();
         SessionAssistant.main.StartSession();
         UIAssistant.main.ShowPage("Field");
+        SUBoosterList.Show();
     }
 
     void CreateField()
@@ -300,5 +301,13 @@ public class FieldAssistant : MonoBehaviour
         view.position -= Vector3.up * 0.1f;
         yield return null;
         view.position += Vector3.up * 0.1f;
+    }
+
+    /// <summary>
+    /// The level's field is built and shown.
+    /// </summary>
+    public bool FieldAppeared
+    {
+        get { return Slot.folder && Slot.folder.gameObject.activeSelf; }
     }
 }
