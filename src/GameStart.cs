@@ -1906,7 +1906,7 @@ public static class GameStart
         foreach (LevelData data in levels)
         {
             Level level = AddChild(prefab.transform, LevelName(data)).AddComponent<Level>();
-            for (int stage = 1; stage <= data.stages; stage++)
+            for (int stage = 0; stage < data.stages; stage++)
             {
                 LevelProfile profile = data.field.GetClone();
                 profile.level = Level.GetLevelId(data.path, data.levelNumber);

@@ -95,9 +95,9 @@ public class SUBoosterList : MonoBehaviour {
         }
 
         IEnumerable<SUTutorData> tutors = from x in tutorials where x.tutorLevel == LevelProfile.main.levelNumber select x;
-        // True only for world 1, path 0, the first stage (stageNumber 1); on any other stage this
-        // method changes nothing, even when a tutorial has this level number.
-        bool sw = LevelProfile.main.world == 1 && LevelProfile.main.path == 0 && LevelProfile.main.stageNumber == 1;
+        // True only for world 1, path 0, stage 0; on any other stage this method changes nothing,
+        // even when a tutorial has this level number.
+        bool sw = LevelProfile.main.world == 1 && LevelProfile.main.path == 0 && LevelProfile.main.stageNumber == 0;
 
         if (tutors.Count() > 0 && sw) {
             SUTutorData target = tutors.FirstOrDefault();

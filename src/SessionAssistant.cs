@@ -562,7 +562,7 @@ public class SessionAssistant : MonoBehaviour
         collectedBoosterReward = firstWin && BoosterRewards.TryGetValue(level.level, out booster) ? booster : null;
         if (collectedBoosterReward != null)
             profile[collectedBoosterReward.BoosterID] += collectedBoosterReward.Quantity;
-        info.Stage = Mathf.Max(info.Stage, level.stageNumber);
+        info.Stage = Mathf.Max(info.Stage, level.stageNumber + 1);
         profile.score[level.level] = Mathf.Max(profile.GetScore(level.level), score);
         if (profile.CurrentLevelIndexer[level.path] == level.levelNumber && level.levelNumber < profile.LastOpenLevelIndexer[level.path])
             profile.CurrentLevelIndexer[level.path] = level.levelNumber + 1;

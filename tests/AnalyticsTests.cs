@@ -57,7 +57,7 @@ public class AnalyticsTests
         Assert.Contains("Level 2 won", output);
         Assert.Contains("ServerUserName = user1", output);
         Assert.Contains("Analytics: level statistics sent", output);
-        JToken level = server["users"]["user1"]["levels"]["Levels"]["1-0-2-1"];
+        JToken level = server["users"]["user1"]["levels"]["Levels"]["1-0-2-0"];
         Assert.Equal(1, (int)level["WinCount"]);
         Assert.Equal(1, (int)level["ExtraMovesUsed"]);
         Assert.Equal(2, (int)level["MovesMade"]);
@@ -81,7 +81,7 @@ public class AnalyticsTests
             Assert.Contains("Level 2 won", run.Do(FourLines, "wait 4"));
         });
         Assert.Single((JObject)server["users"]);
-        JToken level = server["users"]["user7"]["levels"]["Levels"]["1-0-2-1"];
+        JToken level = server["users"]["user7"]["levels"]["Levels"]["1-0-2-0"];
         Assert.Equal(1, (int)level["LosingCount"]);
         Assert.Equal(1, (int)level["WinCount"]);
         Assert.Equal(1, (int)level["WinAttempt"]);

@@ -66,8 +66,8 @@ public class FieldTests
         for (int step = 0; step < 16 && !praise.Contains("Text ["); step++)
             praise = run.Do("wait 0.25", "tree Game/UI/Field/ComboFeedback");
         Assert.Matches("Text \\[TextMeshProUGUI\\] \"(Great|Excellent)!\"", praise);
-        // 4 lines of 3 at 20 points, times 1, 1, 2 and 3 for the combo, times 2 for the stage.
-        Assert.True(SessionAssistant.main.score >= 840);
+        // 4 lines of 3 at 20 points, times 1, 1, 2 and 3 for the combo, times 1 for the first stage.
+        Assert.True(SessionAssistant.main.score >= 420);
     }
 
     [Fact]

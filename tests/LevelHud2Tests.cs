@@ -71,11 +71,11 @@ public class LevelHud2Tests
     public void TheScoreCellCountsDownAndTicksWhenTheScoreIsReached()
     {
         GameRun run = PlayWorldTwo(7);
-        Assert.Contains("Count [TextMeshProUGUI, DinaLabel, SUTargetScoreIndicator] \"2000\"", run.Do("tree Game/UI/Field/Targets"));
+        Assert.Contains("Count [TextMeshProUGUI, DinaLabel, SUTargetScoreIndicator] \"1000\"", run.Do("tree Game/UI/Field/Targets"));
         string left = run.Do("drag 2 2 3 2", "wait 3", "tree Game/UI/Field/Targets");
-        if (SessionAssistant.main.score < 2000) // a long run of falling lines may reach it at once
-            Assert.Contains("SUTargetScoreIndicator] \"" + (2000 - SessionAssistant.main.score) + "\"", left);
-        for (int i = 0; i < 10 && SessionAssistant.main.score < 2000; i++)
+        if (SessionAssistant.main.score < 1000) // a long run of falling lines may reach it at once
+            Assert.Contains("SUTargetScoreIndicator] \"" + (1000 - SessionAssistant.main.score) + "\"", left);
+        for (int i = 0; i < 10 && SessionAssistant.main.score < 1000; i++)
         {
             SessionAssistant.Move move = SessionAssistant.main.FindMoves().First();
             run.Do("drag " + move.from.x + " " + move.from.y + " " + move.to.x + " " + move.to.y, "wait 3");

@@ -27,7 +27,7 @@ public class MapTests
         Assert.DoesNotContain("Load level", run.Do("wait 2", "touch 2 0", "wait 1"));
         Assert.Null(LevelProfile.main);
 
-        Assert.Contains("[LevelMap] Load level 1, stage 1", run.Do("touch 0 0", "wait 1"));
+        Assert.Contains("[LevelMap] Load level 1, stage 0", run.Do("touch 0 0", "wait 1"));
         Assert.Equal(1, LevelProfile.main.level);
     }
 
@@ -35,7 +35,7 @@ public class MapTests
     public void ThePlayButtonLoadsTheCurrentLevel()
     {
         GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":2}\", \"Profile_OpenLevel\": \"{\\\"0\\\":3}\"}");
-        Assert.Contains("[LevelMap] Load level 2, stage 1", run.Do("wait 2", "click Game/UI/LevelListUI/Play", "wait 1"));
+        Assert.Contains("[LevelMap] Load level 2, stage 0", run.Do("wait 2", "click Game/UI/LevelListUI/Play", "wait 1"));
     }
 
     [Fact]

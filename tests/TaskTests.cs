@@ -47,7 +47,7 @@ public class TaskTests
     {
         GameRun run = new GameRun();
         string tapped = run.Do("wait 3", "click Game/UI/LevelListUI/TasksButton", "wait 1", "click Game/UI/TaskList/EmptyArea", "wait 2", "tree Game/UI/TaskList");
-        Assert.Contains("Load level 1, stage 1", tapped);
+        Assert.Contains("Load level 1, stage 0", tapped);
         Assert.Contains("not active: Game/UI/TaskList", tapped);
     }
 
