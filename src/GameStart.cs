@@ -192,12 +192,7 @@ public static class GameStart
             building.RewardLevels = reward.levels;
             building.CloudMessage_OneItem.key = "building_one_item";
             building.CloudMessage_Items.key = "building_items";
-            RewardPrefab prefab = EngineHost.CreatePrefab(reward.building + "Reward").AddComponent<RewardPrefab>();
-            prefab.UIPrefab = EngineHost.CreatePrefab(reward.building + "RewardUI").AddComponent<RectTransform>();
-            prefab.UIPrefab.gameObject.AddComponent<UIToMapFlyer>();
-            prefab.UIPrefab.gameObject.AddComponent<RewardAnimator>();
-            prefab.MapPrefab = EngineHost.CreatePrefab(reward.building + "RewardMap").transform;
-            building.RewardPrefab = prefab.gameObject;
+            building.RewardPrefab = AddRewardPrefab(reward.building);
         }
 
         Transform root = ui.parent;
@@ -245,6 +240,20 @@ public static class GameStart
     /// A level-win popup: the coins (with their stage's picture) and the quest item, the resources
     /// a row each, and OK.
     /// </summary>
+    /// <summary>
+    /// The item a building's levels carry: its view in the win popup (flying to the map) and on the
+    /// level's button.
+    /// </summary>
+    static GameObject AddRewardPrefab(string building)
+    {
+        RewardPrefab prefab = EngineHost.CreatePrefab(building + "Reward").AddComponent<RewardPrefab>();
+        prefab.UIPrefab = EngineHost.CreatePrefab(building + "RewardUI").AddComponent<RectTransform>();
+        prefab.UIPrefab.gameObject.AddComponent<UIToMapFlyer>();
+        prefab.UIPrefab.gameObject.AddComponent<RewardAnimator>();
+        prefab.MapPrefab = EngineHost.CreatePrefab(building + "RewardMap").transform;
+        return prefab.gameObject;
+    }
+
     static Transform AddWinAwardPage(Transform ui, string name)
     {
         Transform page = AddMapPopup(ui, name).transform;
@@ -1838,6 +1847,7 @@ public static class GameStart
             AltarCollector collector = altarObject.AddComponent<AltarCollector>();
             collector.RewardLevels1 = data.rewardLevels ?? new string[0];
             collector.RewardLevels2 = data.rewardLevels2 ?? new string[0];
+            collector.RewardPrefab = AddRewardPrefab(data.name);
             altar = collector;
         }
         else if (data.altar == "Teleport")
