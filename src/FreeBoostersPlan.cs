@@ -20,11 +20,16 @@ public class FreeBoostersPlan : MonoBehaviour
         BoosterList.freeBoosters.Add(boosterID);
     }
 
+    /// <summary>
+    /// Waits for the level's booster buttons, gives the booster free and hands its button to the
+    /// cut-scene as the target of its step.
+    /// </summary>
     public IEnumerator FindBoosterListAndAddFreeBoosterRoutine(string boosterID)
     {
         while (FindObjectOfType<BoosterList>() == null)
             yield return 0;
         BoosterList.freeBoosters.Add(boosterID);
+        CutScene.main.targetUIButtonObj = System.Array.Find(FindObjectOfType<BoosterList>().GetComponentsInChildren<BoosterButton>(), x => x.boosterItemId == boosterID).gameObject;
     }
 
     public void PrepareInfinityBoosterAndPresentAfterLevel(string boosterID)

@@ -90,6 +90,7 @@ public static class GameStart
         AddWinAwards(ui);
         AddFieldPages(ui, score);
         AddSpecialChips(game.GetComponent<ContentAssistant>(), session, score, ui);
+        AddLevelTutorial(ui);
         Button play = AddButton(hud, "Play");
         play.onClick.AddListener(play.gameObject.AddComponent<LevelButtonUnited>().OnClick);
         achievements.newAchievCounter = AddChild(AddChild(hud, "NewAchievements").transform, "Count").AddComponent<TextMeshProUGUI>();
@@ -114,8 +115,12 @@ public static class GameStart
         AddCollections(ui, levelList);
         AddBuyCoinsPage(ui);
         Transform question = AddPage(ui, "CutSceneTurnOffConfirmation").transform;
+        CutSceneTurnOffConfirmation confirmation = question.gameObject.AddComponent<CutSceneTurnOffConfirmation>();
         AddLabel(question, "Question", "tutorial_off_question");
-        AddBackButton(question);
+        AddButton(question, "OK").onClick.AddListener(confirmation.OkButtonClicked);
+        Button cancel = AddButton(question, "Cancel");
+        cancel.gameObject.AddComponent<AndroidBackButton>();
+        cancel.onClick.AddListener(confirmation.CancelButtonClicked);
 
         game.SetActive(true);
         UIAssistant.main.ShowPage("LevelList");
@@ -421,6 +426,65 @@ public static class GameStart
             mask.ImageCompleted = AddChild(cell.transform, "Done");
             cell.AddComponent<CounterIncrementer>().Label = mask.counter;
         }
+    }
+
+    /// <summary>
+    /// The level's tutorial, over the field and outside the interface's raycast group: the hand
+    /// that shows the swap, the pointers, the character with its bubble, Continue, Skip and the
+    /// button that turns level tutorials off, the fog over the field (the mask camera follows the
+    /// field camera; a quad a lit cell) and the interface fog around a pointed object. The free
+    /// boosters' plan gives each level the booster its scenario's booster step shows.
+    /// </summary>
+    static void AddLevelTutorial(Transform ui)
+    {
+        ui.gameObject.AddComponent<CanvasGroup>();
+        Transform root = ui.parent;
+        CutScene cutScene = AddChild(root, "CutScene").AddComponent<CutScene>();
+        Transform scene = cutScene.transform;
+        cutScene.fieldCamera = root.GetComponent<SessionAssistant>().FieldCamera;
+        cutScene.fogMaskCamera = AddChild(scene, "FogMaskCamera").AddComponent<Camera>();
+        cutScene.fogMaskCamera.gameObject.AddComponent<MirrorCamera>();
+        cutScene.swap = AddChild(scene, "SwapHand").transform;
+        Transform pointers = AddChild(scene, "Pointers").transform;
+        cutScene.pointerArrow = AddChild(pointers, "Arrow").AddComponent<ZXCutScPointer>().transform;
+        cutScene.pointerFinger = AddChild(pointers, "Finger").AddComponent<ZXCutScPointer>().transform;
+        cutScene.pointerFingerForLine = AddChild(pointers, "FingerForLine").AddComponent<ZXCutScPointer>().transform;
+        cutScene.pointerFinger.gameObject.SetActive(false);
+        cutScene.pointerFingerForLine.gameObject.SetActive(false);
+        cutScene.CharactCommonAnim = AddChild(scene, "Characters").AddComponent<Animation>();
+        Character girl = AddChild(cutScene.CharactCommonAnim.transform, "Girl").AddComponent<Character>();
+        girl.bubble = AddChild(girl.transform, "Bubble");
+        girl.bubbleText = AddChild(girl.bubble.transform, "Text").AddComponent<TextMeshProUGUI>();
+        cutScene.characters.Add(girl);
+        cutScene.continue_button = AddButton(scene, "Continue");
+        cutScene.continue_button.onClick.AddListener(cutScene.Continue);
+        AddButton(scene, "Skip").onClick.AddListener(cutScene.Skip);
+        LevelTutorialShowButton turnOff = AddChild(scene, "TurnOffLevelTutorials").AddComponent<LevelTutorialShowButton>();
+        turnOff.LevTutorButton = turnOff.gameObject.AddComponent<Button>();
+
+        cutScene.fogAlphaQuadPrefab = EngineHost.CreatePrefab("CutSceneFogAlphaQuad");
+        cutScene.fogAlphaQuadPrefab.AddComponent<FogOfWarAlphaPositioner>();
+        cutScene.fogMask = AddChild(scene, "FogMask");
+        cutScene.black = AddChild(cutScene.fogMask.transform, "black");
+        cutScene.black.AddComponent<SpriteRenderer>();
+        GameObject spareQuad = AddChild(AddChild(cutScene.fogMask.transform, "FogAlphaSetup").transform, "Quad");
+        spareQuad.SetActive(false);
+        cutScene.quadItemList.Add(spareQuad);
+        cutScene.fogMask.SetActive(false);
+        cutScene.mask = AddChild(scene, "Mask");
+        cutScene.mask.AddComponent<MirrorTransform>();
+        cutScene.UIFog = AddChild(scene, "UIFog");
+        cutScene.UIFog.AddComponent<Image>();
+        cutScene.UIFog.AddComponent<MirrorTransform>();
+        cutScene.UIFog.AddComponent<ZXCutScMirrorScaleUI>();
+        cutScene.UIFog.SetActive(false);
+
+        cutScene.FreeBoostersPlan = cutScene.gameObject.AddComponent<FreeBoostersPlan>();
+        cutScene.FreeBoostersPlan.FreeBoosterDataArr = JsonConvert.DeserializeObject<LevelData[]>(Resources.Load<TextAsset>("Levels").text)
+            .SelectMany(level => level.field.scenario.Where(x => x.actionType == CutScene.ActionType.ShowBooster)
+                .Select(x => new FreeBoosterData { levelToFree = Level.GetLevelId(level.path, level.levelNumber), boosterID = x.param[0] })).ToArray();
+        foreach (BoosterButton booster in ui.Find("Field/Boosters").GetComponentsInChildren<BoosterButton>(true))
+            booster.GetComponent<Button>().onClick.AddListener(cutScene.Continue);
     }
 
     /// <summary>

@@ -181,6 +181,7 @@ public class SessionAssistant : MonoBehaviour
         isPlaying = true;
         DebugHelper.LogFormat(DebugName.SessionAssistant, "Level {0} starts: {1}, goal {2}", level.level, LimitText(), TargetText());
         StartCoroutine(SessionRoutine());
+        CutScene.main.PlayScenario(level.scenario);
     }
 
     string LimitText()

@@ -1,4 +1,4 @@
-// Stand-in for the Unity EventSystem's pointer click (ExecuteEvents): plain, no raycasts.
+// Stand-in for the Unity EventSystem's pointer click (ExecuteEvents): plain, no raycasts beyond the canvas groups' raycast flags.
 using System;
 using System.Collections.Generic;
 
@@ -9,6 +9,8 @@ namespace UnityEngine.EventSystems
         // Down, up and click, each to the nearest object (itself or a parent) that has a handler; then the OnMouse messages.
         public static void Click(GameObject gameObject)
         {
+            if (!ReceivesRaycasts(gameObject))
+                return;
             Vector3 position = gameObject.transform.position;
             var eventData = new PointerEventData { position = position, pressPosition = position, button = PointerEventData.InputButton.Left };
             Execute<IPointerDownHandler>(gameObject, handler => handler.OnPointerDown(eventData));
@@ -18,6 +20,22 @@ namespace UnityEngine.EventSystems
                 foreach (MonoBehaviour behaviour in gameObject.GetComponents<MonoBehaviour>())
                     if (behaviour.isActiveAndEnabled)
                         Messages.Send(behaviour, message);
+        }
+
+        // As the UI raycaster: a CanvasGroup on the object or a parent that blocks no raycasts hides it, up to a group that ignores its parents.
+        static bool ReceivesRaycasts(GameObject gameObject)
+        {
+            for (Transform current = gameObject.transform; current != null; current = current.parent)
+            {
+                CanvasGroup group = current.GetComponent<CanvasGroup>();
+                if (group == null || !group.enabled)
+                    continue;
+                if (!group.blocksRaycasts)
+                    return false;
+                if (group.ignoreParentGroups)
+                    return true;
+            }
+            return true;
         }
 
         static void Execute<T>(GameObject gameObject, Action<T> call)
