@@ -467,6 +467,7 @@ public static class GameStart
         cutScene.fogMask = AddChild(scene, "FogMask");
         cutScene.black = AddChild(cutScene.fogMask.transform, "black");
         cutScene.black.AddComponent<SpriteRenderer>();
+        // The scene's list of lit quads starts with a spare one, hidden, that the first clearing drops.
         GameObject spareQuad = AddChild(AddChild(cutScene.fogMask.transform, "FogAlphaSetup").transform, "Quad");
         spareQuad.SetActive(false);
         cutScene.quadItemList.Add(spareQuad);
