@@ -189,6 +189,7 @@ public class SessionAssistant : MonoBehaviour
         DinaLabel.words["SugarDropsLeft"] = () => (creatingSugarDropsCount + SugarChip.live_count).ToString();
         DebugHelper.LogFormat(DebugName.SessionAssistant, "Level {0} starts: {1}, goal {2}", level.level, LimitText(), TargetText());
         StartCoroutine(SessionRoutine());
+        CutScene.main.PlayScenario(level.scenario);
     }
 
     string LimitText()
