@@ -183,6 +183,7 @@ public class SessionAssistant : MonoBehaviour
         targetRoutineIsOver = limitationRoutineIsOver = false;
         swaping = CriticalOperation = false;
         isPlaying = true;
+        BoosterList.freeBoosters.Clear();
         TrailerAssistant.CreateNewTrailers();
         DinaLabel.words["TargetScore"] = () => LevelProfile.main.targetScore.ToString();
         DinaLabel.words["ScoreLeft"] = () => Mathf.Max(0, LevelProfile.main.targetScore - score).ToString();

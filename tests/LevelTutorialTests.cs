@@ -108,6 +108,7 @@ public class LevelTutorialTests : IDisposable
         run.Do("wait 3", "touch 4 0", "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 2");
         Assert.Equal(8, LevelProfile.main.level);
         Assert.False(CutScene.IsPlaying);
+        Assert.False(BoosterList.isFreeBooster("rocket"));
         Assert.Contains("Swap (2, 1)-(2, 2): 19 moves left", run.Do(LockedSwap, "wait 1"));
     }
 }
