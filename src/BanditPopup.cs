@@ -79,15 +79,15 @@ public class BanditPopup : MonoBehaviour
     {
         mAnimator = GetComponent<Animator>();
         mFirstUse = PlayerPrefs.GetInt(SaveKey_FirstUse, 0) == 0 ? true : false;
-    }
-
-    void Start()
-    {
+        // Read here, before the first OnEnable checks it.
         if (ProfileAssistant.main.local_profile.bandit != null)
         {
             NextPlayTime = ProfileAssistant.main.local_profile.bandit.NextPlayTime;
         }
+    }
 
+    void Start()
+    {
         // The first spin shows Lose1 as the starting reel position, before a result is chosen.
         mCurrentSlotState = (int)SlotStates.Lose1;
     }

@@ -113,6 +113,8 @@ public static class GameStart
         AddUpgradeMinePage(ui);
         AddCollections(ui, levelList);
         AddBuyCoinsPage(ui);
+        AddBanditPages(ui);
+        AddTimeBombPopup(ui);
         Transform question = AddPage(ui, "CutSceneTurnOffConfirmation").transform;
         AddLabel(question, "Question", "tutorial_off_question");
         AddBackButton(question);
@@ -878,6 +880,76 @@ public static class GameStart
             coins.AddComponent<TextMeshProUGUI>().text = goldPacks[i].coins.ToString();
             buyCoins.goldCards[i] = new winBuyCoins.GoldCardItem { card = card.gameObject, coinsInCard = coins };
         }
+        AddBackButton(page);
+    }
+
+    /// <summary>
+    /// The bandit, opened from the field's HUD over the field: its machine (spin, buy a spin), the
+    /// coins its gold flies to, and the reward flyers (the life's first, as WinLife and WinMoves
+    /// take the first; the gold's 100 coins; the boosters' drop); the lives page a won life flies
+    /// to, and the start-level boosters whose power-ups the bandit drops onto the field.
+    /// </summary>
+    static void AddBanditPages(Transform ui)
+    {
+        UIAssistant uiAssistant = ui.parent.GetComponent<UIAssistant>();
+        Transform page = AddPage(ui, "Bandit").transform;
+        GameObject coins = AddChild(page, "Coins");
+        coins.AddComponent<ItemCounter>().itemID = "seed";
+        coins.AddComponent<CounterIncrementer>().Label = coins.GetComponent<TextMeshProUGUI>();
+        AddFlyerTarget(coins, IconFlyer.FlyerType.Gold);
+        GameObject lives = AddChild(AddPage(ui, "LifesIconUI").transform, "Lives");
+        lives.AddComponent<ItemCounter>().itemID = "life";
+        AddFlyerTarget(lives, IconFlyer.FlyerType.Life);
+        foreach (string[] panels in new[] { new[] { "Bandit", "Field", "Bandit" }, new[] { "LifesIconUI", "Field", "Bandit", "LifesIconUI" } })
+        {
+            uiAssistant.pages.Add(new UIAssistant.Page { name = panels[0] });
+            uiAssistant.pages.Last().panels.AddRange(panels.Skip(1));
+        }
+
+        GameObject machine = AddChild(page, "Machine");
+        machine.AddComponent<Animator>();
+        BanditPopup bandit = machine.AddComponent<BanditPopup>();
+        AddChild(AddChild(machine.transform, "Body").transform, "Text");
+        AddButton(machine.transform, "Spin").onClick.AddListener(bandit.StartGame);
+        AddButton(machine.transform, "Buy").onClick.AddListener(bandit.Purchase);
+        IconUIFlyer life = AddChild(machine.transform, "LifeFlyer").AddComponent<IconUIFlyer>();
+        life.flyerType = IconFlyer.FlyerType.Life;
+        life.flyerTarget = lives.GetComponent<FlyerTarget>();
+        IconUIFlyer gold = AddChild(machine.transform, "GoldFlyer").AddComponent<IconUIFlyer>();
+        gold.flyerType = IconFlyer.FlyerType.Gold;
+        gold.flyerTarget = coins.GetComponent<FlyerTarget>();
+        gold.inventoryName = "seed";
+        gold.inventoryValue = 100;
+        AddChild(machine.transform, "BoosterFlyer").AddComponent<BanditBonusFlyer>();
+        AddBackButton(page).name = "Close";
+        AddButton(ui.Find("Field"), "Bandit").onClick.AddListener(() => UIAssistant.main.ShowPage("Bandit"));
+
+        ContentAssistant content = ui.parent.GetComponent<ContentAssistant>();
+        SUBoosterBase lightning = EngineHost.CreatePrefab("SUBoosterLightning").AddComponent<SUBoosterLightning>();
+        lightning.powerups = new[] { "HLineBomb", "VLineBomb" };
+        SUBoosterBase ladybird = EngineHost.CreatePrefab("SUBoosterLadybird").AddComponent<SUBoosterLadybird>();
+        ladybird.powerups = new[] { "Ladybird", "Ladybird" };
+        SUBoosterBase bombs = EngineHost.CreatePrefab("SUBoosterBombs").AddComponent<SUBoosterBombs>();
+        bombs.powerups = new[] { "Plasma" };
+        content.cItems.AddRange(new[] { lightning.gameObject, ladybird.gameObject, bombs.gameObject });
+    }
+
+    /// <summary>
+    /// The popup of the game's end after a time bomb went off: the sapper (its count; it adds the
+    /// time bombs' sectors and the level goes on) or back (the level is lost).
+    /// </summary>
+    static void AddTimeBombPopup(Transform ui)
+    {
+        Transform page = AddPage(ui, "TimeBombPopup").transform;
+        Button button = AddButton(page, "Sapper");
+        TargetSelectorBase bombs = button.gameObject.AddComponent<TargetSelectorBase>();
+        bombs.Key = "Sapper";
+        bombs.TargetCount = 100;
+        button.onClick.AddListener(button.gameObject.AddComponent<ZXBoosterSapper>().BoosterActivateInGameEnd);
+        button.onClick.AddListener(() => UIAssistant.main.ShowPage("Field"));
+        GameObject count = AddChild(button.transform, "Count");
+        count.AddComponent<TextMeshProUGUI>();
+        count.AddComponent<ItemCounter>().itemID = "sapper";
         AddBackButton(page);
     }
 

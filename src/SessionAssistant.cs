@@ -723,7 +723,8 @@ public class SessionAssistant : MonoBehaviour
     }
 
     /// <summary>
-    /// A time bomb's timer ran out: the level is lost.
+    /// A time bomb's timer ran out: with a sapper in the profile the time bomb popup offers it,
+    /// else the level is lost.
     /// </summary>
     public void TimeBombExploded()
     {
@@ -732,6 +733,16 @@ public class SessionAssistant : MonoBehaviour
         DebugHelper.LogFormat(DebugName.SessionAssistant, "Level {0}: the time bomb went off", LevelProfile.main.level);
         StopAllCoroutines();
         isPlaying = false;
+        if (ProfileAssistant.main.local_profile["sapper"] > 0)
+        {
+            // The swap that set the bomb off is stopped with the rest: its chips are freed as its
+            // end frees them, so the level can go on.
+            foreach (Chip chip in Chip.busyList.ToArray())
+                chip.busy = false;
+            CriticalOperation = swaping = mSwapByPlayer = false;
+            StartCoroutine(TimeBombPopupRoutine());
+            return;
+        }
         limitationRoutineIsOver = true;
         Lose();
     }
@@ -784,5 +795,22 @@ public class SessionAssistant : MonoBehaviour
             return;
         flyer.transform.position = chip.transform.position;
         flyer.GetComponent<FieldObjectUIFlyer>().Launch(Chip.chipTypes[chip.id] + "Target");
+    }
+
+    /// <summary>
+    /// The game's end after a time bomb went off: the time bomb popup (a map event) offers the
+    /// sapper, which resumes the level (ZXBoosterSapper.BoosterActivateInGameEnd); the popup left
+    /// otherwise loses the level.
+    /// </summary>
+    IEnumerator TimeBombPopupRoutine()
+    {
+        finishGameActivated = true;
+        MapEventAssistant.main.AddEvent(MapEventNames.TimeBombPopup, () => UIAssistant.main.ShowPage("TimeBombPopup"));
+        while (MapEventAssistant.main.CurrentEvent != MapEventNames.TimeBombPopup || UIAssistant.main.GetCurrentPage() == "TimeBombPopup")
+            yield return null;
+        MapEventAssistant.main.RemoveEvent(MapEventNames.TimeBombPopup);
+        finishGameActivated = false;
+        limitationRoutineIsOver = true;
+        Lose();
     }
 }
