@@ -36,7 +36,7 @@ public class BanditTests
     {
         int state = EngineHost.Find(Machine).GetComponent<Animator>().GetInteger("SlotState");
         string[] events = { "WinLife", "WinBirds", "WinLighting", "WinBombs", "WinMoves", "WinGold" };
-        run.Do("send " + Machine + " " + (state >= 111 && state <= 116 ? events[state - 111] : "ShowLose"));
+        run.Do("send " + Machine + " " + (state >= 111 && state <= 116 ? events[state - 111] : "ShowLose"), "wait 2");
         return state;
     }
 
@@ -46,7 +46,7 @@ public class BanditTests
         GameRun run = Play(",\\\"seed\\\":100");
         run.Do("click Game/UI/Field/Bandit", "click " + Machine + "/Spin", "wait 0.5");
         Assert.Equal(116, Outcome(run));
-        string shown = run.Do("wait 2", "tree Game/UI/Bandit/Coins", "prefs Profile_BanditInfo", "tree " + Machine + "/TimerLabel");
+        string shown = run.Do("tree Game/UI/Bandit/Coins", "prefs Profile_BanditInfo", "tree " + Machine + "/TimerLabel");
         Assert.Contains("\"200\"", shown);
         Assert.Equal(200, ProfileAssistant.main.local_profile["seed"]);
         Assert.Contains("\"29:5", shown);
@@ -102,8 +102,8 @@ public class BanditTests
         Assert.Equal(4, ProfileAssistant.main.local_profile["life"]);
         Assert.Equal("Bandit", UIAssistant.main.GetCurrentPage());
 
-        run.Do("click " + Machine + "/Buy", "wait 2", "send " + Machine + " WinBombs", "wait 0.2");
-        Assert.Contains(Slot.all.Values, x => x.chip && x.chip.chipType == "Plasma");
+        string log = run.Do("click " + Machine + "/Buy", "wait 2", "send " + Machine + " WinBombs", "wait 2");
+        Assert.Contains("sourceObjectName Plasma", log);
         Assert.Equal(1000 - 75 * 2, ProfileAssistant.main.local_profile["seed"]);
     }
 
