@@ -811,6 +811,7 @@ public static class GameStart
         kinds[2].booster.powerups = new[] { "HLineBomb", "VLineBomb" };
         kinds[3].booster.powerups = new[] { "Ladybird", "Ladybird" };
         kinds[4].booster.powerups = new[] { "Plasma" };
+        content.cItems.AddRange(kinds.Skip(2).Select(x => x.booster.gameObject));
 
         MapCutScene cutScene = ui.parent.GetComponentInChildren<MapCutScene>(true);
         Transform window = ui.Find("MapTutorial/TutorialWindow");
@@ -1200,7 +1201,7 @@ public static class GameStart
     /// The bandit, opened from the field's HUD over the field: its machine (spin, buy a spin), the
     /// coins its gold flies to, and the reward flyers (the life's first, as WinLife and WinMoves
     /// take the first; the gold's 100 coins; the boosters' drop); the lives page a won life flies
-    /// to, and the start-level boosters whose power-ups the bandit drops onto the field.
+    /// to. The bandit drops the start-level boosters' power-ups (AddStartLevelBoosters) onto the field.
     /// </summary>
     static void AddBanditPages(Transform ui)
     {
@@ -1237,14 +1238,6 @@ public static class GameStart
         AddBackButton(page).name = "Close";
         AddButton(ui.Find("Field"), "Bandit").onClick.AddListener(() => UIAssistant.main.ShowPage("Bandit"));
 
-        ContentAssistant content = ui.parent.GetComponent<ContentAssistant>();
-        SUBoosterBase lightning = EngineHost.CreatePrefab("SUBoosterLightning").AddComponent<SUBoosterLightning>();
-        lightning.powerups = new[] { "HLineBomb", "VLineBomb" };
-        SUBoosterBase ladybird = EngineHost.CreatePrefab("SUBoosterLadybird").AddComponent<SUBoosterLadybird>();
-        ladybird.powerups = new[] { "Ladybird", "Ladybird" };
-        SUBoosterBase bombs = EngineHost.CreatePrefab("SUBoosterBombs").AddComponent<SUBoosterBombs>();
-        bombs.powerups = new[] { "Plasma" };
-        content.cItems.AddRange(new[] { lightning.gameObject, ladybird.gameObject, bombs.gameObject });
     }
 
     /// <summary>
