@@ -1,7 +1,7 @@
 /*
- * The states of an altar (a character on the map), saved as numbers in the profile, in the order
- * the altar goes through them; a new altar starts at TutorialDisable, a deactivated one is
- * HideObject.
+ * The states of an altar (a character on the map), saved as numbers in the profile; a new altar
+ * starts at TutorialDisable, a deactivated one is HideObject. The tasks read the numbers: a helped
+ * character is 4 (Normal) or HideObject, a waiting chest 5 (CanObtainReward).
  */
 public enum AltarState
 {
@@ -10,7 +10,7 @@ public enum AltarState
     TutorialShow,
     Show,
     WindowUnlock,
-    CanObtainReward,
     Normal,
+    CanObtainReward,
     TutorialComplete,
 }

@@ -22,7 +22,7 @@ public class TaskLogicAllChests : TaskLogicBase
     
     void FindActiveChests()
     {
-        mChests = mAllChests.FindAll(obj => obj.State == 4);
+        mChests = mAllChests.FindAll(obj => obj.State == 5);
     }
     
     IEnumerator ProcessCoroutine()

@@ -94,7 +94,7 @@ public class AltarTests
     [Fact]
     public void PayingOpensTheChestAndOkFliesItsRewardsIn()
     {
-        GameRun run = WorldTwo("2,2,4,6", 250);
+        GameRun run = WorldTwo("2,2,5,6", 250);
         string paid = run.Do("wait 2", "touch 5 -3", "wait 3", "click Game/UI/AltarChest/CharactersChest/Buy", "wait 1");
         Assert.Equal(50, ProfileAssistant.main.local_profile["seed"]);
         Assert.True(UnityEngine.Object.FindObjectOfType<AltarChestPopup>().transform.Find("Chest").GetComponent<UnityEngine.Animator>().GetBool("OpenChest"));
@@ -107,7 +107,7 @@ public class AltarTests
     [Fact]
     public void ShortOfCoinsTheChestOpensBuyCoins()
     {
-        GameRun run = WorldTwo("2,2,4,6", 120);
+        GameRun run = WorldTwo("2,2,5,6", 120);
         string buy = run.Do("wait 2", "touch 5 -3", "wait 3", "click Game/UI/AltarChest/CharactersChest/Buy", "wait 1", "tree Game/UI/win_BuyCoins/YouNeed");
         Assert.Contains("YouNeed [TextMeshProUGUI, GoldEnoughCounter] \"80\"", buy);
         Assert.Equal(120, ProfileAssistant.main.local_profile["seed"]);

@@ -141,7 +141,7 @@ public class TaskTests
     [Fact]
     public void TheChestsTaskIsNewWhileAChestWaitsAndGoesOnceItIsOpened()
     {
-        GameRun run = AltarTests.WorldTwo("2,2,4,6", 250);
+        GameRun run = AltarTests.WorldTwo("2,2,5,6", 250);
         Assert.Contains("{\"Id\":9,\"State\":1}", run.Do("wait 3", "prefs SavedTasks"));
 
         string opened = run.Do("touch 5 -3", "wait 3", "click Game/UI/AltarChest/CharactersChest/Buy", "wait 1", "click Game/UI/AltarChest/CharactersChest/OK", "wait 3", "prefs SavedTasks");
