@@ -103,7 +103,7 @@ public class BanditTests
         Assert.Equal("Bandit", UIAssistant.main.GetCurrentPage());
 
         string log = run.Do("click " + Machine + "/Buy", "wait 2", "send " + Machine + " WinBombs", "wait 2");
-        Assert.Contains("sourceObjectName Plasma", log);
+        Assert.Contains("Plasma plays Move", log); // the bomb drops on a random chip and goes off (in the top row it finds nothing above)
         Assert.Equal(1000 - 75 * 2, ProfileAssistant.main.local_profile["seed"]);
     }
 

@@ -25,7 +25,7 @@ public class FieldObjectTests
     }
 
     // A drag counts only once the field has settled; cascades may take a while.
-    static bool Settle(GameRun run)
+    internal static bool Settle(GameRun run)
     {
         for (int i = 0; i < 20 && !SessionAssistant.main.CanIWait(); i++)
             run.Do("wait 0.5");

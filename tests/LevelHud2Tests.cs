@@ -51,6 +51,7 @@ public class LevelHud2Tests
         Assert.All(Slot.all.Values.Where(x => x.chip && !x.block), x => Assert.NotNull(x.chip.logic.TrailerAnchor.GetComponentInChildren<Trailer>()));
         string flying = run.Do("drag 2 2 3 2", "wait 0.2", "tree Game");
         Assert.Contains("Flyer [FieldObjectUIFlyer, PoolObject]", flying);
+        FieldObjectTests.Settle(run);
         Assert.DoesNotContain("Flyer [FieldObjectUIFlyer, PoolObject]", run.Do("wait 3", "tree Game"));
     }
 
@@ -59,9 +60,12 @@ public class LevelHud2Tests
     {
         GameRun run = PlayWorldTwo(7);
         run.Do("drag 2 2 3 2", "wait 3");
+        FieldObjectTests.Settle(run);
         Assert.DoesNotContain("Bee", run.Do("tree Game"));
         SessionAssistant.Move move = SessionAssistant.main.FindMoves().First();
         run.Do("drag " + move.from.x + " " + move.from.y + " " + move.to.x + " " + move.to.y, "wait 3");
+        FieldObjectTests.Settle(run); // the bees come out once the falling lines are over
+        run.Do("wait 2");
         GameObject[] bees = Object.FindObjectsOfType<Transform>().Where(x => x.name == "Bee").Select(x => x.gameObject).ToArray();
         Assert.Equal(2, bees.Length);
         Assert.All(bees, x => Assert.Equal(GameObject.Find("Moves").transform.position, x.transform.position));
