@@ -122,6 +122,7 @@ public class AltarTests
         Assert.Equal(8, LevelProfile.main.level);
         Assert.Equal(LevelMapType.Altar, LevelProfile.main.LevelType);
         Assert.Equal("Hermit", LevelProfile.main.AltarBuildingName);
+        CutScene.IsPlaying = false; // level 8's tutorial has begun: its static would outlive this game
     }
 
     [Fact]
