@@ -59,7 +59,9 @@ public class LevelHudTests
     public void CollectedPiecesFlyToTheirGoalCellWhichCountsWhenTheyLand()
     {
         GameRun run = PlayLevelOne();
-        string landed = run.Do("drag 2 2 3 2", "wait 3", "tree Game/UI/Field/Targets/Green");
+        string landed = run.Do("drag 2 2 3 2", "wait 3");
+        FieldObjectTests.Settle(run); // falling lines may go on and send more pieces
+        landed += run.Do("wait 1.5", "tree Game/UI/Field/Targets/Green");
         Assert.Contains("TargetHandle", landed);
         Assert.Contains("Count [TextMeshProUGUI] \"" + SessionAssistant.main.countOfEachTargetCount[1] + "\"", landed);
         Assert.DoesNotContain("TargetFlyer", run.Do("tree Game"));

@@ -146,10 +146,13 @@ public class SpecialChipTests
     public void APlasmaDestroyedOnItsOwnSetsItsBombsUpwardAndGoes()
     {
         GameRun run = PlayBranch(3, ",\\\"rocket\\\":1");
-        string log = run.Do("click Game/UI/Field/Boosters/rocket", "wait 0.5", "touch 1 2", "wait 4");
+        string log = run.Do("click Game/UI/Field/Boosters/rocket", "wait 0.5", "touch 1 2");
+        bool bombSet = false; // random falling chips may line up with a bomb and set it off later
+        for (int i = 0; i < 40; i++, bombSet |= Slot.all.Values.Any(x => x.chip && x.chip.chipType == "HLineBomb"))
+            log += run.Do("wait 0.1");
         Assert.Contains("Plasma plays Hide", log);
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<PlasmaChip>());
-        Assert.Contains(Slot.all.Values, x => x.chip && x.chip.chipType == "HLineBomb");
+        Assert.True(bombSet);
     }
 
     [Fact]
