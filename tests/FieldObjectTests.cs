@@ -36,7 +36,10 @@ public class FieldObjectTests
     {
         Settle(run);
         SessionAssistant.Move move = SessionAssistant.main.FindMoves().First(m => !Slot.GetSlot(m.from).block && !Slot.GetSlot(m.to).block);
-        return run.Do("drag " + move.from.x + " " + move.from.y + " " + move.to.x + " " + move.to.y, "wait 3");
+        string log = run.Do("drag " + move.from.x + " " + move.from.y + " " + move.to.x + " " + move.to.y, "wait 3");
+        for (int i = 0; i < 20 && !SessionAssistant.main.CanIWait(); i++) // the swap's watchers act once it settles
+            log += run.Do("wait 0.5");
+        return log + run.Do("wait 0.5");
     }
 
     [Fact]

@@ -71,6 +71,7 @@ public class SpecialChipTests
         string log = "";
         for (int move = 0; move < 10 && !log.Contains("the time bomb went off"); move++)
         {
+            FieldObjectTests.Settle(run); // a drag counts only on a settled field
             SessionAssistant.Move next = SessionAssistant.main.FindMoves().FirstOrDefault(x => x.from.x >= 2 && x.to.x >= 2);
             log += next == null ? run.Do("wait 1") : run.Do("drag " + next.from.x + " " + next.from.y + " " + next.to.x + " " + next.to.y, "wait 2");
         }
