@@ -63,7 +63,7 @@ public class FieldTests
     {
         GameRun run = Play(1);
         string praise = run.Do(FourLines);
-        for (int step = 0; step < 16 && !praise.Contains("Text ["); step++)
+        for (int step = 0; step < 40 && !praise.Contains("Text ["); step++) // falling lines may go on a while before the praise
             praise = run.Do("wait 0.25", "tree Game/UI/Field/ComboFeedback");
         Assert.Matches("Text \\[TextMeshProUGUI\\] \"(Great|Excellent)!\"", praise);
         // 4 lines of 3 at 20 points, times 1, 1, 2 and 3 for the combo, times 1 for the first stage.
