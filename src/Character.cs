@@ -9,12 +9,11 @@ public class Character : MonoBehaviour
 {
     public GameObject bubble;
     public TextMeshProUGUI bubbleText;
-    public string emotion;
 
     public void Show(string emotionName)
     {
-        emotion = emotionName;
         gameObject.SetActive(true);
+        Debug.Log(name + " shows " + emotionName);
     }
 
     public void Hide()
