@@ -1,5 +1,5 @@
 /*
- * Counting achievement: boosters used; the requirement's typeParam names which booster.
+ * Counting achievement: boosters used, in-level and start-level ones (each use reports 1).
  */
 public class AchievUseBooster : AchievCounter
 {

@@ -56,6 +56,9 @@ public class BlockBase : IBlock
 		Debug.LogFormat("Block Hide, slot {0}", slot != null ? slot.coord.ToString() : "null");
 
 		destroying = true;
+		AchievParamDestroySlotContent achievParam = GetComponent<AchievParamDestroySlotContent>();
+		if (achievParam)
+			AchievAssistant.main.ChangeAchievState(achievGlobalTypes.Local, achievTypes.DestroySlotContent, achievParam.TypeAddition, string.Empty, 1);
 
 		if (needRemoveFromSlot)
 			slot.block = null;

@@ -1432,6 +1432,8 @@ public static class GameStart
 
         content.cItems.Add(AddBlock<Block>("Block", 2, true).gameObject);
         content.cItems.Add(AddBlock<Branch>("Branch", 1, true).gameObject);
+        foreach (string slotContent in new[] { "Block", "Branch" })
+            content.cItems.Find(x => x.name == slotContent).AddComponent<AchievParamDestroySlotContent>();
         Block generatorBlock = AddBlock<Block>("Generator", 1, false);
         generatorBlock.Destroyable = generatorBlock.CanBeCrushedByNearSlot = false;
         TargetSelectorBase selector = generatorBlock.gameObject.AddComponent<TargetSelectorBase>();

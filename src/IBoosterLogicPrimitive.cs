@@ -15,12 +15,13 @@ public abstract class IBoosterLogicPrimitive : MonoBehaviour
     }
 
     /// <summary>
-    /// The booster has been used: the help is hidden and the use is logged.
+    /// The booster has been used: the help is hidden, the use is logged and counted in the achievements.
     /// </summary>
     protected void BoosterSuccess()
     {
         UIAssistant.main.SetPanelVisible("MUBoostersHelp", false, false);
         Debug.Log("Booster used: " + boosterButton.boosterItemId);
+        AchievAssistant.main.ChangeAchievState(achievGlobalTypes.Local, achievTypes.UseBooster, string.Empty, string.Empty, 1);
     }
 
     protected void ShowHelpIfCutScenaAllows()

@@ -56,6 +56,7 @@ public class LevelMap : MonoBehaviour
         TasksAssistant.main.ClearTasks();
         TasksAssistant.main.CreateTasks();
         StartWaitingEvents();
+        AchievAssistant.main.CreateAndCheckAchievsForWorldById(ProfileAssistant.main.local_profile.CurrentMap);
     }
 
     /// <summary>

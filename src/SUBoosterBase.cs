@@ -35,5 +35,6 @@ public abstract class SUBoosterBase : MonoBehaviour
     protected void BoosterSuccess()
     {
         Debug.Log("Start-level booster used: " + GetType().Name);
+        AchievAssistant.main.ChangeAchievState(achievGlobalTypes.Local, achievTypes.UseBooster, string.Empty, string.Empty, 1);
     }
 }

@@ -571,6 +571,7 @@ public class SessionAssistant : MonoBehaviour
         ProfileAssistant.main.SaveUserInventory();
         DebugHelper.LogFormat(DebugName.SessionAssistant, "Level {0} won, stage {1}", level.level, info.Stage);
         SendLevelStatistics(AnalyticsLevelInfo.LevelFinishType.Win);
+        CountWinInAchievements(level.world.ToString());
 
         MapEventAssistant.main.AddEvent(MapEventNames.RewardLevelCommonWindow, ShowRewardWindow, autoLaunch: false);
         if (collectedBoosterReward != null)
@@ -584,6 +585,19 @@ public class SessionAssistant : MonoBehaviour
             FieldAssistant.main.ClearField();
             LevelList.ShowPage(true);
         }
+    }
+
+    /// <summary>
+    /// The achievements a win feeds: the levels passed, the wins, what the level collected and the
+    /// world's every-level-passed ones.
+    /// </summary>
+    void CountWinInAchievements(string world)
+    {
+        AchievAssistant.main.ChangeAchievState(achievGlobalTypes.Local, achievTypes.PassDifferentLevels, string.Empty, string.Empty, 1);
+        AchievAssistant.main.ChangeAchievState(achievGlobalTypes.Local, achievTypes.PassOneLevel, string.Empty, string.Empty, 1);
+        AchievAssistant.main.ChangeAchievState(achievGlobalTypes.Local, achievTypes.CollectResources, string.Empty, string.Empty, buildingInventory.inventory);
+        foreach (achievTypes type in new[] { achievTypes.SecAllLevels1Time, achievTypes.SecAllLevels2Time, achievTypes.SecAllLevels3Time })
+            AchievAssistant.main.ChangeAchievState(achievGlobalTypes.WorldSecondary, type, string.Empty, world, 1);
     }
 
     void ShowRewardWindow()

@@ -53,7 +53,7 @@ public class AchievementTests
         OpenWorldOne(run);
         string opened = run.Do("send " + Page + "/Tabs/CommonTab ActivateCounter", "send " + Page + "/Tabs/WorldTab ActivateCounter",
             "send " + Page + " SetVisible true", "tree " + Page, "prefs WorldNotificationCounters");
-        Assert.Equal(4, opened.Split("AchievementCell(Clone) [AchieveCommonTypeCell]").Length - 1);
+        Assert.Equal(10, opened.Split("AchievementCell(Clone) [AchieveCommonTypeCell]").Length - 1);
         Assert.Equal(6, opened.Split("WorldAchievementCell(Clone) [Button, AchievMapTypeCell]").Length - 1);
         Assert.Contains("Text [TextMeshProUGUI] \"Build every building  0 / 3\"", opened);
         Assert.Contains("\"AchievementsCommon\":{\"value\":-1}", opened);
@@ -96,12 +96,10 @@ public class AchievementTests
     }
 
     [Fact]
-    public void OpeningAWorldCreatesAndChecksItsAchievements()
+    public void TheStartCreatesAndChecksTheShownWorldsAchievements()
     {
         GameRun run = StartWith(BridgeLeft);
-        Assert.DoesNotContain("WorldSecondary", run.Do("wait 3", "prefs SavedAchiev"));
-
-        string saved = OpenWorldOne(run);
+        string saved = run.Do("wait 3", "prefs SavedAchiev");
         Assert.Contains("WorldSecondary_SecAllLevels1Time__1", saved);
         Assert.Contains("WorldSecondary_SecBuildAllBuildings__1", saved);
         Assert.Equal(3, AchievAssistant.main.achievementDict["WorldSecondary_SecAllLevels1Time__1"].NeedTakeCup);
@@ -120,5 +118,55 @@ public class AchievementTests
         Assert.Contains("Text [TextMeshProUGUI] \"Pass every level  8 / 8\"\n  Opened", claimed.Replace("\r", ""));
         Assert.Contains("RewardIcon\n  Completed", claimed.Replace("\r", ""));
         Assert.Contains("Profile_Inventory = [{},{\"seed\":400}]", claimed);
+    }
+
+    static int State(string id)
+    {
+        return System.Convert.ToInt32(AchievAssistant.main.achievementDict[id].currState);
+    }
+
+    [Fact]
+    public void AWonLevelCountsAtOnceWithWhatItCollected()
+    {
+        GameRun run = StartWith("{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":2}\", \"Profile_OpenLevel\": \"{\\\"0\\\":3}\", " +
+            "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\"}");
+        Assert.Contains("not active: Game/UI/LevelListUI/NewAchievements", run.Do("wait 3", "tree Game/UI/LevelListUI/NewAchievements"));
+        Level.LoadLevel(2, false);
+        SessionAssistant.main.YouWinHack();
+        string won = run.Do("wait 1", "tree Game/UI/LevelListUI/NewAchievements", "prefs SavedAchiev");
+        Assert.Contains("Count [TextMeshProUGUI] \"1\"", won);
+        Assert.Contains("{\"Id\":\"Local_PassDifferentLevels__\",\"CurrState\":1,", won);
+        Assert.Contains("{\"Id\":\"Local_PassOneLevel__\",\"CurrState\":1,", won);
+        Assert.Contains("{\"Id\":\"Local_CollectResources__\",\"CurrState\":{\"wood\":5,\"mana\":0,\"gem\":0},", won);
+        Assert.Contains("{\"Id\":\"WorldSecondary_SecAllLevels1Time__1\",\"CurrState\":1,", won);
+    }
+
+    [Fact]
+    public void BoostersTheLightningAndDestroyedBlocksCount()
+    {
+        GameRun run = StartWith("{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":4}\", \"Profile_OpenLevel\": \"{\\\"0\\\":4}\", " +
+            "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\", \"Profile_Inventory\": \"[{},{\\\"life\\\":3,\\\"broom\\\":1}]\"}");
+        string log = run.Do("wait 3", "touch 6 0", "wait 2", "click Game/UI/LevelSelectedPopUp/Boosters/BoosterLightning", "click Game/UI/LevelSelectedPopUp/Play", "wait 3",
+            "click Game/UI/Field/Boosters/broom", "wait 0.5", "touch 2 2", "wait 2");
+        Assert.Contains("Block Hide, slot (3, 0)", log);
+        Assert.Equal(2, State("Local_UseBooster__"));
+        Assert.Equal(1, State("Local_UseLightning__"));
+        Assert.Equal(log.Split("Block Hide").Length - 1, State("Local_DestroySlotContent__"));
+    }
+
+    [Fact]
+    public void BuildingAndHelpingCountInTheWorldShownAtTheStartAndAfterTravelling()
+    {
+        GameRun run = StartWith("{\"Profile_UserID\": \"\", \"Profile_Worlds\": \"{\\\"1\\\":{\\\"State\\\":1},\\\"2\\\":{\\\"State\\\":1}}\", " +
+            "\"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":1},\\\"6\\\":{\\\"Stage\\\":1},\\\"7\\\":{\\\"Stage\\\":1}}\", \"Profile_CurrentLevel\": \"{\\\"0\\\":2}\", " +
+            "\"Profile_OpenLevel\": \"{\\\"0\\\":2}\", \"Profile_Inventory\": \"[{},{\\\"seed\\\":400}]\", " +
+            "\"Profile_BuildingsInfo\": \"{\\\"2\\\":{\\\"Trader\\\":{\\\"State\\\":2},\\\"Fairy\\\":{\\\"State\\\":2},\\\"Hermit\\\":{\\\"State\\\":2},\\\"Portal\\\":{\\\"State\\\":6}}}\"}");
+        run.Do("wait 3", "touch 3 -2", "wait 1", "click Game/UI/BuyBuilding/BuyBuildings/Buy", "wait 5");
+        Assert.Equal(1, State("WorldSecondary_SecBuildAllBuildings__1"));
+
+        string world = run.Do("click Game/UI/LevelListUI/Worlds", "click Game/UI/SelectMap/Maps/Map2", "wait 4", "touch 1 -3", "wait 3",
+            "click Game/UI/AltarTrading/CharactersConverted/Buy", "wait 5", "click Game/UI/LevelListUI/Achievements", "click " + Page + "/Tabs/WorldTab", "tree " + Page + "/World");
+        Assert.Contains("Text [TextMeshProUGUI] \"Help every character  1 / 4\"", world);
+        Assert.DoesNotContain("Build every building", world);
     }
 }
