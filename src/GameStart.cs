@@ -82,7 +82,11 @@ public static class GameStart
         AddChild(hud, "Lives").AddComponent<ItemCounter>().itemID = "life";
         TextMeshProUGUI dailyTime = AddChild(hud, "DailyBonusTime").AddComponent<TextMeshProUGUI>();
         dailyTime.gameObject.AddComponent<DailyRewardTimeShower>().TimeLabel = dailyTime;
-        AddButton(hud, "BuyCoins").onClick.AddListener(() => UIAssistant.main.ShowPage("win_BuyCoins", false, true));
+        AddButton(hud, "BuyCoins").onClick.AddListener(() =>
+        {
+            GoldEnoughCounter.Price = 0;
+            UIAssistant.main.ShowPage("win_BuyCoins", false, true);
+        });
         AddButton(hud, "Settings").onClick.AddListener(() => UIAssistant.main.ShowPage("Settings"));
         AddButton(hud, "Worlds").onClick.AddListener(() => UIAssistant.main.ShowPage("SelectMap"));
         AddWorldsDropDown(hud);
@@ -334,7 +338,8 @@ public static class GameStart
         AddButton(hud, "Mail").onClick.AddListener(() => UIAssistant.main.ShowPage("Mail"));
 
         MailPage mail = AddPage(ui, "Mail").AddComponent<MailPage>();
-        mail.MailRequestPrefabs = new[] { AddMailRequest("GiftLife", MailRequestTypes.Gift), AddMailRequest("WishLife", MailRequestTypes.Wish) };
+        mail.MailRequestPrefabs = new[] { AddMailRequest("GiftLife", MailRequestTypes.Gift), AddMailRequest("WishLife", MailRequestTypes.Wish),
+            AddMailRequest("GiftMove", MailRequestTypes.Gift, "move", 1), AddMailRequest("GiftSeed", MailRequestTypes.Gift, "seed", 100) };
         ToggleGroup tabs = AddChild(mail.transform, "Tabs").AddComponent<ToggleGroup>();
         AddMailTab(mail, tabs, "In", mail.OnInitPageIN, mail.OnShowPageMailIN).Tab.isOn = true;
         AddMailTab(mail, tabs, "Out", mail.OnInitPageOUT, mail.OnShowPageMailOUT).Tab.isOn = false;
@@ -715,16 +720,13 @@ public static class GameStart
 
     /// <summary>
     /// The popup of the level picked on the map: the level's leaderboard in its scroll view (a row a
-    /// player with a score, the heart that sends a friend a life) and the share button.
+    /// player with a score, the heart that sends a friend a life) and the share button; the won
+    /// level's reward pages hold the same board.
     /// </summary>
     static void AddLevelSelectedPopUp(Transform ui)
     {
         Transform page = AddPage(ui, "LevelSelectedPopUp").AddComponent<LevelSelectedPopUp>().transform;
-        ScrollRect scroll = AddChild(page, "Scroll").AddComponent<ScrollRect>();
-        ScrollRectEnsureVisible snapper = scroll.gameObject.AddComponent<ScrollRectEnsureVisible>();
-        LeaderBoard board = AddChild(scroll.transform, "LeaderBoard").AddComponent<LeaderBoard>();
-        board.scrollRect = scroll;
-        snapper.content = board.gameObject.AddComponent<RectTransform>();
+        LeaderBoard board = AddLeaderBoard(page);
 
         LeaderBoardItem item = EngineHost.CreatePrefab("LeaderBoardItem").AddComponent<LeaderBoardItem>();
         item.gameObject.AddComponent<RectTransform>();
@@ -742,8 +744,9 @@ public static class GameStart
         AddChild(item.sendLifeButton.transform, "Icons");
         AddChild(item.sendLifeButton.transform, "Arrow");
         board.itemPrefab = item;
+        foreach (string won in new[] { "WinAward", "AlchemistWinAward" })
+            AddLeaderBoard(ui.Find(won)).itemPrefab = item;
 
-        board.shareButton = AddButton(page, "Share").gameObject.AddComponent<ShareButton>();
         WinScorePresentationMask best = AddChild(page, "NewBestScore").AddComponent<WinScorePresentationMask>();
         best.mustBe = WinScorePresentationMask.ComparisonOperator.EqualGreater;
         best.leaderBoard = board;
@@ -753,6 +756,22 @@ public static class GameStart
         play.onClick.AddListener(() => FieldAssistant.main.StartLevel());
         AddBackButton(page).GetComponent<Button>().onClick.AddListener(SUBoosterButton.Reset);
         AddStartLevelBoosters(ui, page, play);
+    }
+
+    /// <summary>
+    /// A level's leaderboard in its scroll view, and the share button beside it. On a won level's
+    /// reward page it marks the players the player passed and shows the share button when a friend
+    /// was overtaken.
+    /// </summary>
+    static LeaderBoard AddLeaderBoard(Transform page)
+    {
+        ScrollRect scroll = AddChild(page, "Scroll").AddComponent<ScrollRect>();
+        ScrollRectEnsureVisible snapper = scroll.gameObject.AddComponent<ScrollRectEnsureVisible>();
+        LeaderBoard board = AddChild(scroll.transform, "LeaderBoard").AddComponent<LeaderBoard>();
+        board.scrollRect = scroll;
+        snapper.content = board.gameObject.AddComponent<RectTransform>();
+        board.shareButton = AddButton(page, "Share").gameObject.AddComponent<ShareButton>();
+        return board;
     }
 
     /// <summary>
@@ -925,14 +944,14 @@ public static class GameStart
     }
 
     /// <summary>
-    /// A request in the mailbox (a life given, or a life wished for): the friend's avatar and name,
-    /// and OK.
+    /// A request in the mailbox (a life or another item given, or a life wished for): the friend's
+    /// avatar and name, and OK.
     /// </summary>
-    static MailRequest AddMailRequest(string name, MailRequestTypes type)
+    static MailRequest AddMailRequest(string name, MailRequestTypes type, string item = "life", int count = 1)
     {
         MailRequest request = EngineHost.CreatePrefab(name).AddComponent<MailRequest>();
         request.RequestType = type;
-        request.ItemId = new InventoryItemInfo { ItemID = "life", Count = 1 };
+        request.ItemId = new InventoryItemInfo { ItemID = item, Count = count };
         request.Avatar = AddChild(request.transform, "Avatar").AddComponent<UserAvatarUI>();
         request.Title = AddChild(request.transform, "Title").AddComponent<TextMeshProUGUI>();
         AddButton(request.transform, "Ok").onClick.AddListener(request.OkButtonPressed);

@@ -1,7 +1,8 @@
 /*
  * Keeps the player's profile: loads it from the device at start (a new one is written when none
- * is saved) and saves it. While TempProfileUsed is set, local_profile is the copy taken before the
- * last change, so the map can show that change happening, and nothing is written.
+ * is saved) and saves it, also when the game quits or pauses. While TempProfileUsed is set,
+ * local_profile is the copy taken before the last change, so the map can show that change
+ * happening, and nothing is written.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -82,5 +83,16 @@ public class ProfileAssistant : MonoBehaviour
     public void SaveUserInventory()
     {
         UserProfileUtils.WriteProfileOnDevice(RealLocalProfile);
+    }
+
+    void OnApplicationPause(bool pauseStatus)
+    {
+        if (pauseStatus)
+            SaveUserInventory();
+    }
+
+    void OnApplicationQuit()
+    {
+        SaveUserInventory();
     }
 }

@@ -66,7 +66,7 @@ public class BuildingTests
     }
 
     [Fact]
-    public void UpgradingAMineRaisesItsLevelOrAsksForTheMissingCoins()
+    public void UpgradingAMineRaisesItsLevelOrAsksForTheMissingCoinsWhichTheHudDoesNotAskAgain()
     {
         GameRun run = GameRun.WithPrefs(GiftAndMineReady);
         string popup = run.Do("wait 3", "touch 5 3", "wait 1", "tree Game/UI/UpgradeMine");
@@ -79,7 +79,9 @@ public class BuildingTests
 
         string shortOfCoins = run.Do("touch 5 3", "wait 1", "click Game/UI/UpgradeMine/Upgrade", "wait 1", "tree Game/UI/win_BuyCoins/YouNeed");
         Assert.Contains("YouNeed [TextMeshProUGUI, GoldEnoughCounter] \"230\"", shortOfCoins);
-        GoldEnoughCounter.Price = 0;
+        // The HUD's BuyCoins asks for no shortfall left over from the refused upgrade.
+        string fromHud = run.Do("click Game/UI/win_BuyCoins/Back", "wait 1", "click Game/UI/UpgradeMine/Back", "wait 1", "click Game/UI/LevelListUI/BuyCoins", "wait 1", "tree Game/UI/win_BuyCoins/YouNeed");
+        Assert.Contains("YouNeed [TextMeshProUGUI, GoldEnoughCounter] \"0\"", fromHud);
     }
 
     [Fact]

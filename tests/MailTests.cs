@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -6,8 +7,19 @@ public class MailTests
 {
     const string Bonus = "Game/UI/win_DailyBonus";
 
+    /// <summary>
+    /// A start whose saved PlayerPrefs and game server's data are the JSON given.
+    /// </summary>
+    static GameRun WithServer(string prefs, string server)
+    {
+        string file = Path.GetTempFileName();
+        File.WriteAllText(file, prefs);
+        File.WriteAllText(file + ".server", server);
+        return new GameRun(file);
+    }
+
     [Fact]
-    public void ADayLaterTheDailyBonusOpensGivesTheChestAndMovesTheStreakOn()
+    public void ADayLaterTheDailyBonusOpensGivesTheChestAndMovesTheStreakOnAndTheNextStartKeepsIt()
     {
         GameRun first = new GameRun();
         Assert.Contains("\"PassedDays\":0", first.Do("wait 3", "prefs Profile_RecievedDailyBonus"));
@@ -31,6 +43,12 @@ public class MailTests
             Assert.Contains("\"100\"", closed);
             // The countdown to the next day's bonus.
             Assert.Matches("DailyBonusTime [^\n]*\"\\d+:\\d\\d:\\d\\d\"", closed);
+
+            // The profile is written on quit: the next start has the coins and the countdown.
+            dayLater.Quit();
+            string next = new GameRun(first.PrefsFile).Do("wait 3", "tree Game/UI/LevelListUI");
+            Assert.Contains("Coins [TextMeshProUGUI, ItemCounter, CounterIncrementer, FlyerTarget] \"100\"", next);
+            Assert.Matches("DailyBonusTime [^\n]*\"\\d+:\\d\\d:\\d\\d\"", next);
         }
         finally
         {
@@ -58,6 +76,21 @@ public class MailTests
         string wishes = run.Do("click Game/UI/Mail/Tabs/OutTab", "tree Game/UI/Mail/Out", "click Game/UI/Mail/Out/Area/WishLife(Clone)/Ok", "wait 0.5");
         Assert.Contains("Title [TextMeshProUGUI] \"Boris\"", wishes);
         Assert.DoesNotContain(GameServer.Requests, x => x.id == "r3");
+    }
+
+    [Fact]
+    public void GiftsOfMovesAndCoinsHaveTheirRowsAndAcceptingAddsThem()
+    {
+        GameRun run = WithServer("{\"Profile_UserID\": \"\"}", "{\"friends\": [{\"id\": \"fb_anna\", \"name\": \"Anna\"}], \"requests\": [" +
+            "{\"id\": \"m1\", \"friend\": \"fb_anna\", \"type\": \"Gift\", \"gift\": \"move\"}, {\"id\": \"s1\", \"friend\": \"fb_anna\", \"type\": \"Gift\", \"gift\": \"seed\"}], \"sent\": []}");
+        string inbox = run.Do("wait 2", "click Game/UI/LevelListUI/Mail", "wait 0.5", "tree Game/UI/Mail/In/Area");
+        Assert.Contains("GiftMove(Clone) [MailRequest]", inbox);
+        Assert.Contains("GiftSeed(Clone) [MailRequest]", inbox);
+
+        run.Do("click Game/UI/Mail/In/Area/GiftMove(Clone)/Ok", "click Game/UI/Mail/In/Area/GiftSeed(Clone)/Ok", "wait 0.5");
+        Assert.Equal(1, ProfileAssistant.main.local_profile["move"]);
+        Assert.Equal(100, ProfileAssistant.main.local_profile["seed"]);
+        Assert.Empty(GameServer.Requests);
     }
 
     [Fact]
@@ -125,6 +158,24 @@ public class MailTests
             string popup = run.Do("send Game/UI/LevelList/Map1(Clone)/Level2 OnClick", "wait 2", "tree Game/UI/LevelSelectedPopUp/NewBestScore");
             Assert.Equal(beaten, popup.Contains("BestScore [TextMeshProUGUI] \"" + score + "\""));
         }
+    }
+
+    [Fact]
+    public void AWonLevelsBoardMarksTheOvertakenFriendAndItsShareButtonHidesOnceShared()
+    {
+        GameRun run = WithServer("{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":2}\", \"Profile_OpenLevel\": \"{\\\"0\\\":3}\", " +
+            "\"Profile_Score\": \"{\\\"2\\\":1}\", \"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\"}",
+            "{\"friends\": [{\"id\": \"fb_anna\", \"name\": \"Anna\", \"scores\": {\"2\": 2}}], \"requests\": [], \"sent\": []}");
+        run.Do("wait 3", "touch 2 0", "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1", "drag 2 2 3 2");
+        string board = "";
+        for (int step = 0; step < 30 && !board.Contains("RedBg"); step++) // the level is won once its falling lines settle
+            board = run.Do("wait 0.5", "tree Game/UI/WinAward");
+        Assert.Matches("Place [^\\n]*\"1\"[\\s\\S]*GreenBg[\\s\\S]*Name [^\\n]*\"Anna\"[\\s\\S]*RedBg", board);
+        Assert.Contains("Share [Button", board);
+
+        string shared = run.Do("click Game/UI/WinAward/Share", "wait 1", "tree Game/UI/WinAward");
+        Assert.Contains("[FB] Shared", shared);
+        Assert.DoesNotContain("Share [Button", shared);
     }
 
     [Fact]

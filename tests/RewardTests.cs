@@ -69,7 +69,7 @@ public class RewardTests
         Win(2);
         Assert.Contains("Count [TextMeshProUGUI, CounterIncrementer] \"120\"", run.Do("tree Game/UI/AlchemistWinAward"));
 
-        string rolled = run.Do("send Game/UI/AlchemistWinAward OrientationChanged true", "wait 2", "tree Game/UI/AlchemistWinAward");
+        string rolled = run.Do("send Game/UI/AlchemistWinAward OrientationChanged true", "wait 2", "tree Game/UI/AlchemistWinAward/Items");
         Assert.Contains("Count [TextMeshProUGUI, CounterIncrementer] \"180\"", rolled);
         Assert.DoesNotContain("(Clone)", rolled);
         Assert.Contains("\"seed\":180", run.Do("click Game/UI/AlchemistWinAward/OK", "wait 1", "prefs Profile_Inventory"));

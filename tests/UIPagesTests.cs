@@ -89,8 +89,9 @@ public class UIPagesTests
     {
         GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_Inventory\": \"[{},{\\\"seed\\\":50}]\"}");
         GoldEnoughCounter.Price = 250;
+        UIAssistant.main.ShowPage("win_BuyCoins", false, true); // as a page short of 250 coins opens it
 
-        string page = run.Do("click Game/UI/LevelListUI/BuyCoins", "tree Game/UI/win_BuyCoins");
+        string page = run.Do("tree Game/UI/win_BuyCoins");
         Assert.Contains("YouNeed [TextMeshProUGUI, GoldEnoughCounter] \"200\"", page);
         Assert.Contains("gold_100 [", page);
         Assert.Contains("gold_300 [", page);
