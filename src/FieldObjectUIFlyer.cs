@@ -215,6 +215,11 @@ public class FieldObjectUIFlyer : MonoBehaviour
                 anim.Play();
             }
         }
+        else if (mTarget.GetComponent<TrailerResourceMask>())
+        {
+            // A resource landed on the task panel: the session has collected it.
+            SessionAssistant.main.buildingInventory[mTarget.GetComponent<TrailerResourceMask>().ResourceName] += ChangeValue;
+        }
     }
 
     public void ChangeValueWhenTargetAppears(string targetName, Transform targetParent = null)

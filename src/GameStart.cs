@@ -185,9 +185,9 @@ public static class GameStart
 
     /// <summary>
     /// The level-end rewards of Resources/LevelRewards: the buildings whose items the levels carry
-    /// (the item's pictures for the popup and the map), what each level's field holds, the booster
-    /// a level gives and the alchemist's stage multipliers (the alchemist variant is the start's
-    /// GAME_VARIANT=alchemist); and their popups over the map.
+    /// (the item's pictures for the popup and the map), the booster a level gives and the
+    /// alchemist's stage multipliers (the alchemist variant is the start's GAME_VARIANT=alchemist);
+    /// and their popups over the map.
     /// </summary>
     static void AddWinAwards(Transform ui)
     {
@@ -204,8 +204,6 @@ public static class GameStart
 
         Transform root = ui.parent;
         SessionAssistant session = root.GetComponent<SessionAssistant>();
-        foreach (var level in data.fieldItems)
-            session.FieldItems[level.Key] = new InventoryContainer { inventory = level.Value };
         foreach (var level in data.boosters)
         {
             level.Value.IconSprite = Resources.Load<Sprite>(level.Value.BoosterID);
@@ -279,12 +277,11 @@ public static class GameStart
 
     /// <summary>
     /// Resources/LevelRewards: the buildings' items and the levels that carry them, each level's
-    /// field items and booster (by level id), and the alchemist's multiplier of stage 1, 2, ...
+    /// booster (by level id), and the alchemist's multiplier of stage 1, 2, ...
     /// </summary>
     class LevelRewardsData
     {
         public BuildingRewardData[] buildingRewards;
-        public System.Collections.Generic.Dictionary<int, System.Collections.Generic.Dictionary<string, int>> fieldItems;
         public System.Collections.Generic.Dictionary<int, RewardBoosterPrefabInfo> boosters;
         public float[] stageMultipliers;
     }
@@ -607,6 +604,7 @@ public static class GameStart
             AddChild(items, "MaterialTargetItem_" + item).AddComponent<TrailerResourceMask>().ResourceName = item;
             FieldObjectUIFlyer flyer = EngineHost.CreatePrefab(item + "Flyer").AddComponent<FieldObjectUIFlyer>();
             flyer.speedRange = flyer.StartAnimaSpeedRange = new Vector2(4, 4);
+            flyer.ChangeValue = 1;
             content.cItems.Add(flyer.gameObject);
             TrailerGenerator generator = EngineHost.CreatePrefab("Trailer_" + item).AddComponent<TrailerGenerator>();
             generator.ItemID = item;

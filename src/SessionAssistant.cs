@@ -43,11 +43,6 @@ public class SessionAssistant : MonoBehaviour
     /// </summary>
     public RewardBoosterPrefabInfo collectedBoosterReward;
     /// <summary>
-    /// What each level's field holds for the session to collect, by level id. The field is not
-    /// built: the cheat win collects it.
-    /// </summary>
-    public Dictionary<int, InventoryContainer> FieldItems = new Dictionary<int, InventoryContainer>();
-    /// <summary>
     /// The booster a level gives when it is first won, by level id.
     /// </summary>
     public Dictionary<int, RewardBoosterPrefabInfo> BoosterRewards = new Dictionary<int, RewardBoosterPrefabInfo>();
@@ -172,6 +167,7 @@ public class SessionAssistant : MonoBehaviour
         LevelProfile level = LevelProfile.main;
         StopAllCoroutines();
         score = 0;
+        buildingInventory = new InventoryContainer();
         swapEvent = matchCount = eventCount = CanStopGameCounter = 0;
         movesCount = level.moveCount;
         timeLeft = level.duration;
@@ -531,10 +527,6 @@ public class SessionAssistant : MonoBehaviour
     /// </summary>
     public void YouWinHack()
     {
-        InventoryContainer fieldItems;
-        if (FieldItems.TryGetValue(LevelProfile.main.level, out fieldItems))
-            foreach (KeyValuePair<string, int> item in fieldItems.inventory)
-                buildingInventory[item.Key] += item.Value;
         StopAllCoroutines();
         isPlaying = false;
         targetRoutineIsOver = true;
@@ -545,7 +537,7 @@ public class SessionAssistant : MonoBehaviour
     /// Saves the stage won and, when the level was the current one of its path and the next one
     /// is open, makes the next one current. The session takes the reward the level carried on the
     /// map, and on a first win the booster it gives (into the profile); the map then shows them:
-    /// the reward window, and the booster's after the reward has flown.
+    /// the reward window, and the booster's after the reward has flown; then the new current level.
     /// </summary>
     void Win()
     {
@@ -567,7 +559,11 @@ public class SessionAssistant : MonoBehaviour
         info.Stage = Mathf.Max(info.Stage, level.stageNumber + 1);
         profile.score[level.level] = Mathf.Max(profile.GetScore(level.level), score);
         if (profile.CurrentLevelIndexer[level.path] == level.levelNumber && level.levelNumber < profile.LastOpenLevelIndexer[level.path])
+        {
             profile.CurrentLevelIndexer[level.path] = level.levelNumber + 1;
+            if (level.path == 0 && LevelMap.main && LevelButton.FindLevelButton(0, level.levelNumber + 1))
+                MapEventAssistant.main.AddEvent(MapEventNames.ShowCurrentLevel, ShowCurrentLevel, 9, autoLaunch: false);
+        }
         ProfileAssistant.main.SaveUserInventory();
         DebugHelper.LogFormat(DebugName.SessionAssistant, "Level {0} won, stage {1}", level.level, info.Stage);
         SendLevelStatistics(AnalyticsLevelInfo.LevelFinishType.Win);
@@ -593,6 +589,22 @@ public class SessionAssistant : MonoBehaviour
         UIAssistant.main.GetCPanelByName(page).GetComponent<WinAwardPopup>().UpdateContent();
     }
 
+    /// <summary>
+    /// After the win's rewards the map shows the level the win made current as the open-levels
+    /// flow does (OpenLevelHelper's GoToCurrentLevel, from a copy of the profile at the won level):
+    /// the camera goes to it, its button unlocks and the avatar moves on.
+    /// </summary>
+    void ShowCurrentLevel()
+    {
+        ProfileAssistant.main.CopyProfileToTemp();
+        ProfileAssistant.main.TempProfileUsed = true;
+        ProfileAssistant.main.local_profile.current_level--;
+        OpenLevelHelper helper = LevelMap.main.GetComponent<OpenLevelHelper>();
+        if (!helper)
+            helper = LevelMap.main.gameObject.AddComponent<OpenLevelHelper>();
+        helper.SendMessage("GoToCurrentLevel");
+    }
+
     void ShowBoosterWindow()
     {
         UIAssistant.main.ShowPage("WinAwardBooster");
@@ -600,10 +612,12 @@ public class SessionAssistant : MonoBehaviour
     }
 
     /// <summary>
-    /// Gives what the session collected to the profile; the session starts collecting anew.
+    /// Gives what the session collected to the profile (the coins roll on the HUD, from the
+    /// count it shows before the refresh); the session starts collecting anew.
     /// </summary>
     public void GiveCollectedItems()
     {
+        CounterIncrementer.FindAndIncrementCounters(IconFlyer.FlyerType.Gold, buildingInventory["seed"]);
         foreach (KeyValuePair<string, int> item in buildingInventory.inventory)
             ProfileAssistant.main.local_profile[item.Key] += item.Value;
         buildingInventory = new InventoryContainer();

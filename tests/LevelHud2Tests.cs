@@ -47,7 +47,7 @@ public class LevelHud2Tests
         GameRun run = PlayWorldTwo(7);
         string panel = run.Do("tree Game/UI/Field/TrailerResources");
         Assert.Contains("MaterialTargetItem_wood", panel);
-        Assert.DoesNotContain("MaterialTargetItem_stone", panel);
+        Assert.DoesNotContain("MaterialTargetItem_gem", panel);
         Assert.All(Slot.all.Values.Where(x => x.chip && !x.block), x => Assert.NotNull(x.chip.logic.TrailerAnchor.GetComponentInChildren<Trailer>()));
         string flying = run.Do("drag 2 2 3 2", "wait 0.2", "tree Game");
         Assert.Contains("Flyer [FieldObjectUIFlyer, PoolObject]", flying);
