@@ -132,6 +132,7 @@ public class AchievementTests
             "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\"}");
         Assert.Contains("not active: Game/UI/LevelListUI/NewAchievements", run.Do("wait 3", "tree Game/UI/LevelListUI/NewAchievements"));
         Level.LoadLevel(2, false);
+        SessionAssistant.main.buildingInventory["wood"] = 5;
         SessionAssistant.main.YouWinHack();
         string won = run.Do("wait 1", "tree Game/UI/LevelListUI/NewAchievements", "prefs SavedAchiev");
         Assert.Contains("Count [TextMeshProUGUI] \"1\"", won);
@@ -146,8 +147,10 @@ public class AchievementTests
     {
         GameRun run = StartWith("{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":4}\", \"Profile_OpenLevel\": \"{\\\"0\\\":4}\", " +
             "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\", \"Profile_Inventory\": \"[{},{\\\"life\\\":3,\\\"broom\\\":1}]\"}");
-        string log = run.Do("wait 3", "touch 6 0", "wait 2", "click Game/UI/LevelSelectedPopUp/Boosters/BoosterLightning", "click Game/UI/LevelSelectedPopUp/Play", "wait 3",
-            "click Game/UI/Field/Boosters/broom", "wait 0.5", "touch 2 2", "wait 2");
+        string log = run.Do("wait 3", "touch 6 0", "wait 2", "click Game/UI/LevelSelectedPopUp/Boosters/BoosterLightning", "click Game/UI/LevelSelectedPopUp/Play", "wait 3");
+        for (int i = 0; i < 20 && !SessionAssistant.main.CanIWait(); i++) // the broom takes its tap once the falling lines have settled
+            log += run.Do("wait 0.5");
+        log += run.Do("click Game/UI/Field/Boosters/broom", "wait 0.5", "touch 2 2", "wait 2");
         Assert.Contains("Block Hide, slot (3, 0)", log);
         Assert.Equal(2, State("Local_UseBooster__"));
         Assert.Equal(1, State("Local_UseLightning__"));
