@@ -364,7 +364,8 @@ public static class GameStart
 
     /// <summary>
     /// The level's pages: the field's HUD (the combo praise, the counters the extra moves and
-    /// seconds fly to) and the no-more-moves popup (extra moves, extra time, or back to lose).
+    /// seconds fly to) and the no-more-moves popup (extra moves on a moves level, extra time on a
+    /// time level, or back to lose).
     /// </summary>
     static void AddFieldPages(Transform ui, ScoreAssistant score)
     {
@@ -382,19 +383,24 @@ public static class GameStart
 
         GameObject popup = AddPage(ui, "NoMoreMoves");
         NoMoreMovesPopup noMoreMoves = popup.AddComponent<NoMoreMovesPopup>();
-        GameObject icon = AddChild(popup.transform, "Icon");
-        icon.AddComponent<IconUIFlyer>().flyerType = IconFlyer.FlyerType.Moves;
-        icon.AddComponent<FlyerTarget>();
         AddLabel(popup.transform, "Title", "no_more_moves");
-        AddButton(popup.transform, "ExtraMoves").onClick.AddListener(noMoreMoves.AddExtraMoves);
-        AddButton(popup.transform, "ExtraTime").onClick.AddListener(noMoreMoves.AddExtraTime);
+        // The offer of the level's limitation only: its icon (the flyer) and its button.
+        foreach (GameLimitationForUI limit in new[] { GameLimitationForUI.Moves, GameLimitationForUI.Time })
+        {
+            GameObject offer = AddChild(popup.transform, limit.ToString());
+            offer.AddComponent<LimitationMask>().visibleMaskSettings = new[] { limit };
+            GameObject icon = AddChild(offer.transform, "Icon");
+            icon.AddComponent<IconUIFlyer>().flyerType = limit == GameLimitationForUI.Moves ? IconFlyer.FlyerType.Moves : IconFlyer.FlyerType.Time;
+            icon.AddComponent<FlyerTarget>();
+            AddButton(offer.transform, "Extra" + limit).onClick.AddListener(limit == GameLimitationForUI.Moves ? noMoreMoves.AddExtraMoves : noMoreMoves.AddExtraTime);
+        }
         AddBackButton(popup.transform);
         AddBoosterButtons(field.transform, ui.parent.GetComponent<SessionAssistant>());
     }
 
     /// <summary>
     /// The field's HUD: the area the field fills (its camera fits the field into it), and the limit
-    /// counters, each shown only when the level has it.
+    /// counters (the moves or seconds left), each shown only when the level has it.
     /// </summary>
     static void AddFieldHud(Transform field, Camera fieldCamera)
     {
@@ -410,6 +416,8 @@ public static class GameStart
             GameObject mask = AddChild(field, limit + "Limit");
             mask.AddComponent<LimitationMask>().visibleMaskSettings = new[] { limit };
             AddChild(mask.transform, "Icon");
+            if (limit != GameLimitationForUI.Relax)
+                AddTargetCount(mask.transform, limit + "Left");
         }
         AddColorTargetBar(field);
         AddTargetLayout(field);

@@ -20,6 +20,8 @@ public abstract class IBoosterLogicPrimitive : MonoBehaviour
     protected void BoosterSuccess()
     {
         UIAssistant.main.SetPanelVisible("MUBoostersHelp", false, false);
+        if (AnalyticsAssistant.main && AnalyticsAssistant.main.LevelInfo != null)
+            AnalyticsAssistant.main.LevelInfo.SetBonusesUsed(boosterButton.boosterItemId);
         Debug.Log("Booster used: " + boosterButton.boosterItemId);
     }
 

@@ -188,6 +188,8 @@ public class SessionAssistant : MonoBehaviour
         DinaLabel.words["TargetScore"] = () => LevelProfile.main.targetScore.ToString();
         DinaLabel.words["ScoreLeft"] = () => Mathf.Max(0, LevelProfile.main.targetScore - score).ToString();
         DinaLabel.words["SugarDropsLeft"] = () => (creatingSugarDropsCount + SugarChip.live_count).ToString();
+        DinaLabel.words["MovesLeft"] = () => movesCount.ToString();
+        DinaLabel.words["TimeLeft"] = () => Mathf.CeilToInt(timeLeft).ToString();
         DebugHelper.LogFormat(DebugName.SessionAssistant, "Level {0} starts: {1}, goal {2}", level.level, LimitText(), TargetText());
         StartCoroutine(SessionRoutine());
         CutScene.main.PlayScenario(level.scenario);
@@ -506,6 +508,7 @@ public class SessionAssistant : MonoBehaviour
         ProfileAssistant.main.SaveUserInventory();
         DebugHelper.LogFormat(DebugName.SessionAssistant, "Level {0} lost", LevelProfile.main.level);
         SendLevelStatistics(AnalyticsLevelInfo.LevelFinishType.Loss);
+        DropBooster();
         FieldAssistant.main.ClearField();
         LevelList.ShowPage(true);
     }
@@ -571,6 +574,7 @@ public class SessionAssistant : MonoBehaviour
         ProfileAssistant.main.SaveUserInventory();
         DebugHelper.LogFormat(DebugName.SessionAssistant, "Level {0} won, stage {1}", level.level, info.Stage);
         SendLevelStatistics(AnalyticsLevelInfo.LevelFinishType.Win);
+        DropBooster();
 
         MapEventAssistant.main.AddEvent(MapEventNames.RewardLevelCommonWindow, ShowRewardWindow, autoLaunch: false);
         if (collectedBoosterReward != null)
@@ -633,6 +637,20 @@ public class SessionAssistant : MonoBehaviour
     }
 
     /// <summary>
+    /// The booster picked on the field and not used is dropped when the level ends, as its own
+    /// end drops it: its button lights off and the player's swap comes back.
+    /// </summary>
+    void DropBooster()
+    {
+        foreach (BoosterButton button in BaseUI.GetComponentsInChildren<BoosterButton>(true))
+            if (button.logic.gameObject.activeSelf && button.logic is IBoosterLogic logic)
+            {
+                logic.FinishingBoosterLogic();
+                logic.gameObject.SetActive(false); // some leave that to a coroutine, which a hidden field can't run
+            }
+    }
+
+    /// <summary>
     /// Each block beside the lines' chips that a match beside it crushes is hit once.
     /// </summary>
     void HitBlocksBeside(List<Solution> solutions)
@@ -656,6 +674,8 @@ public class SessionAssistant : MonoBehaviour
     void Shuffle()
     {
         DebugHelper.Log(DebugName.SessionAssistant, "No moves: the field is shuffled");
+        if (AnalyticsAssistant.main && AnalyticsAssistant.main.LevelInfo != null)
+            AnalyticsAssistant.main.LevelInfo.SetShuffleCount();
         ShuffleText notice = FindObjectOfType<ShuffleText>();
         if (notice)
             notice.ShowNoMovesAndShuffle();

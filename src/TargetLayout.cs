@@ -62,7 +62,10 @@ public class TargetLayout : MonoBehaviour
             targetIndicator.Init();
 
 
-        var TargetColorMaskList = targetsOnScena.Select(x => x.GetComponentInChildren<TargetColorMask>(true)).Where(y => y != null).ToList();
+        var TargetColorMaskList = targetsOnScena.Select(x => x.GetComponentInChildren<TargetColorMask>(true)).Where(y => y != null && SessionAssistant.main.countOfEachTargetCount[y.ColorItem.colorId - 1] > -1000000).ToList();
+        // The colours that are no goal of the level (-1000000, which would read as done) stay hidden, uncounted.
+        foreach (TargetColorMask notGoal in targetsOnScena.Select(x => x.GetComponentInChildren<TargetColorMask>(true)).Where(y => y != null).Except(TargetColorMaskList))
+            notGoal.gameObject.SetActive(false);
 
         var isTargers = LevelProfile.main.targets.Contains(FieldTarget.Color);
 

@@ -51,8 +51,8 @@ public class AnalyticsTests
         {
             Play(run, 2);
             SessionAssistant.main.movesCount = 0;
-            run.Do("wait 1", "click Game/UI/NoMoreMoves/ExtraMoves", "wait 3");
-            output = run.Do(FourLines, "wait 4", "prefs ServerUserName");
+            run.Do("wait 1", "click Game/UI/NoMoreMoves/Moves/ExtraMoves", "wait 3");
+            output = run.Do(FourLines) + run.WaitUntil(SessionAssistant.main.LevelIsOver) + run.Do("wait 4", "prefs ServerUserName");
         });
         Assert.Contains("Level 2 won", output);
         Assert.Contains("ServerUserName = user1", output);
@@ -78,7 +78,7 @@ public class AnalyticsTests
             run.Quit();
             run = new GameRun(run.PrefsFile);
             Play(run, 2);
-            Assert.Contains("Level 2 won", run.Do(FourLines, "wait 4"));
+            Assert.Contains("Level 2 won", run.Do(FourLines) + run.WaitUntil(SessionAssistant.main.LevelIsOver) + run.Do("wait 4"));
         });
         Assert.Single((JObject)server["users"]);
         JToken level = server["users"]["user7"]["levels"]["Levels"]["1-0-2-0"];
@@ -88,11 +88,31 @@ public class AnalyticsTests
     }
 
     [Fact]
+    public void ABoosterUsedAndAShuffleAreCountedInTheLevelsStatistics()
+    {
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":5}\", \"Profile_OpenLevel\": \"{\\\"0\\\":5}\", " +
+            "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\", \"Profile_Inventory\": \"[{},{\\\"life\\\":3,\\\"rocket\\\":1}]\"}");
+        JObject server = WithServer(file =>
+        {
+            Assert.Contains("No moves: the field is shuffled", Play(run, 5)); // level 5 starts with no move
+            Assert.Contains("Booster used: rocket", run.Do("click Game/UI/Field/Boosters/rocket", "wait 0.5", "touch 2 2", "wait 1"));
+            FieldObjectTests.Settle(run);
+            SessionAssistant.main.countOfEachTargetCount[0] = 0; // the red goal met
+            run.WaitUntil(SessionAssistant.main.LevelIsOver);
+            run.Do("wait 4");
+        });
+        JToken level = server["users"]["user1"]["levels"]["Levels"]["1-0-5-0"];
+        Assert.Equal(1, (int)level["BonusesUsedFirstWin"]["inventory"]["rocket"]);
+        Assert.Equal(1, (int)level["BonusesUsedAll"]["inventory"]["rocket"]);
+        Assert.True((int)level["ShuffleCount"] >= 1);
+    }
+
+    [Fact]
     public void WithTheServerDownThePostFailsAndPlayGoesOn()
     {
         GameRun run = Start();
         Play(run, 2);
-        string output = run.Do(FourLines, "wait 4", "prefs ServerUserName", "prefs Profile_LevelsInfo");
+        string output = run.Do(FourLines) + run.WaitUntil(SessionAssistant.main.LevelIsOver) + run.Do("wait 4", "prefs ServerUserName", "prefs Profile_LevelsInfo");
         Assert.Contains("WWW:SendLevelInfo error", output);
         Assert.Contains("no key: ServerUserName", output);
         Assert.Contains("\"2\":{\"Stage\":1}", output);

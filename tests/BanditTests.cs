@@ -136,8 +136,9 @@ public class BanditTests
         Assert.Equal("Field", UIAssistant.main.GetCurrentPage());
         Assert.True(SessionAssistant.main.isPlaying);
         Assert.False(SessionAssistant.main.finishGameActivated);
+        FieldObjectTests.Settle(run); // the next swap is picked from the field the falling chips left
         SessionAssistant.Move move = SessionAssistant.main.FindMoves().First(x => x.from.x >= 1 && x.to.x >= 1);
-        Assert.Contains("Time bomb (0, 5): 4 moves left", run.Do("wait 1", "drag " + move.from.x + " " + move.from.y + " " + move.to.x + " " + move.to.y, "wait 1"));
+        Assert.Contains("Time bomb (0, 5): 4 moves left", run.Do("drag " + move.from.x + " " + move.from.y + " " + move.to.x + " " + move.to.y, "wait 1"));
     }
 
     [Fact]

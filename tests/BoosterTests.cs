@@ -43,6 +43,17 @@ public class BoosterTests
     }
 
     [Fact]
+    public void ABoosterPickedAndNotUsedIsDroppedWhenTheLevelEnds()
+    {
+        GameRun run = Play(",\\\"rocket\\\":1", 3);
+        run.Do("click Game/UI/Field/Boosters/rocket", "wait 0.5");
+        SessionAssistant.main.movesCount = 0;
+        Assert.Contains("Level 3 lost", run.Do("wait 1", "click Game/UI/NoMoreMoves/Back", "wait 3", "touch 4 0", "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1"));
+        Assert.Contains("Swap (2, 2)-(3, 2): 0 moves left", run.Do("drag 2 2 3 2"));
+        Assert.Equal(1, ProfileAssistant.main.local_profile["rocket"]);
+    }
+
+    [Fact]
     public void TheNuclearBombDestroysTheTimeBombsAtOnce()
     {
         GameRun run = Play(",\\\"nuclearBomb\\\":1", touch: "touch 4 2");

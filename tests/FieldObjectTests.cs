@@ -24,12 +24,18 @@ public class FieldObjectTests
         return run;
     }
 
-    // A drag counts only once the field has settled; cascades may take a while.
+    // A drag counts only once the field has settled; cascades may take a while, and the line that
+    // chips have just fallen into is taken a frame later, so the field must stay settled a while.
     internal static bool Settle(GameRun run)
     {
-        for (int i = 0; i < 20 && !SessionAssistant.main.CanIWait(); i++)
-            run.Do("wait 0.5");
-        return SessionAssistant.main.CanIWait();
+        for (int i = 0, calm = 0; i < 60; i++)
+        {
+            calm = SessionAssistant.main.CanIWait() ? calm + 1 : 0;
+            if (calm == 3)
+                return true;
+            run.Do("wait 0.2");
+        }
+        return false;
     }
 
     static string SwapAnyMove(GameRun run)

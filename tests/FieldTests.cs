@@ -71,10 +71,23 @@ public class FieldTests
     }
 
     [Fact]
+    public void TheLimitCounterShowsTheMovesLeftAndTheSecondsCountDown()
+    {
+        GameRun run = Play(1);
+        Assert.Contains("Count [TextMeshProUGUI, DinaLabel] \"20\"", run.Do("tree Game/UI/Field/MovesLimit"));
+        Assert.Contains("Count [TextMeshProUGUI, DinaLabel] \"19\"", run.Do(FourLines, "wait 0.5", "tree Game/UI/Field/MovesLimit"));
+
+        run = Play(3, prefs: "\"DominantGameplay\": 1, ");
+        Assert.Contains("Count [TextMeshProUGUI, DinaLabel] \"4\"", run.Do("tree Game/UI/Field/TimeLimit"));
+        Assert.Contains("Count [TextMeshProUGUI, DinaLabel] \"2\"", run.Do("wait 2", "tree Game/UI/Field/TimeLimit"));
+        Assert.DoesNotContain("Count", run.Do("tree Game/UI/Field/MovesLimit"));
+    }
+
+    [Fact]
     public void MeetingTheGoalWinsSavesTheStageOpensTheNextLevelAndShowsTheMap()
     {
         GameRun run = Play(2);
-        string won = run.Do(FourLines, "wait 3", "prefs Profile_LevelsInfo", "prefs Profile_CurrentLevel");
+        string won = run.Do(FourLines) + run.WaitUntil(SessionAssistant.main.LevelIsOver) + run.Do("wait 1", "prefs Profile_LevelsInfo", "prefs Profile_CurrentLevel");
         Assert.Contains("Level 2 won, stage 1", won);
         Assert.Contains("\"2\":{\"Stage\":1}", won);
         Assert.Contains("Profile_CurrentLevel = {\"0\":3}", won);
@@ -86,10 +99,15 @@ public class FieldTests
     public void OutOfMovesExtraMovesResumeAndClosingLosesALife()
     {
         GameRun run = Play(3);
-        Assert.Contains("Out of moves", run.Do(FourLines, "wait 3", "tree Game/UI/NoMoreMoves"));
+        run.Do(FourLines);
+        run.WaitUntil(() => UIAssistant.main.GetCurrentPage() == "NoMoreMoves");
+        string offer = run.Do("tree Game/UI/NoMoreMoves");
+        Assert.Contains("Out of moves", offer);
+        Assert.Contains("ExtraMoves [Button", offer); // only the offer of the level's limit
+        Assert.DoesNotContain("ExtraTime", offer);
         Assert.False(SessionAssistant.main.isPlaying);
 
-        Assert.Contains("Level 3 goes on: 5 moves left", run.Do("click Game/UI/NoMoreMoves/ExtraMoves", "wait 3"));
+        Assert.Contains("Level 3 goes on: 5 moves left", run.Do("click Game/UI/NoMoreMoves/Moves/ExtraMoves", "wait 3"));
         Assert.True(SessionAssistant.main.isPlaying);
         Assert.Equal("Field", UIAssistant.main.GetCurrentPage());
 
@@ -105,8 +123,10 @@ public class FieldTests
     {
         GameRun run = Play(3, prefs: "\"DominantGameplay\": 1, ");
         Assert.Equal(Limitation.Time, LevelProfile.main.realLimitation);
-        Assert.Contains("Out of moves", run.Do("wait 6", "tree Game/UI/NoMoreMoves"));
-        Assert.Contains("Level 3 goes on: 15 seconds left", run.Do("click Game/UI/NoMoreMoves/ExtraTime", "wait 3"));
+        string offer = run.Do("wait 6", "tree Game/UI/NoMoreMoves");
+        Assert.Contains("ExtraTime [Button", offer);
+        Assert.DoesNotContain("ExtraMoves", offer);
+        Assert.Contains("Level 3 goes on: 15 seconds left", run.Do("click Game/UI/NoMoreMoves/Time/ExtraTime", "wait 3"));
         Assert.Equal("Field", UIAssistant.main.GetCurrentPage());
 
         run = Play(3, prefs: "\"Profile_RelaxMode\": 1, ");

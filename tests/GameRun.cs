@@ -43,6 +43,18 @@ public class GameRun
     }
 
     /// <summary>
+    /// Runs frames until done holds (at most 15 s of game time), for what random falling chips may
+    /// hold back; gives what the game printed.
+    /// </summary>
+    public string WaitUntil(Func<bool> done)
+    {
+        string log = "";
+        for (int i = 0; i < 60 && !done(); i++)
+            log += Do("wait 0.25");
+        return log;
+    }
+
+    /// <summary>
     /// Saves as the game does on quit; a new GameRun on the same file is the next start.
     /// </summary>
     public void Quit()

@@ -76,11 +76,14 @@ public class LevelHud2Tests
     {
         GameRun run = PlayWorldTwo(7);
         Assert.Contains("Count [TextMeshProUGUI, DinaLabel, SUTargetScoreIndicator] \"1000\"", run.Do("tree Game/UI/Field/Targets"));
-        string left = run.Do("drag 2 2 3 2", "wait 3", "tree Game/UI/Field/Targets");
+        run.Do("drag 2 2 3 2");
+        FieldObjectTests.Settle(run);
+        string left = run.Do("tree Game/UI/Field/Targets");
         if (SessionAssistant.main.score < 1000) // a long run of falling lines may reach it at once
             Assert.Contains("SUTargetScoreIndicator] \"" + (1000 - SessionAssistant.main.score) + "\"", left);
         for (int i = 0; i < 10 && SessionAssistant.main.score < 1000; i++)
         {
+            FieldObjectTests.Settle(run); // a drag counts only on a settled field
             SessionAssistant.Move move = SessionAssistant.main.FindMoves().First();
             run.Do("drag " + move.from.x + " " + move.from.y + " " + move.to.x + " " + move.to.y, "wait 3");
         }
@@ -98,7 +101,8 @@ public class LevelHud2Tests
         run.Do("wait 3", "touch 4 4", "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1");
         Assert.Contains("Count [TextMeshProUGUI, DinaLabel] \"1\"", run.Do("tree Game/UI/Field/Targets/SugarDropTarget(Clone)"));
         Assert.Contains("Count [TextMeshProUGUI, DinaLabel] \"0\"", run.Do("drag 3 1 3 0", "wait 0.4", "tree Game/UI/Field/Targets/SugarDropTarget(Clone)"));
-        string again = run.Do("wait 6", "click Game/UI/WinAward/OK", "wait 3", "touch 4 4", "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1", "tree Game/UI/Field/Targets");
+        run.WaitUntil(SessionAssistant.main.LevelIsOver);
+        string again = run.Do("wait 4", "click Game/UI/WinAward/OK", "wait 3", "touch 4 4", "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1", "tree Game/UI/Field/Targets");
         Assert.Single(again.Split('\n'), x => x.Contains("SugarDropTarget"));
     }
 }

@@ -40,9 +40,24 @@ public class LevelHudTests
         Assert.Contains("Green\n    Count [TextMeshProUGUI] \"20\"", before);
         Assert.DoesNotContain("Red", before);
         run.Do("drag 2 2 3 2", "wait 2");
+        FieldObjectTests.Settle(run);
         string after = run.Do("tree Game/UI/Field/ColorTargetBar").Replace("\r", "");
         Assert.Contains("Green\n    Count [TextMeshProUGUI] \"" + SessionAssistant.main.countOfEachTargetCount[1] + "\"", after);
         Assert.True(SessionAssistant.main.countOfEachTargetCount[1] < 20);
+    }
+
+    [Fact]
+    public void ALevelWithNoColourGoalAfterALostColourLevelSoundsNoGoalDone()
+    {
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_OpenLevel\": \"{\\\"0\\\":3,\\\"3\\\":3}\", \"Profile_CurrentLevel\": \"{\\\"0\\\":3,\\\"3\\\":2}\", " +
+            "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\", \"Profile_Inventory\": \"[{},{\\\"life\\\":3}]\"}");
+        run.Do("wait 3", "touch 4 0", "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1");
+        SessionAssistant.main.movesCount = 0;
+        // Level 3 (red) lost; the branch's level 2 (at 4, 4) has only the sugar drops' goal.
+        string log = run.Do("wait 1", "click Game/UI/NoMoreMoves/Back", "wait 3", "touch 4 4", "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1");
+        Assert.Contains("Level 3002 starts", log);
+        Assert.DoesNotContain("Target Color Complete Sound", log);
+        Assert.DoesNotContain("TargetColorMask", run.Do("tree Game/UI/Field/Targets"));
     }
 
     [Fact]

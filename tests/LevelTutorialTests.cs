@@ -6,7 +6,7 @@ public class LevelTutorialTests : IDisposable
 {
     const string Bubble = "tree Game/CutScene/Characters/Girl/Bubble";
     // Level 8 (world 2, at the map point 4, 0) teaches the swap of (2,2) and (3,2), the goals and the
-    // rocket; the drag of (2,1) to (2,2) would make a line too, but (2,1) is locked.
+    // colour whizzbang on (2,4); the drag of (2,1) to (2,2) would make a line too, but (2,1) is locked.
     const string TaughtSwap = "drag 2 2 3 2";
     const string LockedSwap = "drag 2 1 2 2";
 
@@ -52,7 +52,7 @@ public class LevelTutorialTests : IDisposable
         Assert.Contains("UIFog [Image, MirrorTransform, ZXCutScMirrorScaleUI]", goals);
         Assert.Equal("Targets", CutScene.main.UIFog.GetComponent<MirrorTransform>().SourceObj.name);
 
-        Assert.Contains("\"Here is a free rocket: press it\"", run.Do("click Game/CutScene/Continue", "wait 1", Bubble));
+        Assert.Contains("\"Here is a free colour whizzbang: press it\"", run.Do("click Game/CutScene/Continue", "wait 1", Bubble));
     }
 
     [Fact]
@@ -60,14 +60,18 @@ public class LevelTutorialTests : IDisposable
     {
         PlayLevelEight();
         run.Do(TaughtSwap, "wait 3", "click Game/CutScene/Continue", "wait 1");
-        Assert.True(BoosterList.isFreeBooster("rocket"));
+        Assert.True(BoosterList.isFreeBooster("colorWhizzbang"));
         Assert.DoesNotContain("No booster nuclearBomb", run.Do("click Game/UI/Field/Boosters/nuclearBomb"));
 
-        Assert.Contains("\"Now tap the chip to launch the rocket\"", run.Do("click Game/UI/Field/Boosters/rocket", "wait 1", Bubble));
+        Assert.Contains("\"Now tap the lit chip: every chip of its colour goes\"", run.Do("click Game/UI/Field/Boosters/colorWhizzbang", "wait 1", Bubble));
+        FieldObjectTests.Settle(run); // the booster takes a tap once the falling lines are over
+        string outside = run.Do("touch 0 0", "wait 1", Bubble);
+        Assert.DoesNotContain("Booster used", outside);
+        Assert.Contains("\"Now tap the lit chip", outside);
         string used = run.Do("touch 2 4", "wait 3", Bubble);
-        Assert.Contains("Booster used: rocket", used);
+        Assert.Contains("Booster used: colorWhizzbang", used);
         Assert.Contains("\"Well done! Now play on your own\"", used);
-        Assert.Equal(0, ProfileAssistant.main.local_profile["rocket"]);
+        Assert.Equal(0, ProfileAssistant.main.local_profile["colorWhizzbang"]);
 
         run.Do("click Game/CutScene/Continue", "wait 2");
         Assert.False(CutScene.IsPlaying);
@@ -82,7 +86,7 @@ public class LevelTutorialTests : IDisposable
         run.Do("click Game/CutScene/Skip", "wait 2");
         Assert.False(CutScene.IsPlaying);
         Assert.Contains("not active: Game/CutScene", run.Do("tree Game/CutScene"));
-        Assert.True(BoosterList.isFreeBooster("rocket"));
+        Assert.True(BoosterList.isFreeBooster("colorWhizzbang"));
         Assert.Contains("Swap (2, 1)-(2, 2): 19 moves left", run.Do(LockedSwap, "wait 1"));
         Assert.Contains("No booster nuclearBomb", run.Do("click Game/UI/Field/Boosters/nuclearBomb"));
     }
@@ -108,7 +112,7 @@ public class LevelTutorialTests : IDisposable
         run.Do("wait 3", "touch 4 0", "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 2");
         Assert.Equal(8, LevelProfile.main.level);
         Assert.False(CutScene.IsPlaying);
-        Assert.False(BoosterList.isFreeBooster("rocket"));
+        Assert.False(BoosterList.isFreeBooster("colorWhizzbang"));
         Assert.Contains("Swap (2, 1)-(2, 2): 19 moves left", run.Do(LockedSwap, "wait 1"));
     }
 }

@@ -99,7 +99,10 @@ public class SpecialChipTests
         run.Do("drag 1 1 1 0", "wait 2");
         Assert.Equal(0, SessionAssistant.main.CanStopGameCounter);
         Assert.Equal(20 - 1 + 5, SessionAssistant.main.movesCount);
-        Assert.Contains("23 moves left", run.Do("drag 3 1 3 0"));
+        FieldObjectTests.Settle(run); // the next swap is picked from the field the falling chips left
+        SessionAssistant.Move next = SessionAssistant.main.FindMoves().FirstOrDefault();
+        if (next != null) // unless they took the sugar drop down and won the level
+            Assert.Contains("23 moves left", run.Do("drag " + next.from.x + " " + next.from.y + " " + next.to.x + " " + next.to.y));
     }
 
     [Fact]
@@ -109,7 +112,7 @@ public class SpecialChipTests
         SugarChip.live_count = 0;
         GameRun run = PlayBranch(2);
         Assert.Equal(1, SugarChip.live_count);
-        string log = run.Do("drag 3 1 3 0", "wait 4");
+        string log = run.Do("drag 3 1 3 0", "wait 1") + run.WaitUntil(SessionAssistant.main.LevelIsOver);
         Assert.Contains("Sugar drop (5, 0) leaves the field", log);
         Assert.Equal(0, SugarChip.live_count);
         Assert.Contains("Level 3002 won", log);

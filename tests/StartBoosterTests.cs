@@ -88,7 +88,7 @@ public class StartBoosterTests
         float timeLeft = SessionAssistant.main.timeLeft;
         run.Do("wait 3");
         Assert.Equal(timeLeft, SessionAssistant.main.timeLeft);
-        Assert.Contains("Level 2 won", run.Do("drag 2 2 3 2", "wait 5"));
+        Assert.Contains("Level 2 won", run.Do("drag 2 2 3 2") + run.WaitUntil(SessionAssistant.main.LevelIsOver) + run.Do("wait 1"));
         Assert.Equal("LevelList", UIAssistant.main.GetCurrentPage());
         Assert.Empty(Slot.all);
     }
