@@ -1,9 +1,10 @@
 /*
  * Air station bought with items. When resources suffice, Purchase deducts each price item from the
  * real profile, marks the station Purchased and first-traveling, saves the profile, hides the sign
- * and adds one step to an achievement. Its coroutine waits for UI animations, plays Show and
- * queues an event that opens an award page after 1.5 s. Once purchased, clicks open map selection
- * instead of running the base click handling.
+ * and adds one step to an achievement. Its coroutine waits for UI animations, plays Show, sets
+ * Purchased, raises the notification counters (the collection badges count the station once it is
+ * Purchased) and queues an event that opens an award page after 1.5 s. Once purchased, clicks open
+ * map selection instead of running the base click handling.
  */
 using UnityEngine;
 using System.Collections;
@@ -35,8 +36,6 @@ public class AirStation : OpenLevelBuilding {
 			
 			HideSign();
 			StartCoroutine(PurchaseCoroutine());
-
-			ActivateCounter();
 			
 			var profileName = ProfileAssistant.main.RealLocalProfile.CurrentMap.ToString();
 			AchievAssistant.main.ChangeAchievState( achievGlobalTypes.WorldSecondary, 
@@ -56,6 +55,7 @@ public class AirStation : OpenLevelBuilding {
 
         SetAnimationTrigger(BuildingStateNames.Show);
         State = (int) BuildingState.Purchased;
+		ActivateCounter();
 		
 	    ReceiveVauchers(true);
 	    

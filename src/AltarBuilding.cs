@@ -585,7 +585,8 @@ public class AltarBuilding : Building
 		#region Награда за завершение вторичного сценария
 		public override bool TryGiveReward()
 		{
-			return base.TryGiveReward();
+			// A character with a chest gives its reward from the chest (AltarChestPopup).
+			return ChestPrefab != null || base.TryGiveReward();
 		}
 
 		public void ObtainReward()

@@ -122,14 +122,13 @@ public class Building : MonoBehaviour
     }
 
     /// <summary>
-    /// Gives the reward items to the player.
+    /// Gives the reward items to the player; the counters show them as their icons land.
     /// </summary>
     public virtual bool TryGiveReward()
     {
         foreach (InventoryPrefabItemInfo reward in RewardItems)
             ProfileAssistant.main.local_profile[reward.ItemID] += reward.Count;
         ProfileAssistant.main.SaveUserInventory();
-        ItemCounter.RefreshAll();
         return true;
     }
 

@@ -79,7 +79,10 @@ public static class GameStart
         coins.AddComponent<ItemCounter>().itemID = "seed";
         coins.AddComponent<CounterIncrementer>().Label = coins.GetComponent<TextMeshProUGUI>();
         AddFlyerTarget(coins, IconFlyer.FlyerType.Gold);
-        AddChild(hud, "Lives").AddComponent<ItemCounter>().itemID = "life";
+        GameObject lives = AddChild(hud, "Lives");
+        lives.AddComponent<ItemCounter>().itemID = "life";
+        lives.AddComponent<CounterIncrementer>().Label = lives.GetComponent<TextMeshProUGUI>();
+        AddFlyerTarget(lives, IconFlyer.FlyerType.Life);
         TextMeshProUGUI dailyTime = AddChild(hud, "DailyBonusTime").AddComponent<TextMeshProUGUI>();
         dailyTime.gameObject.AddComponent<DailyRewardTimeShower>().TimeLabel = dailyTime;
         AddButton(hud, "BuyCoins").onClick.AddListener(() => UIAssistant.main.ShowPage("win_BuyCoins", false, true));
@@ -1948,7 +1951,7 @@ public static class GameStart
     {
         GameObject slot = AddChild(container, item);
         FlyerTarget target = slot.AddComponent<FlyerTarget>();
-        target.flyerType = IconFlyer.GetFlyerType(item.ToLower());
+        target.flyerType = item == "Life" ? IconFlyer.FlyerType.Life : IconFlyer.GetFlyerType(item.ToLower());
         target.Label = AddChild(slot.transform, "Count");
         target.Label.AddComponent<TextMeshProUGUI>();
         target.Icon = slot;
@@ -2003,6 +2006,8 @@ public static class GameStart
             altar.QuestRewardForPopup = EngineHost.CreatePrefab(data.name + "QuestReward");
             altar.QuestRewardForPopup.AddComponent<RectTransform>();
         }
+        else
+            EngineHost.LeaveEmpty(altar, "ChestPrefab", "QuestRewardForPopup");
         if (data.stones != null)
         {
             Transform targets = AddChild(altarObject.transform, "Targets").transform;
@@ -2118,6 +2123,7 @@ public static class GameStart
             QuestBuilding quest = buildingObject.AddComponent<QuestBuilding>();
             quest.OpenLevelsTo = data.openLevelsTo;
             quest.RewardLevels = new string[0];
+            quest.QuestCharacter = map.Find(data.questCharacter).GetComponent<AltarBuilding>();
             building = quest;
         }
         else if (data.kind == "Altar")
@@ -2173,6 +2179,10 @@ public static class GameStart
         public int price;
         public string title;
         public string priceItem;
+        /// <summary>
+        /// The character a quest building's quest is for (an altar of the same map, listed before it).
+        /// </summary>
+        public string questCharacter;
         /// <summary>
         /// An altar's class ("Collector", "Teleport"; none for a plain one), its reward levels (the
         /// collector's two sets), its level to play, its chest, the AltarBuilding methods its scene

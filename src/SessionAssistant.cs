@@ -565,6 +565,13 @@ public class SessionAssistant : MonoBehaviour
         if (collectedBoosterReward != null)
             profile[collectedBoosterReward.BoosterID] += collectedBoosterReward.Quantity;
         info.Stage = Mathf.Max(info.Stage, level.stageNumber + 1);
+        if (level.LevelType == LevelMapType.Altar)
+        {
+            // The character the level was started from has its quest done: back at Show, the map
+            // moves it on (AltarBuilding.CheckState).
+            profile.buildings[level.AltarBuildingName].Completed = true;
+            LevelMap.main.mapBuildings.Find(x => x.name == level.AltarBuildingName).State = (int)AltarState.Show;
+        }
         profile.score[level.level] = Mathf.Max(profile.GetScore(level.level), score);
         if (profile.CurrentLevelIndexer[level.path] == level.levelNumber && level.levelNumber < profile.LastOpenLevelIndexer[level.path])
             profile.CurrentLevelIndexer[level.path] = level.levelNumber + 1;

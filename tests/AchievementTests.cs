@@ -21,7 +21,7 @@ public class AchievementTests
     /// </summary>
     const string BridgeLeft = "{\"Profile_UserID\": \"\", \"Profile_OpenLevel\": \"{\\\"0\\\":5}\", \"Profile_CurrentLevel\": \"{\\\"0\\\":5}\", " +
         "\"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":1},\\\"2\\\":{\\\"Stage\\\":1},\\\"3\\\":{\\\"Stage\\\":1},\\\"4\\\":{\\\"Stage\\\":1},\\\"5\\\":{\\\"Stage\\\":1},\\\"3001\\\":{\\\"Stage\\\":1},\\\"3002\\\":{\\\"Stage\\\":1},\\\"3003\\\":{\\\"Stage\\\":1}}\", " +
-        "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3},\\\"OldTree\\\":{\\\"State\\\":6},\\\"AirStation\\\":{\\\"State\\\":3}}}\", \"Profile_Inventory\": \"[{},{\\\"seed\\\":300}]\"}";
+        "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3},\\\"OldTree\\\":{\\\"State\\\":6},\\\"Woodsman\\\":{\\\"State\\\":6},\\\"AirStation\\\":{\\\"State\\\":3}}}\", \"Profile_Inventory\": \"[{},{\\\"seed\\\":300}]\"}";
 
     static string OpenWorldOne(GameRun run)
     {
@@ -54,7 +54,7 @@ public class AchievementTests
         string opened = run.Do("send " + Page + "/Tabs/CommonTab ActivateCounter", "send " + Page + "/Tabs/WorldTab ActivateCounter",
             "send " + Page + " SetVisible true", "tree " + Page, "prefs WorldNotificationCounters");
         Assert.Equal(4, opened.Split("AchievementCell(Clone) [AchieveCommonTypeCell]").Length - 1);
-        Assert.Equal(6, opened.Split("WorldAchievementCell(Clone) [Button, AchievMapTypeCell]").Length - 1);
+        Assert.Equal(7, opened.Split("WorldAchievementCell(Clone) [Button, AchievMapTypeCell]").Length - 1);
         Assert.Contains("Text [TextMeshProUGUI] \"Build every building  0 / 3\"", opened);
         Assert.Contains("\"AchievementsCommon\":{\"value\":-1}", opened);
         Assert.Contains("\"AchievementsMap\":{\"value\":1}", opened);
@@ -106,7 +106,7 @@ public class AchievementTests
         Assert.Contains("WorldSecondary_SecBuildAllBuildings__1", saved);
         Assert.Equal(3, AchievAssistant.main.achievementDict["WorldSecondary_SecAllLevels1Time__1"].NeedTakeCup);
         Assert.Equal(0, AchievAssistant.main.achievementDict["WorldSecondary_SecAllLevels2Time__1"].NeedTakeCup);
-        Assert.DoesNotContain("SecHelpAllCharacters", saved);
+        Assert.Contains("{\"Id\":\"WorldSecondary_SecHelpAllCharacters__1\",\"CurrState\":null,", saved);
         Assert.Equal(1, AchievAssistant.main.worldToShow);
     }
 

@@ -51,9 +51,11 @@ public class AltarTests
     {
         GameRun run = WorldTwo("2,2,2,6", 250);
         string traded = run.Do("wait 2", "click Game/UI/LevelListUI/Worlds", "click Game/UI/SelectMap/Maps/Map2", "wait 2", "touch 1 -3", "wait 3",
-            "click Game/UI/AltarTrading/CharactersConverted/Buy", "wait 5", "prefs Profile_BuildingsInfo", "prefs Profile_Inventory", "prefs SavedAchiev");
+            "click Game/UI/AltarTrading/CharactersConverted/Buy", "wait 5", "prefs Profile_BuildingsInfo", "prefs Profile_Inventory", "prefs SavedAchiev", "tree Game/UI/LevelListUI");
         Assert.Contains("\"Trader\":{\"State\":" + (int)AltarState.TutorialComplete, traded);
         Assert.Contains("Profile_Inventory = [{},{\"seed\":150,\"life\":3}]", traded);
+        Assert.Contains("Lives [TextMeshProUGUI, ItemCounter, CounterIncrementer, FlyerTarget] \"3\"", traded);
+        Assert.Contains("Coins [TextMeshProUGUI, ItemCounter, CounterIncrementer, FlyerTarget] \"150\"", traded);
         Assert.Contains("{\"Id\":\"WorldSecondary_SecHelpAllCharacters__2\",\"CurrState\":1,", traded);
         Assert.Equal((int)AltarState.HideObject, LevelMap.main.mapBuildings.Find(x => x.name == "Trader").State);
     }
@@ -74,9 +76,10 @@ public class AltarTests
     {
         GameRun run = WorldTwo("2,2,2,6", 0, openTo: 7);
         string gift = run.Do("wait 2", "touch 3 -3", "wait 3", "click Game/UI/AltarPresent/CharactersPresents/Claim", "wait 8",
-            "prefs Profile_BuildingsInfo", "prefs Profile_Inventory", "prefs Profile_OpenLevel");
+            "prefs Profile_BuildingsInfo", "prefs Profile_Inventory", "prefs Profile_OpenLevel", "tree Game/UI/LevelListUI/Coins");
         Assert.Contains("\"Fairy\":{\"State\":" + (int)AltarState.TutorialComplete, gift);
         Assert.Contains("Profile_Inventory = [{},{\"seed\":50,\"life\":1}]", gift);
+        Assert.Contains("Coins [TextMeshProUGUI, ItemCounter, CounterIncrementer, FlyerTarget] \"50\"", gift);
         Assert.Contains("Profile_OpenLevel = {\"0\":8}", gift);
     }
 
@@ -102,6 +105,22 @@ public class AltarTests
         string opened = run.Do("click Game/UI/AltarChest/CharactersChest/OK", "wait 3", "prefs Profile_Inventory", "prefs Profile_BuildingsInfo");
         Assert.Contains("Profile_Inventory = [{},{\"seed\":350,\"life\":1}]", opened);
         Assert.Contains("\"Hermit\":{\"State\":" + (int)AltarState.TutorialComplete, opened);
+    }
+
+    [Fact]
+    public void WinningTheQuestsLevelMovesTheHermitOnToItsChestWhichPaysTheRewardOnce()
+    {
+        GameRun run = WorldTwo("2,2,2,6", 250, lives: 3);
+        ProfileAssistant.main.local_profile.LevelTutorialShowing = false;
+        string accepted = run.Do("wait 2", "touch 5 -3", "wait 3", "click Game/UI/AltarQuest/CharactersQuest/Accept", "wait 3", "prefs Profile_Inventory",
+            "click Game/UI/AltarPlayLevel/CharactersLevels/Start", "wait 1", "send Game YouWinHack", "wait 2", "click Game/UI/WinAward/OK", "wait 6",
+            "prefs Profile_BuildingsInfo", "tree " + Map + "Hermit");
+        Assert.Contains("Profile_Inventory = [{},{\"seed\":250,\"life\":3}]", accepted);
+        Assert.Contains("\"Hermit\":{\"State\":" + (int)AltarState.CanObtainReward + ",\"UpgradeLevel\":0,\"Completed\":true}", accepted);
+        Assert.Contains("HermitChest(Clone)", accepted);
+
+        string opened = run.Do("touch 5 -3", "wait 3", "click Game/UI/AltarChest/CharactersChest/Buy", "wait 1", "click Game/UI/AltarChest/CharactersChest/OK", "wait 4", "prefs Profile_Inventory");
+        Assert.Contains("Profile_Inventory = [{},{\"seed\":350,\"life\":3}]", opened);
     }
 
     [Fact]
@@ -139,6 +158,7 @@ public class AltarTests
     {
         GameRun run = WorldTwo("6,6,6,6", 0, allPassed: true);
         Assert.Contains("not active: " + Map + "Portal/Stone1", run.Do("wait 2", "tree " + Map + "Portal/Stone1"));
+        Assert.Contains("PortalVisual(Clone)", run.Do("tree " + Map + "Portal")); // no chest: its own visual at the end
 
         string flown = run.Do("send Game/UI/GameFinish SetVisible true", "click Game/UI/GameFinish/Claim", "wait 7", "tree " + Map + "Portal/Stone1", "tree Game/DialogCloudSmallRight");
         Assert.Contains("Stone1\n", flown.Replace("\r", ""));

@@ -61,7 +61,7 @@ public class BuildingTests
         Assert.Contains("Icon [Image] <life>", run.Do("wait 3", "touch 1 2", "wait 2", "tree Game/UI/win_Getting_Bonus"));
 
         string claimed = run.Do("click Game/UI/win_Getting_Bonus/Claim", "wait 1", "tree Game/UI/LevelListUI/Lives", "prefs Profile_BuildingsInfo");
-        Assert.Contains("Lives [TextMeshProUGUI, ItemCounter] \"3\"", claimed);
+        Assert.Contains("Lives [TextMeshProUGUI, ItemCounter, CounterIncrementer, FlyerTarget] \"3\"", claimed);
         Assert.Contains("\"Chest\":{\"State\":" + (int)BonusBuilding.BonusState.Done, claimed);
     }
 
@@ -92,6 +92,7 @@ public class BuildingTests
         string done = run.Do("wait 4", "prefs Profile_BuildingsInfo", "prefs Profile_OpenLevel", "prefs Profile_CurrentLevel");
 
         Assert.Contains("\"OldTree\":{\"State\":" + (int)BuildingState.InProgress, done);
+        Assert.Contains("\"Woodsman\":{\"State\":" + (int)AltarState.TutorialComplete, done);
         Assert.Contains("Profile_OpenLevel = {\"0\":4}", done);
         Assert.Contains("Profile_CurrentLevel = {\"0\":4}", done);
     }
@@ -121,6 +122,7 @@ public class BuildingTests
         Assert.Contains("Profile_FirstTraveling = 1", bought);
         Assert.Contains("\"AirStation\":{\"State\":" + (int)BuildingState.Purchased, bought);
 
-        Assert.Contains("Map2 [Button, ButtonSound, SelectMapCard]", run.Do("click Game/UI/Award_AirStation/Back", "wait 2", "touch 9 2", "wait 1", "tree Game/UI/SelectMap"));
+        Assert.Contains("Badge [TextMeshProUGUI] \"1\"", run.Do("click Game/UI/Award_AirStation/Back", "wait 2", "tree Game/UI/LevelListUI/Collections"));
+        Assert.Contains("Map2 [Button, ButtonSound, SelectMapCard]", run.Do("touch 9 2", "wait 1", "tree Game/UI/SelectMap"));
     }
 }

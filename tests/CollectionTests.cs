@@ -61,7 +61,7 @@ public class CollectionTests
         GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_CurrentMap\": 2, \"Profile_Worlds\": \"{\\\"1\\\":{\\\"State\\\":3},\\\"2\\\":{\\\"State\\\":1}}\"}");
         string album = run.Do("wait 3", "click Game/UI/LevelListUI/Collections", "click " + Album + "/Tabs/ObstaclesTab", "tree " + Album);
         Assert.Contains("ObstaclesTab [Toggle, ToggleSound, WorldNotificationCounter, WorldNotificationCounterChanger] off", album);
-        Assert.DoesNotContain(Card, album);
+        Assert.DoesNotContain(Card, run.Do("tree " + Album + "/Obstacles"));
         Assert.False(UnityEngine.GameObject.Find("ObstaclesTab").GetComponent<UnityEngine.UI.Toggle>().interactable);
     }
 
@@ -103,6 +103,17 @@ public class CollectionTests
         Assert.Matches("(?s)Bridge.*ChestClosed\n.*Old tree.*ChestCompleted\n", kept);
         Assert.DoesNotContain("Claim", kept);
         Assert.Contains("Profile_Inventory = [{},{\"seed\":160,\"life\":2}]", kept);
+    }
+
+    [Fact]
+    public void AHelpedCharactersCardUnlocksInTheCharactersTab()
+    {
+        GameRun run = AltarTests.WorldTwo("2,2,2,6", 250);
+        string album = run.Do("wait 2", "touch 1 -3", "wait 3", "click Game/UI/AltarTrading/CharactersConverted/Buy", "wait 5",
+            "click Game/UI/LevelListUI/Collections", "wait 2", "tree " + Album + "/Characters/Cards").Replace("\r", "");
+        Assert.Equal(3, Count(album, Card));
+        Assert.Matches("Trader\"\n[^\n]*Image\n[^\n]*PopupImage\\(Clone\\)\n[^\n]*DebugPointsParent", album);
+        Assert.Matches("Fairy\"\n[^\n]*Image\n[^\n]*PopupImage\\(Clone\\)\n[^\n]*Locked", album);
     }
 
     [Fact]

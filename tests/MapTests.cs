@@ -101,7 +101,7 @@ public class MapTests
 
     const string AllWorldOneLevelsPassed = "{\"Profile_UserID\": \"\", \"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":1},\\\"2\\\":{\\\"Stage\\\":1}," +
         "\\\"3\\\":{\\\"Stage\\\":1},\\\"4\\\":{\\\"Stage\\\":1},\\\"5\\\":{\\\"Stage\\\":1},\\\"3001\\\":{\\\"Stage\\\":1},\\\"3002\\\":{\\\"Stage\\\":1},\\\"3003\\\":{\\\"Stage\\\":1}}\", " +
-        "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3},\\\"Bridge\\\":{\\\"State\\\":3},\\\"OldTree\\\":{\\\"State\\\":6},\\\"AirStation\\\":{\\\"State\\\":3}}}\"}";
+        "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3},\\\"Bridge\\\":{\\\"State\\\":3},\\\"OldTree\\\":{\\\"State\\\":6},\\\"Woodsman\\\":{\\\"State\\\":6},\\\"AirStation\\\":{\\\"State\\\":3}}}\"}";
 
     [Fact]
     public void FinishingTheGameClaimsTheAwardsAndOpensTheNextWorld()

@@ -12,7 +12,7 @@ public class ProfileTests
         Assert.Contains("Game [ProjectParameters, GameVariant, BerryStoreAssistant, ProfileAssistant, UIAssistant, AudioAssistant, LocalizationAssistant", tree);
         Assert.Contains("    LevelList [CPanel, LevelList]\n      Map1(Clone) [LevelMap", tree.Replace("\r", ""));
         Assert.Contains("      Coins [TextMeshProUGUI, ItemCounter, CounterIncrementer, FlyerTarget] \"0\"", tree);
-        Assert.Contains("      Lives [TextMeshProUGUI, ItemCounter] \"0\"", tree);
+        Assert.Contains("      Lives [TextMeshProUGUI, ItemCounter, CounterIncrementer, FlyerTarget] \"0\"", tree);
     }
 
     [Fact]
@@ -28,7 +28,7 @@ public class ProfileTests
 
         string tree = new GameRun(first.PrefsFile).Do("tree Game/UI/LevelListUI");
         Assert.Contains("Coins [TextMeshProUGUI, ItemCounter, CounterIncrementer, FlyerTarget] \"250\"", tree);
-        Assert.Contains("Lives [TextMeshProUGUI, ItemCounter] \"4\"", tree);
+        Assert.Contains("Lives [TextMeshProUGUI, ItemCounter, CounterIncrementer, FlyerTarget] \"4\"", tree);
     }
 
     [Fact]

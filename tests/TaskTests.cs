@@ -105,14 +105,19 @@ public class TaskTests
     }
 
     [Fact]
-    public void AMineThatCanBeBoughtIsANewTaskAndOnceBoughtItIsDone()
+    public void AMineThatCanBeBoughtIsANewTaskAndOnceBoughtAndUpgradedItCountsForTheWorld()
     {
-        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Sawmill\\\":{\\\"State\\\":4}}}\"}");
-        Assert.Contains("{\"Id\":8,\"State\":1}", run.Do("wait 3", "prefs SavedTasks"));
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":1}}\", \"Profile_Inventory\": \"[{},{\\\"seed\\\":150}]\", " +
+            "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\"}");
+        Assert.Contains("{\"Id\":8,\"State\":1}", run.Do("wait 3", "click Game/UI/LevelListUI/Worlds", "click Game/UI/SelectMap/Maps/Map1", "wait 2", "prefs SavedTasks"));
 
-        GameRun bought = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Sawmill\\\":{\\\"State\\\":" + (int)BuildingState.Purchased +
-            "}}}\", \"SavedTasks\": \"[{\\\"Id\\\":8,\\\"State\\\":1}]\"}");
-        Assert.Contains("{\"Id\":8,\"State\":3}", bought.Do("wait 3", "prefs SavedTasks"));
+        string bought = run.Do("touch 5 3", "wait 1", "click Game/UI/BuyBuilding/BuyBuildings/Buy", "wait 3", "prefs SavedTasks", "prefs SavedAchiev", "prefs Profile_BuildingsInfo");
+        Assert.Contains("{\"Id\":8,\"State\":3}", bought);
+        Assert.Contains("{\"Id\":\"WorldSecondary_SecBuildAllMines__1\",\"CurrState\":1,", bought);
+        Assert.Contains("\"Sawmill\":{\"State\":" + (int)BuildingState.Purchased, bought);
+
+        string upgraded = run.Do("touch 5 3", "wait 1", "click Game/UI/UpgradeMine/Upgrade", "wait 1", "prefs SavedAchiev");
+        Assert.Contains("{\"Id\":\"WorldSecondary_SecModernAllMines__1\",\"CurrState\":1,", upgraded);
     }
 
     [Fact]
@@ -120,7 +125,7 @@ public class TaskTests
     {
         GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":1},\\\"2\\\":{\\\"Stage\\\":1}}\", " +
             "\"Profile_CurrentLevel\": \"{\\\"0\\\":3}\", \"Profile_OpenLevel\": \"{\\\"0\\\":3}\", \"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\"}");
-        Assert.Contains("[{\"Id\":1,\"State\":1},{\"Id\":2,\"State\":1},{\"Id\":3,\"State\":0},{\"Id\":4,\"State\":0},{\"Id\":7,\"State\":1},{\"Id\":8,\"State\":0}]", run.Do("wait 3", "prefs SavedTasks"));
+        Assert.Contains("[{\"Id\":1,\"State\":1},{\"Id\":2,\"State\":1},{\"Id\":3,\"State\":0},{\"Id\":4,\"State\":0},{\"Id\":7,\"State\":1},{\"Id\":8,\"State\":1}]", run.Do("wait 3", "prefs SavedTasks"));
 
         string won = run.Do("touch 4 0", "wait 2", "send Game YouWinHack", "wait 0.5", "click Game/UI/WinAward/OK", "wait 6", "prefs SavedTasks");
         Assert.Contains("{\"Id\":1,\"State\":0}", won);

@@ -116,6 +116,8 @@ namespace UnityEngine
         }
 
         public static GameObject CreatePrefab(string name) => new GameObject(name, true, false);
+        // The fields stay null, as an empty field is in Unity, on the behaviour and its clones.
+        public static void LeaveEmpty(MonoBehaviour behaviour, params string[] fields) => behaviour.leftEmpty = fields;
         public static void Click(GameObject gameObject) => PointerEvents.Click(gameObject);
         public static void KeyDown(KeyCode key) => Input.FeedKey(key);
         public static void MouseDown(Vector3 position) => Input.FeedMouse(position, true, false);

@@ -10,6 +10,8 @@ namespace UnityEngine
         internal bool enableSent;
         internal bool started;
         internal int enabledFrame = -1;
+        // The fields the view leaves empty on purpose (EngineHost.LeaveEmpty): no blank placeholder fills them.
+        internal string[] leftEmpty = new string[0];
         public Coroutine StartCoroutine(IEnumerator routine) => CoroutineScheduler.Start(this, routine, null);
 
         public Coroutine StartCoroutine(string methodName)

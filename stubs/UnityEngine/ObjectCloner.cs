@@ -104,6 +104,8 @@ namespace UnityEngine
             }
             if (source is Behaviour behaviour)
                 ((Behaviour)copy).enabledValue = behaviour.enabledValue;
+            if (source is MonoBehaviour monoBehaviour)
+                ((MonoBehaviour)copy).leftEmpty = monoBehaviour.leftEmpty;
             foreach (FieldInfo field in Serialization.Fields(source.GetType(), typeof(MonoBehaviour)))
                 field.SetValue(copy, CopyValue(field.GetValue(source), map, 0));
         }

@@ -14,7 +14,7 @@ namespace UnityEngine
         {
             for (Type type = behaviour.GetType(); type != null && type.Assembly != Serialization.StubsAssembly; type = type.BaseType)
                 foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (Serialization.IsSerialized(field))
+                    if (Serialization.IsSerialized(field) && System.Array.IndexOf(behaviour.leftEmpty, field.Name) < 0)
                         FillField(behaviour, field);
         }
 
