@@ -34,6 +34,7 @@ public class AirStation : OpenLevelBuilding {
 			StopChangingSign();
 			
 			HideSign();
+			PrepareOpenLevels();
 			StartCoroutine(PurchaseCoroutine());
 
 			ActivateCounter();
@@ -63,6 +64,8 @@ public class AirStation : OpenLevelBuilding {
         {
             OpenTrevelPopup();
         }, blockInteraction: false);
+
+        GameFinishChecker.CheckGameCompletion();
     }
 
 	void OpenTrevelPopup()

@@ -597,6 +597,7 @@ public class AltarBuilding : Building
 			ActivateCounter();
 
 			Debug.LogFormat("!!!!!!!!!!!!!ObtainReward ; mState = {0}", mState);
+			GameFinishChecker.CheckGameCompletion();
 		}
 
 		public void Done(bool withAnimation = true)
@@ -615,6 +616,7 @@ public class AltarBuilding : Building
 		    Debug.LogFormat("!!!!!!!!!!!!Done Before animation ; mState = {0}", mState);
 			
 			EnableColliders(false);
+			GameFinishChecker.CheckGameCompletion();
 		}
 	    
 		public void DoneAnimation()

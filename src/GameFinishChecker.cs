@@ -11,7 +11,8 @@ public static class GameFinishChecker
     public static void CheckGameCompletion()
     {
         UserProfile profile = ProfileAssistant.main.local_profile;
-        if (profile.worlds[profile.CurrentMap].State == MapCardState.Done || !LevelMap.main.mapBuildings.All(IsDone))
+        // A world finished already, or whose finish waits for the world picker, is not finished again.
+        if (profile.worlds[profile.CurrentMap].State == MapCardState.Done || SelectMap.Worlds.container.ContainsKey(profile.CurrentMap) || !LevelMap.main.mapBuildings.All(IsDone))
             return;
         if (Level.GetCurrentWorldLevels().Values.SelectMany(x => x).Any(x => profile.levels[x.level].Stage == Stage.Idle))
             return;
@@ -22,11 +23,12 @@ public static class GameFinishChecker
     }
 
     /// <summary>
-    /// The air station's part is to be bought; every other building says when it is done.
+    /// The air station's part is to be bought, the teleport's is the finish itself; every other
+    /// building says when it is done.
     /// </summary>
     static bool IsDone(Building building)
     {
-        return building is AirStation ? building.State == (int)BuildingState.Purchased : building.IsBuildingScenarioDone();
+        return building is AirStation ? building.State == (int)BuildingState.Purchased : building is AltarTeleport || building.IsBuildingScenarioDone();
     }
 
     /// <summary>

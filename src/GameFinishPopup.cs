@@ -12,16 +12,12 @@ public class GameFinishPopup : MixAwardPopupBase {
 	public static bool Showed;
 
 	private void OnEnable() {
+		// Each time it shows, the awards of the location shown: the ones Purchase adds.
+		awards = LevelMap.main.CurrentLocation.GetComponent<GameFinishAwards>().awards;
 		SetContent();
 
         Showed = true;
     }
-
-	private void Awake() {
-		// Awake runs before the first OnEnable, so the awards are set before SetContent reads
-		// them.
-		awards = LevelMap.main.CurrentLocation.GetComponent<GameFinishAwards>().awards;
-	}
 
 	public void Purchase() {
 		GameFinishAwards gameAwards = LevelMap.main.CurrentLocation.GetComponent<GameFinishAwards>();

@@ -82,6 +82,10 @@ public static class GameStart
         AddChild(hud, "Lives").AddComponent<ItemCounter>().itemID = "life";
         TextMeshProUGUI dailyTime = AddChild(hud, "DailyBonusTime").AddComponent<TextMeshProUGUI>();
         dailyTime.gameObject.AddComponent<DailyRewardTimeShower>().TimeLabel = dailyTime;
+        dailyTime.gameObject.AddComponent<NotificationCounterChanger>().CounterName = NotificationCounterNames.DailyBonus;
+        NotificationCounter dailyBadge = dailyTime.gameObject.AddComponent<NotificationCounter>();
+        dailyBadge.CounterNames = new[] { NotificationCounterNames.DailyBonus };
+        dailyBadge.Label = AddChild(dailyTime.transform, "Badge").AddComponent<TextMeshProUGUI>();
         AddButton(hud, "BuyCoins").onClick.AddListener(() => UIAssistant.main.ShowPage("win_BuyCoins", false, true));
         AddButton(hud, "Settings").onClick.AddListener(() => UIAssistant.main.ShowPage("Settings"));
         AddButton(hud, "Worlds").onClick.AddListener(() => UIAssistant.main.ShowPage("SelectMap"));
@@ -2067,6 +2071,10 @@ public static class GameStart
         prefab.AddComponent<GameFinishAwards>().awards = new[] { new InventoryPrefabItemInfo { ItemID = "seed", Count = 500 * world, ContentName = "UIAwardItem" } };
         foreach (BuildingData data in JsonConvert.DeserializeObject<BuildingData[]>(Resources.Load<TextAsset>("Buildings").text).Where(x => x.world == world))
             AddBuilding(prefab.transform, data);
+        // The first visit's camera tour: to the world's last level on the main road, then back to its first.
+        Transform mover = AddChild(prefab.transform, "CameraMover").AddComponent<CameraMover>().transform;
+        foreach (LevelData data in new[] { levels.Last(x => x.path == 0), levels.First(x => x.path == 0) })
+            AddChild(mover, LevelName(data)).transform.localPosition = new Vector3(data.x, data.y, 0f);
         foreach (LevelData data in levels)
         {
             GameObject buttonObject = AddChild(prefab.transform, LevelName(data));

@@ -25,7 +25,7 @@ public class LevelButtonUnited : MonoBehaviour {
 			currLev = ProfileAssistant.main.local_profile.current_level;
 		}
 		LevelButton levButt = LevelMap.main.levelButtons.FirstOrDefault(x => x.RealLevelNumber == currLev && x.path == 0);
-		if (levButt && !LevelMap.main.TimeTravelFinished()) {
+		if (!LevelMap.main.TimeTravelFinished() && levButt) {
 			LevelMap.main.TryClickOnElement(levButt.transform, (tr) => tr.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver));
 		}
 	}

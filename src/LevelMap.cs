@@ -128,11 +128,12 @@ public class LevelMap : MonoBehaviour
     }
 
     /// <summary>
-    /// Lets go of the map before it is destroyed.
+    /// Lets go of the map before it is destroyed, and of its tasks, which read its level buttons.
     /// </summary>
     public void DestroyContent()
     {
         DisableMovingToTarget();
+        TasksAssistant.main.ClearTasks();
         if (main == this)
             main = null;
     }

@@ -24,4 +24,5 @@ public enum MapEventNames
     RewardLevelCommonWindow,
     RewardLevelBoosterWindow,
     TimeBombPopup,
+    GameFinish,
 }

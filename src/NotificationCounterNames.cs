@@ -9,4 +9,5 @@ public enum NotificationCounterNames
     CollectionsBuildingsPanel,
     CollectionsCharactersPanel,
     CollectionsObstaclesPanel,
+    DailyBonus,
 }

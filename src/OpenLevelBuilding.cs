@@ -315,7 +315,7 @@ public class OpenLevelBuilding : Building
         AchievAssistant.main.ChangeAchievState(achievGlobalTypes.WorldSecondary, achievTypes.SecBuildAllBuildings, string.Empty, map, 1);
     }
 
-    private void PrepareOpenLevels()
+    protected void PrepareOpenLevels()
     {
         OpenLevelHelper levelHelper = GetComponent<OpenLevelHelper>();
         if (!levelHelper)

@@ -25,9 +25,15 @@ public class SelectMapCard : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Shows the world's state; a world opened for a while whose time is up is locked again.
+    /// </summary>
     public void Init()
     {
-        Show(ProfileAssistant.main.local_profile.worlds[MapIndex].State);
+        MapCardData world = ProfileAssistant.main.local_profile.worlds[MapIndex];
+        if (world.State == MapCardState.UnlockedTemporally && world.OpenDate <= DateTime.Now)
+            world.State = MapCardState.Locked;
+        Show(world.State);
     }
 
     public void OnClick()
@@ -48,13 +54,14 @@ public class SelectMapCard : MonoBehaviour
     public void TravelTemporarily(bool free)
     {
         UserProfile profile = ProfileAssistant.main.local_profile;
+        if (!free && profile["voucher"] < travelVouchers)
+            return;
+        // Set before the vouchers are paid, so the profile that paying saves holds it.
+        profile.worlds[MapIndex].State = MapCardState.UnlockedTemporally;
         if (free)
             profile.worlds[MapIndex].OpenDate = DateTime.Now.AddMinutes(travelMinutes);
-        else if (profile["voucher"] >= travelVouchers)
-            SelectMap.AddTravilingTime(MapIndex, travelMinutes, travelVouchers);
         else
-            return;
-        profile.worlds[MapIndex].State = MapCardState.UnlockedTemporally;
+            SelectMap.AddTravilingTime(MapIndex, travelMinutes, travelVouchers);
         UIAssistant.main.ShowPreviousPage();
         FindObjectOfType<LevelList>(true).LoadMap(MapIndex);
     }

@@ -575,6 +575,7 @@ public class SessionAssistant : MonoBehaviour
         MapEventAssistant.main.AddEvent(MapEventNames.RewardLevelCommonWindow, ShowRewardWindow, autoLaunch: false);
         if (collectedBoosterReward != null)
             MapEventAssistant.main.AddEvent(MapEventNames.RewardLevelBoosterWindow, ShowBoosterWindow, 5, autoLaunch: false);
+        MapEventAssistant.main.AddEvent(MapEventNames.GameFinish, CheckGameFinish, 11, autoLaunch: false);
         // Won from the map (the cheat), the map never left: the events start as on the map's
         // return; won on the field, the map comes back.
         if (LevelMap.main && LevelMap.main.isActiveAndEnabled && MapEventAssistant.main.CurrentEvent == MapEventNames.None)
@@ -584,6 +585,15 @@ public class SessionAssistant : MonoBehaviour
             FieldAssistant.main.ClearField();
             LevelList.ShowPage(true);
         }
+    }
+
+    /// <summary>
+    /// After the win's windows: the won level may have been the world's last part.
+    /// </summary>
+    void CheckGameFinish()
+    {
+        MapEventAssistant.main.RemoveEvent(MapEventNames.GameFinish);
+        GameFinishChecker.CheckGameCompletion();
     }
 
     void ShowRewardWindow()

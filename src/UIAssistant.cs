@@ -141,7 +141,8 @@ public class UIAssistant : MonoBehaviour
     }
 
     /// <summary>
-    /// The current page as the pages the game starts on name it; setting it shows that page.
+    /// The current page as the pages the game starts on name it; setting it shows that page in
+    /// the current one's place, in the history too.
     /// </summary>
     public PagesEnum CurrentPageId
     {
@@ -151,6 +152,8 @@ public class UIAssistant : MonoBehaviour
         }
         set
         {
+            if (pageHistory.Count > 0)
+                pageHistory[pageHistory.Count - 1] = value.ToString();
             ShowPanelsOf(value.ToString(), false);
         }
     }

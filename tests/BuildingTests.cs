@@ -113,8 +113,8 @@ public class BuildingTests
     [Fact]
     public void BuyingTheAirStationSetsFirstTravellingAndShowsItsAward()
     {
-        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":4}\", \"Profile_OpenLevel\": \"{\\\"0\\\":4}\", " +
-            "\"Profile_LevelsInfo\": \"{\\\"4\\\":{\\\"Stage\\\":1}}\", \"Profile_Inventory\": \"[{},{\\\"seed\\\":250}]\"}");
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":5}\", \"Profile_OpenLevel\": \"{\\\"0\\\":5}\", " +
+            "\"Profile_LevelsInfo\": \"{\\\"5\\\":{\\\"Stage\\\":1}}\", \"Profile_Inventory\": \"[{},{\\\"seed\\\":250}]\"}");
         string bought = run.Do("wait 4", "touch 9 2", "wait 1", "click Game/UI/BuyBuilding/BuyBuildings/Buy", "wait 4", "tree Game/UI/Award_AirStation",
             "prefs Profile_FirstTraveling", "prefs Profile_BuildingsInfo");
         Assert.Contains("Award_AirStation [CPanel]", bought);

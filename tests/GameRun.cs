@@ -1,6 +1,7 @@
 // Starts the game as the player does and drives it with the player's commands.
 using System;
 using System.IO;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -14,10 +15,24 @@ public class GameRun
     public GameRun(string prefsFile = null)
     {
         PrefsFile = prefsFile ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N") + ".json");
+        SeeFirstVisits(PrefsFile);
         PlayerPrefs.FilePath = PrefsFile;
         GameServer.FilePath = PrefsFile + ".server";
         EngineHost.Output = output;
         PlayerConsole.Boot();
+    }
+
+    /// <summary>
+    /// The tests' profiles have had their worlds' first visits (the camera tour and the first
+    /// level's tutorial) unless their PlayerPrefs name Profile_WorldFirstVisits.
+    /// </summary>
+    static void SeeFirstVisits(string file)
+    {
+        JObject prefs = File.Exists(file) ? JObject.Parse(File.ReadAllText(file)) : new JObject();
+        if (prefs["Profile_WorldFirstVisits"] != null)
+            return;
+        prefs["Profile_WorldFirstVisits"] = "{\"1\":1,\"2\":1}";
+        File.WriteAllText(file, prefs.ToString());
     }
 
     /// <summary>

@@ -88,15 +88,15 @@ public class MapTests
     {
         GameRun first = new GameRun();
         string shown = first.Do("send Game/UI/LevelListUI/Achievements ActivateCounter", "send Game/UI/LevelListUI/Collections ActivateCounter",
-            "send Game/UI/LevelListUI/Achievements UpdateCounter", "send Game/UI/LevelListUI/Collections UpdateCounter", "tree Game/UI/LevelListUI");
+            "send Game/UI/LevelListUI/Achievements UpdateCounter", "send Game/UI/LevelListUI/Collections UpdateCounter", "tree Game/UI/LevelListUI/Achievements", "tree Game/UI/LevelListUI/Collections");
         Assert.Equal(2, shown.Split("Badge [TextMeshProUGUI] \"1\"").Length - 1);
         first.Quit();
 
         GameRun second = new GameRun(first.PrefsFile);
-        Assert.Equal(2, second.Do("tree Game/UI/LevelListUI").Split("Badge [TextMeshProUGUI] \"1\"").Length - 1);
-        string cleared = second.Do("click Game/UI/LevelListUI/Achievements", "click Game/UI/LevelListUI/Collections", "tree Game/UI/LevelListUI", "prefs NotificationCounters");
+        Assert.Equal(2, second.Do("tree Game/UI/LevelListUI/Achievements", "tree Game/UI/LevelListUI/Collections").Split("Badge [TextMeshProUGUI] \"1\"").Length - 1);
+        string cleared = second.Do("click Game/UI/LevelListUI/Achievements", "click Game/UI/LevelListUI/Collections", "tree Game/UI/LevelListUI/Achievements", "tree Game/UI/LevelListUI/Collections", "prefs NotificationCounters");
         Assert.DoesNotContain("Badge", cleared);
-        Assert.Contains("NotificationCounters = {\"AchievementsCommon\":-1,\"AchievementsMap\":-1}", cleared);
+        Assert.Contains("\"AchievementsCommon\":-1,\"AchievementsMap\":-1", cleared);
     }
 
     const string AllWorldOneLevelsPassed = "{\"Profile_UserID\": \"\", \"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":1},\\\"2\\\":{\\\"Stage\\\":1}," +
