@@ -35,6 +35,7 @@ public class AirStation : OpenLevelBuilding {
 			StopChangingSign();
 			
 			HideSign();
+			PrepareOpenLevels();
 			StartCoroutine(PurchaseCoroutine());
 			
 			var profileName = ProfileAssistant.main.RealLocalProfile.CurrentMap.ToString();
@@ -63,6 +64,8 @@ public class AirStation : OpenLevelBuilding {
         {
             OpenTrevelPopup();
         }, blockInteraction: false);
+
+        GameFinishChecker.CheckGameCompletion();
     }
 
 	void OpenTrevelPopup()
