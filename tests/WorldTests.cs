@@ -11,7 +11,7 @@ public class WorldTests
     const string WorldOneToFinish = "{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":5}\", \"Profile_OpenLevel\": \"{\\\"0\\\":5}\", " +
         "\"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":1},\\\"2\\\":{\\\"Stage\\\":1},\\\"3\\\":{\\\"Stage\\\":1},\\\"4\\\":{\\\"Stage\\\":1},\\\"5\\\":{\\\"Stage\\\":1}," +
         "\\\"3001\\\":{\\\"Stage\\\":1},\\\"3002\\\":{\\\"Stage\\\":1},\\\"3003\\\":{\\\"Stage\\\":1}}\", \"Profile_Inventory\": \"[{},{\\\"seed\\\":250,\\\"life\\\":3}]\", " +
-        "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3},\\\"Bridge\\\":{\\\"State\\\":3},\\\"OldTree\\\":{\\\"State\\\":6}}}\"}";
+        "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3},\\\"Bridge\\\":{\\\"State\\\":3},\\\"OldTree\\\":{\\\"State\\\":6},\\\"Woodsman\\\":{\\\"State\\\":6}}}\"}";
 
     /// <summary>
     /// WorldOneToFinish, with world 2's levels passed too, its characters helped but the trader and
@@ -21,7 +21,7 @@ public class WorldTests
         "\"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":1},\\\"2\\\":{\\\"Stage\\\":1},\\\"3\\\":{\\\"Stage\\\":1},\\\"4\\\":{\\\"Stage\\\":1},\\\"5\\\":{\\\"Stage\\\":1}," +
         "\\\"3001\\\":{\\\"Stage\\\":1},\\\"3002\\\":{\\\"Stage\\\":1},\\\"3003\\\":{\\\"Stage\\\":1},\\\"6\\\":{\\\"Stage\\\":1},\\\"7\\\":{\\\"Stage\\\":1},\\\"8\\\":{\\\"Stage\\\":1}}\", " +
         "\"Profile_Inventory\": \"[{},{\\\"seed\\\":350,\\\"life\\\":3}]\", \"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3},\\\"Bridge\\\":{\\\"State\\\":3}," +
-        "\\\"OldTree\\\":{\\\"State\\\":6}},\\\"2\\\":{\\\"Trader\\\":{\\\"State\\\":2},\\\"Fairy\\\":{\\\"State\\\":6},\\\"Hermit\\\":{\\\"State\\\":6},\\\"Portal\\\":{\\\"State\\\":2}}}\"}";
+        "\\\"OldTree\\\":{\\\"State\\\":6},\\\"Woodsman\\\":{\\\"State\\\":6}},\\\"2\\\":{\\\"Trader\\\":{\\\"State\\\":2},\\\"Fairy\\\":{\\\"State\\\":6},\\\"Hermit\\\":{\\\"State\\\":6},\\\"Portal\\\":{\\\"State\\\":2}}}\"}";
 
     [Fact]
     public void TheAirStationFinishesWorldOneAndWorldTwosFirstLevelPlays()
