@@ -131,14 +131,14 @@ public class FieldAssistant : MonoBehaviour
 
     /// <summary>
     /// A chip of that kind (a prefab of ContentAssistant), level and colour put into the slot at
-    /// coord, starting from position.
+    /// coord, starting from position; its chip type is the one its logic declares.
     /// </summary>
     public Chip GetNOTSimpleChip(string type, string secondName, int level, int2 coord, Vector3 position, int colorIdx)
     {
         GameObject item = ContentAssistant.main.GetItem(type + secondName);
         Chip chip = item.GetComponent<Chip>();
         chip.id = colorIdx;
-        chip.chipType = type;
+        chip.chipType = chip.logic.ChipType;
         chip.logic.Level = level;
         Slot.GetSlot(coord).chip = chip;
         chip.transform.position = position;

@@ -854,8 +854,8 @@ public static class GameStart
         foreach (string color in Chip.chipTypes)
         {
             AddChipPrefab(content, "SimpleChip", color).AddComponent<SimpleChip>().ChipType = "SimpleChip";
-            AddChipPrefab(content, "VLineBomb", color).AddComponent<SimpleChip>().ChipType = "VLineBomb";
-            AddChipPrefab(content, "HLineBomb", color).AddComponent<SimpleChip>().ChipType = "HLineBomb";
+            AddChipPrefab(content, "VLineBomb", color).AddComponent<LineBomb>().ChipType = "VLineBomb";
+            AddChipPrefab(content, "HLineBomb", color).AddComponent<LineBomb>().ChipType = "HLineBomb";
             AddChipPrefab(content, "TimeBomb", color).AddComponent<TimeBomb>().ChipType = "TimeBomb";
             ReduceLimitChip reduceLimit = AddChipPrefab(content, "ReduceLimitChip", color, "Destroying").AddComponent<ReduceLimitChip>();
             reduceLimit.ChipType = "ReduceLimitChip";
@@ -878,7 +878,10 @@ public static class GameStart
         PlasmaChip plasmaChip = plasma.AddComponent<PlasmaChip>();
         plasmaChip.ChipType = "Plasma";
         plasmaChip.swapAndBornSame = new[] { "Paint", "Ladybird" };
-        AddChipPrefab(content, "SugarChip", null).AddComponent<SugarChip>().ChipType = "SugarChip";
+        GameObject sugar = AddChipPrefab(content, "SugarChip", null);
+        sugar.GetComponent<Chip>().destroyable = false;
+        sugar.AddComponent<SugarChip>().ChipType = "Sugar";
+        session.TargetGlobalIgnores.Add(new TargetGlobalIgnore { ObjectName = "Sugar", IgnoreType = TargetIgnoreType.None });
 
         foreach (string selector in new[] { "Paint", "Plasma", "Ladybird" })
             session.TargetPriorities.Add(new TargetPriorityObject { Name = selector });
@@ -892,6 +895,9 @@ public static class GameStart
                 score.ChipMixScoreList.Add(new ScoreAssistant.MixScoreData { a = a, b = b, score = 200 });
         score.CreateSpecialChipScoreList.Add(new ScoreAssistant.ChipScoreData { chipType = "Ladybird", score = 60 });
         score.CreateSpecialChipScoreList.Add(new ScoreAssistant.ChipScoreData { chipType = "Paint", score = 100 });
+        foreach (string chipType in new[] { "SimpleChip", "VLineBomb", "HLineBomb" })
+            score.FieldObjectScoreList.Add(new ScoreAssistant.FieldObjectScoreData { ObjectName = chipType, scores = { new ScoreAssistant.FieldObjectDetailScoreData {
+                ByWho = DestroyByWho.BombExplotion, levels = { new ScoreAssistant.ScoreData { score = 20 } } } } });
         foreach (string counter in new[] { "Moves", "Time" })
             AddChild(ui.Find("Field/" + counter), "Icon");
     }

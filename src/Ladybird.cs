@@ -498,7 +498,7 @@ public class Ladybird : IBird, IAnimateChip
                     foreach (Slot slot7 in list)
                     {
                         Slot slot = slot7;
-                        if (slot7.chip && slot7.chip.chipType == "SugarChip")
+                        if (slot7.chip && slot7.chip.chipType == "Sugar")
                         {
                             continue;
                         }
@@ -510,7 +510,7 @@ public class Ladybird : IBird, IAnimateChip
                             {
                                 break;
                             }
-                            if (slot.chip && slot.chip.chipType == "SugarChip")
+                            if (slot.chip && slot.chip.chipType == "Sugar")
                             {
                                 num2++;
                             }

@@ -182,6 +182,7 @@ public class SessionAssistant : MonoBehaviour
         creatingSugarDropsCount = level.targetSugarDropsCount;
         targetRoutineIsOver = limitationRoutineIsOver = false;
         swaping = CriticalOperation = false;
+        timeIsFreeze = ZXBoosterFreezeTime.busy = false;
         isPlaying = true;
         BoosterList.freeBoosters.Clear();
         TrailerAssistant.CreateNewTrailers();
@@ -451,7 +452,7 @@ public class SessionAssistant : MonoBehaviour
     {
         if (colored)
             return IsItTarget(FieldTarget.Color) && colorId >= 0 && colorId < countOfEachTargetCount.Length && countOfEachTargetCount[colorId] > 0;
-        return objectName == "SugarChip" && IsItTarget(FieldTarget.SugarDrop);
+        return objectName == "Sugar" && IsItTarget(FieldTarget.SugarDrop);
     }
 
     public bool IsLimitReached()
@@ -713,12 +714,14 @@ public class SessionAssistant : MonoBehaviour
 
     /// <summary>
     /// A line of four makes a ladybird, of five or more a paint chip, in the line's colour at its
-    /// centre.
+    /// centre: in place of the simple chip nearest to it, as a special chip there goes off in its slot.
     /// </summary>
     void MakePowerup(Solution solution, Chip center)
     {
         string type = solution.chips.Count >= 5 ? "Paint" : solution.chips.Count == 4 ? "Ladybird" : null;
-        if (type == null || !center.slot)
+        center = solution.chips.Where(x => x.chipType == "SimpleChip" && x.slot)
+            .OrderBy(x => Mathf.Abs(solution.chips.IndexOf(x) - solution.chips.Count / 2)).FirstOrDefault();
+        if (type == null || !center)
             return;
         Chip bomb = FieldAssistant.main.GetNewBomb(center.slot.coord, type, center.transform.position, solution.id);
         if (bomb)

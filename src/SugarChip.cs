@@ -1,6 +1,7 @@
 /*
- * A sugar drop: a chip that no match takes; live_count is how many are on the field. Once it
- * rests in a bottom slot (sugarDropSlot) it drops: it leaves the field and counts toward the goal.
+ * A sugar drop (chip type Sugar): a chip that no match takes and nothing crushes (its chip is not
+ * destroyable); live_count is how many are on the field. Once it rests in a bottom slot
+ * (sugarDropSlot) it drops: it leaves the field and counts toward the goal.
  */
 using System.Collections.Generic;
 using UnityEngine;
@@ -19,6 +20,7 @@ public class SugarChip : AChipBase
         if (!chip.slot || !chip.slot.sugarDropSlot || chip.IsMoving || chip.busy || chip.destroying)
             return;
         DebugHelper.LogFormat(DebugName.SessionAssistant, "Sugar drop {0} leaves the field", chip.slot.coord);
+        chip.destroyable = true;
         chip.DestroyChip();
     }
 

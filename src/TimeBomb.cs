@@ -15,6 +15,13 @@ public class TimeBomb : AChipBase
     void Awake()
     {
         CurrTimerVal = StartTimerVal;
+    }
+
+    /// <summary>
+    /// The swaps count from the bomb's first frame: a level's session starts after its field is built.
+    /// </summary>
+    void Start()
+    {
         mSwapEvent = SessionAssistant.main.swapEvent;
     }
 

@@ -172,7 +172,7 @@ public class ZXBoosterDown : IBoosterLogic
     {
         Slot target = null;
         target = item.chip.slot;
-        if (target != null && target.chip.chipType == "SugarChip")
+        if (target != null && target.chip.chipType == "Sugar")
         {
             var currSlotCoord = target.coord;
             int count = 4;
@@ -210,7 +210,7 @@ public class ZXBoosterDown : IBoosterLogic
         DebugHelper.Log(DebugName.MUBoosters, " **BoosterDown** mDoDownEffectCount++ => "+ mDoDownEffectCount);
         Slot target = null;
         target = item.chip.slot;
-        if (target != null && target.chip.chipType == "SugarChip")
+        if (target != null && target.chip.chipType == "Sugar")
         {
             if (target.chip)
                 target.chip.busy = true;

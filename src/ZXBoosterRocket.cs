@@ -31,7 +31,7 @@ public class ZXBoosterRocket : IBoosterLogic
                 target = ControlAssistant.main.GetSlotFromTouch();
             if (target != null)
             {
-                if (!target.chip || target.chip.chipType != "SugarChip")
+                if (!target.chip || target.chip.chipType != "Sugar")
                 {
                     SessionAssistant.main.CriticalOperation = true;
                     AudioAssistant.Shot("RocketHit");

@@ -92,6 +92,30 @@ public class BoosterTests
     }
 
     [Fact]
+    public void LineBombsSetOffByALineOrTheRocketClearTheirColumnOrRowHittingItsBlocks()
+    {
+        // Level 4: level 1's field with a block of two levels at (1,0) and a branch at (3,0). The
+        // bomb made at (2,2) is swapped into the lines of (3,2); (3,1) and (3,5) are in none.
+        GameRun run = Play(",\\\"addLine\\\":1", 4);
+        Chip low = Slot.GetSlot(new int2(3, 1)).chip, top = Slot.GetSlot(new int2(3, 5)).chip;
+        string log = run.Do("click Game/UI/Field/Boosters/addLine", "wait 0.5", "drag 2 2 2 3", "wait 0.5", "drag 2 2 3 2", "wait 0.3");
+        Assert.Contains("VLineBomb (3, 2) goes off", log);
+        Assert.True((low == null || low.destroying) && (top == null || top.destroying));
+
+        // A row bomb made at (4,0) goes off in the rocket's column.
+        run = Play(",\\\"addLine\\\":1,\\\"rocket\\\":1", 4);
+        var row = new[] { 0, 2, 5 }.Select(x => Slot.GetSlot(new int2(x, 0)).chip).ToList();
+        IBlock block = Slot.GetSlot(new int2(1, 0)).block;
+        int score = SessionAssistant.main.score;
+        log = run.Do("click Game/UI/Field/Boosters/addLine", "wait 0.5", "drag 4 0 5 0", "wait 0.5", "click Game/UI/Field/Boosters/rocket", "wait 0.5", "touch 4 3", "wait 1.2");
+        Assert.Contains("HLineBomb (4, 0) goes off", log);
+        Assert.All(row, chip => Assert.True(chip == null || chip.destroying));
+        Assert.True(block == null || block.destroying || block.Level < 2);
+        Assert.Contains("Block Hide, slot (3, 0)", log);
+        Assert.True(SessionAssistant.main.score > score);
+    }
+
+    [Fact]
     public void TheBroomHitsEveryBlockOnceAndTheFireDestroysThemOutright()
     {
         GameRun run = Play(",\\\"broom\\\":1,\\\"fire\\\":1", 4);

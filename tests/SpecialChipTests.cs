@@ -10,11 +10,11 @@ public class SpecialChipTests
     /// at (5,1); level 3 a time bomb at (0,5) that no line reaches and one at (3,1), and in its
     /// columns 0 and 1 (purple and orange chips that no new chip matches) a paint chip at (0,0) beside
     /// a line bomb at (1,0), two paint chips at (0,3) and (0,4) and a plasma at (1,3). The inventory
-    /// given (JSON fields) is added to the lives.
+    /// given (JSON fields) is added to the lives; prefs are more fields of the PlayerPrefs.
     /// </summary>
-    static GameRun PlayBranch(int level = 1, string inventory = "")
+    static GameRun PlayBranch(int level = 1, string inventory = "", string prefs = "")
     {
-        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_OpenLevel\": \"{\\\"0\\\":3,\\\"3\\\":3}\", \"Profile_CurrentLevel\": \"{\\\"0\\\":3,\\\"3\\\":" + level + "}\", " +
+        GameRun run = GameRun.WithPrefs("{" + prefs + "\"Profile_UserID\": \"\", \"Profile_OpenLevel\": \"{\\\"0\\\":3,\\\"3\\\":3}\", \"Profile_CurrentLevel\": \"{\\\"0\\\":3,\\\"3\\\":" + level + "}\", " +
             "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\", \"Profile_Inventory\": \"[{},{\\\"life\\\":3" + inventory + "}]\"}");
         run.Do("wait 3", "touch 4 " + 2 * level, "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1");
         return run;
@@ -82,6 +82,23 @@ public class SpecialChipTests
     }
 
     [Fact]
+    public void ATimeLevelLostToItsTimeBombWhileFrozenStartsAgainWithItsBombsFullAndItsClockRunning()
+    {
+        GameRun run = PlayBranch(3, ",\\\"freezeTime\\\":1,\\\"exchange\\\":5", "\"DominantGameplay\": 1, ");
+        run.Do("click Game/UI/Field/Boosters/freezeTime", "wait 0.1");
+        // Each exchange of the red chips at (2,5) and (4,4) counts as a move and makes no line.
+        string log = "";
+        for (int move = 0; move < 5; move++)
+            log += run.Do("click Game/UI/Field/Boosters/exchange", "wait 0.5", "touch 2 5", "wait 0.2", "touch 4 4", "wait 2");
+        Assert.Contains("Level 3003 lost", log);
+        run.Do("touch 4 6", "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1");
+        Assert.All(SessionAssistant.main.FindTimeBombs(), bomb => Assert.Equal(bomb.StartTimerVal, bomb.CurrTimerVal));
+        float timeLeft = SessionAssistant.main.timeLeft;
+        run.Do("wait 2");
+        Assert.True(SessionAssistant.main.timeLeft < timeLeft);
+    }
+
+    [Fact]
     public void ATimeBombALineTakesInTimeIsRemovedAndThePlayGoesOn()
     {
         GameRun run = PlayBranch(3);
@@ -113,6 +130,35 @@ public class SpecialChipTests
         Assert.Contains("Sugar drop (5, 0) leaves the field", log);
         Assert.Equal(0, SugarChip.live_count);
         Assert.Contains("Level 3002 won", log);
+    }
+
+    [Fact]
+    public void TheRocketNeitherTakesNorCrushesTheSugarDropThatCountsOnlyLeavingFromTheBottom()
+    {
+        SugarChip.live_count = 0;
+        GameRun run = PlayBranch(2, ",\\\"rocket\\\":1");
+        Chip sugar = Slot.GetSlot(new int2(5, 1)).chip;
+        Assert.Equal("Sugar", sugar.chipType);
+        run.Do("click Game/UI/Field/Boosters/rocket", "wait 0.5", "touch 5 1", "wait 1.5");
+        Assert.Equal(1, ProfileAssistant.main.local_profile["rocket"]);
+        string log = run.Do("touch 5 4", "wait 4");
+        Assert.Contains("Booster used: rocket", log);
+        Assert.Contains("Sugar drop (5, 0) leaves the field", log);
+        Assert.Contains("Level 3002 won", log);
+    }
+
+    [Fact]
+    public void APaintAtTheCentreOfALineOfFourGoesOffBesideTheLadybirdMadeForIt()
+    {
+        GameRun run = PlayBranch();
+        // A second red paint at (2,0) lines up with the one at (1,0) and the red chips at (0,0) and (3,0).
+        FieldAssistant.main.AddColorPowerup(new int2(2, 0), "Paint", 0);
+        string log = run.Do("wait 0.05");
+        Assert.DoesNotContain("Exception", log);
+        Assert.Equal("Ladybird", Slot.GetSlot(new int2(3, 0)).chip.chipType);
+        log += run.Do("wait 3");
+        Assert.DoesNotContain("Exception", log);
+        Assert.Contains("PaintRed plays PaintEatDestroy", log);
     }
 
     [Fact]
