@@ -2159,6 +2159,7 @@ public static class GameStart
             quest.OpenLevelsTo = data.openLevelsTo;
             quest.RewardLevels = new string[0];
             quest.QuestCharacter = map.Find(data.questCharacter).GetComponent<AltarBuilding>();
+            quest.RewardPrefab = AddRewardPrefab(data.name);
             building = quest;
         }
         else if (data.kind == "Altar")

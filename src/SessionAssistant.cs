@@ -555,6 +555,10 @@ public class SessionAssistant : MonoBehaviour
             collectedReward = wonLevel.RewardPrefab;
             wonLevel.RewardPrefab = null;
         }
+        // A quest building's reward, won on its character's level, completes the quest: back on
+        // the map, after the reward has flown to it, the building is bought (QuestBuilding.CheckState).
+        if (collectedReward != null && LevelMap.main.mapBuildings.Find(x => x.name == collectedReward.Name) is QuestBuilding)
+            profile.buildings[collectedReward.Name].Completed = true;
         RewardBoosterPrefabInfo booster;
         collectedBoosterReward = firstWin && BoosterRewards.TryGetValue(level.level, out booster) ? booster : null;
         if (collectedBoosterReward != null)

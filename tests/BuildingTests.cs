@@ -100,6 +100,23 @@ public class BuildingTests
     }
 
     [Fact]
+    public void WinningTheWoodsmansLevelFliesTheOldTreesItemToItWhichCompletesTheQuestAndWorldOne()
+    {
+        GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":5}\", \"Profile_OpenLevel\": \"{\\\"0\\\":6}\", " +
+            "\"Profile_LevelsInfo\": \"{\\\"1\\\":{\\\"Stage\\\":1},\\\"2\\\":{\\\"Stage\\\":1},\\\"3\\\":{\\\"Stage\\\":1},\\\"4\\\":{\\\"Stage\\\":1},\\\"5\\\":{\\\"Stage\\\":1}," +
+            "\\\"3001\\\":{\\\"Stage\\\":1},\\\"3002\\\":{\\\"Stage\\\":1},\\\"3003\\\":{\\\"Stage\\\":1}}\", " +
+            "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3},\\\"Bridge\\\":{\\\"State\\\":3},\\\"AirStation\\\":{\\\"State\\\":3},\\\"OldTree\\\":{\\\"State\\\":5}}}\"}");
+        Assert.Contains("OldTreeRewardMap(Clone)", run.Do("wait 3", "tree Game/UI/LevelList/Map1(Clone)/Level2"));
+
+        string done = run.Do("touch 2 0", "wait 2", "send Game YouWinHack", "wait 0.5", "tree Game/UI/WinAward", "click Game/UI/WinAward/OK", "wait 6",
+            "prefs Profile_BuildingsInfo", "prefs Profile_GameCompleted");
+        Assert.Contains("OldTreeRewardUI(Clone)", done);
+        Assert.Contains("\"OldTree\":{\"State\":" + (int)BuildingState.InProgress, done);
+        Assert.Contains("\"Woodsman\":{\"State\":" + (int)AltarState.TutorialComplete, done);
+        Assert.Contains("Profile_GameCompleted = 1", done);
+    }
+
+    [Fact]
     public void AHintCloudShowsItsPagesInTurnATapSkipsAndItClosesAtTheEnd()
     {
         GameRun run = new GameRun();
