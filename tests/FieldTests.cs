@@ -62,6 +62,8 @@ public class FieldTests
     public void FourLinesFromOneSwapShowThePraiseAndRaiseTheScoreMultiplier()
     {
         GameRun run = Play(1);
+        // Random falling greens may meet the goal before the field settles, and a met goal shows no praise.
+        SessionAssistant.main.countOfEachTargetCount = SessionAssistant.main.countOfEachTargetCount.Select(x => x > 0 ? 1000 : x).ToArray();
         string praise = run.Do(FourLines);
         for (int step = 0; step < 40 && !praise.Contains("Text ["); step++) // falling lines may go on a while before the praise
             praise = run.Do("wait 0.25", "tree Game/UI/Field/ComboFeedback");
