@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 public class AchievementTests
@@ -147,7 +148,11 @@ public class AchievementTests
     {
         GameRun run = StartWith("{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":4}\", \"Profile_OpenLevel\": \"{\\\"0\\\":4}\", " +
             "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\", \"Profile_Inventory\": \"[{},{\\\"life\\\":3,\\\"broom\\\":1}]\"}");
-        string log = run.Do("wait 3", "touch 6 0", "wait 2", "click Game/UI/LevelSelectedPopUp/Boosters/BoosterLightning", "click Game/UI/LevelSelectedPopUp/Play", "wait 3");
+        string log = run.Do("wait 3", "touch 6 0", "wait 2", "click Game/UI/LevelSelectedPopUp/Boosters/BoosterLightning", "click Game/UI/LevelSelectedPopUp/Play");
+        Assert.Contains("Level 4 starts", log);
+        // The lightning's bombs and what falls may meet the goal, which ends the level before the broom.
+        SessionAssistant.main.countOfEachTargetCount = SessionAssistant.main.countOfEachTargetCount.Select(x => x > 0 ? 1000 : x).ToArray();
+        log += run.Do("wait 3");
         for (int i = 0; i < 20 && !SessionAssistant.main.CanIWait(); i++) // the broom takes its tap once the falling lines have settled
             log += run.Do("wait 0.5");
         log += run.Do("click Game/UI/Field/Boosters/broom", "wait 0.5", "touch 2 2", "wait 2");
