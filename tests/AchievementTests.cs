@@ -153,8 +153,8 @@ public class AchievementTests
         // The lightning's bombs and what falls may meet the goal, which ends the level before the broom.
         SessionAssistant.main.countOfEachTargetCount = SessionAssistant.main.countOfEachTargetCount.Select(x => x > 0 ? 1000 : x).ToArray();
         log += run.Do("wait 3");
-        for (int i = 0; i < 20 && !SessionAssistant.main.CanIWait(); i++) // the broom takes its tap once the falling lines have settled
-            log += run.Do("wait 0.5");
+        int calm = 0; // the broom takes its tap once the falling lines have settled a while
+        log += run.WaitUntil(() => (calm = SessionAssistant.main.CanIWait() ? calm + 1 : 0) >= 3);
         log += run.Do("click Game/UI/Field/Boosters/broom", "wait 0.5", "touch 2 2", "wait 2");
         Assert.Contains("Block Hide, slot (3, 0)", log);
         Assert.Equal(2, State("Local_UseBooster__"));

@@ -119,8 +119,10 @@ public class AltarTests
         Assert.Contains("\"Hermit\":{\"State\":" + (int)AltarState.CanObtainReward + ",\"UpgradeLevel\":0,\"Completed\":true}", accepted);
         Assert.Contains("HermitChest(Clone)", accepted);
 
-        string opened = run.Do("touch 5 -3", "wait 3", "click Game/UI/AltarChest/CharactersChest/Buy", "wait 1", "click Game/UI/AltarChest/CharactersChest/OK", "wait 4", "prefs Profile_Inventory");
-        Assert.Contains("Profile_Inventory = [{},{\"seed\":350,\"life\":3}]", opened);
+        // The level's trailers may have brought gems and mana: the coins and lives are read alone.
+        run.Do("touch 5 -3", "wait 3", "click Game/UI/AltarChest/CharactersChest/Buy", "wait 1", "click Game/UI/AltarChest/CharactersChest/OK", "wait 4");
+        Assert.Equal(350, ProfileAssistant.main.local_profile["seed"]);
+        Assert.Equal(3, ProfileAssistant.main.local_profile["life"]);
     }
 
     [Fact]

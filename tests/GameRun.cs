@@ -19,6 +19,13 @@ public class GameRun
         PlayerPrefs.FilePath = PrefsFile;
         GameServer.FilePath = PrefsFile + ".server";
         EngineHost.Output = output;
+        // A start is a new process: the statics a game left mid-way (a booster's sweep or pick, a
+        // page's animation, a tutorial) start afresh.
+        ZXBoosterBroom.busy = ZXBoosterDown.busy = ZXBoosterFire.busy = ZXBoosterFreezeTime.busy = ZXBoosterNuclearBomb.busy = ZXBoosterSapper.busy = false;
+        CPanel.uiAnimation = 0;
+        CutScene.IsPlaying = false;
+        ControlAssistant.swap = Chip.Swap; // a booster picked and not used holds the swap
+        ControlAssistant.slotClick = null;
         PlayerConsole.Boot();
     }
 

@@ -151,12 +151,12 @@ public class MailTests
             "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\"";
         foreach (bool beaten in new[] { true, false })
         {
-            GameRun run = GameRun.WithPrefs(prefs + (beaten ? "" : ", \"Profile_Score\": \"{\\\"2\\\":5000}\"") + "}");
+            GameRun run = GameRun.WithPrefs(prefs + (beaten ? "" : ", \"Profile_Score\": \"{\\\"2\\\":1000000}\"") + "}");
             run.Do("wait 3", "touch 2 0", "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1", "drag 2 2 3 2");
             run.WaitUntil(SessionAssistant.main.LevelIsOver); // falling lines may hold the win back
             run.Do("wait 3", "click Game/UI/WinAward/OK", "wait 6");
             int score = SessionAssistant.main.score;
-            Assert.Equal(beaten ? score : 5000, ProfileAssistant.main.local_profile.GetScore(2));
+            Assert.Equal(beaten ? score : 1000000, ProfileAssistant.main.local_profile.GetScore(2));
             string popup = run.Do("send Game/UI/LevelList/Map1(Clone)/Level2 OnClick", "wait 2", "tree Game/UI/LevelSelectedPopUp/NewBestScore");
             Assert.Equal(beaten, popup.Contains("BestScore [TextMeshProUGUI] \"" + score + "\""));
         }

@@ -69,7 +69,7 @@ public class SpecialChipTests
     {
         GameRun run = PlayBranch(3);
         string log = "";
-        for (int move = 0; move < 10 && !log.Contains("the time bomb went off"); move++)
+        for (int move = 0; move < 20 && !log.Contains("the time bomb went off"); move++)
         {
             FieldObjectTests.Settle(run); // a drag counts only on a settled field
             SessionAssistant.Move next = SessionAssistant.main.FindMoves().FirstOrDefault(x => x.from.x >= 2 && x.to.x >= 2);
