@@ -1,8 +1,10 @@
 /*
  * Tells when the game on a world map is finished: every building of the map has done its part
  * and every level of the world is passed. Then the world is done (SelectMap.FinishMapData), the
- * profile says the game is completed and the game-finish popup opens.
+ * profile says the game is completed and the game-finish popup opens, once the page that finished
+ * the world has closed.
  */
+using System.Collections;
 using System.Linq;
 using UnityEngine;
 
@@ -19,6 +21,17 @@ public static class GameFinishChecker
         SelectMap.FinishMapData(profile.CurrentMap);
         profile.GameCompleted = true;
         ProfileAssistant.main.SaveUserInventory();
+        UIAssistant.main.StartCoroutine(ShowWhenClosed(UIAssistant.main.GetCurrentPage()));
+    }
+
+    /// <summary>
+    /// The game-finish popup is claimed over the map: a popup that finished the world (a chest, a
+    /// reward) closes first.
+    /// </summary>
+    static IEnumerator ShowWhenClosed(string page)
+    {
+        while (page != PagesEnum.LevelList.ToString() && UIAssistant.main.GetCurrentPage() == page)
+            yield return null;
         UIAssistant.main.ShowPageWithAnimControlDelay("GameFinish", false, true);
     }
 

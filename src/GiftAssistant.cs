@@ -40,11 +40,6 @@ public class GiftAssistant : MonoBehaviour
     }
 
     /// <summary>
-    /// Shows the daily bonus page only when the current period is exactly one period after the
-    /// stored FirstGiftTime. Otherwise it restarts the count or waits, then closes the reward
-    /// event.
-    /// </summary>
-    /// <summary>
     /// When the next daily period (day, hour or minute) begins after the time given: the next
     /// bonus can be had then.
     /// </summary>
@@ -61,6 +56,11 @@ public class GiftAssistant : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Shows the daily bonus page only when the current period is exactly one period after the
+    /// stored FirstGiftTime. Otherwise it restarts the count or waits, then closes the reward
+    /// event.
+    /// </summary>
     public static void TryShowDailyRewardPopup()
     {
         if (!TrueTime.IsKnown)

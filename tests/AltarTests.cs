@@ -126,6 +126,21 @@ public class AltarTests
     }
 
     [Fact]
+    public void TheHermitsChestAsTheWorldsLastPartClosesBeforeTheGameFinishPopupOpens()
+    {
+        GameRun run = WorldTwo("6,6,5,6", 230, allPassed: true);
+        Assert.Contains("not active: Game/UI/GameFinish", run.Do("wait 2", "touch 5 -3", "wait 3", "click Game/UI/AltarChest/CharactersChest/Buy", "wait 1", "tree Game/UI/GameFinish"));
+
+        string opened = run.Do("click Game/UI/AltarChest/CharactersChest/OK", "wait 3", "tree Game/UI/AltarChest", "tree Game/UI/LevelListUI/Coins", "tree Game/UI/GameFinish");
+        Assert.Contains("not active: Game/UI/AltarChest", opened);
+        Assert.Contains("Coins [TextMeshProUGUI, ItemCounter, CounterIncrementer, FlyerTarget] \"330\"", opened);
+        Assert.Contains("Count [TextMeshProUGUI] \"1000\"", opened);
+
+        string claimed = run.Do("click Game/UI/GameFinish/Claim", "wait 7", "tree Game/UI/LevelListUI/Coins");
+        Assert.Contains("Coins [TextMeshProUGUI, ItemCounter, CounterIncrementer, FlyerTarget] \"1330\"", claimed);
+    }
+
+    [Fact]
     public void ShortOfCoinsTheChestOpensBuyCoins()
     {
         GameRun run = WorldTwo("2,2,5,6", 120);
