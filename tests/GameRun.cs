@@ -1,6 +1,10 @@
 // Starts the game as the player does and drives it with the player's commands.
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
@@ -9,6 +13,7 @@ using Xunit;
 
 public class GameRun
 {
+    public const int Seed = 1;
     public readonly string PrefsFile;
     readonly StringWriter output = new StringWriter();
 
@@ -19,14 +24,64 @@ public class GameRun
         PlayerPrefs.FilePath = PrefsFile;
         GameServer.FilePath = PrefsFile + ".server";
         EngineHost.Output = output;
-        // A start is a new process: the statics a game left mid-way (a booster's sweep or pick, a
-        // page's animation, a tutorial) start afresh.
-        ZXBoosterBroom.busy = ZXBoosterDown.busy = ZXBoosterFire.busy = ZXBoosterFreezeTime.busy = ZXBoosterNuclearBomb.busy = ZXBoosterSapper.busy = false;
-        CPanel.uiAnimation = 0;
-        CutScene.IsPlaying = false;
-        ControlAssistant.swap = Chip.Swap; // a booster picked and not used holds the swap
-        ControlAssistant.slotClick = null;
+        ResetStatics();
+        UnityEngine.Random.InitState(Seed); // each run of a test plays the same field
         PlayerConsole.Boot();
+    }
+
+    /// <summary>
+    /// The game's statics as a new process holds them, taken before the first start: each field's
+    /// value, with the entries of a dictionary or list and a copy of a cloneable container.
+    /// </summary>
+    static readonly List<(FieldInfo field, object value, ArrayList items)> initialStatics = TakeStatics();
+
+    static List<(FieldInfo field, object value, ArrayList items)> TakeStatics()
+    {
+        var statics = new List<(FieldInfo, object, ArrayList)>();
+        foreach (Type type in typeof(GameStart).Assembly.GetTypes().Where(type => !type.ContainsGenericParameters))
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(field => !field.IsLiteral))
+            {
+                object value = field.GetValue(null);
+                ArrayList items = null;
+                if (value is IDictionary dictionary)
+                {
+                    items = new ArrayList();
+                    foreach (DictionaryEntry entry in dictionary)
+                        items.Add(entry);
+                }
+                else if (value is IList list && !list.IsFixedSize)
+                    items = new ArrayList(list);
+                else if (value is ICloneable container && !(value is Array) && !(value is string))
+                    value = container.Clone();
+                statics.Add((field, value, items));
+            }
+        return statics;
+    }
+
+    /// <summary>
+    /// A start is a new process: the game's statics that a game left mid-way (a booster's sweep or
+    /// pick, a page's animation, a tutorial, the map's interaction blocks, the listeners of its
+    /// objects) start afresh.
+    /// </summary>
+    static void ResetStatics()
+    {
+        foreach ((FieldInfo field, object value, ArrayList items) in initialStatics)
+        {
+            if (value is IDictionary dictionary && items != null)
+            {
+                dictionary.Clear();
+                foreach (DictionaryEntry entry in items)
+                    dictionary.Add(entry.Key, entry.Value);
+            }
+            else if (value is IList list && items != null)
+            {
+                list.Clear();
+                foreach (object item in items)
+                    list.Add(item);
+            }
+            if (!field.IsInitOnly)
+                field.SetValue(null, items == null && value is ICloneable container && !(value is Array) && !(value is string) ? container.Clone() : value);
+        }
     }
 
     /// <summary>

@@ -3,7 +3,10 @@ namespace UnityEngine
 {
     public static class Random
     {
-        private static readonly System.Random shared = new System.Random();
+        private static System.Random shared = new System.Random();
+
+        // Starts the draws afresh from the seed: the same seed gives the same draws.
+        public static void InitState(int seed) => shared = new System.Random(seed);
 
         // 0..1, both ends included.
         public static float value => shared.Next(0, 16777217) / 16777216f;
