@@ -112,6 +112,7 @@ public class BlockBase : IBlock
 					destroingIndicator.transform.parent = transform;
 					destroingIndicator.transform.localPosition = new Vector3(-0.03f, -0.25f, 0f);
 					destroingIndicator.transform.localScale = new Vector3(0.4f, 0.4f, 1);
+					destroingIndicator.SetActive(destroying);
 				}
 
 				if (destroyableIndicator != null)
@@ -119,10 +120,8 @@ public class BlockBase : IBlock
 					destroyableIndicator.transform.parent = transform;
 					destroyableIndicator.transform.localPosition = new Vector3(0.15f, -0.25f, 0f);
 					destroyableIndicator.transform.localScale = new Vector3(0.4f, 0.4f, 1);
+					destroyableIndicator.SetActive(!Destroyable);
 				}
-
-				destroingIndicator.SetActive(destroying);
-				destroyableIndicator.SetActive(!Destroyable);
 			}
 		}
 	}

@@ -55,7 +55,7 @@ public class Ladybird : IBird, IAnimateChip
         {
             if (this.mTargetObjectData != null)
             {
-                if (this.mSimpleTarget && this.mTargetObjectData.fieldObj)
+                if (this.mSimpleTarget)
                 {
                     this.mTargetObjectData.EnableGravity();
                 }
@@ -922,6 +922,7 @@ public class Ladybird : IBird, IAnimateChip
     public void DestroyBird(Slot targetSlot)
     {
         Timing.KillCoroutines(base.GetInstanceID(), LadybirdFlyTag);
+        this.TargetReal = null;
 
         Timing.RunCoroutine(this.DestroyBirdRoutine(targetSlot).CancelWith(base.gameObject));
     }

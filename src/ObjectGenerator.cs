@@ -95,6 +95,7 @@ public class ObjectGenerator : MonoBehaviour
             if (newObj == null)
             {
                 Debug.LogErrorFormat("ObjectGenerator script.Content for generation  = {0} is unappropriate.", ContentForGeneration);
+                continue;
             }
             newObj.CreationType = FieldObject.CreationTypes.Generation;
             
@@ -221,6 +222,10 @@ public class ObjectGenerator : MonoBehaviour
         if (delay > 0.0f)
         {
             Timing.RunCoroutine(CallMatchSolutionsRoutine(delay));
+        }
+        else
+        {
+            SessionAssistant.main.GetMovementID();
         }
     }
 

@@ -18,12 +18,12 @@ public class TargetPriorityObject
     public void Sort()
     {
         // Orders entries by descending Priority.
-        IncludeDataList.Sort((a, b) => { return a.Priority < b.Priority ? 1 : -1; });
+        IncludeDataList.Sort((a, b) => { return b.Priority.CompareTo(a.Priority); });
     }
 
     private void Sort(ref List<TargetPriorityData> list)
     {
-        list.Sort((a, b) => { return a.Priority > b.Priority ? 1 : -1; });
+        list.Sort((a, b) => { return a.Priority.CompareTo(b.Priority); });
     }
 
     /// <summary>

@@ -261,7 +261,7 @@ public class TargetSelectorBase : MonoBehaviour
 				{
 					list2.RemoveAll((SessionAssistant.Move x) => x.solution == null || x.solution.chips.Exists((Chip c) => !c.FreeForCatch));
 				}
-				if (list2.Count <= 1)
+				if (list2.Count <= 1 || list.Count >= targetCountMax)
 				{
 					break;
 				}
@@ -324,7 +324,7 @@ public class TargetSelectorBase : MonoBehaviour
 				List<Slot> list8 = (from x in slots
 					where x.chip != null && x.chip.FreeForCatch && (x.chip.chipType == "Stone" || x.chip.chipType == "StoneFerrum")
 					select x).ToList();
-				count = Mathf.Min(list8.Count, targetCountMax);
+				count = Mathf.Min(list8.Count, targetCountMax - list.Count);
 				for (int j = 0; j < count; j++)
 				{
 					Slot slot5 = list8[Random.Range(0, list8.Count)];
@@ -338,7 +338,7 @@ public class TargetSelectorBase : MonoBehaviour
 				if (!string.IsNullOrEmpty(item.TargetSubtype))
 				{
 					List<Slot> list7 = slots.Where((Slot x) => x.block != null && x.block.ObjectName == item.TargetSubtype && !x.block.destroying && x.block.CanItContainChip).ToList();
-					count = Mathf.Min(list7.Count, targetCountMax);
+					count = Mathf.Min(list7.Count, targetCountMax - list.Count);
 					for (int k = 0; k < count; k++)
 					{
 						Slot slot6 = list7[Random.Range(0, list7.Count)];
@@ -350,7 +350,7 @@ public class TargetSelectorBase : MonoBehaviour
 				else
 				{
 					List<Slot> list14 = slots.Where((Slot x) => x.block != null && x.block.CanItContainChip).ToList();
-					count = Mathf.Min(list14.Count, targetCountMax);
+					count = Mathf.Min(list14.Count, targetCountMax - list.Count);
 					for (int num3 = 0; num3 < count; num3++)
 					{
 						Slot slot13 = list14[Random.Range(0, list14.Count)];
@@ -364,7 +364,7 @@ public class TargetSelectorBase : MonoBehaviour
 				if (!string.IsNullOrEmpty(item.TargetSubtype))
 				{
 					List<Slot> list2 = slots.Where((Slot x) => x.block != null && x.block.ObjectName == item.TargetSubtype && !x.block.destroying).ToList();
-					count = Mathf.Min(list2.Count, targetCountMax);
+					count = Mathf.Min(list2.Count, targetCountMax - list.Count);
 					for (int l = 0; l < count; l++)
 					{
 						Slot slot7 = list2[Random.Range(0, list2.Count)];
@@ -377,7 +377,7 @@ public class TargetSelectorBase : MonoBehaviour
 				else
 				{
 					List<Slot> list9 = slots.Where((Slot x) => x.block != null && !x.block.destroying).ToList();
-					count = Mathf.Min(list9.Count, targetCountMax);
+					count = Mathf.Min(list9.Count, targetCountMax - list.Count);
 					for (int m = 0; m < count; m++)
 					{
 						Slot slot8 = list9[Random.Range(0, list9.Count)];
@@ -390,7 +390,7 @@ public class TargetSelectorBase : MonoBehaviour
 			case TargetPriorityTypes.Scores:
 			{
 				List<Slot> list11 = slots.Where((Slot x) => x.chip != null && x.chip.FreeForCatch && x.chip.chipType == "SimpleChip").ToList();
-				count = Mathf.Min(list11.Count, targetCountMax);
+				count = Mathf.Min(list11.Count, targetCountMax - list.Count);
 				for (int n = 0; n < count; n++)
 				{
 					Slot slot9 = list11[Random.Range(0, list11.Count)];
@@ -403,7 +403,7 @@ public class TargetSelectorBase : MonoBehaviour
 			case TargetPriorityTypes.Jelly:
 			{
 				List<Slot> list10 = slots.Where((Slot x) => x.chip != null && x.chip.FreeForCatch && x.jelly != null).ToList();
-				count = Mathf.Min(list10.Count, targetCountMax);
+				count = Mathf.Min(list10.Count, targetCountMax - list.Count);
 				for (int i = 0; i < count; i++)
 				{
 					Slot slot4 = list10[Random.Range(0, list10.Count)];
@@ -416,7 +416,7 @@ public class TargetSelectorBase : MonoBehaviour
 			case TargetPriorityTypes.TargetColor:
 			{
 				List<Slot> list12 = slots.Where((Slot x) => x.chip != null && x.chip.FreeForCatch && x.chip.chipType == "SimpleChip" && x.chip.IsColored() && SessionAssistant.main.countOfEachTargetCount[x.chip.id] > 0).ToList();
-				count = Mathf.Min(list12.Count, targetCountMax);
+				count = Mathf.Min(list12.Count, targetCountMax - list.Count);
 				for (int num = 0; num < count; num++)
 				{
 					Slot slot10 = list12[Random.Range(0, list12.Count)];
@@ -433,7 +433,7 @@ public class TargetSelectorBase : MonoBehaviour
 					FieldObject topFieldObject = x.GetTopFieldObject();
 					return !(!topFieldObject || topFieldObject.Freezed || !topFieldObject.TrailerAnchor || topFieldObject.TrailerAnchor.childCount == 0) && (string.IsNullOrEmpty(item.TargetSubtype) || topFieldObject.TrailerAnchor.GetChild(0).GetComponent<TrailerGenerator>().ItemID == item.TargetSubtype);
 				}).ToList();
-				count = Mathf.Min(list13.Count, targetCountMax);
+				count = Mathf.Min(list13.Count, targetCountMax - list.Count);
 				for (int num2 = 0; num2 < count; num2++)
 				{
 					Slot slot11 = list13[Random.Range(0, list13.Count)];

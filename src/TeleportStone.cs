@@ -35,11 +35,11 @@ public class TeleportStone : MonoBehaviour
 
         iTween.MoveBy(gameObject, iTween.Hash("y", raiseTime, "time", riseTime, "easeType", iTween.EaseType.linear));
         iTween.RotateTo(gameObject, iTween.Hash("x", 0, "time", rotationTime, "easeType", iTween.EaseType.linear, "onComplete", "StartFly"));
-        iTween.ScaleTo(gameObject, iTween.Hash("scale", new Vector3(1.5f, 1.5f, 1f), "time", riseTime, "easyType", iTween.EaseType.linear));
+        iTween.ScaleTo(gameObject, iTween.Hash("scale", new Vector3(1.5f, 1.5f, 1f), "time", riseTime, "easeType", iTween.EaseType.linear));
 
         iTween.MoveTo(gameObject, iTween.Hash("position", target.position + posCorr, "delay", rotationTime, "time", mFlyTime,
                                               "easeType", iTween.EaseType.easeInOutCubic));
-        iTween.ScaleTo(gameObject, iTween.Hash("scale", Vector3.one, "delay", rotationTime, "time", mFlyTime, "easyType", iTween.EaseType.linear));
+        iTween.ScaleTo(gameObject, iTween.Hash("scale", Vector3.one, "delay", rotationTime, "time", mFlyTime, "easeType", iTween.EaseType.linear));
 
 
         float fallStart = rotationTime + mFlyTime + 0.5f;

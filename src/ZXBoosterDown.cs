@@ -262,7 +262,8 @@ public class ZXBoosterDown : IBoosterLogic
         }
         else
         {
-            mDoDownEffectCount = 0;
+            Destroy(animatedObjs[ind]);
+            mDoDownEffectCount--;
         }
     }
     #endregion

@@ -28,7 +28,7 @@ public class ZXBoosterNuclearBomb : IBoosterLogicPrimitive
         foreach (var bomb in timeBombs)
             bomb.GetComponent<Chip>().DestroyChip();
 
-        bool emptySlotsOnTheField = SessionAssistant.main.FindPowerups().Count > 0;
+        bool emptySlotsOnTheField = timeBombs.Count > 0;
         if (emptySlotsOnTheField)
         {
             bool freeBooster = BoosterList.isFreeBooster(boosterButton.boosterItemId);

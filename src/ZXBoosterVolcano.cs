@@ -76,8 +76,11 @@ public class ZXBoosterVolcano : IBoosterLogic
                         || mTargetSelector.SearchSettings.IgnoreList.Contains(fieldObject.ObjectName);
                     if (!boosterCanNOTBeAppliedToSlot && !targets.Contains(someSlot))
                     {
-                        targets[targets.Count - 1].Freezed = false;
-                        targets.Remove(targets[targets.Count - 1]);
+                        if (targets.Count > 0)
+                        {
+                            targets[targets.Count - 1].Freezed = false;
+                            targets.Remove(targets[targets.Count - 1]);
+                        }
                         targets.Add(someSlot);
                         someSlot.Freezed = true;
                     }

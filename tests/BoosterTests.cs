@@ -211,4 +211,25 @@ public class BoosterTests
             BoosterList.freeBoosters.Remove("volcano");
         }
     }
+    [Fact]
+    public void TheNuclearBombWithNoTimeBombIsNotTakenFromTheProfile()
+    {
+        // The branch's level 2 holds a +moves chip and a sugar drop, and no time bomb.
+        GameRun run = SpecialChipTests.PlayBranch(2, ",\\\"nuclearBomb\\\":1");
+        Assert.Contains("Booster nuclearBomb has nothing to do", run.Do("click Game/UI/Field/Boosters/nuclearBomb", "wait 1"));
+        Assert.Equal(1, ProfileAssistant.main.local_profile["nuclearBomb"]);
+    }
+
+    [Fact]
+    public void TheVolcanoWhoseSelectorFindsNoChipThrowsOnTheTappedOne()
+    {
+        GameRun run = Play(",\\\"volcano\\\":1");
+        Chip tapped = Slot.GetSlot(new int2(2, 2)).chip;
+        run.Do("click Game/UI/Field/Boosters/volcano", "wait 0.5");
+        UnityEngine.Object.FindObjectOfType<ZXBoosterVolcano>().GetComponent<TargetSelectorBase>().TargetCount = 0;
+        Assert.Contains("Booster used: volcano", run.Do("touch 2 2", "wait 2"));
+        Assert.True(tapped == null || tapped.destroying);
+        Assert.False(SessionAssistant.main.CriticalOperation);
+        Assert.Equal(0, ProfileAssistant.main.local_profile["volcano"]);
+    }
 }

@@ -123,6 +123,30 @@ public class FieldObjectTests
     }
 
     [Fact]
+    public void TheGeneratorsSelectorTakesNoMoreThanItsCountFromEntriesOfOnePriority()
+    {
+        GameRun run = Play(5);
+        run.Do("wait 2");
+        Slot source = Slot.GetSlot(new int2(0, 0));
+        TargetSelectorBase selector = source.block.GetComponent<TargetSelectorBase>();
+        selector.SearchSettings.IncludeDataList.Add(new TargetPriorityData { Priority = 2, PriorityType = TargetPriorityTypes.Scores });
+        Assert.Single(selector.FindSlots(source, "SelfDestructChip"));
+    }
+
+    [Fact]
+    public void AGeneratorWhoseContentIsMissingGeneratesNothingAndStillFinishes()
+    {
+        GameRun run = Play(5);
+        run.Do("wait 2");
+        ObjectGenerator generator = Slot.GetSlot(new int2(0, 0)).block.GetComponent<ObjectGenerator>();
+        generator.ContentForGeneration = "NoSuchChip";
+        bool finished = false;
+        generator.FinishGenerationEvent.AddListener(() => finished = true);
+        generator.Generate();
+        Assert.True(finished);
+    }
+
+    [Fact]
     public void TheInSlotGeneratorFiresItsLadybirdsAfterItsThirdSwapAndIsHit()
     {
         GameRun run = Play(5);

@@ -12,7 +12,7 @@ public class SpecialChipTests
     /// a line bomb at (1,0), two paint chips at (0,3) and (0,4) and a plasma at (1,3). The inventory
     /// given (JSON fields) is added to the lives; prefs are more fields of the PlayerPrefs.
     /// </summary>
-    static GameRun PlayBranch(int level = 1, string inventory = "", string prefs = "")
+    internal static GameRun PlayBranch(int level = 1, string inventory = "", string prefs = "")
     {
         GameRun run = GameRun.WithPrefs("{" + prefs + "\"Profile_UserID\": \"\", \"Profile_OpenLevel\": \"{\\\"0\\\":3,\\\"3\\\":3}\", \"Profile_CurrentLevel\": \"{\\\"0\\\":3,\\\"3\\\":" + level + "}\", " +
             "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\", \"Profile_Inventory\": \"[{},{\\\"life\\\":3" + inventory + "}]\"}");
@@ -212,5 +212,21 @@ public class SpecialChipTests
         string log = run.Do("click Game/UI/Field/Boosters/rocket", "wait 0.5", "touch 4 3", "wait 6");
         Assert.Contains("Ladybird TargetReal.fieldObj =SimpleChip coord = (3, 0)", log);
         Assert.Contains("Sugar drop (3, 0) leaves the field", log);
+    }
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void ABirdsTargetSlotFallsAgainOnceItsChipGoesFirstOrTheBirdsAreCleared(bool clearBirds)
+    {
+        GameRun run = PlayBranch();
+        run.Do("drag 4 5 5 5");
+        for (int i = 0; i < 40 && Ladybird.TargetStack.Count == 0; i++)
+            run.Do("wait 0.05");
+        if (clearBirds)
+            Ladybird.DestroyBirdsInAir();
+        else // a line takes the bird's chip before it lands: the bird takes another
+            ((AChipBase)Ladybird.TargetStack[0].fieldObj).chip.DestroyChip();
+        run.Do("wait 4");
+        Assert.All(Slot.all.Values, x => Assert.True(x.slotGravity.enabled));
     }
 }
