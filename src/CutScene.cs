@@ -1069,10 +1069,12 @@ public class CutScene : MonoBehaviour {
 	void HidePointer () {
 		pointerArrow.gameObject.SetActive(false);
         pointerFinger.gameObject.SetActive(false);
-        // Both templates are also moved far off screen so they do not flash at the old spot when
+        pointerFingerForLine.gameObject.SetActive(false);
+        // The templates are also moved far off screen so they do not flash at the old spot when
         // shown again.
         pointerArrow.transform.position = new Vector3(-10000, -10000, -10000);
         pointerFinger.transform.position = new Vector3(-10000, -10000, -10000);
+        pointerFingerForLine.transform.position = new Vector3(-10000, -10000, -10000);
     }
 
 	/// <summary>
@@ -1446,10 +1448,12 @@ public class CutScene : MonoBehaviour {
 		for (int i = 0; i < quadItemList.Count; i++) {
 			GameObject quadObj = quadItemList[i];
 
-			// Active quads shrink and destroy themselves; inactive ones are only dropped from the
-			// list.
+			// Active quads shrink and destroy themselves; inactive ones are destroyed at once.
 			if (quadObj.activeInHierarchy) {
                 quadObj.GetComponent<FogOfWarAlphaPositioner>().ScaleToZeroAndDestroy();
+			}
+			else {
+				Destroy(quadObj);
 			}
 		}
 		quadItemList.Clear();

@@ -65,7 +65,7 @@ public class FieldBackground : MonoBehaviour {
     private void CreateBackground(GameObject backgroundPrefab) {
         // A null prefab is ignored, so the old background stays.
         if (backgroundPrefab != null) {
-            if (mBackground == null || mBackground.name != backgroundPrefab.name) {
+            if (mBackground == null || mBackground.name != backgroundPrefab.name + "(Clone)") {
                 if (mBackground)
                     Destroy(mBackground);
 

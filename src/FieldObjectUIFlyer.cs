@@ -36,13 +36,14 @@ public class FieldObjectUIFlyer : MonoBehaviour
     FieldObjectAnimation mMovingAnim;
     Transform mTargetParent;
     Transform mTarget;
+    Transform mDestination;
     TargetMaskBase mTargetMask;
 
     public bool NeedArcMoving = true;
 
     public void GoOn(Transform destinationObject)
     {
-        mTarget = destinationObject;
+        mDestination = destinationObject;
         MEC.Timing.RunCoroutine(LaunchRoutine());
     }
 
@@ -50,6 +51,7 @@ public class FieldObjectUIFlyer : MonoBehaviour
     {
         TargetName = targetName;
         mTargetParent = targetParent;
+        mDestination = null;
 
         if (string.IsNullOrEmpty(TargetName))
         {
@@ -67,6 +69,7 @@ public class FieldObjectUIFlyer : MonoBehaviour
         }
 
         mTargetParent = targetParent;
+        mDestination = null;
 
         MEC.Timing.RunCoroutine(LaunchRoutine().CancelWith(() => this != null));
     }
@@ -74,7 +77,11 @@ public class FieldObjectUIFlyer : MonoBehaviour
     Transform FindTarget()
     {
         mTarget = null;
-        if ((bool)mTargetParent)
+        if ((bool)mDestination)
+        {
+            mTarget = mDestination;
+        }
+        else if ((bool)mTargetParent)
         {
             mTarget = mTargetParent.FindDeepChild(TargetName);
         }
@@ -228,6 +235,7 @@ public class FieldObjectUIFlyer : MonoBehaviour
 
         TargetName = targetName;
         mTargetParent = targetParent;
+        mDestination = null;
 
         if (string.IsNullOrEmpty(TargetName))
         {

@@ -37,7 +37,7 @@ public class TrailerGroupsAssistant : MonoBehaviour
     {
         foreach (var group in TrailerGroupInfoList)
         {
-            bool has = HasLevel(path, levelNumber, group.LevelsRange);
+            bool has = !string.IsNullOrEmpty(group.LevelsRange) && HasLevel(path, levelNumber, group.LevelsRange);
             if (has)
             {
                 return group;

@@ -7,7 +7,7 @@ public class TrailerResourceMask : ResourceMaskBase
     public override bool Refresh()
     {
         TrailerGroupItemInfo group = TrailerGroupsAssistant.main.GetGroupForLevelProfile(LevelProfile.main);
-        bool isContains = group.Exists(ResourceName);
+        bool isContains = group != null && group.Exists(ResourceName);
         gameObject.SetActive(isContains);
         return isContains;
     }

@@ -129,10 +129,7 @@ public class UIObjGenerator : MonoBehaviour
 
     void PlayStartAnimation(GameObject obj)
     {
-        if (mMovingAnim == null)
-        {
-            mMovingAnim = obj.GetComponent<FieldObjectAnimation>();
-        }
+        mMovingAnim = obj.GetComponent<FieldObjectAnimation>();
         if (mMovingAnim && mMovingAnim.ContainsClip(StartAnimName))
         {
             mMovingAnim.Play(StartAnimName);

@@ -69,6 +69,8 @@ public class LevelHud2Tests
         GameObject[] bees = Object.FindObjectsOfType<Transform>().Where(x => x.name == "Bee").Select(x => x.gameObject).ToArray();
         Assert.Equal(2, bees.Length);
         Assert.All(bees, x => Assert.Equal(GameObject.Find("Moves").transform.position, x.transform.position));
+        System.Reflection.FieldInfo playing = typeof(FieldObjectAnimation).GetField("mPlaying", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+        Assert.All(bees, x => Assert.Equal("PopOut", playing.GetValue(x.GetComponent<FieldObjectAnimation>()))); // each bee pops out
     }
 
     [Fact]

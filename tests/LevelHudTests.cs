@@ -5,10 +5,11 @@ public class LevelHudTests
     /// <summary>
     /// Level 1 (moves, a colour goal) started with the Mill built and three lives.
     /// </summary>
-    static GameRun PlayLevelOne()
+    static GameRun PlayLevelOne(System.Action beforePlay = null)
     {
         GameRun run = GameRun.WithPrefs("{\"Profile_UserID\": \"\", \"Profile_CurrentLevel\": \"{\\\"0\\\":1}\", \"Profile_OpenLevel\": \"{\\\"0\\\":3}\", " +
             "\"Profile_BuildingsInfo\": \"{\\\"1\\\":{\\\"Mill\\\":{\\\"State\\\":3}}}\", \"Profile_Inventory\": \"[{},{\\\"life\\\":3}]\"}");
+        beforePlay?.Invoke();
         run.Do("wait 3", "touch 0 0", "wait 2", "click Game/UI/LevelSelectedPopUp/Play", "wait 1");
         return run;
     }
@@ -80,5 +81,31 @@ public class LevelHudTests
         Assert.Contains("TargetHandle", landed);
         Assert.Contains("Count [TextMeshProUGUI] \"" + SessionAssistant.main.countOfEachTargetCount[1] + "\"", landed);
         Assert.DoesNotContain("TargetFlyer", run.Do("tree Game"));
+    }
+
+    [Fact]
+    public void AFlyerSentOnToAGivenCellLandsThere()
+    {
+        GameRun run = PlayLevelOne();
+        PoolManager.main.GetObject("TargetFlyer").GetComponent<FieldObjectUIFlyer>().GoOn(UnityEngine.GameObject.Find("GreenTarget").transform);
+        Assert.Contains("2 FlyerObjUIFlyer TargetHandle", run.Do("wait 2"));
+        Assert.DoesNotContain("TargetFlyer", run.Do("tree Game"));
+    }
+
+    [Fact]
+    public void ATrailerGroupWithNoRangeIsPassedByAndALevelOfNoGroupShowsNoTaskPanel()
+    {
+        // A group named only, ahead of level 1's ("None", by its range); then no group for level 1 at all.
+        foreach (bool noGroup in new[] { false, true })
+        {
+            GameRun run = PlayLevelOne(() =>
+            {
+                TrailerGroupsAssistant.main.TrailerGroupInfoList.Insert(0, new TrailerGroupItemInfo("Named"));
+                if (noGroup)
+                    TrailerGroupsAssistant.main.TrailerGroupInfoList.RemoveAll(x => x.Name == "None");
+            });
+            Assert.Equal(1, LevelProfile.main.level);
+            Assert.DoesNotContain("Items", run.Do("tree Game/UI/Field/TrailerResources"));
+        }
     }
 }

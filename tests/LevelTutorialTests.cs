@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 public class LevelTutorialTests : IDisposable
@@ -76,6 +77,20 @@ public class LevelTutorialTests : IDisposable
         run.Do("click Game/CutScene/Continue", "wait 2");
         Assert.False(CutScene.IsPlaying);
         Assert.Contains("No booster nuclearBomb", run.Do("click Game/UI/Field/Boosters/nuclearBomb"));
+    }
+
+    [Fact]
+    public void HidePointersHidesTheFingerForLineAsItDoesTheOtherPointers()
+    {
+        PlayLevelEight().Do(TaughtSwap, "wait 3"); // the goals' step: the field's HUD shows
+        Transform finger = CutScene.main.pointerFingerForLine;
+        foreach (var action in new[] { CutScene.ActionType.ShowIndicator, CutScene.ActionType.HidePointers })
+        {
+            Assert.Equal(action == CutScene.ActionType.HidePointers, finger.gameObject.activeSelf);
+            CutScene.main.StartCoroutine(CutScene.main.Run(new ScenarioAction { actionType = action, param = new[] { "Game/UI/Field/Targets", "", "FingerForLine" } }));
+            run.Do("wait 0.5");
+        }
+        Assert.False(finger.gameObject.activeSelf);
     }
 
     [Fact]
