@@ -47,6 +47,10 @@ public class TrailerAssistant : MonoBehaviour
         }
 
         TrailerGroupItemInfo tgi = TrailerGroupsAssistant.main.GetGroupForLevelProfile(currentLP);
+        if (tgi == null)
+        {
+            return false;
+        }
 
         // если ID ресурса не задан - генерируем случайно с учетом вероятности
         if (string.IsNullOrEmpty(itemId))
