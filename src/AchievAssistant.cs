@@ -203,6 +203,7 @@ public class AchievAssistant : MonoBehaviour
 		if( achiev == null )
 		{
 			Debug.Log( "***" );
+			return;
 		}
 
 		this.ComposeData( requirement, achiev );
@@ -225,7 +226,7 @@ public class AchievAssistant : MonoBehaviour
 
 		int newSecondaryCups = achievementDict.Values.Count( x =>
 			x.Check() > 0 &&
-				x.requirement.globalType == achievGlobalTypes.WorldPrimary && x.requirement.map == mapID );
+				x.requirement.globalType == achievGlobalTypes.WorldSecondary && x.requirement.map == mapID );
 
 		isNewWorldAchievs = newSecondaryCups > 0;
 
@@ -373,7 +374,7 @@ public class AchievAssistant : MonoBehaviour
 
 		int newSecondaryCups = achievementDict.Values.Count( x =>
 			x.NeedTakeCup > 0 &&
-				x.requirement.globalType == achievGlobalTypes.WorldPrimary && x.requirement.map == mapID );
+				x.requirement.globalType == achievGlobalTypes.WorldSecondary && x.requirement.map == mapID );
 
 		isNewWorldAchievs = newSecondaryCups > 0;
 

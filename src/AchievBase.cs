@@ -102,7 +102,7 @@ public class AchievBase
 				{
 					int arrCupAim = requirement.aimArray[ i ];
 					int usageQ = GetUsageQForCupByInd( i, GetUsageQ() );
-					float percent = ( usageQ * 100 ) / arrCupAim;
+					float percent = ( usageQ * 100f ) / arrCupAim;
 					return percent;
 				}
 			}

@@ -37,6 +37,7 @@ public class AchievMapTypeCell : MonoBehaviour {
             Opened.gameObject.SetActive(true);
             Completed.gameObject.SetActive(false);
             
+            mButton.onClick.RemoveAllListeners();
             mButton.onClick.AddListener(() => {
                 AchievAssistant.main.TakeReward(achivItem.requirement.globalType, 
                     achivItem.requirement.type, 

@@ -29,7 +29,7 @@ public static class AnalyticsNetwork
 
 	public static void SendLevelInfo(string levels, string worlds, Action<ResponceData> onSuccess, Action onError)
 	{
-		CheckUserName(()=> MEC.Timing.RunCoroutine(SendLevelInfoRoutine(levels, worlds, onSuccess, onError)));
+		CheckUserName(()=> MEC.Timing.RunCoroutine(SendLevelInfoRoutine(levels, worlds, onSuccess, onError)), onError);
 	}
 
 	public static IEnumerator<float> SendLevelInfoRoutine(string levels, string worlds, Action<ResponceData> onSuccess, Action onError)
@@ -49,6 +49,8 @@ public static class AnalyticsNetwork
 		if (!string.IsNullOrEmpty(web.error))
 		{
 			Debug.Log("WWW:SendLevelInfo error: " + web.error);
+			if (onError != null)
+				onError();
 			yield break;
 		}
 
@@ -91,6 +93,8 @@ public static class AnalyticsNetwork
 		if (!string.IsNullOrEmpty(web.error))
 		{
 			Debug.Log("WWW:SendLevelInfo error: " + web.error);
+			if (onError != null)
+				onError();
 			yield break;
 		}
 
@@ -106,6 +110,10 @@ public static class AnalyticsNetwork
 				onSuccess();
 			}
 		}
+		else if (onError != null)
+		{
+			onError();
+		}
 	}
 
     public static string ConvertToHtml(AnalyticsAssistant.LevelContainer levels, AnalyticsAssistant.WorldContainer worlds, string creationDate)
@@ -115,7 +123,7 @@ public static class AnalyticsNetwork
         builder.AppendLine("echo '<table border=\"1\">';");
         builder.AppendLine("echo '   <caption>User Analytics</caption>';");
         builder.AppendLine("echo '   <tr>';");
-        builder.AppendLine(string.Format("echo '    <td colspan=\"15\">Creation date {0}</td>';", creationDate));
+        builder.AppendLine(string.Format("echo '    <td colspan=\"18\">Creation date {0}</td>';", creationDate));
         builder.AppendLine("echo '    <td colspan=\"12\"><font color=\"orange\">ResourcesReachedFirstWin</font>/<font color=\"green\">ResourcesAllFirstWin</font>/<font color=\"blue\">ResourcesAllWithoutFirstWin</font></td>';");
         builder.AppendLine("echo '    <td colspan=\"4\"></td>';");
         builder.AppendLine("echo '    <td colspan=\"4\">Bonuses</td>';");
@@ -126,6 +134,7 @@ public static class AnalyticsNetwork
         builder.AppendLine("echo '    <td>Pathes</td>';");
         builder.AppendLine("echo '    <td>LevelNumbers</td>';");
         builder.AppendLine("echo '    <td>Stages</td>';");
+        builder.AppendLine("echo '    <td bgcolor=\"#8f8f8f\">RelaxMode</td>';");
         builder.AppendLine("echo '    <td bgcolor=\"#d6d6d6\">LimitMoves</td>';");
         builder.AppendLine("echo '    <td bgcolor=\"#d6d6d6\">MovesMade</td>';");
         builder.AppendLine("echo '    <td bgcolor=\"#d6d6d6\">ExtraMovesUsed</td>';");

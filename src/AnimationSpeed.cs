@@ -29,7 +29,7 @@ public class AnimationSpeed : MonoBehaviour
             return;
 
         anim.enabled = true;
-        anim[state].time += Time.unscaledDeltaTime;
+        anim[state].time += Time.unscaledDeltaTime * speed;
         anim.Sample();
         anim.enabled = false;
     }

@@ -51,7 +51,7 @@ public class BanditBonusFlyer : MonoBehaviour
                "scale", Vector3.zero,
                "delay", 0.3f,
                "time", 2.5f,
-               "easyType", iTween.EaseType.linear,
+               "easeType", iTween.EaseType.linear,
                "onComplete", "CleanUp"
             )
         );

@@ -206,11 +206,11 @@ public class BanditPopup : MonoBehaviour
         }
 
         // With the default weights, no Moves and full lives, the sum is 100040. The int Range
-        // returns 1 to 100039. Walking the entries adds each weight to accum, and the first
+        // returns 1 to 100040. Walking the entries adds each weight to accum, and the first
         // running total at or above the roll wins: a roll of 15 passes Birds (10) and stops at
         // Bombs (20).
         var sum = Chances.Sum(arg => arg.Value);
-        var random = UnityEngine.Random.Range(1, sum);
+        var random = UnityEngine.Random.Range(1, sum + 1);
         var accum = 0;
         var result = SlotStates.Lose1;
 

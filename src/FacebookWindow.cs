@@ -16,6 +16,7 @@ public class FacebookWindow : MonoBehaviour {
     public void Connect() {
         if(Online.main.mode == FacebookMode.Offline) {
             Online.main.Login();
+            StopAllCoroutines();
             StartCoroutine(ConnectCoroutine());
         }
     }

@@ -35,6 +35,10 @@ public class Gradient : BaseMeshEffect
 		vh.GetUIVertexStream(vertexList);
 
         int nCount = vertexList.Count;
+        if (nCount == 0)
+        {
+            return;
+        }
 
         switch (GradientType)
         {

@@ -80,6 +80,7 @@ public class HelpShow : MonoBehaviour
         {
             Debug.Log(string.Format("0! before listener enum {0} ", hItem.stringName));
             Button closebutton = hItem.helpObj.transform.FindDeepChild("Close", true).GetComponent<Button>();
+            closebutton.onClick.RemoveListener(CloseFirstItem);
             closebutton.onClick.AddListener(CloseFirstItem);
         }
 

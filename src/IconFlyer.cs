@@ -284,6 +284,12 @@ public partial class IconFlyer : MonoBehaviour
             yield return Timing.WaitForSeconds(waitDelay);
         }
 
+        if (!flyerTarget)
+        {
+            Finish();
+            yield break;
+        }
+
         var sr = core.GetComponent<SpriteRenderer>();
         SetTargetPosition();
         dest = mTargetPosition;
@@ -335,9 +341,9 @@ public partial class IconFlyer : MonoBehaviour
             if (flyerTarget.Icon != null && flyerTarget.IconScaleFactor > 1f)
             {
                 iTween.ScaleTo(iconObj, iTween.Hash("x", flyerTarget.IconScaleFactor, "y",
-                    flyerTarget.IconScaleFactor, "time", 0.2f, "easyType", iTween.EaseType.linear));
+                    flyerTarget.IconScaleFactor, "time", 0.2f, "easeType", iTween.EaseType.linear));
                 iTween.ScaleTo(iconObj,
-                    iTween.Hash("scale", Vector3.one, "delay", 0.2f, "time", 0.2f, "easyType", iTween.EaseType.linear));
+                    iTween.Hash("scale", Vector3.one, "delay", 0.2f, "time", 0.2f, "easeType", iTween.EaseType.linear));
             }
 
             if (flyerTarget.Label)
@@ -351,9 +357,9 @@ public partial class IconFlyer : MonoBehaviour
                 if (flyerTarget.LabelScaleFactor > 1f)
                 {
                     iTween.ScaleTo(flyerTarget.Label, iTween.Hash("x", flyerTarget.LabelScaleFactor, "y",
-                        flyerTarget.LabelScaleFactor, "time", 0.2f, "easyType", iTween.EaseType.linear));
+                        flyerTarget.LabelScaleFactor, "time", 0.2f, "easeType", iTween.EaseType.linear));
                     iTween.ScaleTo(flyerTarget.Label,
-                        iTween.Hash("scale", Vector3.one, "delay", 0.2f, "time", 0.2f, "easyType",
+                        iTween.Hash("scale", Vector3.one, "delay", 0.2f, "time", 0.2f, "easeType",
                             iTween.EaseType.linear));
                 }
             }

@@ -164,8 +164,8 @@ public class LeaderBoard : MonoBehaviour
             {
                 var originalScale = target.transform.localScale;
 
-                iTween.ScaleBy(target.gameObject, iTween.Hash("x", 1.2, "y", 1.2, "time", 0.1, "easyType", iTween.EaseType.linear));
-                iTween.ScaleTo(target.gameObject, iTween.Hash("scale", originalScale, "delay", 0.1, "time", 0.1, "easyType", iTween.EaseType.linear));
+                iTween.ScaleBy(target.gameObject, iTween.Hash("x", 1.2, "y", 1.2, "time", 0.1, "easeType", iTween.EaseType.linear));
+                iTween.ScaleTo(target.gameObject, iTween.Hash("scale", originalScale, "delay", 0.1, "time", 0.1, "easeType", iTween.EaseType.linear));
          });
         }
     }

@@ -43,6 +43,7 @@ public class MixAwardPopupBase : MonoBehaviour, IOrientationUpdateListener {
 				InventoryPrefabItemInfo awardItem = awards[i];
 				GameObject prefab = ContentAssistant.main.GetPrefab(awardItem.ContentName);
 				if (!prefab) {
+					startIndex++;
 					continue;
 				}
 				startIndex++;

@@ -10,10 +10,16 @@ public abstract class TimeShowerBase : MonoBehaviour
     public TextMeshProUGUI TimeLabel;
     protected DinaLabel mDinaLabel;
     protected DateTime NextTime ;
+    CoroutineHandle mTimerHandle;
 
     void OnEnable()
     {
         StartTimer();
+    }
+
+    void OnDisable()
+    {
+        Timing.KillCoroutines(mTimerHandle);
     }
 
     protected virtual void Initialize()
@@ -42,7 +48,7 @@ public abstract class TimeShowerBase : MonoBehaviour
         NotificationCounter.RefreshAll();
         if (TimeLabel)
         {
-            Timing.RunCoroutine(ProcessRoutine());
+            mTimerHandle = Timing.RunCoroutine(ProcessRoutine());
         }      
     }
 

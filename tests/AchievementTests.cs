@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 public class AchievementTests
@@ -107,6 +108,40 @@ public class AchievementTests
         Assert.Equal(0, AchievAssistant.main.achievementDict["WorldSecondary_SecAllLevels2Time__1"].NeedTakeCup);
         Assert.Contains("{\"Id\":\"WorldSecondary_SecHelpAllCharacters__1\",\"CurrState\":null,", saved);
         Assert.Equal(1, AchievAssistant.main.worldToShow);
+        Assert.True(AchievAssistant.main.isNewWorldAchievs);
+
+        Level.LoadLevel(5, false); // a win counts the world's cups again
+        SessionAssistant.main.YouWinHack();
+        run.Do("wait 1");
+        Assert.True(AchievAssistant.main.isNewWorldAchievs);
+    }
+
+    [Fact]
+    public void AServerRequirementOfAnUnknownKindIsSkippedAndAWorldCupPaysOneTierAClick()
+    {
+        GameRun run = StartWith("{\"Profile_UserID\": \"\", \"AchievRequirementsFromServer\": \"[{\\\"type\\\":99},{\\\"globalType\\\":2,\\\"map\\\":\\\"1\\\"," +
+            "\\\"stringID\\\":\\\"WorldSecondary_UseBandit__1\\\",\\\"description\\\":\\\"achiev_bandit_description\\\",\\\"aimArray\\\":[1,1,1]}]\", " +
+            "\"SavedAchiev\": \"[{\\\"Id\\\":\\\"WorldSecondary_UseBandit__1\\\",\\\"CurrState\\\":3}]\"}");
+        run.Do("wait 2");
+        AchievAssistant.main.LoadFromDeviceAfterServerResponce();
+        run.Do("wait 1", "send " + Page + " SetVisible true", "click " + Page + "/Tabs/WorldTab");
+        GameObject cup = Object.FindObjectsOfType<AchievMapTypeCell>().Single(x => x.stemText.text.StartsWith("Spin")).gameObject;
+        EngineHost.Click(cup);
+        run.Do("wait 3");
+        EngineHost.Click(cup);
+        run.Do("wait 3");
+        Assert.Equal(200, ProfileAssistant.main.RealLocalProfile["seed"]);
+    }
+
+    [Fact]
+    public void FlyersWithNoTargetShownStillPayAndEnd()
+    {
+        GameRun run = new GameRun();
+        bool done = false;
+        FlyerHelper.LaunchHangingFromTemplate(new IconFlyerData { key = "gem", inventoryName = "gem", itemCount = 2 }, null, null, () => done = true);
+        run.Do("wait 3");
+        Assert.True(done);
+        Assert.Equal(2, ProfileAssistant.main.RealLocalProfile["gem"]);
     }
 
     [Fact]

@@ -119,7 +119,12 @@ public class WorldTests
         Assert.Contains("not active: Game/UI/LevelListUI/DailyBonusTime/Badge", run.Do("wait 1", "tree Game/UI/LevelListUI/DailyBonusTime/Badge"));
 
         ProfileAssistant.main.local_profile.daily_raward = DateTime.Now.AddSeconds(1);
-        run.Do("click Game/UI/LevelListUI/Settings", "click Game/UI/Settings/Back", "wait 0.2");
+        TMPro.TextMeshProUGUI time = EngineHost.Find("Game/UI/LevelListUI/DailyBonusTime").GetComponent<TMPro.TextMeshProUGUI>();
+        run.Do("click Game/UI/LevelListUI/Settings", "wait 0.5");
+        time.text = "";
+        run.Do("wait 0.5");
+        Assert.Equal("", time.text); // hidden, the countdown stops
+        run.Do("click Game/UI/Settings/Back", "wait 0.2");
         System.Threading.Thread.Sleep(1200);
         Assert.Contains("Badge [TextMeshProUGUI] \"1\"", run.Do("wait 0.2", "tree Game/UI/LevelListUI/DailyBonusTime"));
     }
