@@ -176,6 +176,11 @@ public class AltarChestPopup : MonoBehaviour, IOrientationUpdateListener
                     itemCounter.Refresh();
                 }
             }
+            else
+            {
+                // Nothing flies for an item missing from the grid, so it is not waited for.
+                itemCount--;
+            }
         }
 
         while (itemCount != 0)

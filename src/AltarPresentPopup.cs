@@ -40,7 +40,7 @@ public class AltarPresentPopup : MonoBehaviour, IOrientationUpdateListener
                 {
                     Destroy(child.gameObject);
                 }
-                for(int i = currentIndex; i < mBuilding.RewardItems.Length; i++)
+                for(int i = currentIndex; i < mBuilding.RewardItems.Length && itemMaxCount > 0; i++)
                 {
                     InventoryPrefabItemInfo awardItem = mBuilding.RewardItems[i];
                     GameObject prefab = ContentAssistant.main.GetItem(awardItem.ContentName);

@@ -98,7 +98,7 @@ public class CollectionsPageController : MonoBehaviour
             else
             {
                 var currStatus = GetCollectionState(character);
-                if (currStatus == CollectionItemCardState.Done)
+                if (currStatus == CollectionItemCardState.Unlocked)
                 {
                     uniqueItems[spriteName] = character;
                 }

@@ -109,6 +109,8 @@ public class DialogCloud : MonoBehaviour
 	private void OnDestroy()
 	{
 		UIAssistant.onScreenResize -= OrientationChanged;
+		// A clip routine cut short by the destroy no longer counts in uiAnimation.
+		isPlaying = false;
 	}
 
 	/// <summary>
@@ -302,7 +304,15 @@ public class DialogCloud : MonoBehaviour
 		}
 		if (immediate == true)
 		{
+			mAnimation[mCurrentClip].enabled = true;
 			mAnimation[mCurrentClip].time = mAnimation[mCurrentClip].length;
+			mAnimation.Sample();
+			mAnimation[mCurrentClip].enabled = false;
+			// As at the end of PlayClipRoutine, the end of the hide-window clip finishes the dialog.
+			if (visible == false)
+			{
+				Hide();
+			}
 		}
 		else
 		{

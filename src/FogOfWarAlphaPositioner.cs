@@ -113,7 +113,7 @@ public class FogOfWarAlphaPositioner : MonoBehaviour
 		while (timer <= 1)
 		{
 			timer += Time.deltaTime / time;
-			transform.localScale = finishScale * timer;
+			transform.localScale = Vector3.Lerp(startScale, finishScale, timer);
 			yield return null;
 		}
 

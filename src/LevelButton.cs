@@ -140,7 +140,7 @@ public class LevelButton : MonoBehaviour
         sprites[(int)mState].SetActive(true);
 
         StagesObject.SetActive(true);
-        if (mState == LevelState.PassedFull)
+        if (mState == LevelState.PassedFull || path > 0)
         {
             StagesObject.SetActive(false);
         }

@@ -110,6 +110,8 @@ public class MapCutScene : MonoBehaviour
 			s.ObjectsForReturnClickableZone = ObjectsForReturnClickableZone.ToList();
 			s.tutWinText            	= tutWinText;
 			s.DelayBeforeTutor			= DelayBeforeTutor;
+			s.sortingLayersDuringTutorSet = sortingLayersDuringTutorSet == null ? null : sortingLayersDuringTutorSet.ToList();
+			s.sortingLayersAfterTutorSet  = sortingLayersAfterTutorSet == null ? null : sortingLayersAfterTutorSet.ToList();
 		    
 			return s;
 		}
@@ -452,7 +454,8 @@ public class MapCutScene : MonoBehaviour
 	
 	public void UpdateCameraPosition()
 	{
-		ActiveScenario.MoveCameraToTarget((arg1) =>{});
+		if (ActiveScenario != null)
+			ActiveScenario.MoveCameraToTarget((arg1) =>{});
 	}
 	
 	void LockAllInteractionOnTime(Single d)

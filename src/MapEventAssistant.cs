@@ -27,6 +27,11 @@ public class MapEventAssistant : MonoBehaviour
     /// </summary>
     MapEventNames currEventName = MapEventNames.None;
 
+    /// <summary>
+    /// The running event's entry, set with currEventName.
+    /// </summary>
+    MapEvent currEvent;
+
     private void Awake()
     {
         main = this;
@@ -97,12 +102,13 @@ public class MapEventAssistant : MonoBehaviour
     }
 
     /// <summary>
-    /// Removes the first event with this name. When that was the current event, it restores input
-    /// and, with autoContinue, starts the next one.
+    /// Removes the running event when it has this name and is still queued, else the first event
+    /// with this name. When that was the current event, it restores input and, with autoContinue,
+    /// starts the next one.
     /// </summary>
     public void RemoveEvent(MapEventNames eventName, bool autoContinue = true)
     {
-        MapEvent removingNode = mEvents.Find(x => x.EventName == eventName);
+        MapEvent removingNode = currEventName == eventName && mEvents.Contains(currEvent) ? currEvent : mEvents.Find(x => x.EventName == eventName);
         if (removingNode != null)
         {
             // Input is restored only for the running event, because NextEvent disables it only
@@ -141,7 +147,7 @@ public class MapEventAssistant : MonoBehaviour
         {
             if (currEventName == eventName)
             {
-                mEvents.RemoveAt(0);
+                mEvents.Remove(currEvent);
             }
         }
     }
@@ -159,6 +165,7 @@ public class MapEventAssistant : MonoBehaviour
                 // Set before the callback runs, so a callback that calls RemoveEvent on itself
                 // right away clears the right event and moves on.
                 currEventName = eventInfo.EventName;
+                currEvent = eventInfo;
                 DebugHelper.LogFormat(DebugName.MapEventAssistant, ">>>>>>> MapEventAssistant: NextEvent <<< {0} >>> COUNT = {1}", currEventName, mEvents.Count);
 
                 if (eventInfo.BlockInteraction)

@@ -24,7 +24,10 @@ public class OpenLevelHelper : MonoBehaviour
         int levelTo = openLevelsTo;
         int levels = levelTo - levelFrom;
         if (levels <= 0)
+        {
+            UserProfileUtils.WriteLocalProfileOnDevice();
             return;
+        }
 
         ProfileAssistant.main.RealLocalProfile.last_open_level = levelTo;
         ProfileAssistant.main.RealLocalProfile.current_level += 1;

@@ -122,7 +122,7 @@ public class SelectMap : MonoBehaviour
 
                 ProfileAssistant.main.local_profile.CurrentMap = needOpenMapKey;
 
-                index = needOpenMapKey;
+                index = needOpenMapKey - 1;
                 var cards = MapContainer.GetComponentsInChildren<SelectMapCard>();
                 if (cards.Length > index)
                     cards[index].Init();

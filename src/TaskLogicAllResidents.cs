@@ -12,6 +12,7 @@ public class TaskLogicAllResidents : TaskLogicBase
     public override void Process()
     {
         FindAllCharacters();
+        mCurrentIndex = -1;
         StartCoroutine(ProcessCoroutine());
     }
 

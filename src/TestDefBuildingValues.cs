@@ -78,8 +78,8 @@ public class TestDefBuildingValues : MonoBehaviour
             }
 
 
-            var notifChangerChestCount = build.gameObject.GetComponent<WorldNotificationCounterChanger>();
-            if (notifChangerChestCount == null || notifChangerChestCount.CounterName != NotificationCounterNames.CollectionsChest)
+            var notifChangerChestCount = build.gameObject.GetComponents<WorldNotificationCounterChanger>().FirstOrDefault(x => x.CounterName == NotificationCounterNames.CollectionsChest);
+            if (notifChangerChestCount == null)
             {
                 notifChangerChestCount = build.gameObject.AddComponent<WorldNotificationCounterChanger>();
                 notifChangerChestCount.CounterName = NotificationCounterNames.CollectionsChest;

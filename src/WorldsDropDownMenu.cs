@@ -59,7 +59,7 @@ public class WorldsDropDownMenu : MonoBehaviour
 
     bool IsMouseContainedWithinBoxArea()
     {
-        if (Input.GetMouseButtonUp(0) || Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Ended)
+        if (Input.GetMouseButtonDown(0) || Input.GetMouseButtonDown(1) || Input.GetMouseButtonUp(0) || Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Ended)
         {
             Vector2 mousePos = ControlAssistant.main.GetVectorFromTouch();
             Rect boxArea = GetComponent<RectTransform>().rect;

@@ -182,4 +182,22 @@ public class AltarTests
         Assert.Contains("Text [TextMeshProUGUI] \"A stone has come home\"", flown);
         Assert.Contains("not found: " + Map + "Stone1", run.Do("wait 6", "tree " + Map + "Stone1"));
     }
+
+    [Fact]
+    public void AGiftWithMoreRewardsThanAContainerHoldsFillsTheNextContainer()
+    {
+        GameRun run = WorldTwo("2,2,2,6", 0, openTo: 7);
+        run.Do("wait 2", "touch 3 -3", "wait 3");
+        AltarPresentPopup popup = UnityEngine.Object.FindObjectOfType<AltarPresentPopup>();
+        ItemUIContainer second = new UnityEngine.GameObject("Awards2").AddComponent<ItemUIContainer>();
+        second.Key = "awards";
+        second.ItemsMax = 3;
+        second.transform.SetParent(popup.transform);
+        Building fairy = LevelMap.main.mapBuildings.Find(x => x.name == "Fairy");
+        fairy.RewardItems = new[] { fairy.RewardItems[0], fairy.RewardItems[0], fairy.RewardItems[0], fairy.RewardItems[0] };
+        popup.SetBuilding((AltarBuilding)fairy);
+        run.Do("wait 0.1");
+        Assert.Equal(3, popup.GetComponentInChildren<ItemUIContainer>().transform.childCount);
+        Assert.Equal(1, second.transform.childCount);
+    }
 }

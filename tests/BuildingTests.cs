@@ -144,4 +144,15 @@ public class BuildingTests
         Assert.Contains("Badge [TextMeshProUGUI] \"1\"", run.Do("click Game/UI/Award_AirStation/Back", "wait 2", "tree Game/UI/LevelListUI/Collections"));
         Assert.Contains("Map2 [Button, ButtonSound, SelectMapCard]", run.Do("touch 9 2", "wait 1", "tree Game/UI/SelectMap"));
     }
+
+    [Fact]
+    public void AnImmediateHideOfACloudFinishesIt()
+    {
+        GameRun run = new GameRun();
+        run.Do("wait 0.1");
+        DialogCloud cloud = DialogCloudAssistant.main.GetDialog(DialogCloudDirection.SmallRight, new System.Collections.Generic.List<DialogCloudInfo>());
+        cloud.SetVisible(true, true);
+        cloud.SetVisible(false, true);
+        Assert.Contains("not found: Game/DialogCloudSmallRight", run.Do("wait 0.1", "tree Game/DialogCloudSmallRight"));
+    }
 }

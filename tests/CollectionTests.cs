@@ -127,4 +127,25 @@ public class CollectionTests
         Assert.Contains("\"CollectionsBuildingsPanel\":{\"value\":1}", bought);
         Assert.Contains("\"CollectionsChest\":{\"value\":1}", bought);
     }
+
+    [Fact]
+    public void OfCardsSharingANameTheOpenedOneIsShown()
+    {
+        GameRun run = StartWithBuildings("\"Bridge\":{\"State\":3}");
+        run.Do("wait 3", "send Game/MapCutScene DiscardTutorial", "wait 1");
+        LevelMap.main.mapBuildings.Find(x => x.name == "Bridge").GetBuildingAttributes(CollectionsPageController.CollectionKey).buildKey = "Mill";
+        string opened = run.Do("click Game/UI/LevelListUI/Collections", "click " + Album + "/Tabs/BuildingsTab", "wait 2", "tree " + Album + "/Buildings");
+        Assert.Contains("Title [TextMeshProUGUI] \"Bridge\"", opened);
+        Assert.Equal(1, Count(opened, "Locked [Button, ButtonSound]"));
+    }
+
+    [Fact]
+    public void SettingTheDefaultAttributesAddsNoSecondChestBadgeChanger()
+    {
+        GameRun run = new GameRun();
+        run.Do("wait 2");
+        LevelMap.main.gameObject.AddComponent<TestDefBuildingValues>().SetDefaultBuildingAttributesForMap();
+        UnityEngine.GameObject mill = LevelMap.main.mapBuildings.Find(x => x.name == "Mill").gameObject;
+        Assert.Single(mill.GetComponents<WorldNotificationCounterChanger>(), x => x.CounterName == NotificationCounterNames.CollectionsChest);
+    }
 }

@@ -165,4 +165,50 @@ public class MapTests
         Assert.Contains("Profile_CurrentMap = 2", paid);
         Assert.Contains("Profile_Inventory = [{},{\"voucher\":2}]", paid);
     }
+
+    [Fact]
+    public void RemovingTheRunningEventTakesItAndNotAQueuedOneOfTheSameOrAnotherName()
+    {
+        new GameRun().Do("wait 2");
+        MapEventAssistant events = MapEventAssistant.main;
+        List<string> ran = new List<string>();
+        events.AddEvent(MapEventNames.GoToBuilding, () => ran.Add("queued"), priority: 5, autoLaunch: false, blockInteraction: false);
+        events.AddEvent(MapEventNames.DailyBonusWindow, () => ran.Add("bonus"), blockInteraction: false);
+        events.RemovePendingEvents(MapEventNames.DailyBonusWindow);
+        Assert.False(events.EventExists(MapEventNames.DailyBonusWindow));
+        Assert.True(events.EventExists(MapEventNames.GoToBuilding));
+
+        events.Clear();
+        events.AddEvent(MapEventNames.Delay, () => ran.Add("queued"), priority: 5, autoLaunch: false, blockInteraction: false);
+        events.AddEvent(MapEventNames.Delay, () => ran.Add("running"), blockInteraction: false);
+        events.RemoveEvent(MapEventNames.Delay);
+        Assert.Equal(new[] { "bonus", "running", "queued" }, ran);
+    }
+
+    [Fact]
+    public void ItemsGivenWithNoLevelToOpenAreSaved()
+    {
+        GameRun run = new GameRun();
+        run.Do("wait 2");
+        LevelMap.main.gameObject.AddComponent<OpenLevelHelper>().OpenLevelsInRealProfile(1, new InventoryItemInfo { ItemID = "voucher", Count = 2 });
+        Assert.Contains("\"voucher\":2", run.Do("prefs Profile_Inventory"));
+    }
+
+    [Fact]
+    public void SettingThePreviousMapRefreshesTheLastOpenWorldsCard()
+    {
+        GameRun run = new GameRun();
+        run.Do("wait 2", "click Game/UI/LevelListUI/Worlds");
+        ProfileAssistant.main.local_profile.worlds[2].State = MapCardState.Unlocked;
+        SelectMap.main.SetPreviousCurrentMap();
+        Assert.Contains("  Unlocked", run.Do("tree Game/UI/SelectMap/Maps/Map2"));
+    }
+
+    [Fact]
+    public void APressInsideTheOpenWorldListKeepsItAndOneOutsideClosesIt()
+    {
+        GameRun run = new GameRun();
+        Assert.Contains("Dropdown List", run.Do("wait 2", "click Game/UI/LevelListUI/WorldsDropDown", "touch 0 768", "tree Game/UI/LevelListUI/WorldsDropDown"));
+        Assert.DoesNotContain("Dropdown List", run.Do("touch 0 0", "tree Game/UI/LevelListUI/WorldsDropDown"));
+    }
 }
