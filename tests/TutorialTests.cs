@@ -116,4 +116,13 @@ public class TutorialTests
         Assert.Contains("FogAlphaQuad(Clone) [FogOfWarAlphaPositioner]", shown);
         Assert.Equal(LevelMap.main.levelButtons.Find(x => x.name == "Level1").transform, MapCutScene.main.GetComponentInChildren<FogOfWarAlphaPositioner>().dungeonCharacter);
     }
+
+    [Fact]
+    public void ABuildingsTutorialKeepsItsIdWhenEnabledAgain()
+    {
+        new GameRun().Do("wait 2");
+        CallMapTutorial mill = LevelMap.main.mapBuildings.Find(x => x.name == "Mill").GetComponent<CallMapTutorial>();
+        mill.PostInit();
+        Assert.Equal("CanPurchaseAfter1Mill0", mill.GetParamsInOneString(mill.tutorialArray[0]));
+    }
 }
