@@ -287,19 +287,19 @@ public class AchievAssistant : MonoBehaviour
 			Debug.Log( "TakeReward. achievementDict haven't key" );
 		}
 
-		int d = this.CheckAllAchiev( map );
-		this.UpdateCounter( d );
+		int newCups = this.CheckAllAchiev( map );
+		this.UpdateCounter( newCups );
 
 		SaveToDevice();
 	}
 
-	public void UpdateCounter( int d )
+	public void UpdateCounter( int newCups )
 	{
-		this.newAchievementsQ = d;
+		this.newAchievementsQ = newCups;
 
 		if( newAchievCounter != null )
 		{
-			if( d == 0 )
+			if( newCups == 0 )
 			{
 				newAchievCounter.transform.parent.gameObject.SetActive( false );
 				this.jumpingCupNeedToShow = false;
@@ -316,7 +316,7 @@ public class AchievAssistant : MonoBehaviour
 				}
 
 				newAchievCounter.transform.parent.gameObject.SetActive( true );
-				newAchievCounter.text = d.ToString();
+				newAchievCounter.text = newCups.ToString();
 			}
 		}
 		else

@@ -33,8 +33,8 @@ public class AchievBandit : AchievBase {
     }
     
     public override int initFromJsonObj(object param) {
-        int harvestOrig = Convert.ToInt32(param);
-        return SetNewData(harvestOrig);
+        int banditUses = Convert.ToInt32(param);
+        return SetNewData(banditUses);
     }
 
     public override int SetNewData(object param) {
