@@ -59,9 +59,9 @@ public class AchievBase
 		if( this.NeedTakeCup > 0 )
 		{
 			this.isRewardToken[ NeedTakeCup - 1 ] = true;
-			int a = (this.requirement.globalType != achievGlobalTypes.Local) ? 
+			int reward = (this.requirement.globalType != achievGlobalTypes.Local) ? 
 						globalRewardValue : AchievAssistant.main.localRewards[ NeedTakeCup - 1 ];
-			this.WinGold( rewardicon, a );
+			this.WinGold( rewardicon, reward );
 
 			NeedTakeCup = ( NeedTakeCup == 3 ) ? -1 : 0;
 		}
@@ -124,8 +124,7 @@ public class AchievBase
 			shifting += requirement.aimArray[ i ];
 		}
 
-		int t = usageQ - shifting;
-		return t;
+		return usageQ - shifting;
 	}
 
 	public virtual String GetCupCompletionText()
