@@ -49,10 +49,10 @@ public class DailyBonusPopup : MonoBehaviour, IOrientationUpdateListener
             foreach (var chest in GiftAssistant.main.DailyChestList)
             {
                 GameObject chestUIPlace = Instantiate(ChestPlacePrefab, Vector3.zero, Quaternion.identity, SmallChestsContainers[i]);
-                DailyBonusSmallChest s = chestUIPlace.GetComponent<DailyBonusSmallChest>();
-                s.DayText.text = LocalizationAssistant.main[chest.ChestLocalization];
+                DailyBonusSmallChest smallChest = chestUIPlace.GetComponent<DailyBonusSmallChest>();
+                smallChest.DayText.text = LocalizationAssistant.main[chest.ChestLocalization];
                 
-                GameObject chestPrivate = Instantiate(chest.ChestPrefab, Vector3.zero, Quaternion.identity, s.ChestContainer.transform);
+                GameObject chestPrivate = Instantiate(chest.ChestPrefab, Vector3.zero, Quaternion.identity, smallChest.ChestContainer.transform);
 
                 // daysFrom holds the previous chest's DaysRange, so a chest is today's when
                 // passedDays lies in (previous DaysRange, this DaysRange]. With ranges 3, 7 and 14
@@ -60,7 +60,7 @@ public class DailyBonusPopup : MonoBehaviour, IOrientationUpdateListener
                 // second chest passes 7 >= 5 and 3 < 5.
                 if (chest.DaysRange >= passedDays && daysFrom < passedDays)
                 {
-                    s.MakeItToday();
+                    smallChest.MakeItToday();
 
                     BigChestContainers[i].FindDeepChild("RedCheast", true).gameObject.GetComponent<Image>().sprite = chest.ChestPrefab.transform.FindDeepChild("Image",true).gameObject.GetComponent<Image>().sprite;
                     BigChestContainers[i].FindDeepChild("RedCheastOpen", true).gameObject.GetComponent<Image>().sprite = chest.ChestPrefab.transform.FindDeepChild("ChestOpen", true).gameObject.GetComponent<Image>().sprite;
@@ -72,7 +72,7 @@ public class DailyBonusPopup : MonoBehaviour, IOrientationUpdateListener
                 }
                 else
                 {
-                    s.MakeItIdle();
+                    smallChest.MakeItIdle();
                 }
 
                 daysFrom = chest.DaysRange;
@@ -123,18 +123,18 @@ public class DailyBonusPopup : MonoBehaviour, IOrientationUpdateListener
         }
 
         // Weighted pick without replacement: the chosen gift's weight leaves the total and the
-        // gift leaves the list, so no gift repeats. With weights 50, 30 and 20 and temp 60,
+        // gift leaves the list, so no gift repeats. With weights 50, 30 and 20 and roll 60,
         // 60-50=10 is not negative, then 10-30=-20 picks the second gift, and the total drops to
         // 70.
         for (int i = 0; i < count; ++i)
         {
-            int temp = UnityEngine.Random.Range(0, countProbability);
+            int roll = UnityEngine.Random.Range(0, countProbability);
 
             for (int j = 0; j < giftList.Count; ++j)
             {
-                temp -= giftList[j].Probability;
+                roll -= giftList[j].Probability;
 
-                if (temp < 0)
+                if (roll < 0)
                 {
                     awardNonStart.Add(giftList[j]);
                     countProbability -= giftList[j].Probability;
