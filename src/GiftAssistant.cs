@@ -324,9 +324,9 @@ public class GiftAssistant : MonoBehaviour
     public void TakeRewardForFirstLogin()
     {
         // Each pair maps a profile item key (a) to an amount stored as text (b).
-        StringPairContainer spc = ProjectParameters.main.firstFBLoginReward;
+        StringPairContainer firstLoginReward = ProjectParameters.main.firstFBLoginReward;
 
-        foreach (Pair itemPair in spc.container)
+        foreach (Pair itemPair in firstLoginReward.container)
         {
             int value = 0;
             // Text that does not parse adds nothing, so the loop goes on with the other items.

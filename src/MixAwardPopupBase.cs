@@ -23,8 +23,8 @@ public class MixAwardPopupBase : MonoBehaviour, IOrientationUpdateListener {
 		if (string.IsNullOrEmpty(AwardContainerName)) {
 			AwardContainerName = "AwardContainer";
 		}
-		Transform buf = transform.FindDeepChild(AwardContainerName, includeInactive);
-		IEnumerable<ItemUIContainer> results = buf.GetComponentsInChildren<ItemUIContainer>(true).Where(x => x.Key == "awards");
+		Transform awardContainer = transform.FindDeepChild(AwardContainerName, includeInactive);
+		IEnumerable<ItemUIContainer> results = awardContainer.GetComponentsInChildren<ItemUIContainer>(true).Where(x => x.Key == "awards");
 		ItemSprites.ItemSpriteInfo[] icons = ContentAssistant.main.GetPrefab<ItemSprites>("RewardItemSprites").Sprites;
 		// startIndex carries over between containers so awards spill over in order: with 5 awards
 		// and two containers of ItemsMax 3, the first container gets items 0–2 and the second gets
