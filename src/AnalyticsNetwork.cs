@@ -23,7 +23,7 @@ public class AnalyticsNetworkData
 
 public static class AnalyticsNetwork
 {
-	// The analytics server's address: the setting ANALYTICS_HOST, else the stand-in's on this machine.
+	// The analytics server's address: the setting ANALYTICS_HOST, else the server on this machine.
 	static readonly string Host = Environment.GetEnvironmentVariable("ANALYTICS_HOST") ?? "http://127.0.0.1:8090/projects/analytics";
 	public static string UserName = "Unknown";
 
