@@ -15,25 +15,25 @@ public class AchievCollectResources : AchievBase
     
     public override int Check()
     {
-        int ret = 0;
+        int takenCups = 0;
         for (int i = 0; i < isRewardToken.Length; i++) {
             if (isRewardToken[i]) {
-                ret++;
+                takenCups++;
             } else {
                 break;
             }
         }
 
-        if (ret == isRewardToken.Length) {
+        if (takenCups == isRewardToken.Length) {
             NeedTakeCup = -1;
         } else {
             for (int i = 0; i < requirement.aimArray.Length; i++) {
-                int temp = requirement.aimArray[i];
+                int cupAim = requirement.aimArray[i];
                 for (int j = (i-1); j >= 0; j--) {
-                    temp += requirement.aimArray[j];
+                    cupAim += requirement.aimArray[j];
                 }
 
-                if (CompareResult(temp, resourcesQ) && !isRewardToken[i]) {
+                if (CompareResult(cupAim, resourcesQ) && !isRewardToken[i]) {
                     
                     NeedTakeCup = i + 1;
                     break;
@@ -59,11 +59,11 @@ public class AchievCollectResources : AchievBase
         Dictionary<string, int> ret = new Dictionary<string, int>();
         foreach (KeyValuePair<string,int> kvp in first)
         {
-            int get2 = 0;
+            int secondValue = 0;
             if (second.ContainsKey(kvp.Key)) {
-                get2 = second[kvp.Key];
+                secondValue = second[kvp.Key];
             }
-            ret.Add(kvp.Key, kvp.Value + get2);
+            ret.Add(kvp.Key, kvp.Value + secondValue);
         }
         return ret;
     }

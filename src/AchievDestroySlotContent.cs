@@ -5,25 +5,25 @@ public class AchievDestroySlotContent : AchievBase {
     int destroingQ;
     
     public override int Check() {
-        int ret = 0;
+        int takenCups = 0;
         for (int i = 0; i < isRewardToken.Length; i++) {
             if (isRewardToken[i]) {
-                ret++;
+                takenCups++;
             }
             else {
                 break;
             }
         }
 
-        if (ret == isRewardToken.Length) {
+        if (takenCups == isRewardToken.Length) {
             NeedTakeCup = -1;
         } else {
             for (int i = 0; i < requirement.aimArray.Length; i++) {
-                int temp = requirement.aimArray[i];
+                int cupAim = requirement.aimArray[i];
                 for (int j = (i - 1); j >= 0; j--) {
-                    temp += requirement.aimArray[j];
+                    cupAim += requirement.aimArray[j];
                 }
-                if (destroingQ >= temp && !isRewardToken[i]) {
+                if (destroingQ >= cupAim && !isRewardToken[i]) {
                     NeedTakeCup = i + 1;
                     break;
                 }

@@ -12,25 +12,25 @@ public class AchievPassDiffLevels : AchievBase
         passLevelsQ = levelsContainer.Count > 0 ? levelsContainer.Values.Count(x => x.Stage > 0) : 0;
             
 
-        int ret = 0;
+        int takenCups = 0;
         for (int i = 0; i < isRewardToken.Length; i++) {
             if (isRewardToken[i]) {
-                ret++;
+                takenCups++;
             }
             else {
                 break;
             }
         }
 
-        if (ret == isRewardToken.Length) {
+        if (takenCups == isRewardToken.Length) {
             NeedTakeCup = -1;
         } else {
             for (int i = 0; i < requirement.aimArray.Length; i++) {
-                int temp = requirement.aimArray[i];
+                int cupAim = requirement.aimArray[i];
                 for (int j = (i - 1); j >= 0; j--) {
-                    temp += requirement.aimArray[j];
+                    cupAim += requirement.aimArray[j];
                 }
-                if (passLevelsQ >= temp && !isRewardToken[i]) {
+                if (passLevelsQ >= cupAim && !isRewardToken[i]) {
                     NeedTakeCup = i + 1;
                     break;
                 }
