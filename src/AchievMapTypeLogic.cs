@@ -29,7 +29,7 @@ public class AchievMapTypeLogic : AchievBaseTypeLogic
         
         MaskHelper.GetComponent<SpriteAlphaMaskHelper>().enabled = false;
         
-        Dictionary<AchievMapTypeCell, AchievBase> dict = new Dictionary<AchievMapTypeCell, AchievBase>();
+        Dictionary<AchievMapTypeCell, AchievBase> cellAchiev = new Dictionary<AchievMapTypeCell, AchievBase>();
         string mapId = AchievAssistant.main.worldToShow.ToString();
         var achievFilteredList = AchievAssistant.main
             .achievementDict
@@ -43,11 +43,11 @@ public class AchievMapTypeLogic : AchievBaseTypeLogic
             obj.transform.localRotation = Quaternion.identity;
             objRect.localScale = Vector3.one;
             AchievMapTypeCell achievCell = obj.GetComponent<AchievMapTypeCell>();
-            dict.Add(achievCell, item.Value);
+            cellAchiev.Add(achievCell, item.Value);
         }
 
         MaskHelper.GetComponent<SpriteAlphaMaskHelper>().enabled = true;
-        foreach (KeyValuePair<AchievMapTypeCell, AchievBase> kpv in dict)
+        foreach (KeyValuePair<AchievMapTypeCell, AchievBase> kpv in cellAchiev)
         {
             kpv.Key.SetAchievItem(kpv.Value);
         }

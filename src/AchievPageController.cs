@@ -114,8 +114,8 @@ public class AchievPageController : MonoBehaviour
 
         ClearNotificationCounter(tabPageAssosiation[id]);
         
-        AchievBaseTypeLogic achiev = mPageAnimators[id].GetComponent<AchievBaseTypeLogic>();
-        achiev.HandleMask(true);
+        AchievBaseTypeLogic typeLogic = mPageAnimators[id].GetComponent<AchievBaseTypeLogic>();
+        typeLogic.HandleMask(true);
     }
 
     void CreateContent(int tab)
@@ -123,12 +123,12 @@ public class AchievPageController : MonoBehaviour
         ScrollRect scroll = this.gameObject.GetComponentInChildren<ScrollRect>();
         switch (tab) {
             case 0: //common
-                AchievCommonTypeLogic achiev0 = this.GetComponentInChildren<AchievCommonTypeLogic>();
-                achiev0.CreateItems();
+                AchievCommonTypeLogic commonLogic = this.GetComponentInChildren<AchievCommonTypeLogic>();
+                commonLogic.CreateItems();
                 break;
             case 1: //map
-                AchievMapTypeLogic achiev1 = this.GetComponentInChildren<AchievMapTypeLogic>();
-                achiev1.CreateItems();
+                AchievMapTypeLogic mapLogic = this.GetComponentInChildren<AchievMapTypeLogic>();
+                mapLogic.CreateItems();
                 break;
             default:
                 break;

@@ -30,7 +30,7 @@ public class AchievPopUp : MonoBehaviour
     }
 
     private void CreateItems() {
-        Dictionary<AchieveCommonTypeCell, AchievBase> dict = new Dictionary<AchieveCommonTypeCell, AchievBase>();
+        Dictionary<AchieveCommonTypeCell, AchievBase> cellAchiev = new Dictionary<AchieveCommonTypeCell, AchievBase>();
         var achievFilteredList = AchievAssistant.main
             .achievementDict
             .Where(x => x.Value.requirement.globalType == achievGlobalTypes.Local);
@@ -41,11 +41,11 @@ public class AchievPopUp : MonoBehaviour
             obj.transform.localRotation = Quaternion.identity;
             objRect.localScale = Vector3.one;
             AchieveCommonTypeCell achievCell = obj.GetComponent<AchieveCommonTypeCell>();
-            dict.Add(achievCell, item.Value);
+            cellAchiev.Add(achievCell, item.Value);
             obj.SetActive(false);
         }
 
-        foreach (KeyValuePair<AchieveCommonTypeCell, AchievBase> kpv in dict)
+        foreach (KeyValuePair<AchieveCommonTypeCell, AchievBase> kpv in cellAchiev)
         {
             kpv.Key.gameObject.SetActive(true);
             kpv.Key.SetAchievItem(kpv.Value);
