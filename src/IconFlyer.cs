@@ -142,11 +142,11 @@ public partial class IconFlyer : MonoBehaviour
     public virtual Vector3 GetStartPosition()
     {
         var startPosition = mStartPosition;
-        if ((bool)mFlyerSourceUITransform)
+        if (mFlyerSourceUITransform)
         {
             startPosition = LevelMap.main.mapCamera.ScreenToWorldPoint(mFlyerSourceUITransform.position);
         }
-        else if ((bool)flyerSource)
+        else if (flyerSource)
         {
             startPosition = flyerSource.transform.position;
         }
@@ -256,7 +256,7 @@ public partial class IconFlyer : MonoBehaviour
 
         var anim = core.GetComponent<Animation>();
         
-        if ((bool) anim)
+        if (anim)
         {
             anim.Play("flyer_present");
         }
@@ -302,7 +302,7 @@ public partial class IconFlyer : MonoBehaviour
         var thisRectTransform = GetComponent<RectTransform>();
         var endScale = Vector3.zero;
         
-        if ((bool) targetRectTransfom && thisRectTransform)
+        if (targetRectTransfom && thisRectTransform)
         {
             endScale = startScale * Mathf.Min(targetRectTransfom.sizeDelta.x / thisRectTransform.sizeDelta.x, targetRectTransfom.sizeDelta.y / thisRectTransform.sizeDelta.y);
         }
@@ -314,7 +314,7 @@ public partial class IconFlyer : MonoBehaviour
             timer += Time.deltaTime / time;
             transform.position = Vector3.Lerp(startPos, dest, timer);
 
-            if ((bool) sr)
+            if (sr)
             {
                 dist = Mathf.Clamp((dest - transform.position).magnitude * 1.5f, 0, 1);
                 sr.color = new Color(sr.color.r, sr.color.g, sr.color.b, dist);
@@ -348,10 +348,10 @@ public partial class IconFlyer : MonoBehaviour
 
             if (flyerTarget.Label)
             {
-                var dinaLabel = flyerTarget.Label.GetComponent<CounterIncrementer>();
-                if ((bool)dinaLabel)
+                var counterIncrementer = flyerTarget.Label.GetComponent<CounterIncrementer>();
+                if (counterIncrementer)
                 {
-                    dinaLabel.Increment(inventoryValue);
+                    counterIncrementer.Increment(inventoryValue);
                 }
 
                 if (flyerTarget.LabelScaleFactor > 1f)
@@ -382,11 +382,11 @@ public partial class IconFlyer : MonoBehaviour
 
     protected void DecrementSourceLabel()
     {
-        if((bool)flyerSource && (bool)flyerSource.Label)
+        if(flyerSource && flyerSource.Label)
         {
             var counterIncrementer = flyerSource.Label.GetComponent<CounterIncrementer>();
 
-            if ((bool) counterIncrementer)
+            if (counterIncrementer)
             {
                 counterIncrementer.Increment(-inventoryValue);
             }
