@@ -90,12 +90,12 @@ public class Gradient : BaseMeshEffect
                         }
                     }
 
-                    float uiElementHeight = 1f / (rightX - leftX);
+                    float uiElementWidth = 1f / (rightX - leftX);
                     for (int i = nCount - 1; i >= 0; --i)
                     {
                         UIVertex uiVertex = vertexList[i];
 
-                        uiVertex.color = Color32.Lerp(StartColor/*leftColor*/, EndColor/*rightColor*/, (uiVertex.position.x - leftX) * uiElementHeight - Offset);
+                        uiVertex.color = Color32.Lerp(StartColor/*leftColor*/, EndColor/*rightColor*/, (uiVertex.position.x - leftX) * uiElementWidth - Offset);
 
                         vertexList[i] = uiVertex;
                     }
