@@ -14,15 +14,13 @@ public class HelpItem
     {
         get
         {
-            string name = helpObj.name;
-            return name;
+            return helpObj.name;
         }
     }
 
     public bool IsDeactivated()
     {
-        int attral = ProfileAssistant.main.local_profile.helpRunDict[stringName];
-        return (attral > 0) ? true : false;
+        return ProfileAssistant.main.local_profile.helpRunDict[stringName] > 0;
     }
 
     public void PageClosedByCloseButton()
