@@ -188,7 +188,7 @@ public class UserProfile : User {
         // count is 0.
         int levelsPassed = levels.container.Values.Count(x => x.Stage > 0);
 
-        return levelsPassed <= 0 ? true : false;
+        return levelsPassed <= 0;
     }
 
     // самый главный метод профиля - доступ к инвентарю

@@ -36,7 +36,7 @@ public class UserProfileUtils
         PlayerPrefs.SetInt(ProfileKeys.FirstTraveling, Convert.ToInt32(profile.FirstTraveling));
 
         PlayerPrefs.SetInt(ProfileKeys.AdsLifeUsed, Convert.ToInt32(profile.AdsLifeUsed));
-        PlayerPrefs.SetInt(ProfileKeys.AdsStartLevelLoseCount, Convert.ToInt32(profile.AdsStartLevelLoseCount));
+        PlayerPrefs.SetInt(ProfileKeys.AdsStartLevelLoseCount, profile.AdsStartLevelLoseCount);
 
         PlayerPrefs.SetInt(ProfileKeys.GameCompleted, Convert.ToInt32(profile.GameCompleted));
 
@@ -128,7 +128,7 @@ public class UserProfileUtils
             profile.facebookID = PlayerPrefs.GetString(ProfileKeys.FacebookID);
             profile.FirstTraveling = Convert.ToBoolean(PlayerPrefs.GetInt(ProfileKeys.FirstTraveling, 0));
             profile.AdsLifeUsed = Convert.ToBoolean(PlayerPrefs.GetInt(ProfileKeys.AdsLifeUsed, 0));
-            profile.AdsStartLevelLoseCount = Convert.ToInt32(PlayerPrefs.GetInt(ProfileKeys.AdsStartLevelLoseCount, 0));
+            profile.AdsStartLevelLoseCount = PlayerPrefs.GetInt(ProfileKeys.AdsStartLevelLoseCount, 0);
             profile.SystemCursor = Convert.ToBoolean(PlayerPrefs.GetInt(ProfileKeys.SystemCursor, 0));
             profile.GameCompleted = Convert.ToBoolean(PlayerPrefs.GetInt(ProfileKeys.GameCompleted, 0));
             profile.AllowLocalNotifications = Convert.ToBoolean(PlayerPrefs.GetInt(ProfileKeys.AllowLocalNotifications, 1));
