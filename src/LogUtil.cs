@@ -1,6 +1,6 @@
 /*
  * The log as the field's movers name it (using Debug = Berry.Utils.LogUtil); they log nothing
- * through it yet.
+ * through it.
  */
 namespace Berry.Utils
 {

@@ -1,6 +1,5 @@
 /*
- * Namespaces that first-commit files name in their usings and that hold none of the classes
- * written so far.
+ * Namespaces that files of src/ name in their usings and that hold none of the game's classes.
  */
 namespace Berry.Common { }
 namespace Berry.SimpleRenderer { }
