@@ -56,31 +56,31 @@ public class UserProfileUtils
         var scoreJson = JsonConvert.SerializeObject(profile.score);
         PlayerPrefs.SetString(ProfileKeys.Score, scoreJson);
 
-        var inventoryJson = JsonConvert.SerializeObject(profile.inventory);
-        PlayerPrefs.SetString(ProfileKeys.Inventory, inventoryJson);
+        var json = JsonConvert.SerializeObject(profile.inventory);
+        PlayerPrefs.SetString(ProfileKeys.Inventory, json);
 
-        inventoryJson = profile.helpRunDict.ToJson();
-        PlayerPrefs.SetString(ProfileKeys.HelpRunDict, inventoryJson);
+        json = profile.helpRunDict.ToJson();
+        PlayerPrefs.SetString(ProfileKeys.HelpRunDict, json);
 
-        inventoryJson = profile.levels.ToJson();
-        PlayerPrefs.SetString(ProfileKeys.LevelsInfo, inventoryJson);
+        json = profile.levels.ToJson();
+        PlayerPrefs.SetString(ProfileKeys.LevelsInfo, json);
 
-        inventoryJson = profile.buildings.ToJson();
-        PlayerPrefs.SetString(ProfileKeys.BuildingsInfo, inventoryJson);
-
-
-        inventoryJson = JsonConvert.SerializeObject(profile.bandit);
-        PlayerPrefs.SetString(ProfileKeys.BanditInfo, inventoryJson);
+        json = profile.buildings.ToJson();
+        PlayerPrefs.SetString(ProfileKeys.BuildingsInfo, json);
 
 
-        inventoryJson = profile.inventoryItemsActivator.ToJson();
-        PlayerPrefs.SetString(ProfileKeys.SuBoosterActivator, inventoryJson);
+        json = JsonConvert.SerializeObject(profile.bandit);
+        PlayerPrefs.SetString(ProfileKeys.BanditInfo, json);
 
-        inventoryJson = profile.worlds.ToJson();
-        PlayerPrefs.SetString(ProfileKeys.Worlds, inventoryJson);
 
-        inventoryJson = profile.worldFirstVisits.ToJson();
-        PlayerPrefs.SetString(ProfileKeys.WorldFirstVisits, inventoryJson);
+        json = profile.inventoryItemsActivator.ToJson();
+        PlayerPrefs.SetString(ProfileKeys.SuBoosterActivator, json);
+
+        json = profile.worlds.ToJson();
+        PlayerPrefs.SetString(ProfileKeys.Worlds, json);
+
+        json = profile.worldFirstVisits.ToJson();
+        PlayerPrefs.SetString(ProfileKeys.WorldFirstVisits, json);
 
 
         WriteElementStates(false);
@@ -158,51 +158,51 @@ public class UserProfileUtils
                 profile.score = JsonConvert.DeserializeObject<Dictionary<int, int>>(scoreJson);
             }
 
-            var inventoryJson = PlayerPrefs.GetString(ProfileKeys.Inventory);
-            profile.InventoryFromJson(inventoryJson);
+            var json = PlayerPrefs.GetString(ProfileKeys.Inventory);
+            profile.InventoryFromJson(json);
 
-            inventoryJson = PlayerPrefs.GetString(ProfileKeys.BuildingsInfo);
-            if (!string.IsNullOrEmpty(inventoryJson))
+            json = PlayerPrefs.GetString(ProfileKeys.BuildingsInfo);
+            if (!string.IsNullOrEmpty(json))
             {
-                profile.buildings.FromJson(inventoryJson);
+                profile.buildings.FromJson(json);
             }
 
-            inventoryJson = PlayerPrefs.GetString(ProfileKeys.LevelsInfo);
-            if (!string.IsNullOrEmpty(inventoryJson))
+            json = PlayerPrefs.GetString(ProfileKeys.LevelsInfo);
+            if (!string.IsNullOrEmpty(json))
             {
-                profile.levels.FromJson(inventoryJson);
-            }
-
-
-            inventoryJson = PlayerPrefs.GetString(ProfileKeys.BanditInfo);
-            if (!string.IsNullOrEmpty(inventoryJson))
-            {
-                profile.bandit = JsonConvert.DeserializeObject<BanditInfo>(inventoryJson);
-            }
-
-            inventoryJson = PlayerPrefs.GetString(ProfileKeys.SuBoosterActivator);
-            if (!string.IsNullOrEmpty(inventoryJson))
-            {
-                profile.inventoryItemsActivator.FromJson(inventoryJson);
+                profile.levels.FromJson(json);
             }
 
 
-            inventoryJson = PlayerPrefs.GetString(ProfileKeys.Worlds);
-            if (!string.IsNullOrEmpty(inventoryJson))
+            json = PlayerPrefs.GetString(ProfileKeys.BanditInfo);
+            if (!string.IsNullOrEmpty(json))
             {
-                profile.worlds.FromJson(inventoryJson);
+                profile.bandit = JsonConvert.DeserializeObject<BanditInfo>(json);
             }
 
-            inventoryJson = PlayerPrefs.GetString(ProfileKeys.HelpRunDict);
-            if (!string.IsNullOrEmpty(inventoryJson))
+            json = PlayerPrefs.GetString(ProfileKeys.SuBoosterActivator);
+            if (!string.IsNullOrEmpty(json))
             {
-                profile.helpRunDict.FromJson(inventoryJson);
+                profile.inventoryItemsActivator.FromJson(json);
             }
 
-            inventoryJson = PlayerPrefs.GetString(ProfileKeys.WorldFirstVisits);
-            if (!string.IsNullOrEmpty(inventoryJson))
+
+            json = PlayerPrefs.GetString(ProfileKeys.Worlds);
+            if (!string.IsNullOrEmpty(json))
             {
-                profile.worldFirstVisits.FromJson(inventoryJson);
+                profile.worlds.FromJson(json);
+            }
+
+            json = PlayerPrefs.GetString(ProfileKeys.HelpRunDict);
+            if (!string.IsNullOrEmpty(json))
+            {
+                profile.helpRunDict.FromJson(json);
+            }
+
+            json = PlayerPrefs.GetString(ProfileKeys.WorldFirstVisits);
+            if (!string.IsNullOrEmpty(json))
+            {
+                profile.worldFirstVisits.FromJson(json);
             }
 
             ReadElementStates(profile);
