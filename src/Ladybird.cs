@@ -244,55 +244,55 @@ public class Ladybird : IBird, IAnimateChip
 
     private Transform FindSnagTarget()
     {
-        Ladybird.TargetObjectData targetObjectData = null;
-        Ladybird.TargetObjectData targetObjectData2 = null;
-        int num = 0;
-        int num2 = 2147483647;
-        List<TargetPriorityData> list = this.mTargetSelector.SearchSettings.GetMaxPriorites(num2);
-        while (list.Count > 0)
+        Ladybird.TargetObjectData fallbackTarget = null;
+        Ladybird.TargetObjectData bestTarget = null;
+        int potential = 0;
+        int priorityBound = int.MaxValue;
+        List<TargetPriorityData> priorities = this.mTargetSelector.SearchSettings.GetMaxPriorites(priorityBound);
+        while (priorities.Count > 0)
         {
-            list.Sort((TargetPriorityData a, TargetPriorityData b) => (a.Potential <= b.Potential) ? 1 : -1);
-            Ladybird.TargetObjectData targetObjectData3 = null;
-            if (list.Count > 0)
+            priorities.Sort((TargetPriorityData a, TargetPriorityData b) => (a.Potential <= b.Potential) ? 1 : -1);
+            Ladybird.TargetObjectData candidate = null;
+            if (priorities.Count > 0)
             {
-                targetObjectData3 = this.ChooseFieldObject(list, out num);
+                candidate = this.ChooseFieldObject(priorities, out potential);
             }
-            if (targetObjectData == null && num == 1)
+            if (fallbackTarget == null && potential == 1)
             {
-                targetObjectData = targetObjectData3;
+                fallbackTarget = candidate;
             }
-            if (targetObjectData3 != null && num > 1)
+            if (candidate != null && potential > 1)
             {
-                targetObjectData2 = targetObjectData3;
+                bestTarget = candidate;
                 break;
             }
-            num2 = list[0].Priority;
-            list = this.mTargetSelector.SearchSettings.GetMaxPriorites(num2);
+            priorityBound = priorities[0].Priority;
+            priorities = this.mTargetSelector.SearchSettings.GetMaxPriorites(priorityBound);
         }
-        if (targetObjectData2 == null)
+        if (bestTarget == null)
         {
-            targetObjectData2 = targetObjectData;
+            bestTarget = fallbackTarget;
         }
-        if (targetObjectData2 != null && targetObjectData2.fieldObj)
+        if (bestTarget != null && bestTarget.fieldObj)
         {
-            this.TargetReal = targetObjectData2;
+            this.TargetReal = bestTarget;
 
             DebugHelper.LogFormat(DebugName.Ladybird, "Lady FindSnag res is fieldObj={0} slot={1} ", new object[]
             {
-                targetObjectData2.fieldObj,
-                targetObjectData2.slot != null ? targetObjectData2.slot.coord.ToString() : "null"
+                bestTarget.fieldObj,
+                bestTarget.slot != null ? bestTarget.slot.coord.ToString() : "null"
             });
 
             return this.TargetReal.fieldObj.transform;
         }
 
-        if (targetObjectData2 != null && targetObjectData2.slot)
+        if (bestTarget != null && bestTarget.slot)
         {
-            this.TargetReal = targetObjectData2;
+            this.TargetReal = bestTarget;
 
             DebugHelper.LogFormat(DebugName.Ladybird, "Lady FindSnag res is slot={0} ", new object[]
             {
-                targetObjectData2.slot != null ? targetObjectData2.slot.coord.ToString() : "null"
+                bestTarget.slot != null ? bestTarget.slot.coord.ToString() : "null"
             });
 
             return this.TargetReal.slot.transform;
@@ -303,78 +303,78 @@ public class Ladybird : IBird, IAnimateChip
 
     private TargetObjectData ChooseFieldObject(List<TargetPriorityData> crushPriorityDatas, out int potential)
     {
-        TargetObjectData targetObjectData = null;
+        TargetObjectData resultData = null;
         FieldObject targetObject = null;
         potential = -1;
-        int num = 0;
-        List<TargetObjectData> list = new List<TargetObjectData>();
-        List<Slot> list2 = this.FilterSlots(true);
-        foreach (Slot slot in list2)
+        int slotPotential = 0;
+        List<TargetObjectData> bestTargets = new List<TargetObjectData>();
+        List<Slot> slots = this.FilterSlots(true);
+        foreach (Slot slot in slots)
         {
-            FieldObject component = (this.mSeedForFlyObj != null) ? this.mSeedForFlyObj.GetComponent<FieldObject>() : null;
-            TargetObjectData targetByPotencial = this.GetTargetByPotencial(slot, this.GetAvailableTargetInSlot(slot, true), component, crushPriorityDatas);
+            FieldObject seedObject = (this.mSeedForFlyObj != null) ? this.mSeedForFlyObj.GetComponent<FieldObject>() : null;
+            TargetObjectData targetByPotencial = this.GetTargetByPotencial(slot, this.GetAvailableTargetInSlot(slot, true), seedObject, crushPriorityDatas);
             if (targetByPotencial.fieldObj || targetByPotencial.slot)
             {
-                num = targetByPotencial.potencial;
-                if (potential < num)
+                slotPotential = targetByPotencial.potencial;
+                if (potential < slotPotential)
                 {
-                    list.Clear();
-                    potential = num;
+                    bestTargets.Clear();
+                    potential = slotPotential;
                 }
-                if (potential == num)
+                if (potential == slotPotential)
                 {
-                    list.Add(targetByPotencial);
+                    bestTargets.Add(targetByPotencial);
                 }
             }
         }
-        if (list.Count == 0)
+        if (bestTargets.Count == 0)
         {
-            list2 = this.FilterSlots(false);
-            foreach (Slot slot2 in list2)
+            slots = this.FilterSlots(false);
+            foreach (Slot slot2 in slots)
             {
-                FieldObject component2 = (this.mSeedForFlyObj != null) ? this.mSeedForFlyObj.GetComponent<FieldObject>() : null;
+                FieldObject seedObject = (this.mSeedForFlyObj != null) ? this.mSeedForFlyObj.GetComponent<FieldObject>() : null;
 
-                TargetObjectData targetByPotencial2 = this.GetTargetByPotencial(slot2, this.GetAvailableTargetInSlot(slot2, true), component2, crushPriorityDatas);
+                TargetObjectData targetByPotencial2 = this.GetTargetByPotencial(slot2, this.GetAvailableTargetInSlot(slot2, true), seedObject, crushPriorityDatas);
                 if (targetByPotencial2.fieldObj || targetByPotencial2.slot)
                 {
-                    num = targetByPotencial2.potencial;
-                    if (potential < num)
+                    slotPotential = targetByPotencial2.potencial;
+                    if (potential < slotPotential)
                     {
-                        list.Clear();
-                        potential = num;
+                        bestTargets.Clear();
+                        potential = slotPotential;
                     }
-                    if (potential == num)
+                    if (potential == slotPotential)
                     {
-                        list.Add(targetByPotencial2);
+                        bestTargets.Add(targetByPotencial2);
                     }
                 }
             }
         }
         if (this.chip.jamType != string.Empty)
         {
-            List<TargetObjectData> list3 = list.FindAll((TargetObjectData x) => (x.fieldObj && Jam.GetType(x.fieldObj.GetSlot()) != this.chip.jamType) || (x.slot && Jam.GetType(x.slot) != this.chip.jamType));
-            if (list3.Count > 0)
+            List<TargetObjectData> otherJamTargets = bestTargets.FindAll((TargetObjectData x) => (x.fieldObj && Jam.GetType(x.fieldObj.GetSlot()) != this.chip.jamType) || (x.slot && Jam.GetType(x.slot) != this.chip.jamType));
+            if (otherJamTargets.Count > 0)
             {
-                list = list3;
+                bestTargets = otherJamTargets;
             }
         }
-        if (list.Count > 0)
+        if (bestTargets.Count > 0)
         {
-            targetObjectData = list[UnityEngine.Random.Range(0, list.Count)];
+            resultData = bestTargets[UnityEngine.Random.Range(0, bestTargets.Count)];
         }
-        if (targetObjectData != null)
+        if (resultData != null)
         {
             DebugHelper.LogFormat(DebugName.Ladybird, "Ladybird ChooseFieldObject resultData.fieldObj={0} slot.coord{1}", new object[]
             {
-                targetObjectData.fieldObj,
-                targetObjectData.slot != null ? targetObjectData.slot.coord.ToString() : "null"
+                resultData.fieldObj,
+                resultData.slot != null ? resultData.slot.coord.ToString() : "null"
             });
         }
         else
         {
             DebugHelper.LogFormat(DebugName.Ladybird, "Ladybird ChooseFieldObject resultData == NULL", new object[0]);
         }
-        return targetObjectData;
+        return resultData;
     }
 
     public TargetObjectData GetTargetByPotencial(Slot targetSlot, FieldObject targetObject, FieldObject dangerObject, List<TargetPriorityData> priorityDataList)
@@ -385,25 +385,25 @@ public class Ladybird : IBird, IAnimateChip
         {
             return targetObjectData;
         }
-        List<Slot> list = null;
+        List<Slot> dangeredSlots = null;
         if (!dangerObject)
         {
             dangerObject = targetObject;
         }
         if (dangerObject)
         {
-            targetObjectData.dangeredSlots = (list = dangerObject.GetDangeredSlots(new List<Slot>(), targetSlot));
+            targetObjectData.dangeredSlots = (dangeredSlots = dangerObject.GetDangeredSlots(new List<Slot>(), targetSlot));
         }
         else
         {
-            targetObjectData.dangeredSlots = (list = new List<Slot>
+            targetObjectData.dangeredSlots = (dangeredSlots = new List<Slot>
             {
                 targetSlot
             });
         }
 
-        List<FieldObject> list2 = new List<FieldObject>();
-        int num = 1;
+        List<FieldObject> countedObjects = new List<FieldObject>();
+        int potential = 1;
         foreach (TargetPriorityData targetPriorityData in priorityDataList)
         {
             switch (targetPriorityData.PriorityType)
@@ -411,67 +411,67 @@ public class Ladybird : IBird, IAnimateChip
                 case TargetPriorityTypes.Jelly:
                     if (dangerObject)
                     {
-                        foreach (Slot slot2 in list)
+                        foreach (Slot slot2 in dangeredSlots)
                         {
                             if (slot2.jelly)
                             {
-                                num += targetPriorityData.Potential + 1;
+                                potential += targetPriorityData.Potential + 1;
                             }
                         }
                     }
                     else if (targetSlot && targetSlot.jelly)
                     {
-                        num += targetPriorityData.Potential;
+                        potential += targetPriorityData.Potential;
                     }
-                    if (num > 1 && !this.mSimpleTarget)
+                    if (potential > 1 && !this.mSimpleTarget)
                     {
                         targetObjectData.fieldObj = null;
                         targetObjectData.slot = targetSlot;
                     }
                     break;
                 case TargetPriorityTypes.Block:
-                    if (!(targetObject && list2.Contains(targetObject)))
+                    if (!(targetObject && countedObjects.Contains(targetObject)))
                     {
-                        foreach (Slot slot3 in list)
+                        foreach (Slot slot3 in dangeredSlots)
                         {
                             if (slot3.block && (!targetPriorityData.IsTarget || SessionAssistant.main.IsItTarget(slot3.block.ObjectName, false, -1)) && (string.IsNullOrEmpty(targetPriorityData.TargetSubtype) || slot3.block.ObjectName == targetPriorityData.TargetSubtype))
                             {
-                                num += targetPriorityData.Potential;
-                                if (targetObject && !list2.Contains(targetObject))
+                                potential += targetPriorityData.Potential;
+                                if (targetObject && !countedObjects.Contains(targetObject))
                                 {
-                                    list2.Add(targetObject);
+                                    countedObjects.Add(targetObject);
                                 }
                             }
                         }
                     }
                     break;
                 case TargetPriorityTypes.BlockCanContainsChip:
-                    if (!(targetObject && list2.Contains(targetObject)))
+                    if (!(targetObject && countedObjects.Contains(targetObject)))
                     {
-                        foreach (Slot slot4 in list)
+                        foreach (Slot slot4 in dangeredSlots)
                         {
                             if (slot4.block && slot4.block.CanItContainChip && (!targetPriorityData.IsTarget || SessionAssistant.main.IsItTarget(slot4.block.ObjectName, false, -1)) && (string.IsNullOrEmpty(targetPriorityData.TargetSubtype) || slot4.block.ObjectName == targetPriorityData.TargetSubtype))
                             {
-                                num += targetPriorityData.Potential;
-                                if (targetObject && !list2.Contains(targetObject))
+                                potential += targetPriorityData.Potential;
+                                if (targetObject && !countedObjects.Contains(targetObject))
                                 {
-                                    list2.Add(targetObject);
+                                    countedObjects.Add(targetObject);
                                 }
                             }
                         }
                     }
                     break;
                 case TargetPriorityTypes.RandomChip:
-                    if (!(targetObject && list2.Contains(targetObject)))
+                    if (!(targetObject && countedObjects.Contains(targetObject)))
                     {
-                        foreach (Slot slot5 in list)
+                        foreach (Slot slot5 in dangeredSlots)
                         {
                             if (!slot5.block && slot5.chip && (!targetPriorityData.IsTarget || SessionAssistant.main.IsItTarget(slot5.chip.chipType, slot5.chip.IsColored(), slot5.chip.id)) && (string.IsNullOrEmpty(targetPriorityData.TargetSubtype) || slot5.chip.chipType == targetPriorityData.TargetSubtype))
                             {
-                                num += targetPriorityData.Potential;
-                                if (targetObject && !list2.Contains(targetObject))
+                                potential += targetPriorityData.Potential;
+                                if (targetObject && !countedObjects.Contains(targetObject))
                                 {
-                                    list2.Add(targetObject);
+                                    countedObjects.Add(targetObject);
                                 }
                             }
                         }
@@ -479,23 +479,23 @@ public class Ladybird : IBird, IAnimateChip
                     break;
                 case TargetPriorityTypes.TargetColor:break;
                 case TargetPriorityTypes.Scores:
-                    if (!(targetObject && list2.Contains(targetObject)))
+                    if (!(targetObject && countedObjects.Contains(targetObject)))
                     {
-                        foreach (Slot slot6 in list)
+                        foreach (Slot slot6 in dangeredSlots)
                         {
                             if (slot6.GetTopFieldObject() != null)
                             {
-                                num += targetPriorityData.Potential;
-                                if (targetObject && !list2.Contains(targetObject))
+                                potential += targetPriorityData.Potential;
+                                if (targetObject && !countedObjects.Contains(targetObject))
                                 {
-                                    list2.Add(targetObject);
+                                    countedObjects.Add(targetObject);
                                 }
                             }
                         }
                     }
                     break;
                 case TargetPriorityTypes.SugarDrop:
-                    foreach (Slot slot7 in list)
+                    foreach (Slot slot7 in dangeredSlots)
                     {
                         Slot slot = slot7;
                         if (slot7.chip && slot7.chip.chipType == "Sugar")
@@ -519,7 +519,7 @@ public class Ladybird : IBird, IAnimateChip
                         {
                             continue;
                         }
-                        num += num2 * 10;
+                        potential += num2 * 10;
                         num2 = 0;
                         slot = slot7;
                         while (slot)
@@ -533,25 +533,25 @@ public class Ladybird : IBird, IAnimateChip
                         }
                         if (num2 == 1)
                         {
-                            num += targetPriorityData.Potential;
+                            potential += targetPriorityData.Potential;
                         }
                     }
                     break;
                 case TargetPriorityTypes.Trailer:
-                    if (!(targetObject && list2.Contains(targetObject)))
+                    if (!(targetObject && countedObjects.Contains(targetObject)))
                     {
-                        foreach (Slot slot8 in list)
+                        foreach (Slot slot8 in dangeredSlots)
                         {
                             FieldObject topFieldObject = slot8.GetTopFieldObject();
                             if (topFieldObject && topFieldObject.TrailerAnchor && topFieldObject.TrailerAnchor.childCount != 0)
                             {
-                                TrailerGenerator component = topFieldObject.TrailerAnchor.GetChild(0).GetComponent<TrailerGenerator>();
-                                if (component && (!targetPriorityData.IsTarget || SessionAssistant.main.IsItTarget(component.ItemID, false, -1)) && (string.IsNullOrEmpty(targetPriorityData.TargetSubtype) || component.ItemID == targetPriorityData.TargetSubtype))
+                                TrailerGenerator trailer = topFieldObject.TrailerAnchor.GetChild(0).GetComponent<TrailerGenerator>();
+                                if (trailer && (!targetPriorityData.IsTarget || SessionAssistant.main.IsItTarget(trailer.ItemID, false, -1)) && (string.IsNullOrEmpty(targetPriorityData.TargetSubtype) || trailer.ItemID == targetPriorityData.TargetSubtype))
                                 {
-                                    num += targetPriorityData.Potential;
-                                    if (targetObject && !list2.Contains(targetObject))
+                                    potential += targetPriorityData.Potential;
+                                    if (targetObject && !countedObjects.Contains(targetObject))
                                     {
-                                        list2.Add(targetObject);
+                                        countedObjects.Add(targetObject);
                                     }
                                 }
                             }
@@ -561,7 +561,7 @@ public class Ladybird : IBird, IAnimateChip
             }
         }
 
-        targetObjectData.potencial = num;
+        targetObjectData.potencial = potential;
         return targetObjectData;
     }
 
