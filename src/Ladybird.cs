@@ -148,10 +148,10 @@ public class Ladybird : IBird, IAnimateChip
 
     private GameObject CreateSeedForFly()
     {
-        GameObject gameObject = ContentAssistant.main.GetItem(this.mSeed + Chip.chipTypes[this.mSeedColor]);
-        gameObject.transform.position = base.transform.position;
-        gameObject.name = this.mSeed + "_" + this.mSeedColor;
-        return gameObject;
+        GameObject seed = ContentAssistant.main.GetItem(this.mSeed + Chip.chipTypes[this.mSeedColor]);
+        seed.transform.position = base.transform.position;
+        seed.name = this.mSeed + "_" + this.mSeedColor;
+        return seed;
     }
 
     private void DestroySeedImmediate()
@@ -683,9 +683,9 @@ public class Ladybird : IBird, IAnimateChip
         this.chip.HideChip(true);
     }
 
-    private static IEnumerator<float> MixLineBombsRoutine(List<Ladybird> array)
+    private static IEnumerator<float> MixLineBombsRoutine(List<Ladybird> lineBombBirds)
     {
-        List<Ladybird> birds = new List<Ladybird>(array);
+        List<Ladybird> birds = new List<Ladybird>(lineBombBirds);
         Ladybird bird = birds.Find((Ladybird x) => x != null);
 
         while (bird)
@@ -729,15 +729,15 @@ public class Ladybird : IBird, IAnimateChip
 
     private static List<Slot> GetIgnoredSlots()
     {
-        List<Slot> list = new List<Slot>();
+        List<Slot> ignoredSlots = new List<Slot>();
         foreach (Ladybird.TargetObjectData targetObjectData in Ladybird.TargetStack)
         {
             if (targetObjectData.dangeredSlots != null)
             {
-                list.AddRange(targetObjectData.dangeredSlots);
+                ignoredSlots.AddRange(targetObjectData.dangeredSlots);
             }
         }
-        return list;
+        return ignoredSlots;
     }
 
     public string[] GetClipNames()
@@ -781,11 +781,11 @@ public class Ladybird : IBird, IAnimateChip
             this.mSeedForFlyObj = this.CreateSeedForFly();
 
             this.mSeedForFlyObj.GetComponent<Chip>().destroying = true;
-            Transform transform = this.mSeedForFlyObj.transform.Find("Chip");
+            Transform seedChip = this.mSeedForFlyObj.transform.Find("Chip");
 
-            if (transform)
+            if (seedChip)
             {
-                transform.gameObject.SetActive(false);
+                seedChip.gameObject.SetActive(false);
             }
 
             this.mSeedForFlyObj.transform.localScale = new Vector3(0.6f, 0.6f, 0.6f);
@@ -802,10 +802,10 @@ public class Ladybird : IBird, IAnimateChip
         this.chip.Play("Flying");
         this.ShowScore();
         AudioAssistant.Shot("LadybirdCreate");
-        SpriteSortOrderChanger component = base.GetComponent<SpriteSortOrderChanger>();
-        if (component)
+        SpriteSortOrderChanger sortOrderChanger = base.GetComponent<SpriteSortOrderChanger>();
+        if (sortOrderChanger)
         {
-            component.IncreaseOrder();
+            sortOrderChanger.IncreaseOrder();
         }
         if (this.chip.slot)
         {
@@ -841,12 +841,12 @@ public class Ladybird : IBird, IAnimateChip
             Transform lastTargetReal = currentTargetTransform;
             startPosition = base.transform.position;
             float speed = UnityEngine.Random.Range(2f, 3f) / Vector2.Distance(startPosition, currentTargetTransform.position);
-            Vector3 vector = (currentTargetTransform.position - startPosition).normalized;
-            vector = new Vector3(-vector.y, vector.x, 0f);
-            vector *= Vector3.Distance(currentTargetTransform.position, startPosition) * UnityEngine.Random.Range(0.2f, 0.4f);
+            Vector3 arcOffset = (currentTargetTransform.position - startPosition).normalized;
+            arcOffset = new Vector3(-arcOffset.y, arcOffset.x, 0f);
+            arcOffset *= Vector3.Distance(currentTargetTransform.position, startPosition) * UnityEngine.Random.Range(0.2f, 0.4f);
             if (UnityEngine.Random.value > 0.5f)
             {
-                vector *= -1f;
+                arcOffset *= -1f;
             }
             Vector3 startScale = base.transform.localScale;
             bool needContinue = false;
@@ -854,15 +854,15 @@ public class Ladybird : IBird, IAnimateChip
             float angle = 0f;
             while (time < 1f)
             {
-                Vector3 pathPosition = currentTargetTransform.position + vector * Mathf.Sin(3.14159274f * time);
+                Vector3 pathPosition = currentTargetTransform.position + arcOffset * Mathf.Sin(Mathf.PI * time);
                 base.transform.position = Vector3.Lerp(startPosition, pathPosition, EasingFunctions.easeInOutQuad(time));
                 angle = Vector3.Angle(this.directionSprite.up, base.transform.position - lastPosition);
                 if (Vector3.Angle(-this.directionSprite.right, base.transform.position - lastPosition) > 90f)
                 {
                     angle *= -1f;
                 }
-                int num = (lastPosition.x < pathPosition.x) ? -1 : 1;
-                base.transform.localScale = new Vector3(Math.Abs(base.transform.localScale.x) * (float)num, base.transform.localScale.y, base.transform.localScale.z);
+                int facing = (lastPosition.x < pathPosition.x) ? -1 : 1;
+                base.transform.localScale = new Vector3(Math.Abs(base.transform.localScale.x) * facing, base.transform.localScale.y, base.transform.localScale.z);
                 lastPosition = base.transform.position;
                 time += Time.deltaTime * speed;
                 yield return 0f;
@@ -931,15 +931,15 @@ public class Ladybird : IBird, IAnimateChip
     {
         if (effect)
         {
-            GameObject gameObject = PoolManager.main.GetObject(effect.name);
-            if (gameObject == null)
+            GameObject crashEffect = PoolManager.main.GetObject(effect.name);
+            if (crashEffect == null)
             {
-                gameObject = UnityEngine.Object.Instantiate(effect, base.transform.parent);
+                crashEffect = UnityEngine.Object.Instantiate(effect, base.transform.parent);
             }
-            gameObject.transform.position = base.transform.position;
-            ZXParticleColorSetter componentInChildren = gameObject.GetComponentInChildren<ZXParticleColorSetter>();
-            ZXColorGetter component = base.GetComponent<ZXColorGetter>();
-            componentInChildren.SetColor(component.StartColor, component.FinishColor);
+            crashEffect.transform.position = base.transform.position;
+            ZXParticleColorSetter particleColorSetter = crashEffect.GetComponentInChildren<ZXParticleColorSetter>();
+            ZXColorGetter colorGetter = base.GetComponent<ZXColorGetter>();
+            particleColorSetter.SetColor(colorGetter.StartColor, colorGetter.FinishColor);
         }
     }
 
