@@ -62,25 +62,25 @@ public class TargetSelectorBase : MonoBehaviour
 
 	public virtual List<Slot> FindSlots(Slot slotFrom = null, string ignoredSourceObjName = null)
 	{
-		List<Slot> list = Slot.all.Values.ToList();
-		List<Slot> list2 = new List<Slot>();
+		List<Slot> allSlots = Slot.all.Values.ToList();
+		List<Slot> candidates = new List<Slot>();
 		if (!RadiusOption && !StraightOption)
 		{
-			list2 = list;
+			candidates = allSlots;
 		}
 		else if (RadiusOption)
 		{
-			int2 coord = slotFrom.coord + Utils.SideOffset(Side.Left) * Radius.x;
-			int2 coord2 = coord + Utils.SideOffset(Side.Top) * Radius.y;
+			int2 leftEdge = slotFrom.coord + Utils.SideOffset(Side.Left) * Radius.x;
+			int2 topLeft = leftEdge + Utils.SideOffset(Side.Top) * Radius.y;
 			for (int i = 0; i < Radius.x * 2 + 1; i++)
 			{
-				int2 target = coord2 + Utils.SideOffset(Side.Right) * i;
+				int2 target = topLeft + Utils.SideOffset(Side.Right) * i;
 				for (int j = 0; j < Radius.y * 2 + 1; j++)
 				{
 					Slot slot = Slot.GetSlot(target + Utils.SideOffset(Side.Bottom) * j);
 					if ((bool)slot)
 					{
-						list2.Add(slot);
+						candidates.Add(slot);
 					}
 				}
 			}
@@ -91,67 +91,67 @@ public class TargetSelectorBase : MonoBehaviour
 			{
 				if (slotFrom.wallMask[straightSide])
 				{
-					Slot slot2 = Slot.GetSlot(slotFrom.coord + Utils.SideOffset(straightSide));
-					list2.Remove(slot2);
+					Slot behindWall = Slot.GetSlot(slotFrom.coord + Utils.SideOffset(straightSide));
+					candidates.Remove(behindWall);
 				}
 			}
 		}
-		list2.Remove(slotFrom);
-		List<Slot> list3 = new List<Slot>();
-		Dictionary<Side, Slot> dictionary = new Dictionary<Side, Slot>();
+		candidates.Remove(slotFrom);
+		List<Slot> straightSlots = new List<Slot>();
+		Dictionary<Side, Slot> farthestBySide = new Dictionary<Side, Slot>();
 		if (StraightOption)
 		{
-			int2 coord3 = slotFrom.coord;
-			int num = 4;
-			int num2 = 1;
-			while (num > 0)
+			int2 fromCoord = slotFrom.coord;
+			int foundCount = 4;
+			int distance = 1;
+			while (foundCount > 0)
 			{
-				num = 0;
+				foundCount = 0;
 				Side[] array = sides;
 				foreach (Side side in array)
 				{
-					Slot slot3 = Slot.GetSlot(coord3 + Utils.SideOffset(side) * num2);
-					if (list2.Contains(slot3))
+					Slot slot = Slot.GetSlot(fromCoord + Utils.SideOffset(side) * distance);
+					if (candidates.Contains(slot))
 					{
-						num++;
-						list3.Add(slot3);
-						if (dictionary.ContainsKey(side))
+						foundCount++;
+						straightSlots.Add(slot);
+						if (farthestBySide.ContainsKey(side))
 						{
-							dictionary[side] = slot3;
+							farthestBySide[side] = slot;
 						}
 						else
 						{
-							dictionary.Add(side, slot3);
+							farthestBySide.Add(side, slot);
 						}
 					}
 				}
-				num2++;
+				distance++;
 			}
-			list2 = list3;
+			candidates = straightSlots;
 		}
 		if (MaxDistanseOption)
 		{
-			list2 = dictionary.Values.ToList();
+			candidates = farthestBySide.Values.ToList();
 		}
-		list2.RemoveAll(delegate(Slot x)
+		candidates.RemoveAll(delegate(Slot x)
 		{
 			FieldObject topFieldObject = x.GetTopFieldObject();
 			return topFieldObject != null && ((ignoredSourceObjName != null && ((Component)topFieldObject).gameObject.name == ignoredSourceObjName) || (mFieldObject != null && mFieldObject.ObjectName == topFieldObject.ObjectName));
 		});
-		DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector FindSlots Before GlobalIgnores: {0}", list2.Count);
+		DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector FindSlots Before GlobalIgnores: {0}", candidates.Count);
 		if (!string.IsNullOrEmpty(MyObjName))
 		{
-			List<Slot> list4 = new List<Slot>();
-			foreach (Slot item in list2)
+			List<Slot> globallyIgnored = new List<Slot>();
+			foreach (Slot slot in candidates)
 			{
 				FieldObject fieldObject = null;
-				if ((bool)item.block)
+				if ((bool)slot.block)
 				{
-					fieldObject = item.block;
+					fieldObject = slot.block;
 				}
-				else if ((bool)item.chip)
+				else if ((bool)slot.chip)
 				{
-					fieldObject = item.chip.logic;
+					fieldObject = slot.chip.logic;
 				}
 				if (!fieldObject)
 				{
@@ -163,58 +163,58 @@ public class TargetSelectorBase : MonoBehaviour
 					switch (targetGlobalIgnore.IgnoreType)
 					{
 					case TargetIgnoreType.None:
-						list4.Add(item);
+						globallyIgnored.Add(slot);
 						break;
 					case TargetIgnoreType.Some:
 						if (!targetGlobalIgnore.ByWhomList.Contains(MyObjName))
 						{
-							list4.Add(item);
+							globallyIgnored.Add(slot);
 						}
 						break;
 					}
 				}
 			}
-			list2 = list2.Except(list4).ToList();
+			candidates = candidates.Except(globallyIgnored).ToList();
 		}
-		DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector FindSlots After GlobalIgnores: {0}", list2.Count);
+		DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector FindSlots After GlobalIgnores: {0}", candidates.Count);
 		List<string> ignoreList = GetIgnoreList();
-		List<Slot> list5 = new List<Slot>();
+		List<Slot> locallyIgnored = new List<Slot>();
 		foreach (string itemToIgnore in ignoreList)
 		{
-			list5.AddRange(list2.FindAll(delegate(Slot x)
+			locallyIgnored.AddRange(candidates.FindAll(delegate(Slot x)
 			{
 				FieldObject topFieldObject = x.GetTopFieldObject();
 				return (bool)topFieldObject && topFieldObject.ObjectName == itemToIgnore;
 			}));
 		}
-		list2 = list2.Except(list5).ToList();
-		DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector FindSlots After Local Ignores: {0}", list2.Count);
-		List<Slot> list6 = new List<Slot>();
+		candidates = candidates.Except(locallyIgnored).ToList();
+		DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector FindSlots After Local Ignores: {0}", candidates.Count);
+		List<Slot> chosenSlots = new List<Slot>();
 		int priorityMax = int.MaxValue;
 		List<TargetPriorityData> maxPriorites = mTargetSettings.GetMaxPriorites(priorityMax);
-		while (list2.Count > 0 && maxPriorites.Count > 0 && list6.Count < TargetCount)
+		while (candidates.Count > 0 && maxPriorites.Count > 0 && chosenSlots.Count < TargetCount)
 		{
 			List<TargetPriorityData> priorityDataList = maxPriorites;
-			List<Slot> collection = FindCrushPriorityTargets(ref list2, priorityDataList, TargetCount - list6.Count);
-			DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector ChosenSlots: {0}", collection.Count);
-			list6.AddRange(collection);
-			if (list6.Count == TargetCount)
+			List<Slot> found = FindCrushPriorityTargets(ref candidates, priorityDataList, TargetCount - chosenSlots.Count);
+			DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector ChosenSlots: {0}", found.Count);
+			chosenSlots.AddRange(found);
+			if (chosenSlots.Count == TargetCount)
 			{
 				break;
 			}
 			priorityMax = maxPriorites[0].Priority;
 			maxPriorites = mTargetSettings.GetMaxPriorites(priorityMax);
 		}
-		foreach (Slot item2 in list6)
+		foreach (Slot slot in chosenSlots)
 		{
-			item2.Freezed = true;
-			if ((bool)item2.GetTopFieldObject())
+			slot.Freezed = true;
+			if ((bool)slot.GetTopFieldObject())
 			{
-				DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector Freeze slot {0}, FieldObject {1}", item2, item2.GetTopFieldObject());
+				DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector Freeze slot {0}, FieldObject {1}", slot, slot.GetTopFieldObject());
 			}
 		}
-		DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector Found {0} slots", list6.Count);
-		return list6;
+		DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector Found {0} slots", chosenSlots.Count);
+		return chosenSlots;
 	}
 
 	private List<Slot> FindCrushPriorityTargets(ref List<Slot> slots, List<TargetPriorityData> priorityDataList, int targetCountMax)
