@@ -219,7 +219,7 @@ public class TargetSelectorBase : MonoBehaviour
 
 	private List<Slot> FindCrushPriorityTargets(ref List<Slot> slots, List<TargetPriorityData> priorityDataList, int targetCountMax)
 	{
-		List<Slot> list = new List<Slot>();
+		List<Slot> chosenSlots = new List<Slot>();
 		priorityDataList.Sort((TargetPriorityData a, TargetPriorityData b) => (a.Potential <= b.Potential) ? 1 : (-1));
 		foreach (TargetPriorityData item in priorityDataList)
 		{
@@ -228,224 +228,224 @@ public class TargetSelectorBase : MonoBehaviour
 			{
 			case TargetPriorityTypes.RandomChip:
 			{
-				List<Chip> list3 = (from y in from x in slots
+				List<Chip> chips = (from y in from x in slots
 						where x.chip != null && !x.chip.busy && !x.chip.destroying && x.block == null
 						select x
 					select y.chip).ToList();
 				if (!string.IsNullOrEmpty(item.TargetSubtype))
 				{
-					list3 = list3.Where((Chip x) => x.chipType == item.TargetSubtype).ToList();
+					chips = chips.Where((Chip x) => x.chipType == item.TargetSubtype).ToList();
 				}
 				if (item.ContainTrailer)
 				{
-					list3 = list3.Where(delegate(Chip x)
+					chips = chips.Where(delegate(Chip x)
 					{
 						Transform transform = x.transform.FindDeepChild("TrailerAnchor");
 						return (bool)transform && transform.childCount == 0;
 					}).ToList();
 				}
-				while (list3.Count > 0 && list.Count < targetCountMax)
+				while (chips.Count > 0 && chosenSlots.Count < targetCountMax)
 				{
-					Chip chip = list3[Random.Range(0, list3.Count)];
-					list3.Remove(chip);
+					Chip chip = chips[Random.Range(0, chips.Count)];
+					chips.Remove(chip);
 					Slot slot = chip.slot;
-					list.Add(slot);
+					chosenSlots.Add(slot);
 					slots.Remove(slot);
 				}
 				break;
 			}
 			case TargetPriorityTypes.BestCombination:
 			{
-				List<SessionAssistant.Move> list2 = SessionAssistant.main.FindMoves(accidentalCombo: true);
-				if (list2.Count > 1)
+				List<SessionAssistant.Move> moves = SessionAssistant.main.FindMoves(accidentalCombo: true);
+				if (moves.Count > 1)
 				{
-					list2.RemoveAll((SessionAssistant.Move x) => x.solution == null || x.solution.chips.Exists((Chip c) => !c.FreeForCatch));
+					moves.RemoveAll((SessionAssistant.Move x) => x.solution == null || x.solution.chips.Exists((Chip c) => !c.FreeForCatch));
 				}
-				if (list2.Count <= 1 || list.Count >= targetCountMax)
+				if (moves.Count <= 1 || chosenSlots.Count >= targetCountMax)
 				{
 					break;
 				}
-				list2.Sort((SessionAssistant.Move a, SessionAssistant.Move b) => (int)Mathf.Sign(b.potencial - a.potencial));
-				SessionAssistant.Move move = list2[0];
+				moves.Sort((SessionAssistant.Move a, SessionAssistant.Move b) => (int)Mathf.Sign(b.potencial - a.potencial));
+				SessionAssistant.Move move = moves[0];
 				if (move.solution == null)
 				{
-					Slot slot2 = Slot.GetSlot(move.to);
-					if ((bool)slot2 && (bool)slot2.chip && slot2.chip.FreeForCatch)
+					Slot toSlot = Slot.GetSlot(move.to);
+					if ((bool)toSlot && (bool)toSlot.chip && toSlot.chip.FreeForCatch)
 					{
-						list.Add(slot2);
-						slots.Remove(slot2);
+						chosenSlots.Add(toSlot);
+						slots.Remove(toSlot);
 					}
 					else
 					{
-						Slot slot3 = Slot.GetSlot(move.from);
-						if ((bool)slot3 && (bool)slot3.chip && slot3.chip.FreeForCatch)
+						Slot fromSlot = Slot.GetSlot(move.from);
+						if ((bool)fromSlot && (bool)fromSlot.chip && fromSlot.chip.FreeForCatch)
 						{
-							list.Add(slot3);
-							slots.Remove(slot3);
+							chosenSlots.Add(fromSlot);
+							slots.Remove(fromSlot);
 						}
 					}
 				}
 				else
 				{
-					List<Chip> list4 = (from x in move.solution.chips
+					List<Chip> simpleChips = (from x in move.solution.chips
 						where x.chipType == "SimpleChip"
 						select x).ToList();
-					if (list4.Count > 0)
+					if (simpleChips.Count > 0)
 					{
-						Chip chip2 = list4[Random.Range(0, list4.Count)];
-						list.Add(chip2.slot);
-						slots.Remove(chip2.slot);
+						Chip chip = simpleChips[Random.Range(0, simpleChips.Count)];
+						chosenSlots.Add(chip.slot);
+						slots.Remove(chip.slot);
 					}
 				}
 				break;
 			}
 			case TargetPriorityTypes.Bonus:
 			{
-				List<Chip> list5 = (from y in from x in slots
+				List<Chip> bonuses = (from y in from x in slots
 						where x.chip != null && x.chip.FreeForCatch && x.chip.chipType != "SimpleChip" && x.block == null
 						select x
 					select y.chip).ToList();
 				if (!string.IsNullOrEmpty(item.TargetSubtype))
 				{
-					list5 = list5.Where((Chip x) => x.chipType == item.TargetSubtype).ToList();
+					bonuses = bonuses.Where((Chip x) => x.chipType == item.TargetSubtype).ToList();
 				}
-				while (list5.Count > 0 && list.Count < targetCountMax)
+				while (bonuses.Count > 0 && chosenSlots.Count < targetCountMax)
 				{
-					Chip chip3 = list5[Random.Range(0, list5.Count)];
-					list5.Remove(chip3);
-					Slot slot12 = chip3.slot;
-					list.Add(slot12);
-					slots.Remove(slot12);
+					Chip chip = bonuses[Random.Range(0, bonuses.Count)];
+					bonuses.Remove(chip);
+					Slot slot = chip.slot;
+					chosenSlots.Add(slot);
+					slots.Remove(slot);
 				}
 				break;
 			}
 			case TargetPriorityTypes.Stone:
 			{
-				List<Slot> list8 = (from x in slots
+				List<Slot> stones = (from x in slots
 					where x.chip != null && x.chip.FreeForCatch && (x.chip.chipType == "Stone" || x.chip.chipType == "StoneFerrum")
 					select x).ToList();
-				count = Mathf.Min(list8.Count, targetCountMax - list.Count);
+				count = Mathf.Min(stones.Count, targetCountMax - chosenSlots.Count);
 				for (int j = 0; j < count; j++)
 				{
-					Slot slot5 = list8[Random.Range(0, list8.Count)];
-					list8.Remove(slot5);
-					list.Add(slot5);
-					slots.Remove(slot5);
+					Slot slot = stones[Random.Range(0, stones.Count)];
+					stones.Remove(slot);
+					chosenSlots.Add(slot);
+					slots.Remove(slot);
 				}
 				break;
 			}
 			case TargetPriorityTypes.BlockCanContainsChip:
 				if (!string.IsNullOrEmpty(item.TargetSubtype))
 				{
-					List<Slot> list7 = slots.Where((Slot x) => x.block != null && x.block.ObjectName == item.TargetSubtype && !x.block.destroying && x.block.CanItContainChip).ToList();
-					count = Mathf.Min(list7.Count, targetCountMax - list.Count);
+					List<Slot> blocks = slots.Where((Slot x) => x.block != null && x.block.ObjectName == item.TargetSubtype && !x.block.destroying && x.block.CanItContainChip).ToList();
+					count = Mathf.Min(blocks.Count, targetCountMax - chosenSlots.Count);
 					for (int k = 0; k < count; k++)
 					{
-						Slot slot6 = list7[Random.Range(0, list7.Count)];
-						list7.Remove(slot6);
-						list.Add(slot6);
-						slots.Remove(slot6);
+						Slot slot = blocks[Random.Range(0, blocks.Count)];
+						blocks.Remove(slot);
+						chosenSlots.Add(slot);
+						slots.Remove(slot);
 					}
 				}
 				else
 				{
-					List<Slot> list14 = slots.Where((Slot x) => x.block != null && x.block.CanItContainChip).ToList();
-					count = Mathf.Min(list14.Count, targetCountMax - list.Count);
-					for (int num3 = 0; num3 < count; num3++)
+					List<Slot> blocks = slots.Where((Slot x) => x.block != null && x.block.CanItContainChip).ToList();
+					count = Mathf.Min(blocks.Count, targetCountMax - chosenSlots.Count);
+					for (int i = 0; i < count; i++)
 					{
-						Slot slot13 = list14[Random.Range(0, list14.Count)];
-						list14.Remove(slot13);
-						list.Add(slot13);
-						slots.Remove(slot13);
+						Slot slot = blocks[Random.Range(0, blocks.Count)];
+						blocks.Remove(slot);
+						chosenSlots.Add(slot);
+						slots.Remove(slot);
 					}
 				}
 				break;
 			case TargetPriorityTypes.Block:
 				if (!string.IsNullOrEmpty(item.TargetSubtype))
 				{
-					List<Slot> list2 = slots.Where((Slot x) => x.block != null && x.block.ObjectName == item.TargetSubtype && !x.block.destroying).ToList();
-					count = Mathf.Min(list2.Count, targetCountMax - list.Count);
+					List<Slot> blocks = slots.Where((Slot x) => x.block != null && x.block.ObjectName == item.TargetSubtype && !x.block.destroying).ToList();
+					count = Mathf.Min(blocks.Count, targetCountMax - chosenSlots.Count);
 					for (int l = 0; l < count; l++)
 					{
-						Slot slot7 = list2[Random.Range(0, list2.Count)];
-						list2.Remove(slot7);
-						list.Add(slot7);
-						slots.Remove(slot7);
+						Slot slot = blocks[Random.Range(0, blocks.Count)];
+						blocks.Remove(slot);
+						chosenSlots.Add(slot);
+						slots.Remove(slot);
 					}
 					break;
 				}
 				else
 				{
-					List<Slot> list9 = slots.Where((Slot x) => x.block != null && !x.block.destroying).ToList();
-					count = Mathf.Min(list9.Count, targetCountMax - list.Count);
+					List<Slot> blocks = slots.Where((Slot x) => x.block != null && !x.block.destroying).ToList();
+					count = Mathf.Min(blocks.Count, targetCountMax - chosenSlots.Count);
 					for (int m = 0; m < count; m++)
 					{
-						Slot slot8 = list9[Random.Range(0, list9.Count)];
-						list9.Remove(slot8);
-						list.Add(slot8);
-						slots.Remove(slot8);
+						Slot slot = blocks[Random.Range(0, blocks.Count)];
+						blocks.Remove(slot);
+						chosenSlots.Add(slot);
+						slots.Remove(slot);
 					}
 					break;
 				}
 			case TargetPriorityTypes.Scores:
 			{
-				List<Slot> list11 = slots.Where((Slot x) => x.chip != null && x.chip.FreeForCatch && x.chip.chipType == "SimpleChip").ToList();
-				count = Mathf.Min(list11.Count, targetCountMax - list.Count);
+				List<Slot> simpleChipSlots = slots.Where((Slot x) => x.chip != null && x.chip.FreeForCatch && x.chip.chipType == "SimpleChip").ToList();
+				count = Mathf.Min(simpleChipSlots.Count, targetCountMax - chosenSlots.Count);
 				for (int n = 0; n < count; n++)
 				{
-					Slot slot9 = list11[Random.Range(0, list11.Count)];
-					list11.Remove(slot9);
-					list.Add(slot9);
-					slots.Remove(slot9);
+					Slot slot = simpleChipSlots[Random.Range(0, simpleChipSlots.Count)];
+					simpleChipSlots.Remove(slot);
+					chosenSlots.Add(slot);
+					slots.Remove(slot);
 				}
 				break;
 			}
 			case TargetPriorityTypes.Jelly:
 			{
-				List<Slot> list10 = slots.Where((Slot x) => x.chip != null && x.chip.FreeForCatch && x.jelly != null).ToList();
-				count = Mathf.Min(list10.Count, targetCountMax - list.Count);
+				List<Slot> jellySlots = slots.Where((Slot x) => x.chip != null && x.chip.FreeForCatch && x.jelly != null).ToList();
+				count = Mathf.Min(jellySlots.Count, targetCountMax - chosenSlots.Count);
 				for (int i = 0; i < count; i++)
 				{
-					Slot slot4 = list10[Random.Range(0, list10.Count)];
-					list10.Remove(slot4);
-					list.Add(slot4);
-					slots.Remove(slot4);
+					Slot slot = jellySlots[Random.Range(0, jellySlots.Count)];
+					jellySlots.Remove(slot);
+					chosenSlots.Add(slot);
+					slots.Remove(slot);
 				}
 				break;
 			}
 			case TargetPriorityTypes.TargetColor:
 			{
-				List<Slot> list12 = slots.Where((Slot x) => x.chip != null && x.chip.FreeForCatch && x.chip.chipType == "SimpleChip" && x.chip.IsColored() && SessionAssistant.main.countOfEachTargetCount[x.chip.id] > 0).ToList();
-				count = Mathf.Min(list12.Count, targetCountMax - list.Count);
-				for (int num = 0; num < count; num++)
+				List<Slot> targetColorSlots = slots.Where((Slot x) => x.chip != null && x.chip.FreeForCatch && x.chip.chipType == "SimpleChip" && x.chip.IsColored() && SessionAssistant.main.countOfEachTargetCount[x.chip.id] > 0).ToList();
+				count = Mathf.Min(targetColorSlots.Count, targetCountMax - chosenSlots.Count);
+				for (int i = 0; i < count; i++)
 				{
-					Slot slot10 = list12[Random.Range(0, list12.Count)];
-					list12.Remove(slot10);
-					list.Add(slot10);
-					slots.Remove(slot10);
+					Slot slot = targetColorSlots[Random.Range(0, targetColorSlots.Count)];
+					targetColorSlots.Remove(slot);
+					chosenSlots.Add(slot);
+					slots.Remove(slot);
 				}
 				break;
 			}
 			case TargetPriorityTypes.Trailer:
 			{
-				List<Slot> list13 = slots.Where(delegate(Slot x)
+				List<Slot> trailerSlots = slots.Where(delegate(Slot x)
 				{
 					FieldObject topFieldObject = x.GetTopFieldObject();
 					return !(!topFieldObject || topFieldObject.Freezed || !topFieldObject.TrailerAnchor || topFieldObject.TrailerAnchor.childCount == 0) && (string.IsNullOrEmpty(item.TargetSubtype) || topFieldObject.TrailerAnchor.GetChild(0).GetComponent<TrailerGenerator>().ItemID == item.TargetSubtype);
 				}).ToList();
-				count = Mathf.Min(list13.Count, targetCountMax - list.Count);
-				for (int num2 = 0; num2 < count; num2++)
+				count = Mathf.Min(trailerSlots.Count, targetCountMax - chosenSlots.Count);
+				for (int i = 0; i < count; i++)
 				{
-					Slot slot11 = list13[Random.Range(0, list13.Count)];
-					list13.Remove(slot11);
-					list.Add(slot11);
-					slots.Remove(slot11);
+					Slot slot = trailerSlots[Random.Range(0, trailerSlots.Count)];
+					trailerSlots.Remove(slot);
+					chosenSlots.Add(slot);
+					slots.Remove(slot);
 				}
 				break;
 			}
 			}
 		}
-		return list;
+		return chosenSlots;
 	}
 
 	private List<string> GetIgnoreList()
