@@ -78,14 +78,14 @@ public class TargetSelectorBase : MonoBehaviour
 				for (int j = 0; j < Radius.y * 2 + 1; j++)
 				{
 					Slot slot = Slot.GetSlot(target + Utils.SideOffset(Side.Bottom) * j);
-					if ((bool)slot)
+					if (slot)
 					{
 						candidates.Add(slot);
 					}
 				}
 			}
 		}
-		if (!CanGoThroughWall && (bool)slotFrom)
+		if (!CanGoThroughWall && slotFrom)
 		{
 			foreach (Side straightSide in Utils.straightSides)
 			{
@@ -107,8 +107,7 @@ public class TargetSelectorBase : MonoBehaviour
 			while (foundCount > 0)
 			{
 				foundCount = 0;
-				Side[] array = sides;
-				foreach (Side side in array)
+				foreach (Side side in sides)
 				{
 					Slot slot = Slot.GetSlot(fromCoord + Utils.SideOffset(side) * distance);
 					if (candidates.Contains(slot))
@@ -136,7 +135,7 @@ public class TargetSelectorBase : MonoBehaviour
 		candidates.RemoveAll(delegate(Slot x)
 		{
 			FieldObject topFieldObject = x.GetTopFieldObject();
-			return topFieldObject != null && ((ignoredSourceObjName != null && ((Component)topFieldObject).gameObject.name == ignoredSourceObjName) || (mFieldObject != null && mFieldObject.ObjectName == topFieldObject.ObjectName));
+			return topFieldObject != null && ((ignoredSourceObjName != null && topFieldObject.gameObject.name == ignoredSourceObjName) || (mFieldObject != null && mFieldObject.ObjectName == topFieldObject.ObjectName));
 		});
 		DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector FindSlots Before GlobalIgnores: {0}", candidates.Count);
 		if (!string.IsNullOrEmpty(MyObjName))
@@ -145,11 +144,11 @@ public class TargetSelectorBase : MonoBehaviour
 			foreach (Slot slot in candidates)
 			{
 				FieldObject fieldObject = null;
-				if ((bool)slot.block)
+				if (slot.block)
 				{
 					fieldObject = slot.block;
 				}
-				else if ((bool)slot.chip)
+				else if (slot.chip)
 				{
 					fieldObject = slot.chip.logic;
 				}
@@ -184,7 +183,7 @@ public class TargetSelectorBase : MonoBehaviour
 			locallyIgnored.AddRange(candidates.FindAll(delegate(Slot x)
 			{
 				FieldObject topFieldObject = x.GetTopFieldObject();
-				return (bool)topFieldObject && topFieldObject.ObjectName == itemToIgnore;
+				return topFieldObject && topFieldObject.ObjectName == itemToIgnore;
 			}));
 		}
 		candidates = candidates.Except(locallyIgnored).ToList();
@@ -208,7 +207,7 @@ public class TargetSelectorBase : MonoBehaviour
 		foreach (Slot slot in chosenSlots)
 		{
 			slot.Freezed = true;
-			if ((bool)slot.GetTopFieldObject())
+			if (slot.GetTopFieldObject())
 			{
 				DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector Freeze slot {0}, FieldObject {1}", slot, slot.GetTopFieldObject());
 			}
@@ -241,7 +240,7 @@ public class TargetSelectorBase : MonoBehaviour
 					chips = chips.Where(delegate(Chip x)
 					{
 						Transform transform = x.transform.FindDeepChild("TrailerAnchor");
-						return (bool)transform && transform.childCount == 0;
+						return transform && transform.childCount == 0;
 					}).ToList();
 				}
 				while (chips.Count > 0 && chosenSlots.Count < targetCountMax)
@@ -270,7 +269,7 @@ public class TargetSelectorBase : MonoBehaviour
 				if (move.solution == null)
 				{
 					Slot toSlot = Slot.GetSlot(move.to);
-					if ((bool)toSlot && (bool)toSlot.chip && toSlot.chip.FreeForCatch)
+					if (toSlot && toSlot.chip && toSlot.chip.FreeForCatch)
 					{
 						chosenSlots.Add(toSlot);
 						slots.Remove(toSlot);
@@ -278,7 +277,7 @@ public class TargetSelectorBase : MonoBehaviour
 					else
 					{
 						Slot fromSlot = Slot.GetSlot(move.from);
-						if ((bool)fromSlot && (bool)fromSlot.chip && fromSlot.chip.FreeForCatch)
+						if (fromSlot && fromSlot.chip && fromSlot.chip.FreeForCatch)
 						{
 							chosenSlots.Add(fromSlot);
 							slots.Remove(fromSlot);
@@ -483,8 +482,7 @@ public class TargetSelectorBase : MonoBehaviour
 
 	public bool CanSelectObject(FieldObject targetObject, bool needCheckDestroying = true)
 	{
-		bool flag = CanSelectObject(Key, targetObject, needCheckDestroying);
-		if (!flag)
+		if (!CanSelectObject(Key, targetObject, needCheckDestroying))
 		{
 			return false;
 		}
