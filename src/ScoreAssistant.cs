@@ -57,7 +57,7 @@ public class ScoreAssistant : MonoBehaviour
 	public void ShowCalculatedScore(int s, Vector3 pos, int chipId, float scale)
 	{
 		// Chip ids are offset by one when looked up in the colour group.
-		Color color = ColorGroupAssistant.main.GetColorItemById((int) chipId + 1).color;
+		Color color = ColorGroupAssistant.main.GetColorItemById(chipId + 1).color;
 		ShowCalculatedScore(s, pos, color, scale);
 	}
 
@@ -138,7 +138,7 @@ public class ScoreAssistant : MonoBehaviour
 		{
 			if(chipA.id >=0 || chipB.id >=0)
 			{
-				color = chipA.id >= 0 ? ColorGroupAssistant.main.GetColorItemById((int)chipA.id + 1).color : ColorGroupAssistant.main.GetColorItemById((int)chipB.id + 1).color;
+				color = chipA.id >= 0 ? ColorGroupAssistant.main.GetColorItemById(chipA.id + 1).color : ColorGroupAssistant.main.GetColorItemById(chipB.id + 1).color;
 			}
 		}
 

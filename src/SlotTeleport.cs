@@ -86,7 +86,7 @@ public class SlotTeleport : MonoBehaviour
         TeleportSpriteIn.transform.localPosition = position_in;
         // Each sprite is turned to its own slot's gravity angle plus 90 degrees, and exit sprites
         // are added in target order, so teleportSpriteOutArr matches targets index for index.
-        TeleportSpriteIn.transform.Rotate((float)0F, (float)0F, Utils.SideToAngle(slot.slotGravity.gravityDirection) + (float)90F);
+        TeleportSpriteIn.transform.Rotate(0f, 0f, Utils.SideToAngle(slot.slotGravity.gravityDirection) + 90f);
         slot.slotTeleport.teleportSpriteIn = TeleportSpriteIn;
 
         slot.slotTeleport.teleportSpriteOutArr = new List<GameObject>();
@@ -98,7 +98,7 @@ public class SlotTeleport : MonoBehaviour
             TeleportSpriteOut.name = "TeleportOut";
             TeleportSpriteOut.transform.parent = target.transform;
             TeleportSpriteOut.transform.localPosition = position_out;
-            TeleportSpriteOut.transform.Rotate((float)0F, (float)0F, Utils.SideToAngle(target.slotGravity.gravityDirection) + (float)90F);
+            TeleportSpriteOut.transform.Rotate(0f, 0f, Utils.SideToAngle(target.slotGravity.gravityDirection) + 90f);
             slot.slotTeleport.teleportSpriteOutArr.Add(TeleportSpriteOut);
         }
     }
