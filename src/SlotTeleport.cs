@@ -119,11 +119,11 @@ public class SlotTeleport : MonoBehaviour
         if (slot.chip.transform.position != transform.position)
             return;
         lastTime = Time.time;
-        bool equal_err = true;
+        bool noFreeTarget = true;
         int position = lastActiveTarget;
 
         // With 3 targets and lastActiveTarget 1, the search checks 2, then 0, then 1, and stops at
-        // the first slot that has neither chip nor block. If none is free, equal_err stays true,
+        // the first slot that has neither chip nor block. If none is free, noFreeTarget stays true,
         // lastActiveTarget is back at 1 and nothing moves this frame.
         for (int i = 0; i < targets.Count; i++)
         {
@@ -135,7 +135,7 @@ public class SlotTeleport : MonoBehaviour
 //generating chip even down will loss with teleport - target with chip or target with block!
             if (!targets[lastActiveTarget].chip && !targets[lastActiveTarget].block)
             {
-                equal_err = false;
+                noFreeTarget = false;
                 break;
             }
             if (lastActiveTarget == position)
@@ -143,7 +143,7 @@ public class SlotTeleport : MonoBehaviour
                 break;
             }
         }
-        if (equal_err)
+        if (noFreeTarget)
         {
             return;
         }
