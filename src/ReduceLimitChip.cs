@@ -86,7 +86,7 @@ public class ReduceLimitChip : AChipBase, IAnimateChip
         chip.RemoveFromSlot();
 
         GameObject[] panels = GameObject.FindGameObjectsWithTag("FlyerTarget");
-        Transform findedTSmthng = null;
+        Transform icon = null;
         Transform target = null;
         // Stops at the first panel that has a descendant named Icon, in whatever order the tag
         // search returns.
@@ -95,8 +95,8 @@ public class ReduceLimitChip : AChipBase, IAnimateChip
             var panel = panels[i];
             if (panel)
             {
-                findedTSmthng = panel.transform.FindDeepChild("Icon", false);
-                if (findedTSmthng) { target = findedTSmthng; }
+                icon = panel.transform.FindDeepChild("Icon", false);
+                if (icon) { target = icon; }
             }
         }
         // 1. need to scale visual part to panel size

@@ -22,10 +22,10 @@ public class TargetLayout : MonoBehaviour
             FieldTarget fieldTarget = targetPrefab.GetComponent<ModeMask>().visibleMask[0];
             if (targets.Contains(fieldTarget))
             {
-                GameObject okthis = Instantiate(targetPrefab, Vector3.zero, Quaternion.identity, this.transform) as GameObject;
-                RectTransform newOne = okthis.GetComponent<RectTransform>();
-                okthis.transform.localRotation = Quaternion.identity;
-                newOne.localScale = new Vector3(1f, 1f, 1f);
+                GameObject targetItem = Instantiate(targetPrefab, Vector3.zero, Quaternion.identity, this.transform) as GameObject;
+                RectTransform targetRect = targetItem.GetComponent<RectTransform>();
+                targetItem.transform.localRotation = Quaternion.identity;
+                targetRect.localScale = new Vector3(1f, 1f, 1f);
             }
         }
     }
