@@ -330,14 +330,14 @@ public class Ladybird : IBird, IAnimateChip
         if (bestTargets.Count == 0)
         {
             slots = this.FilterSlots(false);
-            foreach (Slot slot2 in slots)
+            foreach (Slot slot in slots)
             {
                 FieldObject seedObject = (this.mSeedForFlyObj != null) ? this.mSeedForFlyObj.GetComponent<FieldObject>() : null;
 
-                TargetObjectData targetByPotencial2 = this.GetTargetByPotencial(slot2, this.GetAvailableTargetInSlot(slot2, true), seedObject, crushPriorityDatas);
-                if (targetByPotencial2.fieldObj || targetByPotencial2.slot)
+                TargetObjectData targetByPotencial = this.GetTargetByPotencial(slot, this.GetAvailableTargetInSlot(slot, true), seedObject, crushPriorityDatas);
+                if (targetByPotencial.fieldObj || targetByPotencial.slot)
                 {
-                    slotPotential = targetByPotencial2.potencial;
+                    slotPotential = targetByPotencial.potencial;
                     if (potential < slotPotential)
                     {
                         bestTargets.Clear();
@@ -345,7 +345,7 @@ public class Ladybird : IBird, IAnimateChip
                     }
                     if (potential == slotPotential)
                     {
-                        bestTargets.Add(targetByPotencial2);
+                        bestTargets.Add(targetByPotencial);
                     }
                 }
             }
@@ -411,9 +411,9 @@ public class Ladybird : IBird, IAnimateChip
                 case TargetPriorityTypes.Jelly:
                     if (dangerObject)
                     {
-                        foreach (Slot slot2 in dangeredSlots)
+                        foreach (Slot dangeredSlot in dangeredSlots)
                         {
-                            if (slot2.jelly)
+                            if (dangeredSlot.jelly)
                             {
                                 potential += targetPriorityData.Potential + 1;
                             }
@@ -432,9 +432,9 @@ public class Ladybird : IBird, IAnimateChip
                 case TargetPriorityTypes.Block:
                     if (!(targetObject && countedObjects.Contains(targetObject)))
                     {
-                        foreach (Slot slot3 in dangeredSlots)
+                        foreach (Slot dangeredSlot in dangeredSlots)
                         {
-                            if (slot3.block && (!targetPriorityData.IsTarget || SessionAssistant.main.IsItTarget(slot3.block.ObjectName, false, -1)) && (string.IsNullOrEmpty(targetPriorityData.TargetSubtype) || slot3.block.ObjectName == targetPriorityData.TargetSubtype))
+                            if (dangeredSlot.block && (!targetPriorityData.IsTarget || SessionAssistant.main.IsItTarget(dangeredSlot.block.ObjectName, false, -1)) && (string.IsNullOrEmpty(targetPriorityData.TargetSubtype) || dangeredSlot.block.ObjectName == targetPriorityData.TargetSubtype))
                             {
                                 potential += targetPriorityData.Potential;
                                 if (targetObject && !countedObjects.Contains(targetObject))
@@ -448,9 +448,9 @@ public class Ladybird : IBird, IAnimateChip
                 case TargetPriorityTypes.BlockCanContainsChip:
                     if (!(targetObject && countedObjects.Contains(targetObject)))
                     {
-                        foreach (Slot slot4 in dangeredSlots)
+                        foreach (Slot dangeredSlot in dangeredSlots)
                         {
-                            if (slot4.block && slot4.block.CanItContainChip && (!targetPriorityData.IsTarget || SessionAssistant.main.IsItTarget(slot4.block.ObjectName, false, -1)) && (string.IsNullOrEmpty(targetPriorityData.TargetSubtype) || slot4.block.ObjectName == targetPriorityData.TargetSubtype))
+                            if (dangeredSlot.block && dangeredSlot.block.CanItContainChip && (!targetPriorityData.IsTarget || SessionAssistant.main.IsItTarget(dangeredSlot.block.ObjectName, false, -1)) && (string.IsNullOrEmpty(targetPriorityData.TargetSubtype) || dangeredSlot.block.ObjectName == targetPriorityData.TargetSubtype))
                             {
                                 potential += targetPriorityData.Potential;
                                 if (targetObject && !countedObjects.Contains(targetObject))
@@ -464,9 +464,9 @@ public class Ladybird : IBird, IAnimateChip
                 case TargetPriorityTypes.RandomChip:
                     if (!(targetObject && countedObjects.Contains(targetObject)))
                     {
-                        foreach (Slot slot5 in dangeredSlots)
+                        foreach (Slot dangeredSlot in dangeredSlots)
                         {
-                            if (!slot5.block && slot5.chip && (!targetPriorityData.IsTarget || SessionAssistant.main.IsItTarget(slot5.chip.chipType, slot5.chip.IsColored(), slot5.chip.id)) && (string.IsNullOrEmpty(targetPriorityData.TargetSubtype) || slot5.chip.chipType == targetPriorityData.TargetSubtype))
+                            if (!dangeredSlot.block && dangeredSlot.chip && (!targetPriorityData.IsTarget || SessionAssistant.main.IsItTarget(dangeredSlot.chip.chipType, dangeredSlot.chip.IsColored(), dangeredSlot.chip.id)) && (string.IsNullOrEmpty(targetPriorityData.TargetSubtype) || dangeredSlot.chip.chipType == targetPriorityData.TargetSubtype))
                             {
                                 potential += targetPriorityData.Potential;
                                 if (targetObject && !countedObjects.Contains(targetObject))
@@ -481,9 +481,9 @@ public class Ladybird : IBird, IAnimateChip
                 case TargetPriorityTypes.Scores:
                     if (!(targetObject && countedObjects.Contains(targetObject)))
                     {
-                        foreach (Slot slot6 in dangeredSlots)
+                        foreach (Slot dangeredSlot in dangeredSlots)
                         {
-                            if (slot6.GetTopFieldObject() != null)
+                            if (dangeredSlot.GetTopFieldObject() != null)
                             {
                                 potential += targetPriorityData.Potential;
                                 if (targetObject && !countedObjects.Contains(targetObject))
@@ -495,10 +495,10 @@ public class Ladybird : IBird, IAnimateChip
                     }
                     break;
                 case TargetPriorityTypes.SugarDrop:
-                    foreach (Slot slot7 in dangeredSlots)
+                    foreach (Slot dangeredSlot in dangeredSlots)
                     {
-                        Slot slot = slot7;
-                        if (slot7.chip && slot7.chip.chipType == "Sugar")
+                        Slot slot = dangeredSlot;
+                        if (dangeredSlot.chip && dangeredSlot.chip.chipType == "Sugar")
                         {
                             continue;
                         }
@@ -521,7 +521,7 @@ public class Ladybird : IBird, IAnimateChip
                         }
                         potential += num2 * 10;
                         num2 = 0;
-                        slot = slot7;
+                        slot = dangeredSlot;
                         while (slot)
                         {
                             if (slot.sugarDropSlot)
@@ -540,9 +540,9 @@ public class Ladybird : IBird, IAnimateChip
                 case TargetPriorityTypes.Trailer:
                     if (!(targetObject && countedObjects.Contains(targetObject)))
                     {
-                        foreach (Slot slot8 in dangeredSlots)
+                        foreach (Slot dangeredSlot in dangeredSlots)
                         {
-                            FieldObject topFieldObject = slot8.GetTopFieldObject();
+                            FieldObject topFieldObject = dangeredSlot.GetTopFieldObject();
                             if (topFieldObject && topFieldObject.TrailerAnchor && topFieldObject.TrailerAnchor.childCount != 0)
                             {
                                 TrailerGenerator trailer = topFieldObject.TrailerAnchor.GetChild(0).GetComponent<TrailerGenerator>();
