@@ -77,31 +77,31 @@ public class FieldObjectUIFlyer : MonoBehaviour
     Transform FindTarget()
     {
         mTarget = null;
-        if ((bool)mDestination)
+        if (mDestination)
         {
             mTarget = mDestination;
         }
-        else if ((bool)mTargetParent)
+        else if (mTargetParent)
         {
             mTarget = mTargetParent.FindDeepChild(TargetName);
         }
         else
         {
             var tempGameObj = GameObject.Find(TargetName);
-            if ((bool)tempGameObj)
+            if (tempGameObj)
             {
                 mTarget = tempGameObj.transform;
             }
         }
 
-        if ((bool) mTarget)
+        if (mTarget)
         {
             mTargetMask = mTarget.GetComponent<TargetMaskBase>();
 
             if (isTarget)
             {
                 var iconTransform = mTarget.Find("Icon");
-                if ((bool) iconTransform)
+                if (iconTransform)
                 {
                     mTarget = iconTransform;
                 }
@@ -217,7 +217,7 @@ public class FieldObjectUIFlyer : MonoBehaviour
             }
 
             var anim = mTarget.GetComponent<Animation>();
-            if ((bool) anim)
+            if (anim)
             {
                 anim.Play();
             }
