@@ -62,96 +62,95 @@ public class TargetSelectorBase : MonoBehaviour
 
 	public virtual List<Slot> FindSlots(Slot slotFrom = null, string ignoredSourceObjName = null)
 	{
-		List<Slot> list = Slot.all.Values.ToList();
-		List<Slot> list2 = new List<Slot>();
+		List<Slot> allSlots = Slot.all.Values.ToList();
+		List<Slot> candidates = new List<Slot>();
 		if (!RadiusOption && !StraightOption)
 		{
-			list2 = list;
+			candidates = allSlots;
 		}
 		else if (RadiusOption)
 		{
-			int2 coord = slotFrom.coord + Utils.SideOffset(Side.Left) * Radius.x;
-			int2 coord2 = coord + Utils.SideOffset(Side.Top) * Radius.y;
+			int2 leftEdge = slotFrom.coord + Utils.SideOffset(Side.Left) * Radius.x;
+			int2 topLeft = leftEdge + Utils.SideOffset(Side.Top) * Radius.y;
 			for (int i = 0; i < Radius.x * 2 + 1; i++)
 			{
-				int2 target = coord2 + Utils.SideOffset(Side.Right) * i;
+				int2 target = topLeft + Utils.SideOffset(Side.Right) * i;
 				for (int j = 0; j < Radius.y * 2 + 1; j++)
 				{
 					Slot slot = Slot.GetSlot(target + Utils.SideOffset(Side.Bottom) * j);
-					if ((bool)slot)
+					if (slot)
 					{
-						list2.Add(slot);
+						candidates.Add(slot);
 					}
 				}
 			}
 		}
-		if (!CanGoThroughWall && (bool)slotFrom)
+		if (!CanGoThroughWall && slotFrom)
 		{
 			foreach (Side straightSide in Utils.straightSides)
 			{
 				if (slotFrom.wallMask[straightSide])
 				{
-					Slot slot2 = Slot.GetSlot(slotFrom.coord + Utils.SideOffset(straightSide));
-					list2.Remove(slot2);
+					Slot behindWall = Slot.GetSlot(slotFrom.coord + Utils.SideOffset(straightSide));
+					candidates.Remove(behindWall);
 				}
 			}
 		}
-		list2.Remove(slotFrom);
-		List<Slot> list3 = new List<Slot>();
-		Dictionary<Side, Slot> dictionary = new Dictionary<Side, Slot>();
+		candidates.Remove(slotFrom);
+		List<Slot> straightSlots = new List<Slot>();
+		Dictionary<Side, Slot> farthestBySide = new Dictionary<Side, Slot>();
 		if (StraightOption)
 		{
-			int2 coord3 = slotFrom.coord;
-			int num = 4;
-			int num2 = 1;
-			while (num > 0)
+			int2 fromCoord = slotFrom.coord;
+			int foundCount = 4;
+			int distance = 1;
+			while (foundCount > 0)
 			{
-				num = 0;
-				Side[] array = sides;
-				foreach (Side side in array)
+				foundCount = 0;
+				foreach (Side side in sides)
 				{
-					Slot slot3 = Slot.GetSlot(coord3 + Utils.SideOffset(side) * num2);
-					if (list2.Contains(slot3))
+					Slot slot = Slot.GetSlot(fromCoord + Utils.SideOffset(side) * distance);
+					if (candidates.Contains(slot))
 					{
-						num++;
-						list3.Add(slot3);
-						if (dictionary.ContainsKey(side))
+						foundCount++;
+						straightSlots.Add(slot);
+						if (farthestBySide.ContainsKey(side))
 						{
-							dictionary[side] = slot3;
+							farthestBySide[side] = slot;
 						}
 						else
 						{
-							dictionary.Add(side, slot3);
+							farthestBySide.Add(side, slot);
 						}
 					}
 				}
-				num2++;
+				distance++;
 			}
-			list2 = list3;
+			candidates = straightSlots;
 		}
 		if (MaxDistanseOption)
 		{
-			list2 = dictionary.Values.ToList();
+			candidates = farthestBySide.Values.ToList();
 		}
-		list2.RemoveAll(delegate(Slot x)
+		candidates.RemoveAll(delegate(Slot x)
 		{
 			FieldObject topFieldObject = x.GetTopFieldObject();
-			return topFieldObject != null && ((ignoredSourceObjName != null && ((Component)topFieldObject).gameObject.name == ignoredSourceObjName) || (mFieldObject != null && mFieldObject.ObjectName == topFieldObject.ObjectName));
+			return topFieldObject != null && ((ignoredSourceObjName != null && topFieldObject.gameObject.name == ignoredSourceObjName) || (mFieldObject != null && mFieldObject.ObjectName == topFieldObject.ObjectName));
 		});
-		DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector FindSlots Before GlobalIgnores: {0}", list2.Count);
+		DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector FindSlots Before GlobalIgnores: {0}", candidates.Count);
 		if (!string.IsNullOrEmpty(MyObjName))
 		{
-			List<Slot> list4 = new List<Slot>();
-			foreach (Slot item in list2)
+			List<Slot> globallyIgnored = new List<Slot>();
+			foreach (Slot slot in candidates)
 			{
 				FieldObject fieldObject = null;
-				if ((bool)item.block)
+				if (slot.block)
 				{
-					fieldObject = item.block;
+					fieldObject = slot.block;
 				}
-				else if ((bool)item.chip)
+				else if (slot.chip)
 				{
-					fieldObject = item.chip.logic;
+					fieldObject = slot.chip.logic;
 				}
 				if (!fieldObject)
 				{
@@ -163,63 +162,63 @@ public class TargetSelectorBase : MonoBehaviour
 					switch (targetGlobalIgnore.IgnoreType)
 					{
 					case TargetIgnoreType.None:
-						list4.Add(item);
+						globallyIgnored.Add(slot);
 						break;
 					case TargetIgnoreType.Some:
 						if (!targetGlobalIgnore.ByWhomList.Contains(MyObjName))
 						{
-							list4.Add(item);
+							globallyIgnored.Add(slot);
 						}
 						break;
 					}
 				}
 			}
-			list2 = list2.Except(list4).ToList();
+			candidates = candidates.Except(globallyIgnored).ToList();
 		}
-		DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector FindSlots After GlobalIgnores: {0}", list2.Count);
+		DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector FindSlots After GlobalIgnores: {0}", candidates.Count);
 		List<string> ignoreList = GetIgnoreList();
-		List<Slot> list5 = new List<Slot>();
+		List<Slot> locallyIgnored = new List<Slot>();
 		foreach (string itemToIgnore in ignoreList)
 		{
-			list5.AddRange(list2.FindAll(delegate(Slot x)
+			locallyIgnored.AddRange(candidates.FindAll(delegate(Slot x)
 			{
 				FieldObject topFieldObject = x.GetTopFieldObject();
-				return (bool)topFieldObject && topFieldObject.ObjectName == itemToIgnore;
+				return topFieldObject && topFieldObject.ObjectName == itemToIgnore;
 			}));
 		}
-		list2 = list2.Except(list5).ToList();
-		DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector FindSlots After Local Ignores: {0}", list2.Count);
-		List<Slot> list6 = new List<Slot>();
+		candidates = candidates.Except(locallyIgnored).ToList();
+		DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector FindSlots After Local Ignores: {0}", candidates.Count);
+		List<Slot> chosenSlots = new List<Slot>();
 		int priorityMax = int.MaxValue;
 		List<TargetPriorityData> maxPriorites = mTargetSettings.GetMaxPriorites(priorityMax);
-		while (list2.Count > 0 && maxPriorites.Count > 0 && list6.Count < TargetCount)
+		while (candidates.Count > 0 && maxPriorites.Count > 0 && chosenSlots.Count < TargetCount)
 		{
 			List<TargetPriorityData> priorityDataList = maxPriorites;
-			List<Slot> collection = FindCrushPriorityTargets(ref list2, priorityDataList, TargetCount - list6.Count);
-			DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector ChosenSlots: {0}", collection.Count);
-			list6.AddRange(collection);
-			if (list6.Count == TargetCount)
+			List<Slot> found = FindCrushPriorityTargets(ref candidates, priorityDataList, TargetCount - chosenSlots.Count);
+			DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector ChosenSlots: {0}", found.Count);
+			chosenSlots.AddRange(found);
+			if (chosenSlots.Count == TargetCount)
 			{
 				break;
 			}
 			priorityMax = maxPriorites[0].Priority;
 			maxPriorites = mTargetSettings.GetMaxPriorites(priorityMax);
 		}
-		foreach (Slot item2 in list6)
+		foreach (Slot slot in chosenSlots)
 		{
-			item2.Freezed = true;
-			if ((bool)item2.GetTopFieldObject())
+			slot.Freezed = true;
+			if (slot.GetTopFieldObject())
 			{
-				DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector Freeze slot {0}, FieldObject {1}", item2, item2.GetTopFieldObject());
+				DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector Freeze slot {0}, FieldObject {1}", slot, slot.GetTopFieldObject());
 			}
 		}
-		DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector Found {0} slots", list6.Count);
-		return list6;
+		DebugHelper.LogFormat(DebugName.TargetSelector, "TargetSelector Found {0} slots", chosenSlots.Count);
+		return chosenSlots;
 	}
 
 	private List<Slot> FindCrushPriorityTargets(ref List<Slot> slots, List<TargetPriorityData> priorityDataList, int targetCountMax)
 	{
-		List<Slot> list = new List<Slot>();
+		List<Slot> chosenSlots = new List<Slot>();
 		priorityDataList.Sort((TargetPriorityData a, TargetPriorityData b) => (a.Potential <= b.Potential) ? 1 : (-1));
 		foreach (TargetPriorityData item in priorityDataList)
 		{
@@ -228,224 +227,224 @@ public class TargetSelectorBase : MonoBehaviour
 			{
 			case TargetPriorityTypes.RandomChip:
 			{
-				List<Chip> list3 = (from y in from x in slots
+				List<Chip> chips = (from y in from x in slots
 						where x.chip != null && !x.chip.busy && !x.chip.destroying && x.block == null
 						select x
 					select y.chip).ToList();
 				if (!string.IsNullOrEmpty(item.TargetSubtype))
 				{
-					list3 = list3.Where((Chip x) => x.chipType == item.TargetSubtype).ToList();
+					chips = chips.Where((Chip x) => x.chipType == item.TargetSubtype).ToList();
 				}
 				if (item.ContainTrailer)
 				{
-					list3 = list3.Where(delegate(Chip x)
+					chips = chips.Where(delegate(Chip x)
 					{
 						Transform transform = x.transform.FindDeepChild("TrailerAnchor");
-						return (bool)transform && transform.childCount == 0;
+						return transform && transform.childCount == 0;
 					}).ToList();
 				}
-				while (list3.Count > 0 && list.Count < targetCountMax)
+				while (chips.Count > 0 && chosenSlots.Count < targetCountMax)
 				{
-					Chip chip = list3[Random.Range(0, list3.Count)];
-					list3.Remove(chip);
+					Chip chip = chips[Random.Range(0, chips.Count)];
+					chips.Remove(chip);
 					Slot slot = chip.slot;
-					list.Add(slot);
+					chosenSlots.Add(slot);
 					slots.Remove(slot);
 				}
 				break;
 			}
 			case TargetPriorityTypes.BestCombination:
 			{
-				List<SessionAssistant.Move> list2 = SessionAssistant.main.FindMoves(accidentalCombo: true);
-				if (list2.Count > 1)
+				List<SessionAssistant.Move> moves = SessionAssistant.main.FindMoves(accidentalCombo: true);
+				if (moves.Count > 1)
 				{
-					list2.RemoveAll((SessionAssistant.Move x) => x.solution == null || x.solution.chips.Exists((Chip c) => !c.FreeForCatch));
+					moves.RemoveAll((SessionAssistant.Move x) => x.solution == null || x.solution.chips.Exists((Chip c) => !c.FreeForCatch));
 				}
-				if (list2.Count <= 1 || list.Count >= targetCountMax)
+				if (moves.Count <= 1 || chosenSlots.Count >= targetCountMax)
 				{
 					break;
 				}
-				list2.Sort((SessionAssistant.Move a, SessionAssistant.Move b) => (int)Mathf.Sign(b.potencial - a.potencial));
-				SessionAssistant.Move move = list2[0];
+				moves.Sort((SessionAssistant.Move a, SessionAssistant.Move b) => (int)Mathf.Sign(b.potencial - a.potencial));
+				SessionAssistant.Move move = moves[0];
 				if (move.solution == null)
 				{
-					Slot slot2 = Slot.GetSlot(move.to);
-					if ((bool)slot2 && (bool)slot2.chip && slot2.chip.FreeForCatch)
+					Slot toSlot = Slot.GetSlot(move.to);
+					if (toSlot && toSlot.chip && toSlot.chip.FreeForCatch)
 					{
-						list.Add(slot2);
-						slots.Remove(slot2);
+						chosenSlots.Add(toSlot);
+						slots.Remove(toSlot);
 					}
 					else
 					{
-						Slot slot3 = Slot.GetSlot(move.from);
-						if ((bool)slot3 && (bool)slot3.chip && slot3.chip.FreeForCatch)
+						Slot fromSlot = Slot.GetSlot(move.from);
+						if (fromSlot && fromSlot.chip && fromSlot.chip.FreeForCatch)
 						{
-							list.Add(slot3);
-							slots.Remove(slot3);
+							chosenSlots.Add(fromSlot);
+							slots.Remove(fromSlot);
 						}
 					}
 				}
 				else
 				{
-					List<Chip> list4 = (from x in move.solution.chips
+					List<Chip> simpleChips = (from x in move.solution.chips
 						where x.chipType == "SimpleChip"
 						select x).ToList();
-					if (list4.Count > 0)
+					if (simpleChips.Count > 0)
 					{
-						Chip chip2 = list4[Random.Range(0, list4.Count)];
-						list.Add(chip2.slot);
-						slots.Remove(chip2.slot);
+						Chip chip = simpleChips[Random.Range(0, simpleChips.Count)];
+						chosenSlots.Add(chip.slot);
+						slots.Remove(chip.slot);
 					}
 				}
 				break;
 			}
 			case TargetPriorityTypes.Bonus:
 			{
-				List<Chip> list5 = (from y in from x in slots
+				List<Chip> bonuses = (from y in from x in slots
 						where x.chip != null && x.chip.FreeForCatch && x.chip.chipType != "SimpleChip" && x.block == null
 						select x
 					select y.chip).ToList();
 				if (!string.IsNullOrEmpty(item.TargetSubtype))
 				{
-					list5 = list5.Where((Chip x) => x.chipType == item.TargetSubtype).ToList();
+					bonuses = bonuses.Where((Chip x) => x.chipType == item.TargetSubtype).ToList();
 				}
-				while (list5.Count > 0 && list.Count < targetCountMax)
+				while (bonuses.Count > 0 && chosenSlots.Count < targetCountMax)
 				{
-					Chip chip3 = list5[Random.Range(0, list5.Count)];
-					list5.Remove(chip3);
-					Slot slot12 = chip3.slot;
-					list.Add(slot12);
-					slots.Remove(slot12);
+					Chip chip = bonuses[Random.Range(0, bonuses.Count)];
+					bonuses.Remove(chip);
+					Slot slot = chip.slot;
+					chosenSlots.Add(slot);
+					slots.Remove(slot);
 				}
 				break;
 			}
 			case TargetPriorityTypes.Stone:
 			{
-				List<Slot> list8 = (from x in slots
+				List<Slot> stones = (from x in slots
 					where x.chip != null && x.chip.FreeForCatch && (x.chip.chipType == "Stone" || x.chip.chipType == "StoneFerrum")
 					select x).ToList();
-				count = Mathf.Min(list8.Count, targetCountMax - list.Count);
+				count = Mathf.Min(stones.Count, targetCountMax - chosenSlots.Count);
 				for (int j = 0; j < count; j++)
 				{
-					Slot slot5 = list8[Random.Range(0, list8.Count)];
-					list8.Remove(slot5);
-					list.Add(slot5);
-					slots.Remove(slot5);
+					Slot slot = stones[Random.Range(0, stones.Count)];
+					stones.Remove(slot);
+					chosenSlots.Add(slot);
+					slots.Remove(slot);
 				}
 				break;
 			}
 			case TargetPriorityTypes.BlockCanContainsChip:
 				if (!string.IsNullOrEmpty(item.TargetSubtype))
 				{
-					List<Slot> list7 = slots.Where((Slot x) => x.block != null && x.block.ObjectName == item.TargetSubtype && !x.block.destroying && x.block.CanItContainChip).ToList();
-					count = Mathf.Min(list7.Count, targetCountMax - list.Count);
+					List<Slot> blocks = slots.Where((Slot x) => x.block != null && x.block.ObjectName == item.TargetSubtype && !x.block.destroying && x.block.CanItContainChip).ToList();
+					count = Mathf.Min(blocks.Count, targetCountMax - chosenSlots.Count);
 					for (int k = 0; k < count; k++)
 					{
-						Slot slot6 = list7[Random.Range(0, list7.Count)];
-						list7.Remove(slot6);
-						list.Add(slot6);
-						slots.Remove(slot6);
+						Slot slot = blocks[Random.Range(0, blocks.Count)];
+						blocks.Remove(slot);
+						chosenSlots.Add(slot);
+						slots.Remove(slot);
 					}
 				}
 				else
 				{
-					List<Slot> list14 = slots.Where((Slot x) => x.block != null && x.block.CanItContainChip).ToList();
-					count = Mathf.Min(list14.Count, targetCountMax - list.Count);
-					for (int num3 = 0; num3 < count; num3++)
+					List<Slot> blocks = slots.Where((Slot x) => x.block != null && x.block.CanItContainChip).ToList();
+					count = Mathf.Min(blocks.Count, targetCountMax - chosenSlots.Count);
+					for (int i = 0; i < count; i++)
 					{
-						Slot slot13 = list14[Random.Range(0, list14.Count)];
-						list14.Remove(slot13);
-						list.Add(slot13);
-						slots.Remove(slot13);
+						Slot slot = blocks[Random.Range(0, blocks.Count)];
+						blocks.Remove(slot);
+						chosenSlots.Add(slot);
+						slots.Remove(slot);
 					}
 				}
 				break;
 			case TargetPriorityTypes.Block:
 				if (!string.IsNullOrEmpty(item.TargetSubtype))
 				{
-					List<Slot> list2 = slots.Where((Slot x) => x.block != null && x.block.ObjectName == item.TargetSubtype && !x.block.destroying).ToList();
-					count = Mathf.Min(list2.Count, targetCountMax - list.Count);
+					List<Slot> blocks = slots.Where((Slot x) => x.block != null && x.block.ObjectName == item.TargetSubtype && !x.block.destroying).ToList();
+					count = Mathf.Min(blocks.Count, targetCountMax - chosenSlots.Count);
 					for (int l = 0; l < count; l++)
 					{
-						Slot slot7 = list2[Random.Range(0, list2.Count)];
-						list2.Remove(slot7);
-						list.Add(slot7);
-						slots.Remove(slot7);
+						Slot slot = blocks[Random.Range(0, blocks.Count)];
+						blocks.Remove(slot);
+						chosenSlots.Add(slot);
+						slots.Remove(slot);
 					}
 					break;
 				}
 				else
 				{
-					List<Slot> list9 = slots.Where((Slot x) => x.block != null && !x.block.destroying).ToList();
-					count = Mathf.Min(list9.Count, targetCountMax - list.Count);
+					List<Slot> blocks = slots.Where((Slot x) => x.block != null && !x.block.destroying).ToList();
+					count = Mathf.Min(blocks.Count, targetCountMax - chosenSlots.Count);
 					for (int m = 0; m < count; m++)
 					{
-						Slot slot8 = list9[Random.Range(0, list9.Count)];
-						list9.Remove(slot8);
-						list.Add(slot8);
-						slots.Remove(slot8);
+						Slot slot = blocks[Random.Range(0, blocks.Count)];
+						blocks.Remove(slot);
+						chosenSlots.Add(slot);
+						slots.Remove(slot);
 					}
 					break;
 				}
 			case TargetPriorityTypes.Scores:
 			{
-				List<Slot> list11 = slots.Where((Slot x) => x.chip != null && x.chip.FreeForCatch && x.chip.chipType == "SimpleChip").ToList();
-				count = Mathf.Min(list11.Count, targetCountMax - list.Count);
+				List<Slot> simpleChipSlots = slots.Where((Slot x) => x.chip != null && x.chip.FreeForCatch && x.chip.chipType == "SimpleChip").ToList();
+				count = Mathf.Min(simpleChipSlots.Count, targetCountMax - chosenSlots.Count);
 				for (int n = 0; n < count; n++)
 				{
-					Slot slot9 = list11[Random.Range(0, list11.Count)];
-					list11.Remove(slot9);
-					list.Add(slot9);
-					slots.Remove(slot9);
+					Slot slot = simpleChipSlots[Random.Range(0, simpleChipSlots.Count)];
+					simpleChipSlots.Remove(slot);
+					chosenSlots.Add(slot);
+					slots.Remove(slot);
 				}
 				break;
 			}
 			case TargetPriorityTypes.Jelly:
 			{
-				List<Slot> list10 = slots.Where((Slot x) => x.chip != null && x.chip.FreeForCatch && x.jelly != null).ToList();
-				count = Mathf.Min(list10.Count, targetCountMax - list.Count);
+				List<Slot> jellySlots = slots.Where((Slot x) => x.chip != null && x.chip.FreeForCatch && x.jelly != null).ToList();
+				count = Mathf.Min(jellySlots.Count, targetCountMax - chosenSlots.Count);
 				for (int i = 0; i < count; i++)
 				{
-					Slot slot4 = list10[Random.Range(0, list10.Count)];
-					list10.Remove(slot4);
-					list.Add(slot4);
-					slots.Remove(slot4);
+					Slot slot = jellySlots[Random.Range(0, jellySlots.Count)];
+					jellySlots.Remove(slot);
+					chosenSlots.Add(slot);
+					slots.Remove(slot);
 				}
 				break;
 			}
 			case TargetPriorityTypes.TargetColor:
 			{
-				List<Slot> list12 = slots.Where((Slot x) => x.chip != null && x.chip.FreeForCatch && x.chip.chipType == "SimpleChip" && x.chip.IsColored() && SessionAssistant.main.countOfEachTargetCount[x.chip.id] > 0).ToList();
-				count = Mathf.Min(list12.Count, targetCountMax - list.Count);
-				for (int num = 0; num < count; num++)
+				List<Slot> targetColorSlots = slots.Where((Slot x) => x.chip != null && x.chip.FreeForCatch && x.chip.chipType == "SimpleChip" && x.chip.IsColored() && SessionAssistant.main.countOfEachTargetCount[x.chip.id] > 0).ToList();
+				count = Mathf.Min(targetColorSlots.Count, targetCountMax - chosenSlots.Count);
+				for (int i = 0; i < count; i++)
 				{
-					Slot slot10 = list12[Random.Range(0, list12.Count)];
-					list12.Remove(slot10);
-					list.Add(slot10);
-					slots.Remove(slot10);
+					Slot slot = targetColorSlots[Random.Range(0, targetColorSlots.Count)];
+					targetColorSlots.Remove(slot);
+					chosenSlots.Add(slot);
+					slots.Remove(slot);
 				}
 				break;
 			}
 			case TargetPriorityTypes.Trailer:
 			{
-				List<Slot> list13 = slots.Where(delegate(Slot x)
+				List<Slot> trailerSlots = slots.Where(delegate(Slot x)
 				{
 					FieldObject topFieldObject = x.GetTopFieldObject();
 					return !(!topFieldObject || topFieldObject.Freezed || !topFieldObject.TrailerAnchor || topFieldObject.TrailerAnchor.childCount == 0) && (string.IsNullOrEmpty(item.TargetSubtype) || topFieldObject.TrailerAnchor.GetChild(0).GetComponent<TrailerGenerator>().ItemID == item.TargetSubtype);
 				}).ToList();
-				count = Mathf.Min(list13.Count, targetCountMax - list.Count);
-				for (int num2 = 0; num2 < count; num2++)
+				count = Mathf.Min(trailerSlots.Count, targetCountMax - chosenSlots.Count);
+				for (int i = 0; i < count; i++)
 				{
-					Slot slot11 = list13[Random.Range(0, list13.Count)];
-					list13.Remove(slot11);
-					list.Add(slot11);
-					slots.Remove(slot11);
+					Slot slot = trailerSlots[Random.Range(0, trailerSlots.Count)];
+					trailerSlots.Remove(slot);
+					chosenSlots.Add(slot);
+					slots.Remove(slot);
 				}
 				break;
 			}
 			}
 		}
-		return list;
+		return chosenSlots;
 	}
 
 	private List<string> GetIgnoreList()
@@ -483,8 +482,7 @@ public class TargetSelectorBase : MonoBehaviour
 
 	public bool CanSelectObject(FieldObject targetObject, bool needCheckDestroying = true)
 	{
-		bool flag = CanSelectObject(Key, targetObject, needCheckDestroying);
-		if (!flag)
+		if (!CanSelectObject(Key, targetObject, needCheckDestroying))
 		{
 			return false;
 		}
