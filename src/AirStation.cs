@@ -38,11 +38,11 @@ public class AirStation : OpenLevelBuilding {
 			PrepareOpenLevels();
 			StartCoroutine(PurchaseCoroutine());
 			
-			var profileName = ProfileAssistant.main.RealLocalProfile.CurrentMap.ToString();
+			var map = ProfileAssistant.main.RealLocalProfile.CurrentMap.ToString();
 			AchievAssistant.main.ChangeAchievState( achievGlobalTypes.WorldSecondary, 
 													achievTypes.SecBuildAllBuildings,
 													string.Empty, 
-													profileName,
+													map,
 													1);
 		}
 	}

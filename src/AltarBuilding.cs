@@ -98,12 +98,12 @@ public class AltarBuilding : Building
 			int min;
 			int max;
 
-			List<int> collectedLevels = new List<int>();
+			List<int> uncollectedLevels = new List<int>();
 			foreach (LevelNumberInfo item in levelsRewards)
 				if (item.Path == (int)PathMap.Base && !collectedRewardsOnLevels.Exists(x => x.Path == item.Path && x.Number == item.Number))
-					collectedLevels.Add(item.Number);
+					uncollectedLevels.Add(item.Number);
 
-			if (collectedLevels.Count == 0)
+			if (uncollectedLevels.Count == 0)
 			{
 				min = (LevelToActivate.Path > (int)PathMap.Default) ? LevelToActivate.Path : ProfileAssistant.main.local_profile.current_level;
 				max = (LevelToActivate.Path > (int)PathMap.Default) ? LevelToActivate.Path : LevelToActivate.Number;
@@ -118,10 +118,10 @@ public class AltarBuilding : Building
 			}
 			else
 			{
-				min = collectedLevels.Min();
-				max = collectedLevels.Max();
+				min = uncollectedLevels.Min();
+				max = uncollectedLevels.Max();
 
-				string itemsFormat = collectedLevels.Count > 1 ? CloudMessage_Items.GetText() : CloudMessage_OneItem.GetText();
+				string itemsFormat = uncollectedLevels.Count > 1 ? CloudMessage_Items.GetText() : CloudMessage_OneItem.GetText();
 				if (!string.IsNullOrEmpty(itemsFormat))
 				{
 					string messageValue = string.Format(itemsFormat, min, max);
@@ -249,9 +249,9 @@ public class AltarBuilding : Building
 			var page = GameObject.Find("CharactersConverted");
 			if (page)
 			{
-				var component = page.GetComponent<AltarTradingPopup>();
-				if (component)
-					component.SetBuilding(this);
+				var popup = page.GetComponent<AltarTradingPopup>();
+				if (popup)
+					popup.SetBuilding(this);
 			}
 		}
 		#endregion
@@ -268,9 +268,9 @@ public class AltarBuilding : Building
 				var page = GameObject.Find("CharactersChest");
 				if (page)
 				{
-					var component = page.GetComponent<AltarChestPopup>();
-					if (component)
-						component.SetBuilding(this);
+					var popup = page.GetComponent<AltarChestPopup>();
+					if (popup)
+						popup.SetBuilding(this);
 				}
 			}, false);
 		}
@@ -287,9 +287,9 @@ public class AltarBuilding : Building
 				var page = GameObject.Find("CharactersPresents");
 				if (page)
 				{
-					var component = page.GetComponent<AltarPresentPopup>();
-					if (component)
-						component.SetBuilding(this);
+					var popup = page.GetComponent<AltarPresentPopup>();
+					if (popup)
+						popup.SetBuilding(this);
 				}
 			}, false);
 		}
@@ -321,9 +321,9 @@ public class AltarBuilding : Building
 				var page = GameObject.Find("CharactersQuest");
 				if (page)
 				{
-					var component = page.GetComponent<AltarQuestPopup>();
-					if (component)
-						component.SetBuilding(this);
+					var popup = page.GetComponent<AltarQuestPopup>();
+					if (popup)
+						popup.SetBuilding(this);
 				}
 			}, false);
 		}
@@ -372,9 +372,9 @@ public class AltarBuilding : Building
 								var page = GameObject.Find("CharactersLevels");
 								if (page)
 								{
-									var component = page.GetComponent<AltarPlayLevelPopup>();
-									if (component)
-										component.SetBuilding(this);
+									var popup = page.GetComponent<AltarPlayLevelPopup>();
+									if (popup)
+										popup.SetBuilding(this);
 
 									LevelProfile.main.LevelButtonPosition = transform.position;
 								}
@@ -639,8 +639,8 @@ public class AltarBuilding : Building
 
 		private void SetAchievementPart()
 		{
-			string s = ProfileAssistant.main.local_profile.CurrentMap.ToString();
-			AchievAssistant.main.ChangeAchievState(achievGlobalTypes.WorldSecondary, achievTypes.SecHelpAllCharacters, string.Empty, s, 1);
+			string map = ProfileAssistant.main.local_profile.CurrentMap.ToString();
+			AchievAssistant.main.ChangeAchievState(achievGlobalTypes.WorldSecondary, achievTypes.SecHelpAllCharacters, string.Empty, map, 1);
 		}
 
 		public void LevelFinished()
@@ -691,20 +691,20 @@ public class AltarBuilding : Building
 
 		void PrepareOpenLevels()
 		{
-			OpenLevelHelper component = GetComponent<OpenLevelHelper>();
-			if (!component)
-				component = gameObject.AddComponent<OpenLevelHelper>();
+			OpenLevelHelper levelHelper = GetComponent<OpenLevelHelper>();
+			if (!levelHelper)
+				levelHelper = gameObject.AddComponent<OpenLevelHelper>();
 
-			component.OpenLevelsInRealProfile(OpenLevelsTo);
+			levelHelper.OpenLevelsInRealProfile(OpenLevelsTo);
 		}
 
 		void OpenLevels()
 		{
-			OpenLevelHelper component = GetComponent<OpenLevelHelper>();
-			if (!component)
-				component = gameObject.AddComponent<OpenLevelHelper>();
+			OpenLevelHelper levelHelper = GetComponent<OpenLevelHelper>();
+			if (!levelHelper)
+				levelHelper = gameObject.AddComponent<OpenLevelHelper>();
 
-			component.OpenLevels(OpenLevelsTo, mAnimator);
+			levelHelper.OpenLevels(OpenLevelsTo, mAnimator);
 			
 		}
 

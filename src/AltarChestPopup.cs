@@ -27,15 +27,15 @@ public class AltarChestPopup : MonoBehaviour, IOrientationUpdateListener
         mBuilding = building;
 
 
-        IEnumerable<ItemUIContainer> container = GetComponentsInChildren<ItemUIContainer>(true).Where(x => x.Key == "resources");
-        FillContainer(container);
-        foreach(var itemContainer in container)
+        IEnumerable<ItemUIContainer> resourceContainers = GetComponentsInChildren<ItemUIContainer>(true).Where(x => x.Key == "resources");
+        FillContainer(resourceContainers);
+        foreach(var itemContainer in resourceContainers)
         {
             itemContainer.SetItemValues(mBuilding.RewardItems);
         }
-        var container2 = GetComponentsInChildren<ItemUIContainer>(true).Where(x => x.Key == "awards");
-        FillContainer(container2);
-        foreach (var itemContainer in container2)
+        var awardContainers = GetComponentsInChildren<ItemUIContainer>(true).Where(x => x.Key == "awards");
+        FillContainer(awardContainers);
+        foreach (var itemContainer in awardContainers)
         {
             itemContainer.SetItemValues(mBuilding.RewardItems);
         }

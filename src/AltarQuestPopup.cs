@@ -32,12 +32,12 @@ public class AltarQuestPopup : AltarPresentPopup
             if (mBuilding.PriceItems.Length > 0)
             {
                 InventoryItemInfo info = mBuilding.PriceItems[0];
-                Image icon2 = icon.GetComponent<Image>();
+                Image iconImage = icon.GetComponent<Image>();
 
                 var spriteInfo = itemSprites.FirstOrDefault(x => x.ItemID == info.ItemID);
-                if(icon2)
+                if(iconImage)
                 {
-                    icon2.sprite = spriteInfo.SpriteRef;
+                    iconImage.sprite = spriteInfo.SpriteRef;
                 }
                 TextMeshProUGUI label = priceItem.GetComponentInChildren<TextMeshProUGUI>();
                 if(label)
