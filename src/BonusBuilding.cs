@@ -74,10 +74,10 @@ public class BonusBuilding : Building
     public override void CheckState(int currentLevel, int lastOpenedLevel)
     {
 
-        if (State == 0 && ProfileAssistant.main.local_profile.levels[LevelToActivate.GetLevel()].Stage > 0)
+        if (State == (int)BonusState.Invisible && ProfileAssistant.main.local_profile.levels[LevelToActivate.GetLevel()].Stage > 0)
         {
             SetAnimationTrigger(BuildingStateNames.Show);
-            State = 1;
+            State = (int)BonusState.Active;
             //save to local profile
             ProfileAssistant.main.local_profile.buildings[gameObject.name].State = (int)BonusState.Active;
 
@@ -99,10 +99,10 @@ public class BonusBuilding : Building
                 when = hardParameters.When;
             foreach (var tut in cmt.tutorialArray)
             {
-                bool bTrInfo = tut.tutTypeInfoParams != null && tut.tutTypeInfoParams.Contains(stateName);
-                bool bAnchInfo = tut.tutTypeInfoParams != null && tut.tutTypeInfoParams.Contains(when);
+                bool stateMatches = tut.tutTypeInfoParams != null && tut.tutTypeInfoParams.Contains(stateName);
+                bool anchorMatches = tut.tutTypeInfoParams != null && tut.tutTypeInfoParams.Contains(when);
                 bool cantShow = !cmt.CanShowTutorial(cmt_index);
-                if (bTrInfo && bAnchInfo && !cantShow)
+                if (stateMatches && anchorMatches && !cantShow)
                 {
                     cmtSelected.Add(cmt_index);
                 }

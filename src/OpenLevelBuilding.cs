@@ -27,15 +27,15 @@ public class OpenLevelBuilding : Building
             return new DialogCloudInfo() { Message = CloudMessage_Unavailable.GetText() };
         }
 
-        List<int> lastOpenLevels = new List<int>();
+        List<int> uncollectedLevels = new List<int>();
         foreach(LevelNumberInfo lvl in levelsRewards)
         {
             if (lvl.Path == (int)PathMap.Base && !collectedRewardsOnLevels.Exists(x => x.Path == lvl.Path && x.Number == lvl.Number))
             {
-                lastOpenLevels.Add(lvl.Number);
+                uncollectedLevels.Add(lvl.Number);
             }
         }
-        if(lastOpenLevels.Count == 0)
+        if(uncollectedLevels.Count == 0)
         {
             int currentLevel = ProfileAssistant.main.local_profile.current_level;
             int lastRewardLevel = LevelToActivate.Number;
@@ -50,10 +50,10 @@ public class OpenLevelBuilding : Building
         }
         else
         {
-            int currentLevel = lastOpenLevels.Min();
-            int lastRewardLevel = lastOpenLevels.Max();
+            int currentLevel = uncollectedLevels.Min();
+            int lastRewardLevel = uncollectedLevels.Max();
 
-            string messagePattern = lastOpenLevels.Count > 1 ?
+            string messagePattern = uncollectedLevels.Count > 1 ?
                 CloudMessage_Items.GetText() : CloudMessage_OneItem.GetText();
             if (!String.IsNullOrEmpty(messagePattern))
             {
@@ -130,9 +130,9 @@ public class OpenLevelBuilding : Building
                 && levelsRewards.Count == collectedRewardsOnLevels.Count)
             {
                 bool allRequirementBuildingsAreReady = true;
-                foreach (string buld in RequirementBuildings)
+                foreach (string buildingName in RequirementBuildings)
                 {
-                    int requirementState = ProfileAssistant.main.local_profile.buildings[buld].State;
+                    int requirementState = ProfileAssistant.main.local_profile.buildings[buildingName].State;
                     if (requirementState != (int)BuildingState.Active)
                     {
                         allRequirementBuildingsAreReady = false;
@@ -237,7 +237,7 @@ public class OpenLevelBuilding : Building
         
         if (cmt)
         {
-            int iterator = 0;
+            int index = 0;
 
             // Параметры могут быть переданы в конкретный туториал
             if (hardParameters != null && !String.IsNullOrEmpty(hardParameters.State))
@@ -253,15 +253,15 @@ public class OpenLevelBuilding : Building
             {
                 bool isState = subTut.tutTypeInfoParams != null && subTut.tutTypeInfoParams.Contains(tutTypeState);
                 bool isStateAnchor = subTut.tutTypeInfoParams != null && subTut.tutTypeInfoParams.Contains(tutTypeStateAnchor);
-                bool cmtCheck = cmt.CanShowTutorial(iterator);
+                bool cmtCheck = cmt.CanShowTutorial(index);
 
                 if (isState && isStateAnchor && cmtCheck)
                 {
                     Debug.LogFormat("***State = {0}; !!! ShowTutorial", State);
-                    cmtSelected.Add(iterator);
+                    cmtSelected.Add(index);
                 }
 
-                iterator++;
+                index++;
             }
         }
 
@@ -367,8 +367,8 @@ public class OpenLevelBuilding : Building
 
     protected void ReceiveVauchers(bool withEvent = false)
     {
-        InventoryPrefabItemInfo res = RewardItems.FirstOrDefault(inv => inv.ItemID == "voucher");
-        if (res != null) 
+        InventoryPrefabItemInfo voucher = RewardItems.FirstOrDefault(inv => inv.ItemID == "voucher");
+        if (voucher != null) 
         {
             if (withEvent)
             {
@@ -399,10 +399,10 @@ public class OpenLevelBuilding : Building
             pivotPoint = transform;
         }
 
-        IconFlyerData prm = new IconFlyerData();
-        prm.key = "voucher";
-        prm.startPos = LevelMap.main.mapCamera.WorldToScreenPoint(pivotPoint.position);
-        prm.itemCount = itemInfo.Count;
+        IconFlyerData flyerData = new IconFlyerData();
+        flyerData.key = "voucher";
+        flyerData.startPos = LevelMap.main.mapCamera.WorldToScreenPoint(pivotPoint.position);
+        flyerData.itemCount = itemInfo.Count;
 
         FlyerTarget flyerTarget = pivotPoint.gameObject.GetComponent<FlyerTarget>();
         if(!flyerTarget)
@@ -410,7 +410,7 @@ public class OpenLevelBuilding : Building
             flyerTarget = pivotPoint.gameObject.AddComponent<FlyerTarget>();
         };
 
-        FlyerHelper.LaunchHangingFromTemplate(prm, null, flyerTarget);
+        FlyerHelper.LaunchHangingFromTemplate(flyerData, null, flyerTarget);
         while (IconFlyer.FlyerCount > 0) { yield return 0; };
 
         ProfileAssistant.main.SaveUserInventory();
@@ -436,11 +436,11 @@ public class OpenLevelBuilding : Building
             LevelMap.main.GoToTarget(transform, -1f, tr =>
             {
                 UIAssistant.main.ShowPage("BuyBuilding", false, true);
-                GameObject go = GameObject.Find("BuyBuildings");
-                if (go)
+                GameObject page = GameObject.Find("BuyBuildings");
+                if (page)
                 {
-                    BuildingPurchaser purchasePAge = go.GetComponent<BuildingPurchaser>();
-                    purchasePAge.SetBuilding(this, RequiredToBuild);
+                    BuildingPurchaser purchaser = page.GetComponent<BuildingPurchaser>();
+                    purchaser.SetBuilding(this, RequiredToBuild);
                 }
             });
             return;

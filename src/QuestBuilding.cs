@@ -98,13 +98,13 @@ public class QuestBuilding : Building {
     {
         // The camera goes to an AnchorCamera child if there is one, otherwise to the building; the
         // coroutine starts only when the camera arrives.
-        var t = transform.FindDeepChild("AnchorCamera",true);
-        if (!t)
+        var cameraTarget = transform.FindDeepChild("AnchorCamera",true);
+        if (!cameraTarget)
         {
-            t = this.transform;
+            cameraTarget = this.transform;
         }
 
-        LevelMap.main.GoToTarget(t, -1, tr =>
+        LevelMap.main.GoToTarget(cameraTarget, -1, tr =>
         {
             StartCoroutine(StartShowAnimationCoroutine());
         });
@@ -220,8 +220,8 @@ public class QuestBuilding : Building {
         while (true)
         {
             yield return 0;
-            var mAnimatorState = mAnimator.GetCurrentAnimatorStateInfo(0);
-            if (!mAnimatorState.IsName("Hide")) break;
+            var animatorState = mAnimator.GetCurrentAnimatorStateInfo(0);
+            if (!animatorState.IsName("Hide")) break;
         }
         
         LevelMap.main.DisableMovingToTarget();
@@ -336,8 +336,8 @@ public class QuestBuilding : Building {
 
                 var buildingPurchaser = GameObject.Find("BuyBuildings");
                 if (buildingPurchaser) {
-                    var script = buildingPurchaser.GetComponent<BuildingPurchaser>();
-                    script.SetBuilding(this);
+                    var purchaser = buildingPurchaser.GetComponent<BuildingPurchaser>();
+                    purchaser.SetBuilding(this);
                 }
             });
         }
@@ -366,10 +366,10 @@ public class QuestBuilding : Building {
     {
         // The effect is placed on a PivotPoint child if the character has one, otherwise at the
         // character's root.
-        var t = target.FindDeepChild("PivotPoint",true);
-        if (t)
+        var pivotPoint = target.FindDeepChild("PivotPoint",true);
+        if (pivotPoint)
         {
-            target = t;
+            target = pivotPoint;
         }
         
         TaskEffect.ShowMapEffect(target.position, 2.0f);
@@ -424,11 +424,11 @@ public class QuestBuilding : Building {
             // Available and After is taken, while one tagged Unlock and Before is not.
             foreach (var set in cmt.tutorialArray)
             {
-                var condOne = set.tutTypeInfoParams != null && set.tutTypeInfoParams.Contains(state);
-                var condTwo = set.tutTypeInfoParams != null && set.tutTypeInfoParams.Contains(when);
-                var condThr = cmt.CanShowTutorial(index);
+                var stateMatches = set.tutTypeInfoParams != null && set.tutTypeInfoParams.Contains(state);
+                var anchorMatches = set.tutTypeInfoParams != null && set.tutTypeInfoParams.Contains(when);
+                var canShow = cmt.CanShowTutorial(index);
                     
-                if (condOne && condTwo && condThr)
+                if (stateMatches && anchorMatches && canShow)
                 {
                     cmtSelected.Add(index);
                 }
