@@ -27,30 +27,30 @@ public class CallMapTutorial : MonoBehaviour
         public void PostInit()
         {
 
-            int count = 0;
+            int index = 0;
 
             if(tutorialArray == null)
                 return;
             
-            foreach (var xTutorials in tutorialArray)
+            foreach (var tutorial in tutorialArray)
             {                
-                List<string> listOfparams = xTutorials.tutTypeInfoParams == null ? new List<string>() : xTutorials.tutTypeInfoParams.ToList();
-                string param1 = ProfileAssistant.main.local_profile.CurrentMap.ToString();
-                string param2 = gameObject.name;
-                string param3 = count.ToString();
+                List<string> listOfparams = tutorial.tutTypeInfoParams == null ? new List<string>() : tutorial.tutTypeInfoParams.ToList();
+                string mapParam = ProfileAssistant.main.local_profile.CurrentMap.ToString();
+                string objectParam = gameObject.name;
+                string indexParam = index.ToString();
                 // The place params added on an earlier enable give way to the current ones.
-                if (xTutorials.placeParamsAdded)
+                if (tutorial.placeParamsAdded)
                     listOfparams.RemoveRange(listOfparams.Count - 3, 3);
                 
-                listOfparams.Add(param1);
-                listOfparams.Add(param2);
-                listOfparams.Add(param3);
-                xTutorials.tutTypeInfoParams = listOfparams.ToArray();
-                xTutorials.placeParamsAdded = true;
+                listOfparams.Add(mapParam);
+                listOfparams.Add(objectParam);
+                listOfparams.Add(indexParam);
+                tutorial.tutTypeInfoParams = listOfparams.ToArray();
+                tutorial.placeParamsAdded = true;
                 
-                ConcatenateDataFromBerryPanelAndCMT(xTutorials);
+                ConcatenateDataFromBerryPanelAndCMT(tutorial);
 
-                count = count + 1;
+                index = index + 1;
             }     
        
         }
@@ -125,16 +125,16 @@ public class CallMapTutorial : MonoBehaviour
                             yield return 0f;
 
                             //может быть неактивным 
-                            var findtr1 = transform.FindDeepChild(currentDoScenarioAction.data.tutorTargetObjName);
+                            var childTarget = transform.FindDeepChild(currentDoScenarioAction.data.tutorTargetObjName);
                             //объект должен быть активен иначе Find не найден
-                            if(findtr1 == null)
+                            if(childTarget == null)
                             {
-                                var findtr2 = GameObject.Find(currentDoScenarioAction.data.tutorTargetObjName);
-                                currentDoScenarioAction.targetObj = findtr2.gameObject;
+                                var sceneTarget = GameObject.Find(currentDoScenarioAction.data.tutorTargetObjName);
+                                currentDoScenarioAction.targetObj = sceneTarget.gameObject;
                             }
                             else
                             {
-                                currentDoScenarioAction.targetObj = findtr1.gameObject;
+                                currentDoScenarioAction.targetObj = childTarget.gameObject;
                             }
 
                             MapCutScene.main.FindTargetPoint(currentDoScenarioAction);
@@ -183,14 +183,12 @@ public class CallMapTutorial : MonoBehaviour
 			
 			active = false;
 
-            int count = 0;
-            List<string> list = new List<string>();
+            List<string> tutorialIds = new List<string>();
             if(tutorialSequenceIndexes == null)
             {
                 foreach(var tutorialItem in tutorialArray)
                 {
                     Check(tutorialItem); 
-                    count++;                   
                 }
                 
 
@@ -198,10 +196,10 @@ public class CallMapTutorial : MonoBehaviour
                 {
                     foreach(var tutorialItem in tutorialArray)
                     {
-                        PlanToRun(list, tutorialItem);
+                        PlanToRun(tutorialIds, tutorialItem);
                     }
 
-                    MapCutScene.main.PlayScenario(list);
+                    MapCutScene.main.PlayScenario(tutorialIds);
                 }
             }
             else
@@ -215,9 +213,9 @@ public class CallMapTutorial : MonoBehaviour
                 {
                     foreach(var item in tutorialSequenceIndexes)
                     {
-                        PlanToRun(list, tutorialArray[item]);
+                        PlanToRun(tutorialIds, tutorialArray[item]);
                     }
-                    MapCutScene.main.PlayScenario(list);
+                    MapCutScene.main.PlayScenario(tutorialIds);
                 }
 
             }
@@ -236,13 +234,13 @@ public class CallMapTutorial : MonoBehaviour
             }
         }
 
-        private void PlanToRun(List<string> list, CallMapTutorialSet tutorialItem)
+        private void PlanToRun(List<string> tutorialIds, CallMapTutorialSet tutorialItem)
         {
             if (active)
             {
                 var paramForID = GetParamsInOneString(tutorialItem);
 
-                list.Add(tutorialItem.tutTypeInfo.TutorialTypeId + paramForID);
+                tutorialIds.Add(tutorialItem.tutTypeInfo.TutorialTypeId + paramForID);
             }
         }
 

@@ -175,38 +175,38 @@ public class MapCutScene : MonoBehaviour
 		BlackObject = fogMask.transform.FindDeepChild("black").gameObject;
 	}
 
-	public void PlayScenario(List<string> list)
+	public void PlayScenario(List<string> tutorialIds)
 	{
-		if (!TurnOn || list.Count == 0)
+		if (!TurnOn || tutorialIds.Count == 0)
 			return;
 
-		var mapActList = CreateMapScenList(list);
+		var mapActList = CreateMapScenList(tutorialIds);
 
 		scenarioRoutine = StartCoroutine(ScenarioRoutine(mapActList));
 	}
 	
-	private List<MapScenarioActionBase> CreateMapScenList(List<string> list)
+	private List<MapScenarioActionBase> CreateMapScenList(List<string> tutorialIds)
 	{
 		var mapActList = new List<MapScenarioActionBase>();
 
-		foreach(var type in list)
+		foreach(var type in tutorialIds)
 		{
 			MapScenarioActionBase mapAct = null;
-			var t = mapTutorList.Find(x =>
+			var data = mapTutorList.Find(x =>
 			                          {
 										  return x.stringTutorName + x.GetParamsInOneString() == type;
 			                          });
             
-			if (t.tutorCameraType == MapTutCameraType.Map)
+			if (data.tutorCameraType == MapTutCameraType.Map)
 			{
 				mapAct = new MapScenarioActionMap();
 			}
-			else if (t.tutorCameraType == MapTutCameraType.UI)
+			else if (data.tutorCameraType == MapTutCameraType.UI)
 			{
 				mapAct = new MapScenarioActionUI();
 			}
 			mapAct.Init();
-			mapAct.data = t;
+			mapAct.data = data;
             mapActList.Add(mapAct);
 		}
 		
@@ -235,22 +235,22 @@ public class MapCutScene : MonoBehaviour
 		}
 	}
 
-	IEnumerator ScenarioRoutine(List<MapScenarioActionBase> list)
+	IEnumerator ScenarioRoutine(List<MapScenarioActionBase> actions)
 	{
 		AttuneMask();
 		isPlaying = true;
 		ZXInteraction.ControlCameraEnabled = false;
 
-		HideUIMenuIfNeed(list);
+		HideUIMenuIfNeed(actions);
         
-		for(int i = 0; i < list.Count; i++)
+		for(int i = 0; i < actions.Count; i++)
 		{
-			if (i == list.Count - 1)
+			if (i == actions.Count - 1)
 			{
-				lastScenarioInSequence = list[i];
+				lastScenarioInSequence = actions[i];
 			}
 			
-			yield return Run(list[i]);
+			yield return Run(actions[i]);
 		}
 		isPlaying = false;
 		ZXInteraction.ControlCameraEnabled = true;
@@ -458,17 +458,17 @@ public class MapCutScene : MonoBehaviour
 			ActiveScenario.MoveCameraToTarget((arg1) =>{});
 	}
 	
-	void LockAllInteractionOnTime(Single d)
+	void LockAllInteractionOnTime(float delay)
 	{
-		if (d > 0)
-			StartCoroutine(LockAllInteractionOnTimeCoroutine(d));
+		if (delay > 0)
+			StartCoroutine(LockAllInteractionOnTimeCoroutine(delay));
 	}
 	
-	static IEnumerator LockAllInteractionOnTimeCoroutine(Single d)
+	static IEnumerator LockAllInteractionOnTimeCoroutine(float delay)
 	{
 		ZXInteraction.SetGlobalInteraction(false, false);
-        DebugHelper.LogFormat(DebugName.MapTutorials, " ZXInteraction = false & force=false, WAIT={0}", d);
-		yield return new WaitForSeconds(d);
+        DebugHelper.LogFormat(DebugName.MapTutorials, " ZXInteraction = false & force=false, WAIT={0}", delay);
+		yield return new WaitForSeconds(delay);
 		ZXInteraction.SetGlobalInteraction(true, false);
         DebugHelper.LogFormat(DebugName.MapTutorials, " ZXInteraction = true & force=false");
 	}
@@ -531,8 +531,8 @@ public class MapCutScene : MonoBehaviour
         
         if (mClickCallback != null)
         {
-            var telement = mElementForClick.GetComponent<ITutorialClick>();
-            if (telement == null || telement.CanClickInTutorial())
+            var tutorialClick = mElementForClick.GetComponent<ITutorialClick>();
+            if (tutorialClick == null || tutorialClick.CanClickInTutorial())
             {
                 mClickCallback(mElementForClick);
             }
@@ -542,10 +542,10 @@ public class MapCutScene : MonoBehaviour
 
 	public void UIClickable(bool clickable)
 	{
-		var go = GameObject.FindGameObjectWithTag("BaseUI");
-		if (go)
+		var baseUI = GameObject.FindGameObjectWithTag("BaseUI");
+		if (baseUI)
 		{
-			var CanvasGroupObj = go.GetComponent<CanvasGroup>();
+			var CanvasGroupObj = baseUI.GetComponent<CanvasGroup>();
 			CanvasGroupObj.blocksRaycasts = clickable;
 		}
 	}
@@ -785,9 +785,9 @@ public class MapCutScene : MonoBehaviour
 
 	public void DestroyActiveQuads()
 	{
-	    foreach(var i in quadItemList) 
+	    foreach(var quad in quadItemList) 
 		{
-			Destroy(i);
+			Destroy(quad);
 		} 
 		quadItemList.Clear();
 		
@@ -826,8 +826,8 @@ public class MapCutScene : MonoBehaviour
 	
 	public bool IsDeactivated(string type)
 	{
-		int isDeactiv = ProfileAssistant.main.RealLocalProfile.GetMapTutorShows(type);
-		return isDeactiv > 0;
+		int shows = ProfileAssistant.main.RealLocalProfile.GetMapTutorShows(type);
+		return shows > 0;
 	}
 	
 	public void DeactivateTutorial(string type)

@@ -156,12 +156,12 @@ public class MapEventAssistant : MonoBehaviour
     {
         if (mEvents.Count > 0)
         {
-            // Recomputes the minimum priority for each element. Ties keep list order, so list[0]
+            // Recomputes the minimum priority for each element. Ties keep list order, so the first
             // is the earliest-added event with the lowest priority number.
-            List<MapEvent> list = mEvents.FindAll(x => x.Priority == mEvents.Min(m => m.Priority));
-            if (list.Count > 0)
+            List<MapEvent> firstEvents = mEvents.FindAll(x => x.Priority == mEvents.Min(m => m.Priority));
+            if (firstEvents.Count > 0)
             {
-                MapEvent eventInfo = list[0];
+                MapEvent eventInfo = firstEvents[0];
                 // Set before the callback runs, so a callback that calls RemoveEvent on itself
                 // right away clears the right event and moves on.
                 currEventName = eventInfo.EventName;
