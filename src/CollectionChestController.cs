@@ -58,14 +58,14 @@ public class CollectionChestController : MonoBehaviour
 
         // Parallel to Groups: index i holds the chest state and the panel object of Groups[i],
         // which the reorder pass below relies on.
-        List<CollectionGroupState> list = new List<CollectionGroupState>();
-        List<GameObject> objs = new List<GameObject>();
+        List<CollectionGroupState> groupStates = new List<CollectionGroupState>();
+        List<GameObject> groupPanels = new List<GameObject>();
         foreach (CollectionChestGroupInfo group in Groups)
         {
             List<Building> groupList = Building.GetBuildingListByAttributeName(CollectionKey, group.GroupName);
 
             GameObject newItem = Instantiate(GroupItemPrefab, Vector3.zero, Quaternion.identity, ParentForGroups);
-            objs.Add(newItem);
+            groupPanels.Add(newItem);
             CollectionChestGroup chestGr = newItem.GetComponent<CollectionChestGroup>();
             chestGr.Info = group;
             chestGr.ColorizedBack.color = group.BackColor;
@@ -91,7 +91,7 @@ public class CollectionChestController : MonoBehaviour
 
             CollectionGroupState chestGrState = chestGr.ShowChest(isGroupLocked, group.GroupName);
 
-            list.Add(chestGrState);
+            groupStates.Add(chestGrState);
         }
 
         // Done panels move to the end and Unlocked panels to the front, while Locked panels keep
@@ -101,18 +101,18 @@ public class CollectionChestController : MonoBehaviour
         foreach (CollectionChestGroupInfo group in Groups)
         {
 
-            var state = list[index];
+            var state = groupStates[index];
 
-            GameObject turgruppa = objs[index];
+            GameObject groupPanel = groupPanels[index];
 
             switch (state)
             {
                 case CollectionGroupState.Done:
-                    turgruppa.transform.SetSiblingIndex(turgruppa.transform.parent.childCount - 1);
+                    groupPanel.transform.SetSiblingIndex(groupPanel.transform.parent.childCount - 1);
                 break;
 
                 case CollectionGroupState.Unlocked:
-                    turgruppa.transform.SetSiblingIndex(0);
+                    groupPanel.transform.SetSiblingIndex(0);
                 break;
             }
             index++;

@@ -53,10 +53,10 @@ public partial class CollectionOnPageItem : MonoBehaviour
 
         if (baseObj.PopupImage != null)
         {
-            var newM = Instantiate(baseObj.PopupImage, Vector3.zero, Quaternion.identity, imageContainer.transform);
-            SetItemRightScale(newM);
-            newM.SetActive(false);
-            SetPosAndShow(newM);
+            var image = Instantiate(baseObj.PopupImage, Vector3.zero, Quaternion.identity, imageContainer.transform);
+            SetItemRightScale(image);
+            image.SetActive(false);
+            SetPosAndShow(image);
         }
         else
         {
