@@ -23,7 +23,7 @@ public class TaskLogicAllChests : TaskLogicBase
     
     void FindActiveChests()
     {
-        mChests = mAllChests.FindAll(obj => obj.State == 5);
+        mChests = mAllChests.FindAll(obj => obj.State == (int)AltarState.CanObtainReward);
     }
     
     IEnumerator ProcessCoroutine()

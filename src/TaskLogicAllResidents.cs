@@ -23,7 +23,7 @@ public class TaskLogicAllResidents : TaskLogicBase
     
     void FindActiveCharacters()
     {
-        mCharacters = mAllCharacters.FindAll(obj => obj.State == 2);
+        mCharacters = mAllCharacters.FindAll(obj => obj.State == (int)AltarState.Show);
     }
     
     IEnumerator ProcessCoroutine()
@@ -48,7 +48,7 @@ public class TaskLogicAllResidents : TaskLogicBase
             
             if (State == TasksAssistant.TaskStates.New || State == TasksAssistant.TaskStates.Progress)
             {
-                var doneCharacters = mAllCharacters.FindAll(obj => obj.State > 2 || obj.State == -1);
+                var doneCharacters = mAllCharacters.FindAll(obj => obj.State > (int)AltarState.Show || obj.State == (int)AltarState.HideObject);
                 if (doneCharacters.Count == mAllCharacters.Count)
                 {
                     State = TasksAssistant.TaskStates.Done;

@@ -50,7 +50,7 @@ public class TaskLogicAltar : TaskLogicBase
             {
                 ParseLevels();
 
-                if (mBuilding.State == 3 || mBuilding.State == -1)
+                if (mBuilding.State == (int)AltarState.WindowUnlock || mBuilding.State == (int)AltarState.HideObject)
                 {
                     State = TasksAssistant.TaskStates.Done;
                     TasksAssistant.main.ChangeTaskState(Params.Id, State);

@@ -69,22 +69,22 @@ public class TaskLogicLevelsCoins : TaskLogicBase
     {
         if (mLevelStart == -1)
         {
-            int iStart = 1;
-            int iEnd = 2;
+            int levelStart = 1;
+            int levelEnd = 2;
 
-            int nn;
-            if (int.TryParse(Params.param[0], out nn))
+            int parsed;
+            if (int.TryParse(Params.param[0], out parsed))
             {
-                iStart = nn;
+                levelStart = parsed;
             }
 
-            if (int.TryParse(Params.param[1], out nn))
+            if (int.TryParse(Params.param[1], out parsed))
             {
-                iEnd = nn;
+                levelEnd = parsed;
             }
 
-            mLevelStart = iStart;
-            mLevelEnd = iEnd;
+            mLevelStart = levelStart;
+            mLevelEnd = levelEnd;
         }
 
         mLevelButtons = new List<LevelButton>();

@@ -75,16 +75,16 @@ public class TasksAssistant : MonoBehaviour
 
     public void SaveToDevice()
     {
-        string s = JsonConvert.SerializeObject(mSavedTaks);
-        PlayerPrefs.SetString("SavedTasks", s);
+        string json = JsonConvert.SerializeObject(mSavedTaks);
+        PlayerPrefs.SetString("SavedTasks", json);
     }
 
     public void LoadFromDevice()
     {
-        string str = PlayerPrefs.GetString("SavedTasks");
-        if (!String.IsNullOrEmpty(str))
+        string json = PlayerPrefs.GetString("SavedTasks");
+        if (!String.IsNullOrEmpty(json))
         {
-            mSavedTaks = JsonConvert.DeserializeObject<List<TaskSaveData>>(str);
+            mSavedTaks = JsonConvert.DeserializeObject<List<TaskSaveData>>(json);
         }
     }
 
@@ -152,15 +152,15 @@ public class TasksAssistant : MonoBehaviour
     {
         // Only live logic objects are counted, so Done tasks and tasks of other worlds never show
         // in the badge.
-        List<TaskLogicBase> list = mTaskLogicList.FindAll(logic => logic.State == TaskStates.New);
-        if (list == null || list.Count == 0)
+        List<TaskLogicBase> newTasks = mTaskLogicList.FindAll(logic => logic.State == TaskStates.New);
+        if (newTasks == null || newTasks.Count == 0)
         {
             CounterLabel.transform.parent.gameObject.SetActive(false);
         }
         else
         {
             CounterLabel.transform.parent.gameObject.SetActive(true);
-            CounterLabel.text = list.Count.ToString();
+            CounterLabel.text = newTasks.Count.ToString();
         }
     }
 
@@ -227,13 +227,13 @@ public class TasksAssistant : MonoBehaviour
     {
         if (mTasks == null) mTasks = new List<TaskParameters>();
 
-        var res = mTasks.FindAll(prm => prm.World == world);
-        if (res == null)
+        var tasks = mTasks.FindAll(prm => prm.World == world);
+        if (tasks == null)
         {
-            res = new List<TaskParameters>();
+            tasks = new List<TaskParameters>();
         }
 
-        return res;
+        return tasks;
     }
 
     public int AddNewTask(int world, TaskTypes taskType, GameObject prefab)
