@@ -18,15 +18,15 @@ public class LevelButtonUnited : MonoBehaviour {
 			yield return 0f;
 		}
 		bool allLevelsComplete = ProfileAssistant.main.RealLocalProfile.AllLevelsComplete();
-		int currLev = 0;
+		int currentLevel = 0;
 		if (allLevelsComplete) {
-			currLev = UnityEngine.Random.Range(cycleFromLevel, ProfileAssistant.main.RealLocalProfile.levels.container.Count);
+			currentLevel = UnityEngine.Random.Range(cycleFromLevel, ProfileAssistant.main.RealLocalProfile.levels.container.Count);
 		} else {
-			currLev = ProfileAssistant.main.local_profile.current_level;
+			currentLevel = ProfileAssistant.main.local_profile.current_level;
 		}
-		LevelButton levButt = LevelMap.main.levelButtons.FirstOrDefault(x => x.RealLevelNumber == currLev && x.path == 0);
-		if (!LevelMap.main.TimeTravelFinished() && levButt) {
-			LevelMap.main.TryClickOnElement(levButt.transform, (tr) => tr.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver));
+		LevelButton levelButton = LevelMap.main.levelButtons.FirstOrDefault(x => x.RealLevelNumber == currentLevel && x.path == 0);
+		if (!LevelMap.main.TimeTravelFinished() && levelButton) {
+			LevelMap.main.TryClickOnElement(levelButton.transform, (tr) => tr.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver));
 		}
 	}
 }

@@ -25,10 +25,10 @@ public class LevelList : MonoBehaviour
 
                 foreach (Transform t in transform)
                 {
-                    LevelMap lm = t.GetComponent<LevelMap>();
-                    if (lm)
+                    LevelMap levelMap = t.GetComponent<LevelMap>();
+                    if (levelMap)
                     {
-                        lm.DestroyContent();
+                        levelMap.DestroyContent();
                         Destroy(t.gameObject);
                     }
                 }
@@ -151,8 +151,8 @@ public class LevelList : MonoBehaviour
 
             GameObject worldPrefab = LevelsPrefabs[world - 1];
 
-            var obj = Instantiate(worldPrefab);
-            obj.name = "WorldLevels";
+            var levelsObject = Instantiate(worldPrefab);
+            levelsObject.name = "WorldLevels";
 
 
             Online.main.InitUsers();
@@ -202,10 +202,10 @@ public class LevelList : MonoBehaviour
         void DestroyLevelsObject()
         {
             Level.all.Clear();
-            GameObject obj = GameObject.Find("WorldLevels");
-            if (obj)
+            GameObject levelsObject = GameObject.Find("WorldLevels");
+            if (levelsObject)
             {
-                DestroyImmediate(obj);
+                DestroyImmediate(levelsObject);
             }
         }
 

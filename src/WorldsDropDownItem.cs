@@ -18,7 +18,7 @@ public class WorldsDropDownItem : MonoBehaviour
     {
         GlobalItemContainer<int, MapCardData> worlds = ProfileAssistant.main.local_profile.worlds;
 
-        var activeWorlds = worlds.container.Where(x => x.Value.State == MapCardState.Locked).Select(x => x.Key).ToList();
+        var lockedWorlds = worlds.container.Where(x => x.Value.State == MapCardState.Locked).Select(x => x.Key).ToList();
 
         Toggle toggle = base.gameObject.GetComponent<Toggle>();
         Transform label = transform.Find("ItemLabel");
@@ -27,7 +27,7 @@ public class WorldsDropDownItem : MonoBehaviour
             string idStr = label.gameObject.GetComponent<TextMeshProUGUI>().text;
             int.TryParse(idStr, out id);
             label.gameObject.GetComponent<TextMeshProUGUI>().text = LocalizationAssistant.main["Map" + id.ToString() + "_MapName"];
-            if (activeWorlds.Contains(id) && toggle != null)
+            if (lockedWorlds.Contains(id) && toggle != null)
             {
                 toggle.interactable = false;
                 label.gameObject.GetComponent<TextMeshProUGUI>().color = Color.gray;
