@@ -39,10 +39,10 @@ public class FogOfWarAlphaPositioner : MonoBehaviour
 
 		if ((dungeonCharacter != null && !dungeonCharacter.gameObject.activeInHierarchy) || (dungeonCharacter == null && !string.IsNullOrEmpty(mName)))
 		{
-			GameObject o = GameObject.Find(mName);
-			if (o)
+			GameObject character = GameObject.Find(mName);
+			if (character)
 			{
-				dungeonCharacter = o.transform;
+				dungeonCharacter = character.transform;
 				SetQuadScale();
 			}
 			else
@@ -57,7 +57,7 @@ public class FogOfWarAlphaPositioner : MonoBehaviour
 		if (transform && dungeonCharacter)
 		{
 			GameObject canvas = SessionAssistant.main.BaseUI;
-			Canvas c = canvas.GetComponent<Canvas>();
+			Canvas canvasComponent = canvas.GetComponent<Canvas>();
 
 			float divider = 1;
 
@@ -66,8 +66,8 @@ public class FogOfWarAlphaPositioner : MonoBehaviour
 			if (rect)
 			{
 				divider = 20;
-				float s = Mathf.Max(rect.sizeDelta.x, rect.sizeDelta.y) * c.scaleFactor;
-				scale = s / divider;
+				float size = Mathf.Max(rect.sizeDelta.x, rect.sizeDelta.y) * canvasComponent.scaleFactor;
+				scale = size / divider;
 			}
 			else
 			{
@@ -86,8 +86,8 @@ public class FogOfWarAlphaPositioner : MonoBehaviour
 						colliderBounds.Encapsulate(collider[i].bounds);
 					}
 
-					float s = Mathf.Max(colliderBounds.size.x, colliderBounds.size.y);
-					scale = s / divider;
+					float size = Mathf.Max(colliderBounds.size.x, colliderBounds.size.y);
+					scale = size / divider;
 				}
 			}
 

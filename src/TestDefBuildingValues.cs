@@ -20,12 +20,11 @@ public class TestDefBuildingValues : MonoBehaviour
                 continue;
             }
             var nameArr = build.name.Split('_');
-            var nametmp = nameArr[nameArr.Length - 1];
+            var buildKey = nameArr[nameArr.Length - 1];
             int lastInd = -1;
-            var isNum = int.TryParse(nametmp, out lastInd);
-            if (isNum == true)
+            if (int.TryParse(buildKey, out lastInd))
             {
-                nametmp = nameArr[nameArr.Length - 2];
+                buildKey = nameArr[nameArr.Length - 2];
             }
             BuildingType type = BuildingType.Unknown;
             if (build is AltarBuilding)
@@ -45,7 +44,7 @@ public class TestDefBuildingValues : MonoBehaviour
             {
                 build.AdditionalAttributeses = new BuildingAttributes[]
                 {
-                    new BuildingAttributes("CollectionCommon", nametmp, type),
+                    new BuildingAttributes("CollectionCommon", buildKey, type),
                     new BuildingAttributes("CollectionChest", chestAttrBuildingKey, type),
                 };
             }
