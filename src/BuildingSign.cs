@@ -84,10 +84,10 @@ public class BuildingSign : MonoBehaviour {
 
         // The one-second wait gives the Hide animation time to play.
         yield return new WaitForSeconds(1f);
-        var currentState1 = animator.GetCurrentAnimatorStateInfo(0);
-        Debug.Log("Current Animator State Show? " + currentState1.IsName("Show"));
-        Debug.Log("Current Animator State Idle? " + currentState1.IsName("Idle"));
-        Debug.Log("Current Animator State Hide? " + currentState1.IsName("Hide"));
+        var currentState = animator.GetCurrentAnimatorStateInfo(0);
+        Debug.Log("Current Animator State Show? " + currentState.IsName("Show"));
+        Debug.Log("Current Animator State Idle? " + currentState.IsName("Idle"));
+        Debug.Log("Current Animator State Hide? " + currentState.IsName("Hide"));
 
         // Hide may already have stored the new type, which would make Show skip, so clearing to
         // None makes Show always apply it.

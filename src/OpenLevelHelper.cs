@@ -133,11 +133,11 @@ public class OpenLevelHelper : MonoBehaviour
 
     private IEnumerator OpenSubLevelsCoroutine(List<LevelButton> subLevelButtons)
     {
-        foreach (LevelButton sb in subLevelButtons)
+        foreach (LevelButton subLevelButton in subLevelButtons)
         {
             yield return new WaitForSeconds(0.3f);
-            ProfileAssistant.main.local_profile.LastOpenLevelIndexer[sb.path] = sb.levelNumber;
-            sb.Initialize(ProfileAssistant.main.local_profile);
+            ProfileAssistant.main.local_profile.LastOpenLevelIndexer[subLevelButton.path] = subLevelButton.levelNumber;
+            subLevelButton.Initialize(ProfileAssistant.main.local_profile);
         }
     }
 

@@ -83,8 +83,8 @@ public abstract class TaskLogicBase : MonoBehaviour
         progressRect.gameObject.SetActive(true);
         var lvlCount = maxCount;
         var progressLevels = lvlCount - progressCount;
-        var one = progressRect.rect.width / lvlCount;
-        var offsetX = -(progressRect.rect.width - one * progressLevels);
+        var levelWidth = progressRect.rect.width / lvlCount;
+        var offsetX = -(progressRect.rect.width - levelWidth * progressLevels);
         progressRect.offsetMax = new Vector2(offsetX, 0);
     }
 }
