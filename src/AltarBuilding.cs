@@ -200,7 +200,7 @@ public class AltarBuilding : Building
 			LevelMap.main.GoToTarget(CameraAnchor, -1f, tr =>
 			{
 				Timing.KillCoroutines("CharacterInvokeEvent");
-				CoroutineHandle handle = Timing.RunCoroutine(InvokeEventCoroutine(evt).CancelWith(gameObject), "CharacterInvokeEvent");
+				Timing.RunCoroutine(InvokeEventCoroutine(evt).CancelWith(gameObject), "CharacterInvokeEvent");
 			}, false);
 		}
 

@@ -148,10 +148,8 @@ public class DialogCloud : MonoBehaviour
 	IEnumerator<float> ShowDialogCorrotine()
 	{
 		gameObject.SetActive(true);
-		var isactive = gameObject.activeInHierarchy;
 		yield return Timing.WaitForOneFrame;
 		gameObject.SetActive(true);
-		isactive = gameObject.activeInHierarchy;
 		// Waits out any clip still playing before the first page is filled in.
 		while (mAnimation.isPlaying)
 		{
