@@ -185,11 +185,11 @@ public abstract class AChipBase : FieldObject
     /// </summary>
     public void PlayMixEffect(string effectKey)
     {
-        MixEffect[] mixRaps = GetComponents<MixEffect>();
-        foreach (var rap in mixRaps)
+        MixEffect[] mixEffects = GetComponents<MixEffect>();
+        foreach (var mixEffect in mixEffects)
         {
-            if (rap && !string.IsNullOrEmpty(effectKey) && rap.key == effectKey)
-                rap.Launch();
+            if (mixEffect && !string.IsNullOrEmpty(effectKey) && mixEffect.key == effectKey)
+                mixEffect.Launch();
         }
     }
 }

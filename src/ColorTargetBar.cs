@@ -15,7 +15,7 @@ public class ColorTargetBar : MonoBehaviour
 	public TextMeshProUGUI[] counters;
 
 	private ModeMask modeMask;
-	int z;
+	int count;
 	private bool active = true;
 	private void Awake()
 	{
@@ -45,9 +45,9 @@ public class ColorTargetBar : MonoBehaviour
 			return;
 		for (int i = 0; i < 6; i++)
 		{
-			z = SessionAssistant.main.countOfEachTargetCount[i];
-			counters[i].text = z.ToString();
-			items[i].gameObject.SetActive(z > -1000000);
+			count = SessionAssistant.main.countOfEachTargetCount[i];
+			counters[i].text = count.ToString();
+			items[i].gameObject.SetActive(count > -1000000);
 		}
 	}
 }
