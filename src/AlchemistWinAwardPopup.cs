@@ -69,13 +69,12 @@ public class AlchemistWinAwardPopup : WinAwardPopup
                 RectTransform prefab = rewardInfo.Prefab.GetComponent<RewardPrefab>().UIPrefab;
                 Vector3 scale = prefab.transform.localScale;
                 RectTransform instance = Instantiate(prefab, questContainerTransform);
-                RectTransform instanceRect = instance;
                 // Resets scale, rotation and offsets so the instance keeps the prefab's own scale
                 // and stretches to fill the container's anchors.
-                instanceRect.localScale = scale;
-                instanceRect.localRotation = Quaternion.identity;
-                instanceRect.offsetMin = Vector2.zero;
-                instanceRect.offsetMax = Vector2.zero;
+                instance.localScale = scale;
+                instance.localRotation = Quaternion.identity;
+                instance.offsetMin = Vector2.zero;
+                instance.offsetMax = Vector2.zero;
 
                 RewardAnimator animator = instance.GetComponent<RewardAnimator>();
                 if (animator)

@@ -91,10 +91,8 @@ public class ComboFeedback : MonoBehaviour
 			mLastSwap = SessionAssistant.main.swapEvent;
 			return 1;
 		}
-		int sum = SessionAssistant.main.matchCount - mLastMatchCount;
-		mComboStep = sum;
-		int counter = Mathf.Max(mComboStep - 1, 1);
-		return counter;
+		mComboStep = SessionAssistant.main.matchCount - mLastMatchCount;
+		return Mathf.Max(mComboStep - 1, 1);
 	}
 
 	IEnumerator PlayRoutine()

@@ -29,9 +29,7 @@ public class FieldArea : MonoBehaviour {
 
         Image image = GetComponent<Image>();
 
-        bool isImageEnabled = image;
-
-        if(isImageEnabled) {
+        if(image) {
             // Any Image is hidden, so the rect only marks the field area without drawing.
             image.enabled = false;
         }
