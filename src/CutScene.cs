@@ -1099,7 +1099,7 @@ public class CutScene : MonoBehaviour {
 	int2 GetCoord(string value) {
 		// Turns "3,4" into int2(3, 4); extra numbers are ignored, and a non-number or a missing
 		// comma throws.
-		int[] coords = value.Split(',').ToArray().Select(int.Parse).ToArray();
+		int[] coords = value.Split(',').Select(int.Parse).ToArray();
 		return new int2 (coords[0], coords[1]);
 	}
 
@@ -1411,21 +1411,18 @@ public class CutScene : MonoBehaviour {
 				float height = 2f * fogMaskCamera.orthographicSize;                
 				float width = height * fogMaskCamera.aspect;
                                 
-                mask.transform.localScale = new Vector3(width / 1f, height / 1f, 1f);
+                mask.transform.localScale = new Vector3(width, height, 1f);
 			}
 		}
 	}
 
     protected Vector3 SetTargetPosition(Transform target)
     {
-        Vector3 position;
         // Converts a world position seen by the field camera into the mask camera's world space
         // through screen space.
         Vector3 targetPosInScreenSpace = fieldCamera.WorldToScreenPoint(target.TransformPoint(Vector3.zero));
 
-        position = fogMaskCamera.ScreenToWorldPoint(targetPosInScreenSpace);
-      
-        return position;
+        return fogMaskCamera.ScreenToWorldPoint(targetPosInScreenSpace);
     }
 
 	private delegate void OrientationChangedListener();
