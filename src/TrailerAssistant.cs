@@ -37,7 +37,7 @@ public class TrailerAssistant : MonoBehaviour
         // если в данном уровне след уже разбросан по полю то не создаем новый
         if (usePercentOnField)
         {
-            float trailersPercent = (float)currentLP.GetTrailersPercentOnField() / 100.0f;
+            float trailersPercent = currentLP.GetTrailersPercentOnField() / 100.0f;
             int trailersCount = ObjectBuffer.main.GetObjectsOfType<Trailer>(null).Count;
 
             if (trailersCount >= (int)(Slot.all.Count * trailersPercent))
@@ -133,7 +133,7 @@ public class TrailerAssistant : MonoBehaviour
 
         // защита от уровней, на которых нет следов
         LevelProfile currentLP = Level.all[LevelProfile.main.level].FirstStageProfile;
-        float trailersPercent = (float)currentLP.GetTrailersPercentOnField() / 100.0f;
+        float trailersPercent = currentLP.GetTrailersPercentOnField() / 100.0f;
 
         int maxEmbeddedTrailers = (int)(Slot.all.Count * trailersPercent);
 

@@ -243,7 +243,7 @@ public class ZXBoosterExchange : IBoosterLogic
 
     private GameObject InstantiateChipTailPaticles(Transform chipChildImage)
     {
-        GameObject o = Instantiate(TailParticlePrefab, Vector3.zero, Quaternion.identity, chipChildImage) as GameObject;
+        GameObject o = Instantiate(TailParticlePrefab, Vector3.zero, Quaternion.identity, chipChildImage);
         Vector3 objScale = o.transform.localScale;
         o.transform.localRotation = Quaternion.identity;
         o.transform.localPosition = new Vector3(0, 0, 0);

@@ -141,7 +141,7 @@ public class ZXBoosterVolcano : IBoosterLogic
     private IEnumerator LaunchDrop(Slot targetSlot, System.Action onFinish)
     {
 		// Место появления и выбор летящего конфита.
-        GameObject dropObject = (GameObject)Instantiate(fireballsPrefabs[Random.Range(0, fireballsPrefabs.Count)]);
+        GameObject dropObject = Instantiate(fireballsPrefabs[Random.Range(0, fireballsPrefabs.Count)]);
         // скриптовое описание полёта.
         ThrowSimulationVolcanoFireballs throwScript = dropObject.GetComponent<ThrowSimulationVolcanoFireballs>();
         throwScript.Target = targetSlot.chip ? targetSlot.chip.transform : targetSlot.transform;

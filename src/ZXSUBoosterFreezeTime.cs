@@ -32,7 +32,7 @@ public class ZXSUBoosterFreezeTime : SUBoosterBase
             var obj = PoolManager.main.GetObject("FreezeTimeUI");
             if (!obj)
             {
-                obj = (GameObject) Instantiate(flyerUIPrefab, SessionAssistant.main.BaseUI.transform);
+                obj = Instantiate(flyerUIPrefab, SessionAssistant.main.BaseUI.transform);
                 var scale = obj.transform.localScale;
                 obj.transform.localScale = scale;
             }
