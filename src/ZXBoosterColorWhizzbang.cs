@@ -85,8 +85,7 @@ public class ZXBoosterColorWhizzbang : IBoosterLogic {
                         slotToDestroy.Clear();
                         mTargets = mTargetSelector.FindSlots(null, null);
 
-                        foreach (var targetSlot in mTargets) {
-                            Slot s = targetSlot;
+                        foreach (var s in mTargets) {
                             if (target.chip != null && s && s.chip) {
                                 // Chips match by id when the tapped id is not -1, so a tapped id
                                 // of 2 picks every chip with id 2; with -1 they match by chipType

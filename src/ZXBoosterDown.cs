@@ -132,9 +132,7 @@ public class ZXBoosterDown : IBoosterLogic
                 slot.chip.busy = true;
         }
 
-        var is_slot_exist_result = coord.IsItHit(0, 0, LevelProfile.main.width - 1, LevelProfile.main.height - 1);
-
-        return is_slot_exist_result;
+        return coord.IsItHit(0, 0, LevelProfile.main.width - 1, LevelProfile.main.height - 1);
     }
 
 
@@ -164,14 +162,12 @@ public class ZXBoosterDown : IBoosterLogic
             return (is_slot_exist_result && is_slot_isActiveAndEnabled);
         }
 
-        var result = coord.IsItHit(0, 0, LevelProfile.main.width - 1, LevelProfile.main.height - 1);
-        return result;
+        return coord.IsItHit(0, 0, LevelProfile.main.width - 1, LevelProfile.main.height - 1);
     }
 
     bool CheckNecessity(SugarChip item, int ind)
     {
-        Slot target = null;
-        target = item.chip.slot;
+        Slot target = item.chip.slot;
         if (target != null && target.chip.chipType == "Sugar")
         {
             var currSlotCoord = target.coord;
@@ -208,8 +204,7 @@ public class ZXBoosterDown : IBoosterLogic
         mDoDownEffectCount++;
 
         DebugHelper.Log(DebugName.MUBoosters, " **BoosterDown** mDoDownEffectCount++ => "+ mDoDownEffectCount);
-        Slot target = null;
-        target = item.chip.slot;
+        Slot target = item.chip.slot;
         if (target != null && target.chip.chipType == "Sugar")
         {
             if (target.chip)

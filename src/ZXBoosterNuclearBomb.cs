@@ -28,8 +28,7 @@ public class ZXBoosterNuclearBomb : IBoosterLogicPrimitive
         foreach (var bomb in timeBombs)
             bomb.GetComponent<Chip>().DestroyChip();
 
-        bool emptySlotsOnTheField = timeBombs.Count > 0;
-        if (emptySlotsOnTheField)
+        if (timeBombs.Count > 0)
         {
             bool freeBooster = BoosterList.isFreeBooster(boosterButton.boosterItemId);
             if (!freeBooster)
