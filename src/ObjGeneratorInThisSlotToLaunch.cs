@@ -37,8 +37,7 @@ public class ObjGeneratorInThisSlotToLaunch : ObjectGenerator
         ChipStateBase DestroyState = chipStateContr.DestroyState;
         if (DestroyState)
         {
-            ChipStateController chStateContr = mFieldObject.GetComponent<ChipStateController>();
-            DestroyState.Initialize(chStateContr);
+            DestroyState.Initialize(chipStateContr);
             mFieldObject.destroying = false;
         }
         yield return Timing.WaitForSeconds(1.0f);

@@ -87,7 +87,7 @@ public class ObjectGenerator : MonoBehaviour
         
         DebugHelper.LogFormat(DebugName.ObjectGenerator, "Generate count {0}, Name {1}", targetSlots.Count, ContentForGeneration);
 
-        for (int i = 0; i < Mathf.Min(targetSlots.Count); ++i)
+        for (int i = 0; i < targetSlots.Count; ++i)
         {
             Slot slot = targetSlots[i];
 

@@ -185,15 +185,13 @@ public class PlasmaChip: AChipBase, IAnimateChip
         {
             timer += Time.deltaTime / time;
             Vector3 linePos = Vector3.LerpUnclamped(startPos, newPosition, timer);
-            Vector3 newV = linePos;
-            this.transform.position = newV;
+            this.transform.position = linePos;
             yield return 0;
         }
     }
     float GetMovingTime(Vector3 dest, Vector3 source)
     {
         float dist = (dest - source).magnitude;
-        float result = dist;
-        return result;
+        return dist;
     }
 }

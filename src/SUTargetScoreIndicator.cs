@@ -17,8 +17,7 @@ public class SUTargetScoreIndicator : MonoBehaviour
 
         if (int.TryParse(txtLabelScore, out curScore))
         {
-            var i = curScore;
-            if (i <= 0)
+            if (curScore <= 0)
                 _targetLabel.gameObject.SetActive(false);
         }
     }

@@ -96,8 +96,7 @@ public class TrailerGenerator : MonoBehaviour
         var fieldObjects = targetSlots.Select(x => x.GetTopFieldObject());
         foreach (FieldObject fObj in fieldObjects)
         {
-            FieldObject fobj1 = fObj;
-            AChipBase chipBase = fobj1 as AChipBase;
+            AChipBase chipBase = fObj as AChipBase;
             if (chipBase && chipBase.Gravity)
             {
                 chipBase.chip.gravity = false;
@@ -105,11 +104,11 @@ public class TrailerGenerator : MonoBehaviour
             GameObject trailer = Instantiate(FieldContentForGeneration, Slot.folder);
 
             trailer.transform.position = transform.position;
-            Transform desTransform = fobj1.transform.FindDeepChild("TrailerAnchor", false);
+            Transform desTransform = fObj.transform.FindDeepChild("TrailerAnchor", false);
             ObjectMoverArc.MoveObjToObj(trailer.transform, desTransform, 1.0f, () =>
             {
                 trailer.transform.SetParent(desTransform);
-                fobj1.Freezed = false;
+                fObj.Freezed = false;
                 if (chipBase && chipBase.Gravity)
                 {
                     chipBase.chip.gravity = true;

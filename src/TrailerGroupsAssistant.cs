@@ -37,8 +37,7 @@ public class TrailerGroupsAssistant : MonoBehaviour
     {
         foreach (var group in TrailerGroupInfoList)
         {
-            bool has = !string.IsNullOrEmpty(group.LevelsRange) && HasLevel(path, levelNumber, group.LevelsRange);
-            if (has)
+            if (!string.IsNullOrEmpty(group.LevelsRange) && HasLevel(path, levelNumber, group.LevelsRange))
             {
                 return group;
             }

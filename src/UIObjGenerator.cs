@@ -61,8 +61,7 @@ public class UIObjGenerator : MonoBehaviour
 
         for (int i = 0; i < ContentCount; ++i)
         {
-            GameObject newObj = null;
-            newObj = PoolManager.main.GetObject(ContentForGeneration.name);
+            GameObject newObj = PoolManager.main.GetObject(ContentForGeneration.name);
             newObj.transform.localScale = Vector3.one;
 
             Transform target = mFieldObject.transform;

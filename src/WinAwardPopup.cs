@@ -53,13 +53,12 @@ public class WinAwardPopup : MonoBehaviour, IOrientationUpdateListener
                 foreach (Transform child in questContainer) { GameObject.Destroy(child.gameObject); }
                 RectTransform prefab = reward.Prefab.GetComponent<RewardPrefab>().UIPrefab;
                 Vector3 defScale = prefab.localScale;
-                RectTransform o = Instantiate(prefab, questContainer);
-                RectTransform rt = o;
+                RectTransform rt = Instantiate(prefab, questContainer);
                 rt.localScale = defScale;
                 rt.localRotation = Quaternion.identity;
                 rt.offsetMin = Vector2.zero;
                 rt.offsetMax = Vector2.zero;
-                RewardAnimator anim = o.GetComponent<RewardAnimator>();
+                RewardAnimator anim = rt.GetComponent<RewardAnimator>();
                 if (anim && anim != null)
                 {
                     anim.PlayIdleAnimation();
