@@ -37,10 +37,10 @@ public class TargetPriorityObject
         int MaxPriorityPrevious = int.MinValue;
         foreach (TargetPriorityData item in IncludeDataList)
         {
-            bool ValueProb = item.IsTarget && SessionAssistant.main.IsItTarget(item.TargetType) == true;
+            bool isLevelTarget = item.IsTarget && SessionAssistant.main.IsItTarget(item.TargetType);
             if (item.Priority > MaxPriorityPrevious && item.Priority < lessThan)
             {
-                if (!item.IsTarget || ValueProb)
+                if (!item.IsTarget || isLevelTarget)
                 {
                     Result.Clear();
                     MaxPriorityPrevious = item.Priority;
@@ -49,7 +49,7 @@ public class TargetPriorityObject
             // Checked after the update above, so the entry that raised the maximum is also added.
             if (item.Priority == MaxPriorityPrevious)
             {
-                if (!item.IsTarget || ValueProb)
+                if (!item.IsTarget || isLevelTarget)
                 {
                     Result.Add(item);
                 }

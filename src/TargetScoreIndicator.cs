@@ -26,8 +26,8 @@ public class TargetScoreIndicator : TargetIndicator
 
             if (int.TryParse(txtLabelScore, out curScore))
             {
-                int delted = curScore - SessionAssistant.main.score;
-                if (delted <= 0)
+                int scoreLeft = curScore - SessionAssistant.main.score;
+                if (scoreLeft <= 0)
                 {
                     _completed = true;
                     ImageCompleted.SetActive(true);

@@ -20,11 +20,11 @@ public class TeleportStone : MonoBehaviour
         {
             return;
         }
-        var Z = (transform.position - target.position).magnitude;
-        Debug.Log("Distance = " + Z);
-        mDistFactor = Mathf.Max(1, Z / 10f);
+        var distance = (transform.position - target.position).magnitude;
+        Debug.Log("Distance = " + distance);
+        mDistFactor = Mathf.Max(1, distance / 10f);
 
-        float raiseTime = 1;
+        float raiseHeight = 1;
         float riseTime = 1f;
         mFlyTime = 2 * mDistFactor;
         float rotationTime = 3f;
@@ -33,7 +33,7 @@ public class TeleportStone : MonoBehaviour
 
         float dissTime = 1f;
 
-        iTween.MoveBy(gameObject, iTween.Hash("y", raiseTime, "time", riseTime, "easeType", iTween.EaseType.linear));
+        iTween.MoveBy(gameObject, iTween.Hash("y", raiseHeight, "time", riseTime, "easeType", iTween.EaseType.linear));
         iTween.RotateTo(gameObject, iTween.Hash("x", 0, "time", rotationTime, "easeType", iTween.EaseType.linear, "onComplete", "StartFly"));
         iTween.ScaleTo(gameObject, iTween.Hash("scale", new Vector3(1.5f, 1.5f, 1f), "time", riseTime, "easeType", iTween.EaseType.linear));
 

@@ -5,16 +5,16 @@ public class TrailerResourcesLayout : MonoBehaviour
     void OnEnable()
     {
         var maskers = transform.GetComponentsInChildren<ResourceMaskBase>(true);
-        bool isAlVisible = false;
+        bool isAnyVisible = false;
         foreach (ResourceMaskBase resourceMaskBase in maskers)
         {
             if (resourceMaskBase.Refresh())
-                isAlVisible = true;
+                isAnyVisible = true;
         }
 
         foreach (Transform child in transform)
         {
-            child.gameObject.SetActive(isAlVisible);
+            child.gameObject.SetActive(isAnyVisible);
         }
     }
    

@@ -9,10 +9,10 @@ using UnityEngine;
 
 public class WinScorePresentationMask : MonoBehaviour
 {
-    int itemID;
+    int score;
     public enum ComparisonOperator { Less, Greater, Equal, EqualLess, EqualGreater };
 
-    int value = 1;
+    int bestScore = 1;
 
     public ComparisonOperator mustBe;
     public LeaderBoard leaderBoard;
@@ -44,7 +44,7 @@ public class WinScorePresentationMask : MonoBehaviour
     public void Refresh()
     {
         bool v = false;
-        itemID = SessionAssistant.main.score;
+        score = SessionAssistant.main.score;
         // With no leaderboard rows nothing changes, so the children keep their current visibility.
         if (leaderBoard != null && leaderBoard.realLeaderObjItems.Count > 0)
         {
@@ -52,25 +52,25 @@ public class WinScorePresentationMask : MonoBehaviour
             // integer.
             string val = leaderBoard.realLeaderObjItems[0].scoreLabel.text;
             BestScoreLabel.text = val;
-            this.value = int.Parse(val);
+            this.bestScore = int.Parse(val);
 
             // E.g. EqualGreater with a score of 1200 and a best of 1000 shows the children.
             switch (mustBe)
             {
                 case ComparisonOperator.Less:
-                    v = itemID < this.value;
+                    v = score < this.bestScore;
                     break;
                 case ComparisonOperator.Greater:
-                    v = itemID > this.value;
+                    v = score > this.bestScore;
                     break;
                 case ComparisonOperator.EqualLess:
-                    v = itemID <= this.value;
+                    v = score <= this.bestScore;
                     break;
                 case ComparisonOperator.EqualGreater:
-                    v = itemID >= this.value;
+                    v = score >= this.bestScore;
                     break;
                 case ComparisonOperator.Equal:
-                    v = itemID == this.value;
+                    v = score == this.bestScore;
                     break;
             }
 
