@@ -105,18 +105,18 @@ public class ObjGeneratorInThisSlotToLaunch : ObjectGenerator
         {
             colorToCreate = -1;
         }
-        Chip pa = null;
+        Chip powerup = null;
         Vector3 pos = transform.position;
         if (boosterPrefabName == "Ladybird")
         {
-            pa = FieldAssistant.main.AddFreeBirdFromPosition(pos, colorToCreate);
+            powerup = FieldAssistant.main.AddFreeBirdFromPosition(pos, colorToCreate);
         }
         else
         {
-            pa = FieldAssistant.main.AddPowerupFromPosition(boosterPrefabName, pos, null, colorToCreate);
+            powerup = FieldAssistant.main.AddPowerupFromPosition(boosterPrefabName, pos, null, colorToCreate);
         }
         DebugHelper.LogFormat(DebugName.ObjectGenerator, "LaunchCoroutine3 created");
-        FieldObjectAnimation anim = pa.GetComponent<FieldObjectAnimation>();
+        FieldObjectAnimation anim = powerup.GetComponent<FieldObjectAnimation>();
         if (anim)
         {
             anim.DeleteAnimByKey("Awake");
@@ -128,7 +128,7 @@ public class ObjGeneratorInThisSlotToLaunch : ObjectGenerator
         }
 
         var powerUps = new List<Chip>();
-        powerUps.Add(pa);
+        powerUps.Add(powerup);
         DebugHelper.LogFormat(DebugName.ObjectGenerator,"LaunchCoroutine4 команда на CollapsePowerups");
         SessionAssistant.main.CollapsePowerupsAndContinue(powerUps, false);
         DebugHelper.LogFormat(DebugName.ObjectGenerator,"LaunchCoroutine5 CollapsePowerups пройдено");

@@ -86,9 +86,9 @@ public class PlasmaChip: AChipBase, IAnimateChip
                 side = Side.Top;
             }
             int2 coord = plasmaSlot.coord;
-            string targChChipType = (side == Side.Left || side == Side.Right) ? "VLineBomb" : "HLineBomb";
+            string lineBombType = (side == Side.Left || side == Side.Right) ? "VLineBomb" : "HLineBomb";
             bool bornSameAsSecondary = swapAndBornSame.Contains(secondary.chipType);
-            string newType = bornSameAsSecondary ? secondary.chipType : targChChipType;
+            string newType = bornSameAsSecondary ? secondary.chipType : lineBombType;
             List<ContentColorItem> localColorList = FieldAssistant.main.field.colorItems.Select(item => item.Clone()).ToList();
             foreach (ContentColorItem color in FieldAssistant.main.field.colorItems)
             {
@@ -134,7 +134,7 @@ public class PlasmaChip: AChipBase, IAnimateChip
                     else if (!stop && !slip)
                     {
                         Freez(coordNext);
-                        Chip bomb = FieldAssistant.main.AddPowerup(coordNext, targChChipType);
+                        Chip bomb = FieldAssistant.main.AddPowerup(coordNext, lineBombType);
                         if (bomb && count >= 2 && secondary.chipType == "SimpleChip")
                         {
                             stop = true;

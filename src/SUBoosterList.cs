@@ -97,9 +97,9 @@ public class SUBoosterList : MonoBehaviour {
         IEnumerable<SUTutorData> tutors = from x in tutorials where x.tutorLevel == LevelProfile.main.levelNumber select x;
         // True only for world 1, path 0, stage 0; on any other stage this method changes nothing,
         // even when a tutorial has this level number.
-        bool sw = LevelProfile.main.world == 1 && LevelProfile.main.path == 0 && LevelProfile.main.stageNumber == 0;
+        bool isWorld1FirstStage = LevelProfile.main.world == 1 && LevelProfile.main.path == 0 && LevelProfile.main.stageNumber == 0;
 
-        if (tutors.Count() > 0 && sw) {
+        if (tutors.Count() > 0 && isWorld1FirstStage) {
             SUTutorData target = tutors.FirstOrDefault();
 
             CurrTutorBoosterId = (target == null) ? string.Empty : target.boosterID;
@@ -107,20 +107,20 @@ public class SUBoosterList : MonoBehaviour {
 
             ////////////////////////////////////////////////////////////////////////////////////////////////////////
             /// Найти имя целевого обктекта бустера. Это потому что имя бустера в обучающей логике другое..
-            string targBustName = string.Empty;
+            string targetIconName = string.Empty;
 
             if (!string.IsNullOrEmpty(typeTutAndParams)) {
                 // Scenarios are keyed by name followed by their params in one string; the matched
                 // scenario supplies tutorTargetObjName, the icon's name under this list.
-                MapCutScene.MapScenarioData bType = MapCutScene.main.mapTutorList.Find(x => x.stringTutorName + x.GetParamsInOneString() == typeTutAndParams);
-                targBustName = bType.tutorTargetObjName;
+                MapCutScene.MapScenarioData scenario = MapCutScene.main.mapTutorList.Find(x => x.stringTutorName + x.GetParamsInOneString() == typeTutAndParams);
+                targetIconName = scenario.tutorTargetObjName;
             }
 
             List<int> callTutIndexes = new List<int>();
 
             ////////////////////////////////////////////////////////////////////////////////////////////////////////
             /// Если есть обучения по открытию мап объекта.
-            if (sw) {
+            if (isWorld1FirstStage) {
                 CallMapTutorial CMT = gameObject.GetComponent<CallMapTutorial>();
 
                 currCMT = CMT;
@@ -154,23 +154,23 @@ public class SUBoosterList : MonoBehaviour {
 
                         ProfileAssistant.main.SaveUserInventory();
 
-                        ActivateFreeBoosterObject(CurrTutorBoosterId, targBustName);
+                        ActivateFreeBoosterObject(CurrTutorBoosterId, targetIconName);
                     }
 
                     CMT.OpenMapObjTutorial(callTutIndexes);
                 }
                 else { // бустер нужно разблокировать
                     if (!string.IsNullOrEmpty(CurrTutorBoosterId)) {
-                        ActivateFreeBoosterObject(CurrTutorBoosterId, targBustName);
+                        ActivateFreeBoosterObject(CurrTutorBoosterId, targetIconName);
                     }
                 }
             }
 
-            // Inside this branch sw is true, so the free mark is cleared only when no booster id
-            // was found.
-            bool itIsNotCareCutScen = sw && !string.IsNullOrEmpty(CurrTutorBoosterId);
+            // Inside this branch isWorld1FirstStage is true, so the free mark is cleared only when no
+            // booster id was found.
+            bool itIsNotCareCutScen = isWorld1FirstStage && !string.IsNullOrEmpty(CurrTutorBoosterId);
             if (!itIsNotCareCutScen) {
-                DeactivateFreeBombsObject(CurrTutorBoosterId, targBustName);
+                DeactivateFreeBombsObject(CurrTutorBoosterId, targetIconName);
             }
         }
     }

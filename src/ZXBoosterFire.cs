@@ -67,10 +67,10 @@ public class ZXBoosterFire : IBoosterLogic
                     int ind = 0;
                     animatedObjs = new GameObject[mTargets.Count];
                     AudioAssistant.Shot(audioClip);
-                    foreach (Slot sss in mTargets)
+                    foreach (Slot targetSlot in mTargets)
                     {
                         animatedObjs[ind] = Instantiate(fireLocator);
-                        animatedObjs[ind].transform.position = sss.transform.position;
+                        animatedObjs[ind].transform.position = targetSlot.transform.position;
                         animatedObjs[ind].gameObject.SetActive(true);
                         animatedObjs[ind].GetComponent<Animation>().Play();
                         ind++;
@@ -78,13 +78,13 @@ public class ZXBoosterFire : IBoosterLogic
                     while (animatedObjs[animatedObjs.Length - 1].GetComponent<Animation>().isPlaying)
                         yield return 0;
                     var animInd = 0;
-                    foreach (Slot sss in mTargets)
+                    foreach (Slot targetSlot in mTargets)
                     {
                         Destroy(animatedObjs[animInd]);
                         animInd++;
-                        DebugHelper.LogFormat(DebugName.MUBoosters, "--fire----Destr Slot {0}", sss.name);
-                        sss.Freezed = false;
-						FieldAssistant.main.BlockCrush(sss.coord, false, DestroyByWho.BombExplotion, true);
+                        DebugHelper.LogFormat(DebugName.MUBoosters, "--fire----Destr Slot {0}", targetSlot.name);
+                        targetSlot.Freezed = false;
+						FieldAssistant.main.BlockCrush(targetSlot.coord, false, DestroyByWho.BombExplotion, true);
                     }
                     if (mTargets.Count > 0)
                     {

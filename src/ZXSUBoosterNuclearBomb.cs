@@ -57,11 +57,11 @@ public class ZXSUBoosterNuclearBomb : SUBoosterBase
 
     private IEnumerator<float> TurnOffTimeBomb(TimeBomb timeBomb)
     {
-        Transform ob = timeBomb.transform.FindDeepChild("BombSectors", true);
+        Transform bombSectors = timeBomb.transform.FindDeepChild("BombSectors", true);
         bool trigger = true;
         for (int i = 0; i <= 4; i++)
         {
-            foreach (Transform child in ob)
+            foreach (Transform child in bombSectors)
             {
                 child.gameObject.SetActive(trigger);
             }
