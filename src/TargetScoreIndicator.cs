@@ -22,11 +22,11 @@ public class TargetScoreIndicator : TargetIndicator
         if (!_completed)
         {
             string txtLabelScore = DinaLabel.words[_targetLabel.masks[0].value]();
-            int curScore;
+            int targetScore;
 
-            if (int.TryParse(txtLabelScore, out curScore))
+            if (int.TryParse(txtLabelScore, out targetScore))
             {
-                int scoreLeft = curScore - SessionAssistant.main.score;
+                int scoreLeft = targetScore - SessionAssistant.main.score;
                 if (scoreLeft <= 0)
                 {
                     _completed = true;

@@ -96,9 +96,9 @@ public class TrailerGroupsAssistant : MonoBehaviour
 
             int levelMin = 0, levelMax = 0;
             int counter = 0;
-            foreach (string levelDesk in range)
+            foreach (string bound in range)
             {
-                string[] pathAndLevel = levelDesk.Split('.');
+                string[] pathAndLevel = bound.Split('.');
                 int levelPath = 0;
                 int levelID = 0;
 

@@ -105,10 +105,10 @@ public class UIObjGenerator : MonoBehaviour
             GameObject tempObj = PoolManager.main.GetObjectToExplore(ContentForGeneration.name);
             if (tempObj != null)
             {
-                FieldObjectUIFlyer fO = tempObj.GetComponent<FieldObjectUIFlyer>();
-                if (fO != null)
+                FieldObjectUIFlyer flyer = tempObj.GetComponent<FieldObjectUIFlyer>();
+                if (flyer != null)
                 {
-                    bool isItTarget = SessionAssistant.main.IsItTarget(fO.TargetType);
+                    bool isItTarget = SessionAssistant.main.IsItTarget(flyer.TargetType);
                     if (!isItTarget)
                     {
                         return;

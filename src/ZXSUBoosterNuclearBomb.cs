@@ -22,10 +22,10 @@ public class ZXSUBoosterNuclearBomb : SUBoosterBase
         }
         SessionAssistant.main.CriticalOperation = true;
 
-        TargetSelectorBase tSelBase = this.GetComponent<TargetSelectorBase>();
+        TargetSelectorBase targetSelector = this.GetComponent<TargetSelectorBase>();
 
         mTargets.Clear();
-        mTargets = tSelBase.FindSlots();
+        mTargets = targetSelector.FindSlots();
 
         foreach (var targetSlot in mTargets)
         {
