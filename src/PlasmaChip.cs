@@ -86,9 +86,9 @@ public class PlasmaChip: AChipBase, IAnimateChip
                 side = Side.Top;
             }
             int2 coord = plasmaSlot.coord;
-            string targChChipType = (side == Side.Left || side == Side.Right) ? "VLineBomb" : "HLineBomb";
+            string lineBombType = (side == Side.Left || side == Side.Right) ? "VLineBomb" : "HLineBomb";
             bool bornSameAsSecondary = swapAndBornSame.Contains(secondary.chipType);
-            string newType = bornSameAsSecondary ? secondary.chipType : targChChipType;
+            string newType = bornSameAsSecondary ? secondary.chipType : lineBombType;
             List<ContentColorItem> localColorList = FieldAssistant.main.field.colorItems.Select(item => item.Clone()).ToList();
             foreach (ContentColorItem color in FieldAssistant.main.field.colorItems)
             {
@@ -134,7 +134,7 @@ public class PlasmaChip: AChipBase, IAnimateChip
                     else if (!stop && !slip)
                     {
                         Freez(coordNext);
-                        Chip bomb = FieldAssistant.main.AddPowerup(coordNext, targChChipType);
+                        Chip bomb = FieldAssistant.main.AddPowerup(coordNext, lineBombType);
                         if (bomb && count >= 2 && secondary.chipType == "SimpleChip")
                         {
                             stop = true;
@@ -185,15 +185,13 @@ public class PlasmaChip: AChipBase, IAnimateChip
         {
             timer += Time.deltaTime / time;
             Vector3 linePos = Vector3.LerpUnclamped(startPos, newPosition, timer);
-            Vector3 newV = linePos;
-            this.transform.position = newV;
+            this.transform.position = linePos;
             yield return 0;
         }
     }
     float GetMovingTime(Vector3 dest, Vector3 source)
     {
         float dist = (dest - source).magnitude;
-        float result = dist;
-        return result;
+        return dist;
     }
 }

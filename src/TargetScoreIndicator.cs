@@ -22,12 +22,12 @@ public class TargetScoreIndicator : TargetIndicator
         if (!_completed)
         {
             string txtLabelScore = DinaLabel.words[_targetLabel.masks[0].value]();
-            int curScore;
+            int targetScore;
 
-            if (int.TryParse(txtLabelScore, out curScore))
+            if (int.TryParse(txtLabelScore, out targetScore))
             {
-                int delted = curScore - SessionAssistant.main.score;
-                if (delted <= 0)
+                int scoreLeft = targetScore - SessionAssistant.main.score;
+                if (scoreLeft <= 0)
                 {
                     _completed = true;
                     ImageCompleted.SetActive(true);

@@ -37,8 +37,7 @@ public class TrailerGroupsAssistant : MonoBehaviour
     {
         foreach (var group in TrailerGroupInfoList)
         {
-            bool has = !string.IsNullOrEmpty(group.LevelsRange) && HasLevel(path, levelNumber, group.LevelsRange);
-            if (has)
+            if (!string.IsNullOrEmpty(group.LevelsRange) && HasLevel(path, levelNumber, group.LevelsRange))
             {
                 return group;
             }
@@ -97,9 +96,9 @@ public class TrailerGroupsAssistant : MonoBehaviour
 
             int levelMin = 0, levelMax = 0;
             int counter = 0;
-            foreach (string levelDesk in range)
+            foreach (string bound in range)
             {
-                string[] pathAndLevel = levelDesk.Split('.');
+                string[] pathAndLevel = bound.Split('.');
                 int levelPath = 0;
                 int levelID = 0;
 

@@ -61,8 +61,7 @@ public class UIObjGenerator : MonoBehaviour
 
         for (int i = 0; i < ContentCount; ++i)
         {
-            GameObject newObj = null;
-            newObj = PoolManager.main.GetObject(ContentForGeneration.name);
+            GameObject newObj = PoolManager.main.GetObject(ContentForGeneration.name);
             newObj.transform.localScale = Vector3.one;
 
             Transform target = mFieldObject.transform;
@@ -106,10 +105,10 @@ public class UIObjGenerator : MonoBehaviour
             GameObject tempObj = PoolManager.main.GetObjectToExplore(ContentForGeneration.name);
             if (tempObj != null)
             {
-                FieldObjectUIFlyer fO = tempObj.GetComponent<FieldObjectUIFlyer>();
-                if (fO != null)
+                FieldObjectUIFlyer flyer = tempObj.GetComponent<FieldObjectUIFlyer>();
+                if (flyer != null)
                 {
-                    bool isItTarget = SessionAssistant.main.IsItTarget(fO.TargetType);
+                    bool isItTarget = SessionAssistant.main.IsItTarget(flyer.TargetType);
                     if (!isItTarget)
                     {
                         return;
