@@ -13,14 +13,13 @@ public static class Program
         PlayerConsole.Boot();
         var console = new PlayerConsole(Console.Out);
         string line;
-        while (!EngineHost.QuitRequested && (line = Console.ReadLine()) != null)
+        while ((line = Console.ReadLine()) != null)
         {
             Console.WriteLine("> " + line);
             if (!console.Execute(line))
                 break;
         }
-        if (!EngineHost.QuitRequested)
-            EngineHost.Quit();
+        EngineHost.Quit();
         return 0;
     }
 }

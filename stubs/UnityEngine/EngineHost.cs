@@ -17,9 +17,6 @@ namespace UnityEngine
         public static DateTime Now => DateTime.Now + ClockOffset;
         public static DateTime UtcNow => DateTime.UtcNow + ClockOffset;
 
-        // Set by Application.Quit: the player stops reading commands.
-        public static bool QuitRequested { get; internal set; }
-
         public static IReadOnlyList<GameObject> Roots => roots.AsReadOnly();
 
         internal static bool BeforeEndOfFrame { get; private set; }
@@ -40,7 +37,6 @@ namespace UnityEngine
             Resources.Reset();
             Screen.Reset();
             Cursor.Reset();
-            QuitRequested = false;
         }
 
         public static void Frame()
