@@ -37,7 +37,6 @@ namespace UnityEngine
         }
 
         bool IsRunning() => playing != null && playing.time + (Time.time - playStart) * Mathf.Abs(playing.speed) < playing.length;
-        public bool IsPlaying(string name) => isPlaying && playing.name == name;
         public AnimationClip GetClip(string name) => clipValue != null && clipValue.name == name ? clipValue : null;
         public bool Play() => clipValue != null && Play(clipValue.name);
 

@@ -14,8 +14,6 @@ namespace UnityEngine
         public bool GetBool(string name) => parameters.TryGetValue(name, out object value) && value is bool flag && flag;
         public void SetInteger(string name, int value) => parameters[name] = value;
         public int GetInteger(string name) => parameters.TryGetValue(name, out object value) && value is int number ? number : 0;
-        public void SetFloat(string name, float value) => parameters[name] = value;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out object value) && value is float number ? number : 0f;
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) =>
             this.stateName = stateName ?? "";
@@ -30,7 +28,6 @@ namespace UnityEngine
 
         internal AnimatorStateInfo(string stateName) => this.stateName = stateName;
 
-        public float normalizedTime => 1f;
         public bool IsName(string name) => name == stateName;
         public bool IsTag(string tag) => tag == stateName;
     }

@@ -8,18 +8,6 @@ namespace UnityEngine
         // The view has the screen's shape.
         public float aspect => (float)Screen.width / Screen.height;
 
-        // The first enabled camera in the scene tagged "MainCamera".
-        public static Camera main
-        {
-            get
-            {
-                foreach (Object found in EngineHost.FindObjects(typeof(Camera)))
-                    if (((Camera)found).isActiveAndEnabled && ((Camera)found).CompareTag("MainCamera"))
-                        return (Camera)found;
-                return null;
-            }
-        }
-
         public Vector3 ScreenToWorldPoint(Vector3 position) => position;
         public Vector3 WorldToScreenPoint(Vector3 position) => position;
 

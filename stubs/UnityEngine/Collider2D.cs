@@ -10,8 +10,6 @@ namespace UnityEngine
     {
         [SerializeField] Vector2 sizeValue = Vector2.one;
 
-        public Vector2 size { get => sizeValue; set => sizeValue = value; }
-
         // The box's corners taken to world space; the bounds hold them all.
         public Bounds bounds
         {

@@ -17,7 +17,6 @@ namespace UnityEngine
 
         internal override string GetObjectName() => owner.name;
         internal override void SetObjectName(string value) => owner.name = value;
-        public bool CompareTag(string tag) => owner.CompareTag(tag);
         public T GetComponent<T>() => owner.GetComponent<T>();
         public T[] GetComponents<T>() => owner.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);

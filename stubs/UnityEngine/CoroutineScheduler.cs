@@ -22,7 +22,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var coroutine = new Coroutine { owner = owner, root = routine, methodName = methodName };
+            var coroutine = new Coroutine { owner = owner, methodName = methodName };
             coroutine.stack.Push(routine);
             running.Add(coroutine);
             Step(coroutine);

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's CustomYieldInstruction and its kinds (WaitUntil, WaitWhile, WaitForSecondsRealtime): plain.
+// Stand-in for the Unity engine's CustomYieldInstruction and its kind WaitUntil: plain.
 using System;
 using System.Collections;
 
@@ -22,21 +22,5 @@ namespace UnityEngine
 
         public WaitUntil(Func<bool> predicate) => this.predicate = predicate;
         public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate) => this.predicate = predicate;
-        public override bool keepWaiting => predicate();
-    }
-
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float waitUntil;
-
-        public WaitForSecondsRealtime(float time) => waitUntil = Time.realtimeSinceStartup + time;
-        public override bool keepWaiting => Time.realtimeSinceStartup + 1e-4f < waitUntil;
     }
 }

@@ -11,15 +11,8 @@ namespace UnityEngine
 
         static string Format(string format, object[] args) => string.Format(CultureInfo.InvariantCulture, format, args);
         public static void Log(object message) => Write("", message);
-        public static void Log(object message, Object context) => Write("", message);
         public static void LogFormat(string format, params object[] args) => Write("", Format(format, args));
-        public static void LogFormat(Object context, string format, params object[] args) => Write("", Format(format, args));
-        public static void LogWarning(object message) => Write("Warning: ", message);
-        public static void LogWarning(object message, Object context) => Write("Warning: ", message);
-        public static void LogWarningFormat(string format, params object[] args) => Write("Warning: ", Format(format, args));
-        public static void LogWarningFormat(Object context, string format, params object[] args) => Write("Warning: ", Format(format, args));
         public static void LogError(object message) => Write("Error: ", message);
-        public static void LogError(object message, Object context) => Write("Error: ", message);
         public static void LogErrorFormat(string format, params object[] args) => Write("Error: ", Format(format, args));
         public static void LogErrorFormat(Object context, string format, params object[] args) => Write("Error: ", Format(format, args));
 
@@ -34,6 +27,5 @@ namespace UnityEngine
                     return frame.Trim();
             return string.Empty;
         }
-        public static void LogException(Exception exception, Object context) => LogException(exception);
     }
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
 
         public static TextWriter Output { get; set; } = Console.Out;
         public static TimeSpan ClockOffset { get; set; }
-        public static DateTime Now => DateTime.Now + ClockOffset;
         public static DateTime UtcNow => DateTime.UtcNow + ClockOffset;
 
         public static IReadOnlyList<GameObject> Roots => roots.AsReadOnly();
@@ -36,7 +35,6 @@ namespace UnityEngine
             PlayerPrefs.Unload();
             Resources.Reset();
             Screen.Reset();
-            Cursor.Reset();
         }
 
         public static void Frame()

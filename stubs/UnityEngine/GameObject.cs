@@ -68,7 +68,6 @@ namespace UnityEngine
             Lifecycle.AfterActivityChange(this, wasActive);
         }
 
-        public bool CompareTag(string tag) => tagValue == tag;
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type componentType) => Lifecycle.AddComponent(this, componentType);
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Invoke / InvokeRepeating timers: plain, no rendering.
+// Stand-in for the Unity engine's Invoke timers: plain, no rendering.
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -11,15 +11,14 @@ namespace UnityEngine
             public MonoBehaviour target;
             public string methodName;
             public double due;
-            public float repeatRate;
             public bool cancelled;
         }
 
         static readonly List<Entry> entries = new List<Entry>();
         public static void Reset() => entries.Clear();
 
-        public static void Add(MonoBehaviour target, string methodName, float time, float repeatRate) =>
-            entries.Add(new Entry { target = target, methodName = methodName, due = Time.timeAsDouble + time, repeatRate = repeatRate });
+        public static void Add(MonoBehaviour target, string methodName, float time) =>
+            entries.Add(new Entry { target = target, methodName = methodName, due = Time.timeAsDouble + time });
 
         public static void Cancel(MonoBehaviour target, string methodName)
         {
@@ -27,10 +26,6 @@ namespace UnityEngine
                 if (entry.target == (object)target && (methodName == null || entry.methodName == methodName))
                     entry.cancelled = true;
         }
-
-        public static bool IsInvoking(MonoBehaviour target, string methodName) =>
-            entries.Exists(entry => !entry.cancelled && entry.target == (object)target
-                && (methodName == null || entry.methodName == methodName));
 
         // Calls the timers that are due (the frame's invoke step).
         public static void RunDue()
@@ -44,10 +39,7 @@ namespace UnityEngine
                     entry.cancelled = true;
                     continue;
                 }
-                if (entry.repeatRate > 0f)
-                    entry.due += entry.repeatRate;
-                else
-                    entry.cancelled = true;
+                entry.cancelled = true;
                 MethodInfo method = Messages.Find(entry.target.GetType(), entry.methodName);
                 if (method == null)
                     Debug.LogError("Trying to Invoke method: " + entry.target.GetType().Name + "." + entry.methodName + " couldn't be called.");

@@ -25,18 +25,9 @@ namespace UnityEngine
             return CoroutineScheduler.Start(this, (IEnumerator)method.Invoke(this, new object[method.GetParameters().Length]), methodName);
         }
 
-        public void StopCoroutine(IEnumerator routine) => CoroutineScheduler.Stop(this, c => c.root == routine);
         public void StopCoroutine(Coroutine routine) => CoroutineScheduler.Stop(this, c => c == routine);
         public void StopCoroutine(string methodName) => CoroutineScheduler.Stop(this, c => c.methodName == methodName);
         public void StopAllCoroutines() => CoroutineScheduler.Stop(this, c => true);
-        public void Invoke(string methodName, float time) => InvokeScheduler.Add(this, methodName, time, -1f);
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate) =>
-            InvokeScheduler.Add(this, methodName, time, repeatRate);
-
-        public void CancelInvoke() => InvokeScheduler.Cancel(this, null);
-        public void CancelInvoke(string methodName) => InvokeScheduler.Cancel(this, methodName);
-        public bool IsInvoking(string methodName) => InvokeScheduler.IsInvoking(this, methodName);
-        public static void print(object message) => Debug.Log(message);
+        public void Invoke(string methodName, float time) => InvokeScheduler.Add(this, methodName, time);
     }
 }

@@ -49,10 +49,6 @@ namespace UnityEngine
         public static void DestroyImmediate(Object target) => Lifecycle.DestroyNow(target);
         public static void DestroyImmediate(Object target, bool allowDestroyingAssets) => Lifecycle.DestroyNow(target);
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-        }
-
         public static Object Instantiate(Object original) =>
             ObjectCloner.Clone(original, null, false, null);
 
@@ -98,7 +94,5 @@ namespace UnityEngine
                 result.Add((T)found);
             return result.ToArray();
         }
-
-        public static Object[] FindObjectsOfType(Type type) => new List<Object>(EngineHost.FindObjects(type)).ToArray();
     }
 }

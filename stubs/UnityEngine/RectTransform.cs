@@ -9,9 +9,6 @@ namespace UnityEngine
         Vector2 anchorMaxValue = new Vector2(0.5f, 0.5f);
 
         public Vector2 sizeDelta { get => sizeDeltaValue; set => sizeDeltaValue = value; }
-        public Vector2 pivot { get => pivotValue; set => pivotValue = value; }
-        public Vector2 anchorMin { get => anchorMinValue; set => anchorMinValue = value; }
-        public Vector2 anchorMax { get => anchorMaxValue; set => anchorMaxValue = value; }
 
         public Vector2 anchoredPosition
         {

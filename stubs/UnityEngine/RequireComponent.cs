@@ -9,11 +9,5 @@ namespace UnityEngine
         internal readonly Type[] Types;
 
         public RequireComponent(Type requiredComponent) => Types = new[] { requiredComponent };
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) =>
-            Types = new[] { requiredComponent, requiredComponent2 };
-
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) =>
-            Types = new[] { requiredComponent, requiredComponent2, requiredComponent3 };
     }
 }

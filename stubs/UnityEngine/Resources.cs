@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         static readonly Dictionary<(string, Type), Object> loaded = new Dictionary<(string, Type), Object>();
         internal static void Reset() => loaded.Clear();
-        public static Object Load(string path) => Load(path, typeof(GameObject));
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 
         // The loaded assets are blank and hold no memory, so there is nothing to unload.

@@ -14,8 +14,6 @@ namespace UnityEngine
         public static float deltaTime => FrameLength * timeScale;
         public static float unscaledDeltaTime => FrameLength;
         public static float time => (float)scaledTime;
-        public static float unscaledTime => (float)unscaledTimeValue;
-        public static float realtimeSinceStartup => (float)unscaledTimeValue;
         internal static double timeAsDouble => scaledTime;
 
         internal static void Advance()
