@@ -30,7 +30,6 @@ namespace UnityEngine
         private static byte ToByte(float channel) => (byte)Math.Round(Mathf.Clamp01(channel) * 255f);
 
         public static implicit operator Color32(Color color) => new Color32(ToByte(color.r), ToByte(color.g), ToByte(color.b), ToByte(color.a));
-        public static implicit operator Color(Color32 color) => new Color(color.r / 255f, color.g / 255f, color.b / 255f, color.a / 255f);
 
         public bool Equals(Color32 other) => r == other.r && g == other.g && b == other.b && a == other.a;
         public override bool Equals(object other) => other is Color32 color && Equals(color);

@@ -100,9 +100,6 @@ namespace UnityEngine
             return point + rotation.w * twice + Vector3.Cross(axis, twice);
         }
 
-        public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 1f - 1e-6f;
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
-
         public bool Equals(Quaternion other) => x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
         public override bool Equals(object other) => other is Quaternion quaternion && Equals(quaternion);
         public override int GetHashCode() => HashCode.Combine(x, y, z, w);
