@@ -1,4 +1,4 @@
-// Stand-in for TMPro.TMP_Text (TextMeshPro): the label's text, size and colour gradient, no rendering.
+// Stand-in for TMPro.TMP_Text (TextMeshPro): the label's text and colour gradient, no rendering.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -7,13 +7,9 @@ namespace TMPro
     public abstract class TMP_Text : MaskableGraphic
     {
         [SerializeField] string textValue = "";
-        [SerializeField] float fontSizeValue = 36f;
         [SerializeField] VertexGradient colorGradientValue = new VertexGradient(Color.white, Color.white, Color.white, Color.white);
 
         public virtual string text { get => textValue; set => textValue = value ?? ""; }
-        public float fontSize { get => fontSizeValue; set => fontSizeValue = value; }
         public VertexGradient colorGradient { get => colorGradientValue; set => colorGradientValue = value; }
-
-        public void SetText(string sourceText) => text = sourceText;
     }
 }

@@ -15,7 +15,6 @@ namespace UnityEngine.EventSystems
         }
 
         public Vector2 position { get; set; }
-        public Vector2 pressPosition { get; set; }
         public InputButton button { get; set; }
     }
 }

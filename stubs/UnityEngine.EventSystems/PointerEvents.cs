@@ -12,7 +12,7 @@ namespace UnityEngine.EventSystems
             if (!ReceivesRaycasts(gameObject))
                 return;
             Vector3 position = gameObject.transform.position;
-            var eventData = new PointerEventData { position = position, pressPosition = position, button = PointerEventData.InputButton.Left };
+            var eventData = new PointerEventData { position = position, button = PointerEventData.InputButton.Left };
             Execute<IPointerDownHandler>(gameObject, handler => handler.OnPointerDown(eventData));
             Execute<IPointerUpHandler>(gameObject, handler => handler.OnPointerUp(eventData));
             Execute<IPointerClickHandler>(gameObject, handler => handler.OnPointerClick(eventData));

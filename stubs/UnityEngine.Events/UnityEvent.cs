@@ -42,17 +42,4 @@ namespace UnityEngine.Events
                 ((UnityAction<T0, T1>)listener)(arg0, arg1);
         }
     }
-
-    [Serializable]
-    public class UnityEvent<T0, T1, T2> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1, T2> call) => AddDelegate(call);
-        public void RemoveListener(UnityAction<T0, T1, T2> call) => RemoveDelegate(call);
-
-        public void Invoke(T0 arg0, T1 arg1, T2 arg2)
-        {
-            foreach (Delegate listener in Snapshot())
-                ((UnityAction<T0, T1, T2>)listener)(arg0, arg1, arg2);
-        }
-    }
 }

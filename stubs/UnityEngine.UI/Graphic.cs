@@ -12,6 +12,5 @@ namespace UnityEngine.UI
         public virtual Color color { get => colorValue; set => colorValue = value; }
         public bool raycastTarget { get => raycastTargetValue; set => raycastTargetValue = value; }
         public virtual Material material { get => materialValue; set => materialValue = value; }
-        public RectTransform rectTransform => transform as RectTransform;
     }
 }

@@ -3,8 +3,5 @@ namespace UnityEngine.UI
 {
     public abstract class MaskableGraphic : Graphic
     {
-        [SerializeField] bool maskableValue = true;
-
-        public bool maskable { get => maskableValue; set => maskableValue = value; }
     }
 }

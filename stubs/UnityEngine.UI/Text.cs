@@ -4,9 +4,7 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         [SerializeField] string textValue = "";
-        [SerializeField] int fontSizeValue = 14;
 
         public virtual string text { get => textValue; set => textValue = value ?? ""; }
-        public int fontSize { get => fontSizeValue; set => fontSizeValue = value; }
     }
 }
