@@ -8,8 +8,6 @@ namespace Facebook.Unity
 {
     public static class FB
     {
-        public static bool IsLoggedIn { get; private set; }
-
         // The signed-in player's fields as the Graph API's "me" gives them ("id", "first_name").
         public static Dictionary<string, object> Me { get; private set; }
 
@@ -23,7 +21,6 @@ namespace Facebook.Unity
         {
             yield return MEC.Timing.WaitForOneFrame;
             Me = JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "FacebookUser.json")));
-            IsLoggedIn = true;
             result(true);
         }
 
@@ -42,7 +39,6 @@ namespace Facebook.Unity
 
         public static void LogOut()
         {
-            IsLoggedIn = false;
             Me = null;
         }
     }

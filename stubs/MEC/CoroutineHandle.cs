@@ -7,8 +7,6 @@ namespace MEC
     {
         internal readonly int id;
         internal CoroutineHandle(int id) => this.id = id;
-        public bool IsValid => id != 0;
-        public bool IsRunning => Timing.IsRunning(this);
         public bool Equals(CoroutineHandle other) => id == other.id;
         public override bool Equals(object other) => other is CoroutineHandle handle && Equals(handle);
         public override int GetHashCode() => id;

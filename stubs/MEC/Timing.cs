@@ -24,7 +24,6 @@ namespace MEC
         static int nextId = 1;
         public const float WaitForOneFrame = float.NegativeInfinity;
         public static float LocalTime => Time.time;
-        public static float DeltaTime => Time.deltaTime;
 
         // The LocalTime to resume at.
         public static float WaitForSeconds(float seconds) => LocalTime + seconds;
@@ -68,7 +67,6 @@ namespace MEC
         }
 
         public static bool IsRunning(CoroutineHandle handle) => routines.Exists(routine => routine.id == handle.id && !routine.done);
-        public static int KillCoroutines() => Kill(routine => true);
         public static int KillCoroutines(CoroutineHandle handle) => Kill(routine => routine.id == handle.id);
         public static int KillCoroutines(string tag) => Kill(routine => routine.tag == tag);
         public static int KillCoroutines(int layer, string tag) => Kill(routine => routine.layer == layer && routine.tag == tag);
