@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         internal const float FrameLength = 1f / 30f;
         static double scaledTime;
-        static double unscaledTimeValue;
 
         public static float timeScale { get; set; } = 1f;
         public static float maximumDeltaTime { get; set; } = 1f / 3f;
@@ -20,13 +19,11 @@ namespace UnityEngine
         {
             frameCount++;
             scaledTime += deltaTime;
-            unscaledTimeValue += FrameLength;
         }
 
         internal static void Reset()
         {
             scaledTime = 0;
-            unscaledTimeValue = 0;
             frameCount = 0;
             timeScale = 1f;
             maximumDeltaTime = 1f / 3f;
