@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Random: plain value type.
+// Stand-in for the Unity engine's Random: the draws of one System.Random, which InitState seeds afresh.
 namespace UnityEngine
 {
     public static class Random
