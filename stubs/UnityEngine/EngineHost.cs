@@ -14,11 +14,7 @@ namespace UnityEngine
 
         public static TextWriter Output { get; set; } = Console.Out;
         public static TimeSpan ClockOffset { get; set; }
-        public static DateTime Now => DateTime.Now + ClockOffset;
         public static DateTime UtcNow => DateTime.UtcNow + ClockOffset;
-
-        // Set by Application.Quit: the player stops reading commands.
-        public static bool QuitRequested { get; internal set; }
 
         public static IReadOnlyList<GameObject> Roots => roots.AsReadOnly();
 
@@ -39,8 +35,6 @@ namespace UnityEngine
             PlayerPrefs.Unload();
             Resources.Reset();
             Screen.Reset();
-            Cursor.Reset();
-            QuitRequested = false;
         }
 
         public static void Frame()
