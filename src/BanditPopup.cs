@@ -78,7 +78,7 @@ public class BanditPopup : MonoBehaviour
     void Awake()
     {
         mAnimator = GetComponent<Animator>();
-        mFirstUse = PlayerPrefs.GetInt(SaveKey_FirstUse, 0) == 0 ? true : false;
+        mFirstUse = PlayerPrefs.GetInt(SaveKey_FirstUse, 0) == 0;
         // Read here, before the first OnEnable checks it.
         if (ProfileAssistant.main.local_profile.bandit != null)
         {

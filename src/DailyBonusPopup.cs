@@ -98,7 +98,7 @@ public class DailyBonusPopup : MonoBehaviour, IOrientationUpdateListener
         {
             if (InfoItem.GiftInfo.ItemID == "life")
             {
-                isLifeLimit = ProfileAssistant.main.local_profile["life"] == ProfileAssistant.main.local_profile.LifeLimit ? true : false;
+                isLifeLimit = ProfileAssistant.main.local_profile["life"] == ProfileAssistant.main.local_profile.LifeLimit;
             }
 
             // Unless all boosters are unlocked, a booster gift stays in the pool only when its

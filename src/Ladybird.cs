@@ -502,7 +502,7 @@ public class Ladybird : IBird, IAnimateChip
                         {
                             continue;
                         }
-                        int num2 = 0;
+                        int found = 0;
                         for (; ; )
                         {
                             slot = slot[slot.slotGravity.fallingDirection];
@@ -512,26 +512,26 @@ public class Ladybird : IBird, IAnimateChip
                             }
                             if (slot.chip && slot.chip.chipType == "Sugar")
                             {
-                                num2++;
+                                found++;
                             }
                         }
-                        if (num2 <= 0)
+                        if (found <= 0)
                         {
                             continue;
                         }
-                        potential += num2 * 10;
-                        num2 = 0;
+                        potential += found * 10;
+                        found = 0;
                         slot = dangeredSlot;
                         while (slot)
                         {
                             if (slot.sugarDropSlot)
                             {
-                                num2 = 1;
+                                found = 1;
                                 break;
                             }
                             slot = slot[slot.slotGravity.gravityDirection];
                         }
-                        if (num2 == 1)
+                        if (found == 1)
                         {
                             potential += targetPriorityData.Potential;
                         }
