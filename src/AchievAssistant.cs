@@ -38,10 +38,10 @@ public class AchievAssistant : MonoBehaviour
 		public achievTypes  achievType;
 		public bool         isActive;
 
-		public AchievTypeActivity( achievTypes a, bool b )
+		public AchievTypeActivity( achievTypes achievType, bool isActive )
 		{
-			this.achievType = a;
-			this.isActive = b;
+			this.achievType = achievType;
+			this.isActive = isActive;
 		}
 	}
 
