@@ -451,11 +451,11 @@ public class BanditPopup : MonoBehaviour
         // waits for the end of the frame, and reopens play with Ready.
         while (true)
         {
-            TimeSpan elapsed = NextPlayTime.Subtract(DateTime.Now);
+            TimeSpan timeLeft = NextPlayTime.Subtract(DateTime.Now);
 
             mCanPlay = false;
 
-            if (elapsed.TotalSeconds <= 0)
+            if (timeLeft.TotalSeconds <= 0)
             {
                 SetAnimatorTrigger(AnimatorStateNames.TimerStop);
                 yield return new WaitForEndOfFrame();
@@ -465,7 +465,7 @@ public class BanditPopup : MonoBehaviour
                 yield break;
             }
 
-            TimerLabel.text = $"{elapsed.Minutes:00}:{elapsed.Seconds:00}";
+            TimerLabel.text = $"{timeLeft.Minutes:00}:{timeLeft.Seconds:00}";
             yield return new WaitForSeconds(1);
         }
     }

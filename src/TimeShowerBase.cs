@@ -56,8 +56,8 @@ public abstract class TimeShowerBase : MonoBehaviour
     {
         while (true)
         {
-            TimeSpan elapsed = NextTime.Subtract(DateTime.Now);
-            if (elapsed.TotalSeconds <= 0)
+            TimeSpan timeLeft = NextTime.Subtract(DateTime.Now);
+            if (timeLeft.TotalSeconds <= 0)
             {
                 yield return Timing.WaitForOneFrame;
                 TimeLabel.text = "00:00";
@@ -78,7 +78,7 @@ public abstract class TimeShowerBase : MonoBehaviour
                 yield break;
             }
 
-            TimeLabel.text = elapsed.ToShortString();
+            TimeLabel.text = timeLeft.ToShortString();
             yield return Timing.WaitForOneFrame;
         }
     }
