@@ -144,7 +144,7 @@ public class DailyBonusPopup : MonoBehaviour, IOrientationUpdateListener
             }
         }
 
-        awards = awardNonStart.Select<DailyBonusItemData, InventoryPrefabItemInfo>(x => x.GiftInfo).ToArray<InventoryPrefabItemInfo>();
+        awards = awardNonStart.Select(x => x.GiftInfo).ToArray();
     }
 
 
