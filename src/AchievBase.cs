@@ -75,8 +75,7 @@ public class AchievBase
 			{
 				if( !isRewardToken[ i ] )
 				{
-					int usageQ = GetUsageQForCupByInd( i, GetUsageQ() );
-					return usageQ;
+					return GetUsageQForCupByInd( i, GetUsageQ() );
 				}
 			}
 		}

@@ -257,8 +257,7 @@ public static class AnalyticsNetwork
     private static string CreateHtmlTextFromKeyValue(InventoryContainer inv)
     {
         string[] innerList = inv.inventory.Select(x => string.Format("{0}({1})", x.Key, x.Value)).ToArray();
-        string str = GetExpandebleHtmlList(innerList);
-        return str;
+        return GetExpandebleHtmlList(innerList);
     }
 
     private static string GetExpandebleHtmlList(string[] list)
