@@ -42,11 +42,11 @@ public class Online : MonoBehaviour
     /// </summary>
     public void TrySendGiftToFriend(string facebookId, string giftId, Action<bool> callback)
     {
-        bool friend = GameServer.Friends.Any(x => x.id == facebookId);
-        if (friend)
+        bool isFriend = GameServer.Friends.Any(x => x.id == facebookId);
+        if (isFriend)
             GameServer.Send(facebookId, "Gift", giftId);
         if (callback != null)
-            callback(friend);
+            callback(isFriend);
     }
 
     /// <summary>
