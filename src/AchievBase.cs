@@ -101,8 +101,7 @@ public class AchievBase
 				{
 					int arrCupAim = requirement.aimArray[ i ];
 					int usageQ = GetUsageQForCupByInd( i, GetUsageQ() );
-					float percent = ( usageQ * 100f ) / arrCupAim;
-					return percent;
+					return ( usageQ * 100f ) / arrCupAim;
 				}
 			}
 		}
@@ -129,7 +128,6 @@ public class AchievBase
 	public virtual String GetCupCompletionText()
 	{
 		int cupAim = 0;
-		String newStr = String.Empty;
 
 		if( NeedTakeCup == 0 )
 		{
@@ -151,9 +149,7 @@ public class AchievBase
 			cupAim = requirement.aimArray[ NeedTakeCup - 1 ];
 		}
 
-		newStr = String.Format( "{0} / {1}", GetCupProgressInOneDigit(), cupAim );
-
-		return newStr;
+		return String.Format( "{0} / {1}", GetCupProgressInOneDigit(), cupAim );
 	}
 
 	public void WinGold( GameObject rewardIcon, int inventoryValue )
