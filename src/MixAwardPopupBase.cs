@@ -24,13 +24,13 @@ public class MixAwardPopupBase : MonoBehaviour, IOrientationUpdateListener {
 			AwardContainerName = "AwardContainer";
 		}
 		Transform awardContainer = transform.FindDeepChild(AwardContainerName, includeInactive);
-		IEnumerable<ItemUIContainer> results = awardContainer.GetComponentsInChildren<ItemUIContainer>(true).Where(x => x.Key == "awards");
+		IEnumerable<ItemUIContainer> uiItems = awardContainer.GetComponentsInChildren<ItemUIContainer>(true).Where(x => x.Key == "awards");
 		ItemSprites.ItemSpriteInfo[] icons = ContentAssistant.main.GetPrefab<ItemSprites>("RewardItemSprites").Sprites;
 		// startIndex carries over between containers so awards spill over in order: with 5 awards
 		// and two containers of ItemsMax 3, the first container gets items 0–2 and the second gets
 		// items 3–4.
 		int startIndex = 0;
-		foreach(ItemUIContainer target in results) {
+		foreach(ItemUIContainer target in uiItems) {
 			int max = target.ItemsMax;
 			Transform cont = target.transform;
 			if (!cont) {
@@ -71,7 +71,7 @@ public class MixAwardPopupBase : MonoBehaviour, IOrientationUpdateListener {
 
 		// A second pass hides children that match no award and rewrites the counts of the rest by
 		// name.
-		foreach(ItemUIContainer target in results) {
+		foreach(ItemUIContainer target in uiItems) {
 			target.SetItemValues(awards);
 		}
 	}
