@@ -551,11 +551,11 @@ public class AltarBuilding : Building
 
 				foreach (var item in cmt.tutorialArray)
 				{
-					bool interactionsEnabled = item.tutTypeInfoParams != null && item.tutTypeInfoParams.Contains(currentState);
-					bool neededStateAnchor = item.tutTypeInfoParams != null && item.tutTypeInfoParams.Contains(currentKindOfEvent);
+					bool stateMatches = item.tutTypeInfoParams != null && item.tutTypeInfoParams.Contains(currentState);
+					bool anchorMatches = item.tutTypeInfoParams != null && item.tutTypeInfoParams.Contains(currentKindOfEvent);
 					bool availableObjectInMapCallMapTutorial = cmt.CanShowTutorial(index);
 
-					if (interactionsEnabled && neededStateAnchor && availableObjectInMapCallMapTutorial)
+					if (stateMatches && anchorMatches && availableObjectInMapCallMapTutorial)
 						cmtSelected.Add(index);
 
 					index++;

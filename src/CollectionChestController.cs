@@ -70,7 +70,7 @@ public class CollectionChestController : MonoBehaviour
             chestGr.Info = group;
             chestGr.ColorizedBack.color = group.BackColor;
             chestGr.ColorizedBack.sprite = group.BackSprite;
-            Transform newCardTransform = chestGr.ParentForCards;
+            Transform cardParent = chestGr.ParentForCards;
 
             // A set counts as locked if any one of its cards is Locked; a set with no buildings
             // stays unlocked, so its chest can open.
@@ -81,7 +81,7 @@ public class CollectionChestController : MonoBehaviour
 
                 CollectionItemCardState state = CollectionsPageController.GetCollectionState(item);
 
-                CreateCollectionItem(newCardTransform, item, state);
+                CreateCollectionItem(cardParent, item, state);
 
                 if (state == CollectionItemCardState.Locked)
                 {

@@ -87,9 +87,9 @@ public class DialogCloud : MonoBehaviour
 		
 		// The label and image are looked up only when a child named Page exists; otherwise they
 		// keep whatever was set on them.
-		Transform pageState = transform.FindDeepChild("Page");
+		Transform page = transform.FindDeepChild("Page");
 
-		if (pageState)
+		if (page)
 		{
 			DescriptionLabel = GetComponentInChildren<TextMeshProUGUI>(false);
 			ContentImageContainer = transform.FindDeepChild("ImageContainer", false).gameObject;
