@@ -101,8 +101,7 @@ public class UpgradeMinePopup : MonoBehaviour
 	        {
 		        // Prices[UpgradeLevel] is the same price SetBuilding displayed for this step, so
 		        // level 1 asks for Prices[1].
-		        var price = mBuilding.Prices[mBuilding.UpgradeLevel];
-                GoldEnoughCounter.Price = price;
+		        GoldEnoughCounter.Price = mBuilding.Prices[mBuilding.UpgradeLevel];
 		        UIAssistant.main.ShowPage("win_BuyCoins", false, true);
 	        }
         }

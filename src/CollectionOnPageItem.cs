@@ -111,8 +111,6 @@ public partial class CollectionOnPageItem : MonoBehaviour
     {
         var innerContainerSIze = GetRealSizeAfterScale(out Vector2 moveVector);
         var outerContainerRect = GetWorldRect(imageContainer.GetComponent<RectTransform>());
-        var selfCenter = GetCenter(outerContainerRect);
-        Vector3 selfCenter3v = selfCenter;
         Vector3 moveVector3 = moveVector;
         var directionVector = imageContainer.transform.position - moveVector3;
         newItem.transform.position = newItem.transform.position + directionVector;
@@ -125,8 +123,6 @@ public partial class CollectionOnPageItem : MonoBehaviour
         if (innerRect.x != 0 && innerRect.y != 0)
         {
             var outerContainerRect = GetWorldRect(imageContainer.GetComponent<RectTransform>());
-            var outerCenter = GetCenter(outerContainerRect);
-            var outerPlaceCenter = imageContainer.position;
             float cellSizeKoef = outerContainerRect.height / outerContainerRect.width;
             float imageKoef = innerRect.y / innerRect.x;
             float scaleKoef = imageKoef < cellSizeKoef ? outerContainerRect.width / innerRect.x : outerContainerRect.height / innerRect.y;
@@ -164,8 +160,7 @@ public partial class CollectionOnPageItem : MonoBehaviour
 
     private Vector2 GetCenter(Rect rect)
     {
-        var selfCenter = new Vector2(rect.xMax - rect.width * 0.5f, rect.yMax - rect.height * 0.5f);
-        return selfCenter;
+        return new Vector2(rect.xMax - rect.width * 0.5f, rect.yMax - rect.height * 0.5f);
     }
 
 

@@ -157,8 +157,7 @@ public class CollectionsPageController : MonoBehaviour
 
     public static CollectionItemCardState GetCollectionState(Building building)
     {
-        var state = building.IsBuildingScenarioDone() ? CollectionItemCardState.Unlocked : CollectionItemCardState.Locked;
-        return state;
+        return building.IsBuildingScenarioDone() ? CollectionItemCardState.Unlocked : CollectionItemCardState.Locked;
     }
 
     private void CreateCollectionItem(Transform parentGrid, Building baseObj, CollectionItemCardState state)
@@ -220,7 +219,7 @@ public class CollectionsPageController : MonoBehaviour
         var notifCounter = (int)ProfileAssistant.main.local_profile.WorldNotificationCounters[notifName];
         if (notifCounter == 1)
         {
-            ProfileAssistant.main.local_profile.WorldNotificationCounters[notifName] = (IntClonable)(-1);
+            ProfileAssistant.main.local_profile.WorldNotificationCounters[notifName] = -1;
             UserProfileUtils.WriteElementStates(true);
             UpdateNotificationCounters();
         }

@@ -130,7 +130,6 @@ public class FogOfWarAlphaPositioner : MonoBehaviour
 		float timer = 0;
 
 		Vector3 startScale = transform.localScale;
-		Vector3 finishScale = Vector3.zero;
 
 		while (timer <= 1)
 		{
