@@ -402,7 +402,7 @@ public class MapCutScene : MonoBehaviour
 				else if (act is MapScenarioActionUI)
 				{
 					ShowUIFogAroundTarget(act.targetPoint == null ? act.targetObj : act.targetPoint,
-			            act.CustomUIFog != null ? act.CustomUIFog : null);
+			            act.CustomUIFog);
 				}
 			}
 		}
@@ -742,7 +742,7 @@ public class MapCutScene : MonoBehaviour
             mirrorUIToUIScaleComp.mName = target.transform.name;
         }
 
-        CustomUIFog = customUIFogParam != null ? customUIFogParam : null;
+        CustomUIFog = customUIFogParam;
 	}
 	
     IEnumerator HideSomeUIFogSlowly(GameObject someUIFog)

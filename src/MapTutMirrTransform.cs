@@ -14,7 +14,7 @@ public class MapTutMirrTransform : MonoBehaviour
 	{
         if (sourceObj && sourceObj.gameObject.activeInHierarchy)
 		{
-		    transform.position = new Vector3(sourceObj.transform.position.x, sourceObj.transform.position.y, transform.position.z);
+		    transform.position = new Vector3(sourceObj.position.x, sourceObj.position.y, transform.position.z);
 
 		    if (sourceCamera != objCamera && sourceCamera == LevelMap.main.mapCamera)
             {
@@ -23,7 +23,7 @@ public class MapTutMirrTransform : MonoBehaviour
 			}
             else if (sourceCamera == objCamera && sourceCamera == LevelMap.main.mapCamera)
 			{
-                var viewportPos = sourceCamera.WorldToScreenPoint(sourceObj.transform.position);
+                var viewportPos = sourceCamera.WorldToScreenPoint(sourceObj.position);
 			    transform.position = new Vector3(objCamera.ScreenToWorldPoint(viewportPos).x, objCamera.ScreenToWorldPoint(viewportPos).y, transform.position.z);
 			}
 		}
