@@ -356,7 +356,7 @@ public class MapCutScene : MonoBehaviour
 			
 			// NOTE: moving camera
 			UIAssistant.onScreenResize += UpdateCameraPosition;
-			act.MoveCameraToTarget((arg1) =>
+			act.MoveCameraToTarget((reached) =>
 			{
 				moveFinished=true;
 			});
@@ -455,7 +455,7 @@ public class MapCutScene : MonoBehaviour
 	public void UpdateCameraPosition()
 	{
 		if (ActiveScenario != null)
-			ActiveScenario.MoveCameraToTarget((arg1) =>{});
+			ActiveScenario.MoveCameraToTarget((reached) =>{});
 	}
 	
 	void LockAllInteractionOnTime(float delay)

@@ -18,13 +18,13 @@ public class MapTutMirrTransform : MonoBehaviour
 
 		    if (sourceCamera != objCamera && sourceCamera == LevelMap.main.mapCamera)
             {
-                var viewportPos = sourceCamera.WorldToScreenPoint(sourceObj.TransformPoint(Vector3.zero));
-                transform.position = viewportPos;
+                var screenPos = sourceCamera.WorldToScreenPoint(sourceObj.TransformPoint(Vector3.zero));
+                transform.position = screenPos;
 			}
             else if (sourceCamera == objCamera && sourceCamera == LevelMap.main.mapCamera)
 			{
-                var viewportPos = sourceCamera.WorldToScreenPoint(sourceObj.position);
-			    transform.position = new Vector3(objCamera.ScreenToWorldPoint(viewportPos).x, objCamera.ScreenToWorldPoint(viewportPos).y, transform.position.z);
+                var screenPos = sourceCamera.WorldToScreenPoint(sourceObj.position);
+			    transform.position = new Vector3(objCamera.ScreenToWorldPoint(screenPos).x, objCamera.ScreenToWorldPoint(screenPos).y, transform.position.z);
 			}
 		}
 	}

@@ -365,10 +365,10 @@ public class TasksAssistant : MonoBehaviour
     public float GetScreenOffsetX()
     {
         var bg = TaskListPanel.transform.Find("Bg").GetComponent<RectTransform>();
-        float tl_width = bg.rect.width;
-        float s_width = Screen.width;
+        float listWidth = bg.rect.width;
+        float screenWidth = Screen.width;
 
-        return -tl_width * 0.25f / s_width;
+        return -listWidth * 0.25f / screenWidth;
     }
     #endregion
 }
