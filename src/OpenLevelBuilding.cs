@@ -50,14 +50,14 @@ public class OpenLevelBuilding : Building
         }
         else
         {
-            int currentLevel = uncollectedLevels.Min();
+            int firstRewardLevel = uncollectedLevels.Min();
             int lastRewardLevel = uncollectedLevels.Max();
 
             string messagePattern = uncollectedLevels.Count > 1 ?
                 CloudMessage_Items.GetText() : CloudMessage_OneItem.GetText();
             if (!String.IsNullOrEmpty(messagePattern))
             {
-                string message = string.Format(messagePattern, currentLevel, lastRewardLevel);
+                string message = string.Format(messagePattern, firstRewardLevel, lastRewardLevel);
                 return new DialogCloudInfo() { Message = message };
             }
         }
