@@ -356,7 +356,7 @@ public class MapCutScene : MonoBehaviour
 			
 			// NOTE: moving camera
 			UIAssistant.onScreenResize += UpdateCameraPosition;
-			act.MoveCameraToTarget((arg1) =>
+			act.MoveCameraToTarget((reached) =>
 			{
 				moveFinished=true;
 			});
@@ -402,7 +402,7 @@ public class MapCutScene : MonoBehaviour
 				else if (act is MapScenarioActionUI)
 				{
 					ShowUIFogAroundTarget(act.targetPoint == null ? act.targetObj : act.targetPoint,
-			            act.CustomUIFog != null ? act.CustomUIFog : null);
+			            act.CustomUIFog);
 				}
 			}
 		}
@@ -455,7 +455,7 @@ public class MapCutScene : MonoBehaviour
 	public void UpdateCameraPosition()
 	{
 		if (ActiveScenario != null)
-			ActiveScenario.MoveCameraToTarget((arg1) =>{});
+			ActiveScenario.MoveCameraToTarget((reached) =>{});
 	}
 	
 	void LockAllInteractionOnTime(float delay)
@@ -742,7 +742,7 @@ public class MapCutScene : MonoBehaviour
             mirrorUIToUIScaleComp.mName = target.transform.name;
         }
 
-        CustomUIFog = customUIFogParam != null ? customUIFogParam : null;
+        CustomUIFog = customUIFogParam;
 	}
 	
     IEnumerator HideSomeUIFogSlowly(GameObject someUIFog)

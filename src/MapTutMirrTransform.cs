@@ -14,17 +14,17 @@ public class MapTutMirrTransform : MonoBehaviour
 	{
         if (sourceObj && sourceObj.gameObject.activeInHierarchy)
 		{
-		    transform.position = new Vector3(sourceObj.transform.position.x, sourceObj.transform.position.y, transform.position.z);
+		    transform.position = new Vector3(sourceObj.position.x, sourceObj.position.y, transform.position.z);
 
 		    if (sourceCamera != objCamera && sourceCamera == LevelMap.main.mapCamera)
             {
-                var viewportPos = sourceCamera.WorldToScreenPoint(sourceObj.TransformPoint(Vector3.zero));
-                transform.position = viewportPos;
+                var screenPos = sourceCamera.WorldToScreenPoint(sourceObj.TransformPoint(Vector3.zero));
+                transform.position = screenPos;
 			}
             else if (sourceCamera == objCamera && sourceCamera == LevelMap.main.mapCamera)
 			{
-                var viewportPos = sourceCamera.WorldToScreenPoint(sourceObj.transform.position);
-			    transform.position = new Vector3(objCamera.ScreenToWorldPoint(viewportPos).x, objCamera.ScreenToWorldPoint(viewportPos).y, transform.position.z);
+                var screenPos = sourceCamera.WorldToScreenPoint(sourceObj.position);
+			    transform.position = new Vector3(objCamera.ScreenToWorldPoint(screenPos).x, objCamera.ScreenToWorldPoint(screenPos).y, transform.position.z);
 			}
 		}
 	}
