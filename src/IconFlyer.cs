@@ -265,9 +265,6 @@ public partial class IconFlyer : MonoBehaviour
         var timer = 0f;
         var startPos = transform.position;
         var dest = hangPos;
-        
-        var pos1 = Vector3.Lerp(startPos, dest, 1f);
-        var pos2 = Vector3.Lerp(startPos, dest, 1.5f);
 
         while (timer <= 1f)
         {
@@ -336,7 +333,6 @@ public partial class IconFlyer : MonoBehaviour
         if (flyerTarget != null)
         {
             var iconObj = flyerTarget.Icon != null ? flyerTarget.Icon : flyerTarget.gameObject;
-            var targetLocalScale = iconObj.transform.localScale;
 
             if (flyerTarget.Icon != null && flyerTarget.IconScaleFactor > 1f)
             {
@@ -427,8 +423,6 @@ public partial class IconFlyer : MonoBehaviour
         var iconCount = maxCount;
 
         Debug.Log(string.Format("Icon Launch: itemCount {0}, maxCount {1}, step {2}, last {3}, iconCount {4}", itemCount, maxCount, step, last, iconCount));
-
-        var angle = Mathf.Clamp(180f / iconCount, 20f, 40f);
 
         for (var i = 0; i < iconCount; i++)
         {

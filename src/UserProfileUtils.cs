@@ -134,7 +134,6 @@ public class UserProfileUtils
             profile.AllowLocalNotifications = Convert.ToBoolean(PlayerPrefs.GetInt(ProfileKeys.AllowLocalNotifications, 1));
             int relaxModeDefaultValue = ProjectParameters.main.RelaxModeTurnOnByDefault ? 1 : 0;
             profile.RelaxMode = Convert.ToBoolean(PlayerPrefs.GetInt(ProfileKeys.RelaxMode, relaxModeDefaultValue));
-            bool mapPopupKeyExists = PlayerPrefs.HasKey(ProfileKeys.ChangeGameModePopupShowed);
             profile.ChangeGameplayModePopupShowed = Convert.ToBoolean(PlayerPrefs.GetInt(ProfileKeys.ChangeGameModePopupShowed, 0));
             profile.LevelTutorialShowing = Convert.ToBoolean(PlayerPrefs.GetInt(ProfileKeys.LevelTutorShowing, 1));
 
