@@ -31,20 +31,10 @@ public class AndroidBackButton : MonoBehaviour
 
     bool GetActiveInPageProp()
     {
-        bool v;
         // Enabled buttons are appended in order, so the last entry is the newest; when it is
         // disabled, the previous one takes over.
         int ind = backButtons.FindIndex(x => x == button);
-        if (backButtons.Count - 1 == ind)
-        {
-            v = true;
-        }
-        else
-        {
-            v = false;
-        }
-
-        return v;
+        return backButtons.Count - 1 == ind;
     }
 
     public bool GetLockedProp()
