@@ -30,8 +30,8 @@ public class ItemPrefabs : MonoBehaviour
 
         public static GameObject FindBackgroundPrefab(string name)
         {
-            var prefab = ItemPrefab("BackgroundPrefabs");
-            return FindPrefab(prefab, name);
+            var backgrounds = ItemPrefab("BackgroundPrefabs");
+            return FindPrefab(backgrounds, name);
         }
         
         [Serializable]
