@@ -253,10 +253,6 @@ public static class GameStart
     }
 
     /// <summary>
-    /// A level-win popup: the coins (with their stage's picture) and the quest item, the resources
-    /// a row each, and OK.
-    /// </summary>
-    /// <summary>
     /// The item a building's levels carry: its view in the win popup (flying to the map) and on the
     /// level's button.
     /// </summary>
@@ -270,6 +266,10 @@ public static class GameStart
         return prefab.gameObject;
     }
 
+    /// <summary>
+    /// A level-win popup: the coins (with their stage's picture) and the quest item, the resources
+    /// a row each, and OK.
+    /// </summary>
     static Transform AddWinAwardPage(Transform ui, string name)
     {
         Transform page = AddMapPopup(ui, name).transform;
