@@ -68,9 +68,7 @@ public class ObjectMoverStraight : ObjectMoverArc
 			
 			timer += Time.deltaTime / movingTime;
 
-			Vector3 linePos = Vector3.Lerp(startPos, dest, timer);
-
-			Vector3 newV = linePos;
+			Vector3 newV = Vector3.Lerp(startPos, dest, timer);
 			
 			if (lookAtTarget)
 			{
