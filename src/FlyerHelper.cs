@@ -35,9 +35,8 @@ public class FlyerHelper : MonoBehaviour
 
     public static Vector3 PointOnCircle(Vector3 center, float radius, float angle)
     {
-        var newVector = new Vector3(center.x + radius * Mathf.Sin(angle * Mathf.Deg2Rad),
+        return new Vector3(center.x + radius * Mathf.Sin(angle * Mathf.Deg2Rad),
             center.y + radius * Mathf.Cos(angle * Mathf.Deg2Rad), center.z);
-        return newVector;
     }
 
     public static void LaunchHangingFromTemplate(IconFlyerData flyerParams, FlyerTarget flyerTarget = null, FlyerTarget flyerSource = null, Action finishCallback = null)

@@ -402,16 +402,14 @@ public partial class IconFlyer : MonoBehaviour
     Vector3 RandomCircle(Vector3 center, float radius)
     {
         var ang = Random.value * 360;
-        var pos = new Vector3(center.x + radius * Mathf.Sin(ang * Mathf.Deg2Rad),
+        return new Vector3(center.x + radius * Mathf.Sin(ang * Mathf.Deg2Rad),
             center.y + radius * Mathf.Cos(ang * Mathf.Deg2Rad), center.z);
-        return pos;
     }
 
     static Vector3 PointOnCircle(Vector3 center, float radius, float angle)
     {
-        var newVector = new Vector3(center.x + radius * Mathf.Sin(angle * Mathf.Deg2Rad),
+        return new Vector3(center.x + radius * Mathf.Sin(angle * Mathf.Deg2Rad),
             center.y + radius * Mathf.Cos(angle * Mathf.Deg2Rad), center.z);
-        return newVector;
     }
 
     // пуск веера

@@ -155,8 +155,7 @@ public partial class ObjectMoverArc : MonoBehaviour
 		if (!points.ContainsKey(value)) points.Add(value, new Vector2(centerPoint.x, rightTop.y));
 
 		Vector2 point = points.Last().Value;
-		int ret = VectorWhere(startPos, endPos, point);
-		return ret;
+		return VectorWhere(startPos, endPos, point);
 	}
 
 	static int VectorWhere(Vector2 startPoint, Vector2 endPoint, Vector2 point)
